@@ -1,0 +1,48 @@
+using UnityEngine;
+using Game.Play.Attrs;
+
+namespace Game
+{
+	namespace Gui
+	{
+		namespace Component
+		{
+			public class BasicAttrComponent : MonoBehaviour
+			{
+				[SerializeField]
+				private UILabel  _valueLabel;
+				[SerializeField]
+                private BasicAttrType _type = BasicAttrType.Strength;
+				
+				public BasicAttrType Type{ get{ return _type;}}
+				
+				/// <summary>
+				/// Does nothing when no label is assigned.
+				/// </summary>
+				public void SetValue(int value)
+				{
+					if(_valueLabel == null)
+					{
+						return;
+					}
+					_valueLabel.text = value.ToString();
+				}
+
+				// Use this for initialization
+				void Awake () 
+				{
+			    }
+
+				// Use this for initialization
+				void Start () 
+				{
+			    }
+	
+				// Update is called once per frame
+				void Update () 
+				{
+			    }
+			}
+		}
+	}
+}

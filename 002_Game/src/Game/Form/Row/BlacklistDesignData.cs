@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using TitanProto.Design.Row;
+
+namespace Game.Form.Row
+{
+	/// <summary>
+	/// Row holding one background id; it is 0 when "bg_id" is absent.
+	/// </summary>
+	[Serializable]
+    public class BlacklistDesignData : DesignData
+    {
+        public int bgId;
+
+        protected override void DetailParseDesignData(Dictionary<string, string> jsonRowData, string fileName)
+        {
+            bgId    = GetValueFromJsonRowData(jsonRowData, "bg_id", 0);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Game.Core.Form;
+using Game.Form.Row;
+
+namespace Game.Form.Table
+{
+	/// <summary>
+	/// Plain id lookup with no extra index.
+	/// </summary>
+	public class LessonDesignTable : DesignTable<LessonDesignData> 
+	{
+		public LessonDesignTable() 
+		{
+			this.fileName = "lesson";
+		}
+    }
+}

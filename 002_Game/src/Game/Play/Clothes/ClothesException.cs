@@ -1,0 +1,26 @@
+using Game.Core.Common;
+using UnityEngine;
+
+namespace Game.Play.Clothes
+{
+    public sealed class ClothesException : ExceptionBase
+    {
+        public ClothesException(int no, params object[] args) : base(no, args) { }
+
+        /// <summary>
+        /// Internal expects a message object in args[0], and UnknownError expects an int-castable
+        /// errno, shown as four hex digits. Unknown codes give an empty message.
+        /// </summary>
+        protected override string ToMessage(int no, params object[] args)
+        {
+            switch(no)
+            {
+                case (int)ClothesExceptionErrno.Timeout: return "RPC async operation timeout";
+                case (int)ClothesExceptionErrno.Internal: return string.Format("RPC async operation error: {0}", args[0]);
+                case (int)ClothesExceptionErrno.CooldownNotOver: return "RPC cooldown is not over";
+                case (int)ClothesExceptionErrno.UnknownError: return string.Format("RPC unknown error: (0x{0:X4})", ((int)args[0]));
+                default: return string.Empty;
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Game.Form.Row;
+
+namespace Game
+{
+    namespace Form
+    {
+        namespace Table
+        {
+            /// <summary>
+            /// Тђфуюфт▒ъТђДУАе
+            /// </summary>
+            public class SystemCostDesignTable : DesignTable<SystemCostDesignData>
+            {
+                public SystemCostDesignTable()
+                {
+                    // The rows come from the "enemy" data file.
+                    fileName = "enemy";
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+namespace SolbeNix
+{
+	/// <summary>
+	/// Clothes command with the common layout of uint, ulong, uint list and string list.
+	/// </summary>
+	public class PlayerClothesClientCmdRT : ClientRpcRTBase
+	{
+		public   PlayerClothesClientCmdRT()
+		{
+		}
+
+		public  override global::System.Action build(global::rpc.Rpc r)
+		{
+			// Pop order and indices must match what the server sends for this command.
+			uint p1 = global::RpcUtil.pop_uint32(r, 0);
+			ulong p2 = global::RpcUtil.pop_uint64(r, 0);
+			global::System.Collections.Generic.List<uint> p3 = global::RpcUtil.pop_uint32_array(r, 1);
+			global::System.Collections.Generic.List<string> p4 = global::RpcUtil.pop_string_array(r, 0);
+			return () =>
+			{
+				Invoke(p1, p2, p3, p4);
+			};
+		}
+
+		protected virtual void Invoke(uint p1, ulong p2, global::System.Collections.Generic.List<uint> p3, global::System.Collections.Generic.List<string> p4)
+		{
+			global::TitanUtil.Log.Warn("NYI. 'PlayerClothesClientCmd'");
+		}
+	}
+}

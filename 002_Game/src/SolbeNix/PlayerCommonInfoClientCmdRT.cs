@@ -1,0 +1,31 @@
+namespace SolbeNix
+{
+	/// <summary>
+	/// Common info command using the shared four-value layout of uint, ulong, uint list and string
+	/// list.
+	/// </summary>
+	public class PlayerCommonInfoClientCmdRT : ClientRpcRTBase
+	{
+		public   PlayerCommonInfoClientCmdRT()
+		{
+		}
+
+		public  override global::System.Action build(global::rpc.Rpc r)
+		{
+			uint p1 = global::RpcUtil.pop_uint32(r, 0);
+			ulong p2 = global::RpcUtil.pop_uint64(r, 0);
+			global::System.Collections.Generic.List<uint> p3 = global::RpcUtil.pop_uint32_array(r, 1);
+			global::System.Collections.Generic.List<string> p4 = global::RpcUtil.pop_string_array(r, 0);
+			return () =>
+			{
+				Invoke(p1, p2, p3, p4);
+			};
+		}
+
+		protected virtual void Invoke(uint p1, ulong p2, global::System.Collections.Generic.List<uint> p3, global::System.Collections.Generic.List<string> p4)
+		{
+			// Without an override the values are discarded after this warning.
+			global::TitanUtil.Log.Warn("NYI. 'PlayerCommonInfoClientCmd'");
+		}
+	}
+}

@@ -1,0 +1,30 @@
+namespace SolbeNix
+{
+	/// <summary>
+	/// Ownership command with two uints (indices 0 and 1), a ulong and a string.
+	/// </summary>
+	public class PlayerOwnershipClientCmdRT : ClientRpcRTBase
+	{
+		public   PlayerOwnershipClientCmdRT()
+		{
+		}
+
+		public  override global::System.Action build(global::rpc.Rpc r)
+		{
+			uint p1 = global::RpcUtil.pop_uint32(r, 0);
+			ulong p2 = global::RpcUtil.pop_uint64(r, 0);
+			uint p3 = global::RpcUtil.pop_uint32(r, 1);
+			string p4 = global::RpcUtil.pop_string(r, 0);
+			return () =>
+			{
+				Invoke(p1, p2, p3, p4);
+			};
+		}
+
+		protected virtual void Invoke(uint p1, ulong p2, uint p3, string p4)
+		{
+			// Override to handle.
+			global::TitanUtil.Log.Warn("NYI. 'PlayerOwnershipClientCmd'");
+		}
+	}
+}

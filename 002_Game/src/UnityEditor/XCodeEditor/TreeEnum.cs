@@ -1,0 +1,13 @@
+namespace UnityEditor.XCodeEditor
+{
+	// Source tree points.
+	public enum TreeEnum
+	{
+		ABSOLUTE,
+		GROUP,
+		BUILT_PRODUCTS_DIR,
+		DEVELOPER_DIR,
+		SDKROOT,
+		SOURCE_ROOT
+	};
+}
