@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 using TitanUtil;
-using Game.Core.Util;
 
 /// <summary>
 /// AR photo sample: drag the model, zoom, switch cameras, then save and share a screenshot. The

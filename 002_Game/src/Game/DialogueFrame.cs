@@ -30,7 +30,7 @@ namespace Game
 			}
 			
 			public int expression = 0;
-			public AvgCharPos charPos = AvgCharPos.NULL;
+			public AvgCharPos charPos = AvgCharPos.none;
 			public int strID = 0;
 			public FxType effect = FxType.None;
 			public int	itemID = 0;

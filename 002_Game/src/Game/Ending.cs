@@ -8,7 +8,7 @@ namespace Game
 		[System.Serializable]
 		public class Ending
 		{
-			public EndingType type = EndingType.NULL;
+			public EndingType type = EndingType.None;
 			/// <summary>
 			/// Starts empty rather than null.
 			/// </summary>

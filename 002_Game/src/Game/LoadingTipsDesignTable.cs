@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TitanUtil;
 using Game.Form.Row;
 
 namespace Game

@@ -2,10 +2,7 @@ namespace SolbeNix
 {
     using System.Collections.Generic;
     using SolbeNix;
-    using TitanProto;
-    using TitanProtoRT;
     using ProtoBuf;
-    using TitanUtil;
 
     public sealed class PlayerAttributeClientCmd : PlayerAttributeClientCmdRT
     {

@@ -1,10 +1,7 @@
 namespace SolbeNix
 {
     using System.Collections.Generic;
-    using TitanProto;
-    using TitanProtoRT;
     using ProtoBuf;
-    using TitanUtil;
 
     public sealed class PlayerAvgClientCmd : PlayerAvgClientCmdRT
     {

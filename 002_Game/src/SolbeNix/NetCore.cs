@@ -1,3 +1,4 @@
+extern alias proto;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -443,7 +444,7 @@ namespace SolbeNix
 
     public static class Protocol
     {
-        private static TitanProto proto = new TitanProto();
+        private static proto::TitanProto proto = new proto::TitanProto();
 
         public static byte[] encode(titan.Client msg, out int size)
         {

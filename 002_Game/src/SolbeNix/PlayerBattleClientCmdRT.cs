@@ -15,10 +15,10 @@ namespace SolbeNix
 		/// </summary>
 		public  override global::System.Action build(global::rpc.Rpc r)
 		{
-			uint p1 = global::RpcUtil.pop_uint32(r, 0);
-			ulong p2 = global::RpcUtil.pop_uint64(r, 0);
-			global::System.Collections.Generic.List<uint> p3 = global::RpcUtil.pop_uint32_array(r, 1);
-			string p4 = global::RpcUtil.pop_string(r, 0);
+			uint p1 = global::SolbeNix.RpcUtil.pop_uint32(r, 0);
+			ulong p2 = global::SolbeNix.RpcUtil.pop_uint64(r, 0);
+			global::System.Collections.Generic.List<uint> p3 = global::SolbeNix.RpcUtil.pop_uint32_array(r, 1);
+			string p4 = global::SolbeNix.RpcUtil.pop_string(r, 0);
 			return () =>
 			{
 				Invoke(p1, p2, p3, p4);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Game.Core.Common;
-using TitanUtil;
 using Game.Play.Chat;
 using Game.Play;
 

@@ -11,11 +11,11 @@ namespace SolbeNix
 
 		public  override global::System.Action build(global::rpc.Rpc r)
 		{
-			uint p1 = global::RpcUtil.pop_uint32(r, 0);
-			ulong p2 = global::RpcUtil.pop_uint64(r, 0);
-			global::System.Collections.Generic.List<uint> p3 = global::RpcUtil.pop_uint32_array(r, 1);
+			uint p1 = global::SolbeNix.RpcUtil.pop_uint32(r, 0);
+			ulong p2 = global::SolbeNix.RpcUtil.pop_uint64(r, 0);
+			global::System.Collections.Generic.List<uint> p3 = global::SolbeNix.RpcUtil.pop_uint32_array(r, 1);
 			// Index 2 keeps this list separate from the list at index 1.
-			global::System.Collections.Generic.List<uint> p4 = global::RpcUtil.pop_uint32_array(r, 2);
+			global::System.Collections.Generic.List<uint> p4 = global::SolbeNix.RpcUtil.pop_uint32_array(r, 2);
 			return () =>
 			{
 				Invoke(p1, p2, p3, p4);

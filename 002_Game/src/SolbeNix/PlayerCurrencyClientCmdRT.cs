@@ -11,10 +11,10 @@ namespace SolbeNix
 
 		public  override global::System.Action build(global::rpc.Rpc r)
 		{
-			uint p1 = global::RpcUtil.pop_uint32(r, 0);
-			ulong p2 = global::RpcUtil.pop_uint64(r, 0);
+			uint p1 = global::SolbeNix.RpcUtil.pop_uint32(r, 0);
+			ulong p2 = global::SolbeNix.RpcUtil.pop_uint64(r, 0);
 			// Signed type allows amounts below zero, unlike the unsigned fields.
-			global::System.Collections.Generic.List<long> p3 = global::RpcUtil.pop_sint64_array(r, 0);
+			global::System.Collections.Generic.List<long> p3 = global::SolbeNix.RpcUtil.pop_sint64_array(r, 0);
 			return () =>
 			{
 				Invoke(p1, p2, p3);

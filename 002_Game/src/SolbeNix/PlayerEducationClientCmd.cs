@@ -1,5 +1,3 @@
-using TitanUtil;
-using TitanProto;
 using Game.Core.Common;
 using Game.Form.Row;
 using Game.Form.Table;

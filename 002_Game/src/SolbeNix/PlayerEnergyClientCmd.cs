@@ -1,5 +1,3 @@
-using TitanUtil;
-using TitanProto;
 using System.Collections.Generic;
 using Game.Core.Common;
 using Game.Form.Row;

@@ -1,5 +1,3 @@
-using TitanUtil;
-using TitanProto;
 using Game.Core.Common;
 using Game.Play.Event;
 

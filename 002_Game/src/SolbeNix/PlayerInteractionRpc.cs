@@ -57,9 +57,9 @@ namespace Game.Play.Interaction
                 if (_interactionException == null && InternalError != null)
                 {
                     if (InternalError.No == AsyncOpTimeoutNo)
-                        _interactionException = new InteractionException(ExceptionBase.RPC_ASYNC_OP_TIMEOUT);
+                        _interactionException = new InteractionException(InteractionExceptionNo.RPC_ASYNC_OP_TIMEOUT);
                     else
-                        _interactionException = new InteractionException(ExceptionBase.RPC_ASYNC_OP_ERROR, InternalError.ToString());
+                        _interactionException = new InteractionException(InteractionExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                 }
                 return _interactionException;
             }
@@ -97,10 +97,10 @@ namespace Game.Play.Interaction
                 case InteractionRpcErrno.ScoreReceived:
                     return null;
                 case InteractionRpcErrno.CooldownNotOver:
-                    return new InteractionException(ExceptionBase.RPC_COOL_DOWN);
+                    return new InteractionException(InteractionExceptionNo.RPC_COOLDOWN_NOT_OVER);
                 default:
                     // The errno is passed on so the message can show it in hex.
-                    return new InteractionException(ExceptionBase.RPC_UNKNOWN_ERROR, errno);
+                    return new InteractionException(InteractionExceptionNo.RPC_UNKNOWN_ERROR, errno);
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TitanUtil;
 using Game.Core.Async;
 using Game.Core.Common;
 using Game.Core.Event;
@@ -54,9 +53,9 @@ namespace Game.Play.LoginBonus
                 {
                     // Internal error number 4 means the async op timed out.
                     if (InternalError.No == AsyncOpTimeoutNo)
-                        _loginBonusException = new LoginBonusException(ExceptionBase.RPC_ASYNC_OP_TIMEOUT);
+                        _loginBonusException = new LoginBonusException(LoginBonusExceptionNo.RPC_ASYNC_OP_TIMEOUT);
                     else
-                        _loginBonusException = new LoginBonusException(ExceptionBase.RPC_ASYNC_OP_ERROR, InternalError.ToString());
+                        _loginBonusException = new LoginBonusException(LoginBonusExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                 }
                 return _loginBonusException;
             }
@@ -86,9 +85,9 @@ namespace Game.Play.LoginBonus
                 // Only cooldown gets its own code; every other non-success errno becomes an
                 // unknown error carrying the errno.
                 case LoginBonusRpcErrno.CooldownNotOver:
-                    return new LoginBonusException(ExceptionBase.RPC_COOL_DOWN);
+                    return new LoginBonusException(LoginBonusExceptionNo.RPC_COOLDOWN_NOT_OVER);
                 default:
-                    return new LoginBonusException(ExceptionBase.RPC_UNKNOWN_ERROR, errno);
+                    return new LoginBonusException(LoginBonusExceptionNo.RPC_UNKNOWN_ERROR, errno);
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TitanUtil;
 using Game.Core.Async;
 using Game.Core.Common;
 using Game.Core.Event;
@@ -53,9 +52,9 @@ namespace Game.Play.Mail
                 if (_MailException == null && InternalError != null)
                 {
                     if (InternalError.No == AsyncOpTimeoutNo)
-                        _MailException = new MailException(ExceptionBase.RPC_ASYNC_OP_TIMEOUT);
+                        _MailException = new MailException(MailExceptionNo.RPC_ASYNC_OP_TIMEOUT);
                     else
-                        _MailException = new MailException(ExceptionBase.RPC_ASYNC_OP_ERROR, InternalError.ToString());
+                        _MailException = new MailException(MailExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                 }
                 return _MailException;
             }
@@ -84,9 +83,9 @@ namespace Game.Play.Mail
                 // Mail-specific codes such as MailExpired map to an unknown error that carries the
                 // errno.
                 case MailRpcErrno.CooldownNotOver:
-                    return new MailException(ExceptionBase.RPC_COOL_DOWN);
+                    return new MailException(MailExceptionNo.RPC_COOLDOWN_NOT_OVER);
                 default:
-                    return new MailException(ExceptionBase.RPC_UNKNOWN_ERROR, errno);
+                    return new MailException(MailExceptionNo.RPC_UNKNOWN_ERROR, errno);
             }
         }
 

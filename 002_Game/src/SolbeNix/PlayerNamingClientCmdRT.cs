@@ -11,11 +11,11 @@ namespace SolbeNix
 
 		public  override global::System.Action build(global::rpc.Rpc r)
 		{
-			uint p1 = global::RpcUtil.pop_uint32(r, 0);
-			ulong p2 = global::RpcUtil.pop_uint64(r, 0);
-			global::System.Collections.Generic.List<uint> p3 = global::RpcUtil.pop_uint32_array(r, 1);
+			uint p1 = global::SolbeNix.RpcUtil.pop_uint32(r, 0);
+			ulong p2 = global::SolbeNix.RpcUtil.pop_uint64(r, 0);
+			global::System.Collections.Generic.List<uint> p3 = global::SolbeNix.RpcUtil.pop_uint32_array(r, 1);
 			// Byte arrays are passed through as received.
-			global::System.Collections.Generic.List<byte[]> p4 = global::RpcUtil.pop_bytes_array(r, 0);
+			global::System.Collections.Generic.List<byte[]> p4 = global::SolbeNix.RpcUtil.pop_bytes_array(r, 0);
 			return () =>
 			{
 				Invoke(p1, p2, p3, p4);

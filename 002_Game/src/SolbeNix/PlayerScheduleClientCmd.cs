@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Game.Core.Common;
 using Game.Play;
 
-using TitanUtil;
-using TitanProto;
 
 namespace SolbeNix
 {

@@ -57,11 +57,11 @@ namespace Game.Avg
 		#endregion
 		
 		private void OnDragOver() {
-			this.Event.Dispatch(AvgUIButtonEvent.DragOver, new AvgUIButtonEvent(this.gameObject));
+			this.Event.Dispatch(AvgUIButtonEvent.ROLLIN, new AvgUIButtonEvent(this.gameObject));
 		}
 		
 		private void OnDragOut() {
-			this.Event.Dispatch(AvgUIButtonEvent.DragOut, new AvgUIButtonEvent(this.gameObject));
+			this.Event.Dispatch(AvgUIButtonEvent.ROLLOUT, new AvgUIButtonEvent(this.gameObject));
 		}
 
 		/// <summary>
@@ -70,9 +70,9 @@ namespace Game.Avg
 		/// </summary>
 		private void OnPress(bool isPressed) {
 			if (isPressed == true) {
-				this.Event.Dispatch(AvgUIButtonEvent.Pressed, new AvgUIButtonEvent(this.gameObject));
+				this.Event.Dispatch(AvgUIButtonEvent.PRESS, new AvgUIButtonEvent(this.gameObject));
 			} else {
-				this.Event.Dispatch(AvgUIButtonEvent.Click, new AvgUIButtonEvent(this.gameObject));
+				this.Event.Dispatch(AvgUIButtonEvent.CLICK, new AvgUIButtonEvent(this.gameObject));
 			}
 		}
 

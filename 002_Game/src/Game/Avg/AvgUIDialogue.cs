@@ -1,7 +1,6 @@
 using Game.Avg.Event;
 using Game.Core.Common;
 using Game.Core.Form;
-using Game.Core.Util;
 using Game.Form.Row;
 using Game.Form.Table;
 using System.Collections.Generic;
@@ -93,7 +92,7 @@ namespace Game.Avg
 			_btnCloseSprNameClose = _btnClose.normalSprite;
 			_btnClose.pressedSprite = _btnCloseSprNameClose;
 			
-			avgBtnClose.Event.AddListener(AvgUIButtonEvent.Click, OnAvgBtnCloseEvent);
+			avgBtnClose.Event.AddListener(AvgUIButtonEvent.CLICK, OnAvgBtnCloseEvent);
 			
 			// Both labels start empty, which also activates their GameObjects through SetText.
 			CharName = DialogueString = string.Empty;
@@ -110,7 +109,7 @@ namespace Game.Avg
 				_btnCloseSprNameOpen = null;
 				_btnCloseSprNameClose = null;
 				
-				avgBtnClose.Event.RemoveListener(AvgUIButtonEvent.Click, OnAvgBtnCloseEvent);
+				avgBtnClose.Event.RemoveListener(AvgUIButtonEvent.CLICK, OnAvgBtnCloseEvent);
 				
 				_initDone = false;
 			}

@@ -2,13 +2,11 @@ using UnityEngine;
 
 namespace Game.Avg
 {
-    using TitanUtil;
     using System.Collections.Generic;
     using Game.Core.Common;
     using Game.Core.Event;
     using Game.Core.Extension;
     using Game.Core.Form;
-    using Game.Core.Util;
     using Game.Form.Row;
     using Game.Form.Table;
     using Game.Avg.Event;

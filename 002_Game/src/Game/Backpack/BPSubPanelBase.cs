@@ -331,7 +331,7 @@ namespace Game.Backpack
         /// <param name="tweenGroup"></param>
         /// <param name="forward"></param>
         /// <param name="cb"></param>
-        public void PlayTweenGroup(TweenGroup tweenGroup, bool forward, Action cb)
+        public void PlayTweenGroup(TweenGroup tweenGroup, bool forward = true, Action cb = null)
         {
             // Needs Init to have run, since _playTwns is null before it and after UnInit.
             if (!_playTwns.ContainsKey(tweenGroup))

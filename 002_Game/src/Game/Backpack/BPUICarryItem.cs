@@ -134,7 +134,7 @@ namespace Game.Backpack
             SetLight(false);
 
             //当操作直接引起条目变化时派发更新
-            _bpIcon.Event.AddListener((int)BPUIIconEvent.Type.DRAG_OUT, OnIconTriggerExit);
+            _bpIcon.Event.AddListener((int)BPUIIconEvent.TRIGGER_EXIT, OnIconTriggerExit);
             _bpIcon.gameObject.GetAddComponent<UIEventListener>().onClick = OnIconClick;
 
             // Long press is wired only when a positive duration is set in the inspector.
@@ -142,7 +142,7 @@ namespace Game.Backpack
             {
                 var lp = _bpIcon.gameObject.GetAddComponent<UILongPress>();
                 lp.duration = longPressDuration;
-                lp.Event.AddListener( (int)UILongPressEvent.Type.PRESS , OnItemBtnLongPress );
+                lp.Event.AddListener( (int)UILongPressEvent.LONG_PRESS , OnItemBtnLongPress );
             }
 
 
@@ -163,7 +163,7 @@ namespace Game.Backpack
                     // This only removes the listener; GetAddComponent will add the component if it
                     // is absent.
                     var lp = _bpIcon.gameObject.GetAddComponent<UILongPress>();
-                    lp.Event.RemoveListener((int)UILongPressEvent.Type.PRESS, OnItemBtnLongPress);
+                    lp.Event.RemoveListener((int)UILongPressEvent.LONG_PRESS, OnItemBtnLongPress);
                 }
             }
 

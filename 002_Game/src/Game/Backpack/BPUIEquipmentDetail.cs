@@ -295,7 +295,7 @@ namespace Game.Backpack
             precisionLbl.SetValue(sourceItem.precision);
             dodgeLbl.SetValue(sourceItem.dodge);
             luckLbl.SetValue(sourceItem.luck);
-            if (sourceItem.itemDesignData.type == (int)ItemType.Wing)//进化装备
+            if (sourceItem.itemDesignData.type == (int)ItemType.Mount)//进化装备
             {
                 mountTypeLbl.SetValue(BackpackDefine.GetMountTypeStr(sourceItem.itemDesignData.mountType));
             }

@@ -91,16 +91,16 @@ namespace Game.Backpack
                 {
                     var lp = btn.gameObject.GetAddComponent<UILongPress>();
                     lp.duration = this.longPressDuration;
-                    lp.Event.AddListener(UILongPressEvent.BEGIN, OnItemBtnLongPress);
+                    lp.Event.AddListener(UILongPressEvent.LONG_PRESS, OnItemBtnLongPress);
                 }
 
                 var mi = btn.gameObject.GetComponent<UIMoveItem>();
 
                 if(mi != null)
                 {
-                    mi.Event.AddListener(MoveItemEvent.DRAG, OnItemBtnDrag);
-                    mi.Event.AddListener(MoveItemEvent.DROP, OnItemBtnDrop);
-                    mi.Event.AddListener(MoveItemEvent.MOVE, OnItemBtnMove);
+                    mi.Event.AddListener(MoveItemEvent.ITEM_ON_DRAG, OnItemBtnDrag);
+                    mi.Event.AddListener(MoveItemEvent.ITEM_ON_DROP, OnItemBtnDrop);
+                    mi.Event.AddListener(MoveItemEvent.ITEM_ON_MOVE, OnItemBtnMove);
                 }
 
                 _itemBtns.Add(btn);
@@ -128,16 +128,16 @@ namespace Game.Backpack
                         // GetAddComponent is used here as in Init, so the same long-press
                         // component is found again for unhooking.
                         var lp = btn.gameObject.GetAddComponent<UILongPress>();
-                        lp.Event.RemoveListener(UILongPressEvent.BEGIN, OnItemBtnLongPress);
+                        lp.Event.RemoveListener(UILongPressEvent.LONG_PRESS, OnItemBtnLongPress);
                     }
 
                     var mi = btn.gameObject.GetComponent<UIMoveItem>();
 
                     if (mi != null)
                     {
-                        mi.Event.RemoveListener(MoveItemEvent.DRAG, OnItemBtnDrag);
-                        mi.Event.RemoveListener(MoveItemEvent.DROP, OnItemBtnDrop);
-                        mi.Event.RemoveListener(MoveItemEvent.MOVE, OnItemBtnMove);
+                        mi.Event.RemoveListener(MoveItemEvent.ITEM_ON_DRAG, OnItemBtnDrag);
+                        mi.Event.RemoveListener(MoveItemEvent.ITEM_ON_DROP, OnItemBtnDrop);
+                        mi.Event.RemoveListener(MoveItemEvent.ITEM_ON_MOVE, OnItemBtnMove);
                     }
                 }
 
@@ -285,7 +285,7 @@ namespace Game.Backpack
             var mi = go.GetComponent<BPMoveItem>();
             // sourceItem is dereferenced without a null check, so a hidden slot with a null item
             // would throw here.
-            if (mi == null || mi.sourceItem.itemDesignData.itemCase != ItemCase.Office)
+            if (mi == null || mi.sourceItem.itemDesignData.itemCase != (int)Game.Common.ItemCase.Equipment)
                 return;
             this.Event.Dispatch(BPUIScrollViewEvent.ITEM_CLICK, new BPUIScrollViewEvent(mi));
         }
@@ -296,7 +296,7 @@ namespace Game.Backpack
             // Highlight follows the slot index the grid assigned, not the item index.
             HighLightItemBtn(svItem.Index);
             var mi = evt.source.GetComponent<BPMoveItem>();
-            if (mi == null || mi.sourceItem.itemDesignData.itemCase != ItemCase.Office)
+            if (mi == null || mi.sourceItem.itemDesignData.itemCase != (int)Game.Common.ItemCase.Equipment)
                 return;
             this.Event.Dispatch(BPUIScrollViewEvent.ITEM_DRAG, new BPUIScrollViewEvent(mi, evt.clone));
         }
@@ -307,7 +307,7 @@ namespace Game.Backpack
             // for items not reported.
             evt.source.GetComponent<UIButton>().ResetDefaultColor();
             var mi = evt.source.GetComponent<BPMoveItem>();
-            if (mi == null || mi.sourceItem.itemDesignData.itemCase != ItemCase.Office)
+            if (mi == null || mi.sourceItem.itemDesignData.itemCase != (int)Game.Common.ItemCase.Equipment)
                 return;
             this.Event.Dispatch(BPUIScrollViewEvent.ITEM_DROP, new BPUIScrollViewEvent(mi, evt.clone, evt.dropSurface));
         }
@@ -315,7 +315,7 @@ namespace Game.Backpack
         private void OnItemBtnMove(MoveItemEvent evt)
         {
             var mi = evt.source.GetComponent<BPMoveItem>();
-            if (mi == null || mi.sourceItem.itemDesignData.itemCase != ItemCase.Office)
+            if (mi == null || mi.sourceItem.itemDesignData.itemCase != (int)Game.Common.ItemCase.Equipment)
                 return;
             this.Event.Dispatch(BPUIScrollViewEvent.ITEM_MOVE, new BPUIScrollViewEvent(mi, evt.clone));
         }

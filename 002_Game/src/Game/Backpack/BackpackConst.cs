@@ -97,8 +97,11 @@ namespace Game.Backpack
 		/// <summary>
         /// 消耗品
         /// </summary>
-        Consume = 101
-		
+        Consume = 101,
+
+        STAMINA = 102,
+        STAMINA_MAX = 103,
+        AUDIOGRAPH_PIECE = 104,
     }
 
     /// <summary>
@@ -129,13 +132,15 @@ namespace Game.Backpack
     /// </summary>
     public enum TweenGroup
     {
+        /// <summary>
+        /// 不属于任何动画群组
+        /// </summary>
+        None = 0,
         Enter = 1,
         Exit = 2,
         TrashShake = 3,
         TrashProce = 4,
-        /// <summary>
-        /// Value 5 is unused.
-        /// </summary>
+        TrashBtnToggle = 5,
         SkillInfo = 6,
     }
 }

@@ -3,16 +3,11 @@ using System.Collections.Generic;
 
 using Game.Core.Common;
 using Game.Core.Form;
-using Game.Core.Message;
 using Game.Core.Scene;
 using Game.Form;
 using Game.Form.Row;
 using Game.Form.Table;
 using Game.Gui.Component;
-using Game.Network;
-using Game.Scene.Message;
-using Game.Tutorial;
-using TitanProto;
 using UnityEngine;
 namespace Game.Backpack
 {

@@ -31,13 +31,13 @@ namespace Game.Backpack
 			{
 				this._carryLayerCarrySpr.Add(this.carrySprs[i], i);
 				this.carrySprs[i].Event.AddListener(
-					(int)BPUICarryItemEvent.TYPE.CARRY_REMOVE,
+					(int)BPUICarryItemEvent.REMOVE,
 					OnCarryRemove
 				);
 			}
 
-			this.itemScrollView.Event.AddListener((int)BPUIScrollViewEvent.TYPE.ITEM_BTN_MOVE, OnItemBtnMove);
-			this.itemScrollView.Event.AddListener((int)BPUIScrollViewEvent.TYPE.ITEM_BTN_DROP, OnItemBtnDrop);
+			this.itemScrollView.Event.AddListener((int)BPUIScrollViewEvent.ITEM_MOVE, OnItemBtnMove);
+			this.itemScrollView.Event.AddListener((int)BPUIScrollViewEvent.ITEM_DROP, OnItemBtnDrop);
 
 			// 默认隐藏所有通用物件
 			BPUICommonObject[] cmnObjs = this.GetComponentsInChildren<BPUICommonObject>(true);
@@ -51,8 +51,8 @@ namespace Game.Backpack
 			this._carryLayerCarrySpr.Clear();
 			this._carryLayerCarrySpr = null;
 
-			this.itemScrollView.Event.RemoveListener((int)BPUIScrollViewEvent.TYPE.ITEM_BTN_MOVE, OnItemBtnMove);
-			this.itemScrollView.Event.RemoveListener((int)BPUIScrollViewEvent.TYPE.ITEM_BTN_DROP, OnItemBtnDrop);
+			this.itemScrollView.Event.RemoveListener((int)BPUIScrollViewEvent.ITEM_MOVE, OnItemBtnMove);
+			this.itemScrollView.Event.RemoveListener((int)BPUIScrollViewEvent.ITEM_DROP, OnItemBtnDrop);
 		}
 		protected override void OnEnter()
 		{

@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using Game.Core.Scene;
 using Game.Core.Common;
-using Game.Core.Timer;
 using Game.Core.Extension;
 using Game.Core.Form;
 
-using Game.World;
 using Game.Play.Attrs;
-using Game.Data;
 using Game.Gui.Component;
 using Game.Backpack.Stash;
 using Game.Gui.Panel;
-using Game.Backpack.ItemCardInfo;
 using Game.Form.Table;
 using Game.Form.Row;
 using TitanUtil;
@@ -201,26 +197,26 @@ namespace Game.Backpack
                 _tabLayerName.Add(tabBtns[i].name, i);
                 _tabLayerItemType.Add(_tabItemType[i], i);
                 _tabLayerCarrySpr.Add(carrySprs[i], i);
-                carrySprs[i].Event.AddListener(BPUICarryItemEvent.Type.OnUpdate, OnCarryUpdate);
-                carrySprs[i].Event.AddListener(BPUICarryItemEvent.Type.OnRemove, OnCarryRemove);
-                carrySprs[i].Event.AddListener(BPUICarryItemEvent.Type.OnLongPress, OnCarryItemLongPress);
+                carrySprs[i].Event.AddListener(BPUICarryItemEvent.UPDATE, OnCarryUpdate);
+                carrySprs[i].Event.AddListener(BPUICarryItemEvent.REMOVE, OnCarryRemove);
+                carrySprs[i].Event.AddListener(BPUICarryItemEvent.ITEM_LONG_PRESS, OnCarryItemLongPress);
             }
 
             // Adds the mount-type label component if it is not already there.
             _mountLblStr = mountTypeLbl.gameObject.GetAddComponent<UILabelString>();
-            itemScrollView.Event.AddListener(BPUIScrollViewEvent.Type.OnClick, OnItemBtnClick);
-            itemScrollView.Event.AddListener(BPUIScrollViewEvent.Type.OnDrag, OnItemBtnDrag);
-            itemScrollView.Event.AddListener(BPUIScrollViewEvent.Type.OnDrop, OnItemBtnDrop);
-            itemScrollView.Event.AddListener(BPUIScrollViewEvent.Type.OnLongPress, OnItemBtnLongPress);
+            itemScrollView.Event.AddListener(BPUIScrollViewEvent.ITEM_CLICK, OnItemBtnClick);
+            itemScrollView.Event.AddListener(BPUIScrollViewEvent.ITEM_DRAG, OnItemBtnDrag);
+            itemScrollView.Event.AddListener(BPUIScrollViewEvent.ITEM_DROP, OnItemBtnDrop);
+            itemScrollView.Event.AddListener(BPUIScrollViewEvent.ITEM_LONG_PRESS, OnItemBtnLongPress);
             for (int i = 0; i < tabBtns.Length; i++)
             {
                 EventDelegate.Add(tabBtns[i].GetComponent<UIToggle>().onChange, OnTabBtnChange);
             }
 
             detailBlock.gameObject.SetActive(false);
-            detailBlock.Event.AddListener(BPUIEquipmentDetailEvent.Type.OnLockChange, OnItemLockChange);
-            detailBlock.Event.AddListener(BPUIEquipmentDetailEvent.Type.OnClose, OnDetailBlockClose);
-            detailBlock.Event.AddListener(BPUIEquipmentDetailEvent.Type.OnThrowTrash, OnTrashBtnClick);
+            detailBlock.Event.AddListener(BPUIEquipmentDetailEvent.LOCK_CHANGE, OnItemLockChange);
+            detailBlock.Event.AddListener(BPUIEquipmentDetailEvent.CLOSE, OnDetailBlockClose);
+            detailBlock.Event.AddListener(BPUIEquipmentDetailEvent.DELETE_ITEM, OnTrashBtnClick);
 
             refineBtn.gameObject.GetAddComponent<UIEventListener>().onClick = OnRefineBtnClick;
             // The trash-button tweens in the toggle group play once per trigger instead of
@@ -251,7 +247,7 @@ namespace Game.Backpack
 
             if (SceneGlobal != null)
             {
-                SceneGlobal.Event.AddListener(SceneGlobalEvent.Type.KeyEscDown, OnSceneGlobalKeyEscDown);
+                SceneGlobal.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
             }
             // The first camera among the parents is used for raycasts and screen-to-world
             // conversion of the pointer.
@@ -274,18 +270,18 @@ namespace Game.Backpack
                 {
                     continue;
                 }
-                carrySprs[i].Event.RemoveListener(BPUICarryItemEvent.Type.OnUpdate, OnCarryUpdate);
-                carrySprs[i].Event.RemoveListener(BPUICarryItemEvent.Type.OnRemove, OnCarryRemove);
-                carrySprs[i].Event.RemoveListener(BPUICarryItemEvent.Type.OnLongPress, OnCarryItemLongPress);
+                carrySprs[i].Event.RemoveListener(BPUICarryItemEvent.UPDATE, OnCarryUpdate);
+                carrySprs[i].Event.RemoveListener(BPUICarryItemEvent.REMOVE, OnCarryRemove);
+                carrySprs[i].Event.RemoveListener(BPUICarryItemEvent.ITEM_LONG_PRESS, OnCarryItemLongPress);
             }
-            itemScrollView.Event.RemoveListener(BPUIScrollViewEvent.Type.OnClick, OnItemBtnClick);
-            itemScrollView.Event.RemoveListener(BPUIScrollViewEvent.Type.OnDrag, OnItemBtnDrag);
-            itemScrollView.Event.RemoveListener(BPUIScrollViewEvent.Type.OnDrop, OnItemBtnDrop);
-            itemScrollView.Event.RemoveListener(BPUIScrollViewEvent.Type.OnLongPress, OnItemBtnLongPress); ;
+            itemScrollView.Event.RemoveListener(BPUIScrollViewEvent.ITEM_CLICK, OnItemBtnClick);
+            itemScrollView.Event.RemoveListener(BPUIScrollViewEvent.ITEM_DRAG, OnItemBtnDrag);
+            itemScrollView.Event.RemoveListener(BPUIScrollViewEvent.ITEM_DROP, OnItemBtnDrop);
+            itemScrollView.Event.RemoveListener(BPUIScrollViewEvent.ITEM_LONG_PRESS, OnItemBtnLongPress); ;
 
-            detailBlock.Event.RemoveListener(BPUIEquipmentDetailEvent.Type.OnLockChange, OnItemLockChange);
-            detailBlock.Event.RemoveListener(BPUIEquipmentDetailEvent.Type.OnClose, OnDetailBlockClose);
-            detailBlock.Event.RemoveListener(BPUIEquipmentDetailEvent.Type.OnThrowTrash, OnTrashBtnClick);
+            detailBlock.Event.RemoveListener(BPUIEquipmentDetailEvent.LOCK_CHANGE, OnItemLockChange);
+            detailBlock.Event.RemoveListener(BPUIEquipmentDetailEvent.CLOSE, OnDetailBlockClose);
+            detailBlock.Event.RemoveListener(BPUIEquipmentDetailEvent.DELETE_ITEM, OnTrashBtnClick);
             _tabs = null;
             _mountLblStr = null;
             _tabLayerName.Clear();
@@ -297,7 +293,7 @@ namespace Game.Backpack
             _focusTab = -1;
             if (SceneGlobal != null)
             {
-                SceneGlobal.Event.RemoveListener(SceneGlobalEvent.Type.KeyEscDown, OnSceneGlobalKeyEscDown);
+                SceneGlobal.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
             }
         }
 
@@ -320,7 +316,7 @@ namespace Game.Backpack
             {
                 cb = handler
             };
-            this.Event.Dispatch(PanelBackpackEvent.Type.PushBackpackBuffer, new PanelBackpackEvent(buffer));
+            this.Event.Dispatch(PanelBackpackEvent.EQUIPMENT_PUSH_BUFFER, new PanelBackpackEvent(buffer));
         }
 
         protected override void OnPanelUpdate()
@@ -799,7 +795,7 @@ namespace Game.Backpack
             }
             // Selecting one toggle also fires the deselected toggle and toggles of other groups.
             // Only the newly selected Backpack toggle refocuses.
-            if (UIToggle.current.group != (int)ToggleGroup.Backpack
+            if (UIToggle.current.group != ToggleGroup.EQUIPMENT
                 || !UIToggle.current.value)
             {
                 return;
@@ -812,7 +808,7 @@ namespace Game.Backpack
 
         private void OnRefineBtnClick(GameObject go)
         {
-            this.Event.Dispatch(PanelBackpackEvent.Type.Go2RefinePanel, new PanelBackpackEvent(null));
+            this.Event.Dispatch(PanelBackpackEvent.SWITCH_REFINE, new PanelBackpackEvent(null));
         }
 
         /// <summary>
@@ -848,7 +844,7 @@ namespace Game.Backpack
                 args = new object[] { moveItem.transform.position },
                 cb = OnPlayerBackpackEquipmentCarryRply
             };
-            this.Event.Dispatch(PanelBackpackEvent.Type.CarryEquipment, new PanelBackpackEvent(tmpEvt));
+            this.Event.Dispatch(PanelBackpackEvent.EQUIPMENT_CARRY_CHANGE, new PanelBackpackEvent(tmpEvt));
         }
 
         private void OnItemBtnLongPress(BPUIScrollViewEvent evt)
@@ -963,7 +959,7 @@ namespace Game.Backpack
                 args = new object[] { moveItem.transform.position },
                 cb = OnPlayerBackpackEquipmentCarryRply
             };
-            this.Event.Dispatch(PanelBackpackEvent.Type.CarryEquipment, new PanelBackpackEvent(tmpEvt));
+            this.Event.Dispatch(PanelBackpackEvent.EQUIPMENT_CARRY_CHANGE, new PanelBackpackEvent(tmpEvt));
         }
 
         private void OnCarryUpdate(BPUICarryItemEvent evt)
@@ -987,7 +983,7 @@ namespace Game.Backpack
                 itemType = _tabs[tabIdx].itemType,
                 cb = OnPlayerBackpackEquipmentCarryRply
             };
-            this.Event.Dispatch(PanelBackpackEvent.Type.CarryEquipment, new PanelBackpackEvent(tmpEvt));
+            this.Event.Dispatch(PanelBackpackEvent.EQUIPMENT_CARRY_CHANGE, new PanelBackpackEvent(tmpEvt));
         }
 
 
@@ -1003,7 +999,7 @@ namespace Game.Backpack
                 isLock = evt.isLock,
                 cb = OnPlayerBackpackEquipmentLockRply
             };
-            this.Event.Dispatch(PanelBackpackEvent.Type.LockEquipment, new PanelBackpackEvent(tmpEvt));
+            this.Event.Dispatch(PanelBackpackEvent.EQUIPMENT_LOCK_CHANGE, new PanelBackpackEvent(tmpEvt));
         }
 
         private void OnTrashBtnClick(BPUIEquipmentDetailEvent evt)
@@ -1017,7 +1013,7 @@ namespace Game.Backpack
                 item = evt.target.sourceItem,
                 cb = OnPlayerBackpackEquipmentTrashRply
             };
-            this.Event.Dispatch(PanelBackpackEvent.Type.ThrowTrashEquipment, new PanelBackpackEvent(tmpEvt));
+            this.Event.Dispatch(PanelBackpackEvent.EQUIPMENT_THROW_TRASH, new PanelBackpackEvent(tmpEvt));
         }
 
         /// <summary>
@@ -1044,7 +1040,7 @@ namespace Game.Backpack
                 item = item,
                 cb = OnPlayerBackpackEquipmentTrashRply
             };
-            this.Event.Dispatch(PanelBackpackEvent.Type.ThrowTrashEquipment, new PanelBackpackEvent(tmpEvt)); 
+            this.Event.Dispatch(PanelBackpackEvent.EQUIPMENT_THROW_TRASH, new PanelBackpackEvent(tmpEvt)); 
         }
 
         #endregion

@@ -38,7 +38,7 @@ namespace Game.Battle
         /// </summary>
         private void WoundOn()
         {
-            Event.Dispatch(CharWoundEvent.SET_WOUND_ON, new CharWoundEvent(_isFall, _isHeadshot, _side));
+            Event.Dispatch(CharWoundEventType.CHAR_WOUND, new CharWoundEvent(_isFall, _isHeadshot, _side));
         }
 
         private void UnInit()

@@ -12,22 +12,8 @@ using Game.Core.Model.Item;
 using Game.Core.Model.Character;
 using Game.Core.Audio;
 using Game.Core.Fx;
-using Game.Core.Task;
-using Game.Data;
-using Game.Data.Entity;
-using Game.Data.Config;
-using Game.Data.Const;
-using Game.Data.Cache;
-using Game.Data.Pref;
-using Game.UI;
-using Game.UI.Battle;
 using Game.Battle.Event;
 using Game.Form;
-using Game.Form.Action;
-using Game.Form.Navigation;
-using Game.Form.Game;
-using Game.Form.Game.Battle;
-using Game.Form.Server;
 using Game.Form.Table;
 
 
@@ -294,9 +280,9 @@ namespace Game.Battle
 				{
 					playerKnightAniEvent.SetDamageInfo(isFall, isHeadshot, 0);
 					// Guards against adding the listener twice when this is called once per round.
-					if(!playerKnightAniEvent.Event.HasListener(BattleCharAniEvent.EventType.WoundOccur, OnCharWound))
+					if(!playerKnightAniEvent.Event.HasListener(CharWoundEventType.CHAR_WOUND, OnCharWound))
 					{
-						playerKnightAniEvent.Event.AddListener(BattleCharAniEvent.EventType.WoundOccur, OnCharWound);
+						playerKnightAniEvent.Event.AddListener(CharWoundEventType.CHAR_WOUND, OnCharWound);
 					}
 				}
 			}
@@ -307,9 +293,9 @@ namespace Game.Battle
 				{
 					// Side index 1 marks the enemy; it comes back in CharWoundEvent.side.
 					enemyKnightAniEvent.SetDamageInfo(isFall, isHeadshot, 1);
-					if(!enemyKnightAniEvent.Event.HasListener(BattleCharAniEvent.EventType.WoundOccur, OnCharWound))
+					if(!enemyKnightAniEvent.Event.HasListener(CharWoundEventType.CHAR_WOUND, OnCharWound))
 					{
-						enemyKnightAniEvent.Event.AddListener(BattleCharAniEvent.EventType.WoundOccur, OnCharWound);
+						enemyKnightAniEvent.Event.AddListener(CharWoundEventType.CHAR_WOUND, OnCharWound);
 					}
 				}
 			}
@@ -373,7 +359,7 @@ namespace Game.Battle
 					}
 					else
 					{
-						Event.Dispatch(BattleScriptEvent.EventType.offsetCam, new BattleScriptEvent(side));
+						Event.Dispatch(BattleScriptEvent.WoundTriggered, new BattleScriptEvent(side));
 					}
 				}
 			}
@@ -437,7 +423,7 @@ namespace Game.Battle
 				// 开启时间速率曲线协程
 				StartCoroutine(TimeScaleCurveCo(clipName, skillID));
 				// 抛出动作开始事件
-				Event.Dispatch(BattleScriptEvent.EventType.ActionStart, new BattleScriptEvent(clipName));
+				Event.Dispatch(BattleScriptEvent.ClipStartToPlay, new BattleScriptEvent(clipName));
 				
 				// 等待剪辑播放完毕
 				while(_isCameraPausing || _cameraAni.IsPlaying(clipName)) yield return null;
@@ -1382,7 +1368,7 @@ namespace Game.Battle
 				BattleCharAniEvent _eventTemp = _playerKnight.GetComponent<BattleCharAniEvent>();
 				if(_eventTemp != null)
 				{
-					_eventTemp.Event.RemoveListener(BattleCharAniEvent.EventType.WoundOccur, OnCharWound);
+					_eventTemp.Event.RemoveListener(CharWoundEventType.CHAR_WOUND, OnCharWound);
 					_eventTemp = null;
 				}
 				GameObject.Destroy(_playerKnight.gameObject);
@@ -1393,7 +1379,7 @@ namespace Game.Battle
 				BattleCharAniEvent _eventTemp = _enemyKnight.GetComponent<BattleCharAniEvent>();
 				if(_eventTemp != null)
 				{
-					_eventTemp.Event.RemoveListener(BattleCharAniEvent.EventType.WoundOccur, OnCharWound);
+					_eventTemp.Event.RemoveListener(CharWoundEventType.CHAR_WOUND, OnCharWound);
 					_eventTemp = null;
 				}
 				GameObject.Destroy(_enemyKnight.gameObject);

@@ -9,6 +9,9 @@ namespace Game.Battle
   /// </summary>
   public sealed class BattleScriptEvent : EventBase
   {
+    public const int ClipStartToPlay = 1;
+    public const int WoundTriggered = 2;
+
     private object _value;
 
     public BattleScriptEvent(object value)

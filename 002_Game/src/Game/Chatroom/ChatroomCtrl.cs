@@ -1,6 +1,7 @@
 namespace Game.Chatroom
 {
   using Game.Core.Common;
+  using Game.Core.Form;
   using Game.Gui.Panel;
   using Game.Core.Scene;
   using Game.Core.Gui.Panel;
@@ -104,17 +105,17 @@ namespace Game.Chatroom
       // The handlers are removed when the object is disabled, and IsDone disables it, so closing
       // the room detaches every handler.
       var playerChat = SingletonBase<Player>.Instance.PlayerChat;
-      playerChat.Event.RemoveListener<ChatEvent>(ChatEvent.MESSAGE_ADD, ReceiveChatMessage);
+      playerChat.Event.RemoveListener<ChatEvent>(ChatEventType.NEW_CHAT_MESSAGE, ReceiveChatMessage);
 
       var playerChannel = SingletonBase<Player>.Instance.PlayerChannel;
       playerChannel.Event.RemoveListener<PlayerChannelEvent>(PlayerChannelEvent.CHANGE, ChannelOnChange);
             
       if(_panelChatroom != null)
       {
-        _panelChatroom.Event.RemoveListener<PanelChatroomEvent>(PanelChatroomEvent.CHATROOM_SEND_CLICK, SendChatMessage);
-        _panelChatroom.Event.RemoveListener<PanelChatroomEvent>(PanelChatroomEvent.CHATROOM_CLOSE_CLICK, CloseOnClick);
-        _panelChatroom.Event.RemoveListener<PanelChatroomEvent>(PanelChatroomEvent.CHATROOM_CHANNEL_UIOPEN, ChannelUIOnOpen);
-        _panelChatroom.Event.RemoveListener<PanelChatroomEvent>(PanelChatroomEvent.CHATROOM_CHANNEL_SELECTED, ChannelOnSelect);
+        _panelChatroom.Event.RemoveListener<PanelChatroomEvent>(PanelChatroomEventType.SEND_MESSAGE, SendChatMessage);
+        _panelChatroom.Event.RemoveListener<PanelChatroomEvent>(PanelChatroomEventType.CLOSE_ON_CLICK, CloseOnClick);
+        _panelChatroom.Event.RemoveListener<PanelChatroomEvent>(PanelChatroomEventType.CHANNEL_UI_ON_OPEN, ChannelUIOnOpen);
+        _panelChatroom.Event.RemoveListener<PanelChatroomEvent>(PanelChatroomEventType.CHANNEL_SELECT, ChannelOnSelect);
       }
     }
 
@@ -125,9 +126,9 @@ namespace Game.Chatroom
 
     void OnPanelLoaded(string panelName, GameObject panelGo, PanelException exception, params object[] args)
     {
-      if (panelName == PanelAssets.PANEL_CHATROOM)
+      if (panelName == PanelNameDefine.PANEL_CHATROOM)
       {
-        _panelChatroom = SingletonBase<PanelManager>.Instance.GetPanel<PanelChatroom>(PanelAssets.PANEL_CHATROOM);
+        _panelChatroom = SingletonBase<PanelManager>.Instance.GetPanel<PanelChatroom>(PanelNameDefine.PANEL_CHATROOM);
 
         //試しリストを取る
         _panelChatroom.SetDesignData(SingletonBase<DesignTableManager>.Instance.GetDesignTable<Game.Form.Table.SysMsgDesignTable>());
@@ -135,10 +136,10 @@ namespace Game.Chatroom
         _panelChatroom.SetChannelNo(SingletonBase<Player>.Instance.PlayerChannel.ChannelNo);
 
         //試し実装、UIから伝えるイベント　版
-        _panelChatroom.Event.AddListener<PanelChatroomEvent>(PanelChatroomEvent.CHATROOM_SEND_CLICK, SendChatMessage);
-        _panelChatroom.Event.AddListener<PanelChatroomEvent>(PanelChatroomEvent.CHATROOM_CLOSE_CLICK, CloseOnClick);
-        _panelChatroom.Event.AddListener<PanelChatroomEvent>(PanelChatroomEvent.CHATROOM_CHANNEL_UIOPEN, ChannelUIOnOpen);
-        _panelChatroom.Event.AddListener<PanelChatroomEvent>(PanelChatroomEvent.CHATROOM_CHANNEL_SELECTED, ChannelOnSelect);
+        _panelChatroom.Event.AddListener<PanelChatroomEvent>(PanelChatroomEventType.SEND_MESSAGE, SendChatMessage);
+        _panelChatroom.Event.AddListener<PanelChatroomEvent>(PanelChatroomEventType.CLOSE_ON_CLICK, CloseOnClick);
+        _panelChatroom.Event.AddListener<PanelChatroomEvent>(PanelChatroomEventType.CHANNEL_UI_ON_OPEN, ChannelUIOnOpen);
+        _panelChatroom.Event.AddListener<PanelChatroomEvent>(PanelChatroomEventType.CHANNEL_SELECT, ChannelOnSelect);
        
         _panelChatroom.SetActive(true);
         IsOpened = true;
@@ -146,8 +147,8 @@ namespace Game.Chatroom
 
       var playerChat = SingletonBase<Player>.Instance.PlayerChat;
       // The HasListener checks stop a second open from adding the chat and channel handlers twice.
-      if(!playerChat.Event.HasListener<ChatEvent>(ChatEvent.MESSAGE_ADD, ReceiveChatMessage))
-        playerChat.Event.AddListener<ChatEvent>(ChatEvent.MESSAGE_ADD, ReceiveChatMessage);
+      if(!playerChat.Event.HasListener<ChatEvent>(ChatEventType.NEW_CHAT_MESSAGE, ReceiveChatMessage))
+        playerChat.Event.AddListener<ChatEvent>(ChatEventType.NEW_CHAT_MESSAGE, ReceiveChatMessage);
 
       var playerChannel = SingletonBase<Player>.Instance.PlayerChannel;
       if(!playerChannel.Event.HasListener<PlayerChannelEvent>(PlayerChannelEvent.CHANGE, ChannelOnChange))

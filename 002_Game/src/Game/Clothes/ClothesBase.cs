@@ -164,10 +164,10 @@ namespace Game.Clothes
       // The percentage comes from the refine table row for the current level and the item's
       // rarity; with attack 200 and a value of 15 this gives (int)(200 * 1.15) = 230, and the cast
       // truncates toward zero.
-      _attrAddition.Add((int)BasicAttrType.Atk, (int)(itemData.attack * (1.0d + otherData.GetAtk(rare) / 100.0d)));
-      _attrAddition.Add((int)BasicAttrType.Hit, (int)(itemData.hit * (1.0d + otherData.GetHit(rare) / 100.0d)));
-      _attrAddition.Add((int)BasicAttrType.Dodge, (int)(itemData.dodge * (1.0d + otherData.GetDodge(rare) / 100.0d)));
-      _attrAddition.Add((int)BasicAttrType.Luck, (int)(itemData.luck * (1.0d + otherData.GetLuck(rare) / 100.0d)));
+      _attrAddition.Add((int)BattleAttrType.Attack, (int)(itemData.attack * (1.0d + otherData.GetAtk(rare) / 100.0d)));
+      _attrAddition.Add((int)BattleAttrType.Precision, (int)(itemData.hit * (1.0d + otherData.GetHit(rare) / 100.0d)));
+      _attrAddition.Add((int)BattleAttrType.Dodge, (int)(itemData.dodge * (1.0d + otherData.GetDodge(rare) / 100.0d)));
+      _attrAddition.Add((int)BattleAttrType.Luck, (int)(itemData.luck * (1.0d + otherData.GetLuck(rare) / 100.0d)));
 
       //基本値
       foreach (BasicAttrType type in Enum.GetValues(typeof(BasicAttrType)))

@@ -3,6 +3,7 @@ namespace Game.Clothes
   using Game.Core.Gui.Panel;
   using Game.Play;
   using Game.Core.Common;
+  using Game.Core.Form;
   using Game.Gui.Panel;
   using Game.Core.Scene;
   using Game.Play.Clothes;
@@ -73,12 +74,12 @@ namespace Game.Clothes
     /// <returns></returns>
     private IEnumerator LoadPanel()
     {
-      var req = SingletonBase<PanelManager>.Instance.LoadPanel(PanelAssets.PANEL_BREAKTHROUGH, _anchor.transform);
+      var req = SingletonBase<PanelManager>.Instance.LoadPanel(PanelNameDefine.PANEL_CLOTHES_LV_UP, _anchor.transform);
       while (!req.IsDone)
         yield return null;
 
       _clothesLvUpUI = req.Panel as PanelBreakThrough;
-      _clothesLvUpUI.Event.AddListener<PanelBreakThroughEvent>(PanelBreakThroughEvent.PLAY_FINISHED, PlayFinished);
+      _clothesLvUpUI.Event.AddListener<PanelBreakThroughEvent>(PanelBreakThroughEvent.EVENT_LEAVE_FINISHED, PlayFinished);
       // The panel stays hidden until a level-up notice that is not at max level shows it.
       _clothesLvUpUI.gameObject.SetActive(false);
       PlayNotice();
@@ -185,7 +186,7 @@ namespace Game.Clothes
       // The finish listener is removed when this object is disabled but not added back in
       // OnEnable.
       if(_clothesLvUpUI != null)
-        _clothesLvUpUI.Event.RemoveListener<PanelBreakThroughEvent>(PanelBreakThroughEvent.PLAY_FINISHED, PlayFinished);
+        _clothesLvUpUI.Event.RemoveListener<PanelBreakThroughEvent>(PanelBreakThroughEvent.EVENT_LEAVE_FINISHED, PlayFinished);
     }
 
     private void OnDestroy()

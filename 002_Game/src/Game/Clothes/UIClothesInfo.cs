@@ -137,11 +137,11 @@ namespace Game.Clothes
                     // other value leaves msgId at 0, which is looked up like any other id.
                     if (ability.v1 == 1)
                     {
-                        msgId = (int)SysMsgID.RefineAbilityStr;
+                        msgId = (int)SysMsgID.ItemAbilityAttrAdd;
                     }
                     else if (ability.v1 == 2)
                     {
-                        msgId = (int)SysMsgID.RefineAbilityAgi;
+                        msgId = (int)SysMsgID.ItemAbilityAttrMul;
                     }
                     // The attribute message takes the value name as {0} and v2 as {1}.
                     textArg = new object[] { valueData.name, ability.v2 };
@@ -156,7 +156,7 @@ namespace Game.Clothes
                 }
                 if (skillData != null)
                 {
-                    msgId = (int)SysMsgID.RefineAbilitySkill;
+                    msgId = (int)SysMsgID.ItemAbilitySkill;
                     // The skill message takes only the skill name as {0}.
                     textArg = new object[] { skillData.name };
                 }

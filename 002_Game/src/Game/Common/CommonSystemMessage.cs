@@ -331,6 +331,7 @@ namespace Game.Common
         MissionJobAbortNotice = 2120,
         MissionJobAbortNoEnoughGold = 2121,
         MissionAssistPokeNotice = 2122,
+        InvalidAccount = 2123,
     }
 
     /// <summary>

@@ -162,6 +162,11 @@ namespace Game.Common
     /// </summary>
     public enum ItemCase
     {
+        /// <summary>
+        /// 装备：没有 case 栏的道具读作 0
+        /// </summary>
+        Equipment = 0,
+
         LessonTicket = 201,
         GachaTicket = 202,
         ClothesEvolve = 203,

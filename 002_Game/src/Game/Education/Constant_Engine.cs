@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Core.Form.Graphic.FSM;
 
 namespace Game.Education
 {

@@ -191,7 +191,7 @@ namespace Game.Education
 			EduSceneDesignTable		eduSceneTable = SingletonBase<DesignTableManager>.Instance.GetDesignTable<EduSceneDesignTable>();
 			// An unknown character id falls back to the boy character. An unknown or zero clothes
 			// id falls back to the character's default clothes item.
-			if (!characterTable.IsIDExist (charID)) charID = (int)CharID.BOY;
+			if (!characterTable.IsIDExist (charID)) charID = (int)Game.Common.CharacterIdDefine.Ala;
 			CharacterDesignData	characterData = characterTable.GetDesignData(charID);
 			EduSceneDesignData	eduSceneData = eduSceneTable.GetDesignData(this._eduSceneData.SceneName);
 			ItemDesignTable itemTable = SingletonBase<DesignTableManager>.Instance.GetDesignTable<ItemDesignTable>();
@@ -217,7 +217,7 @@ namespace Game.Education
 					case (int)CharGender.Male:
 						result.Body = eduSceneData.body2;
 						break;
-					case (int)CharGender.Boysloli:
+					case (int)CharGender.Sui:
 						result.Body = eduSceneData.body3;
 						break;
 				}
@@ -977,16 +977,16 @@ namespace Game.Education
 			// so the frame lasts 0.5 s at speed 1. An aniTime of 0 gives an infinite rate, which
 			// skips the frame on the next tick.
 			_mainPerson.ShowRate = 1 / _mainPerson.Frame.aniTime;
-			// The last frame hides props, and it reports PLAY_DONE as it starts, not when it ends.
+			// The last frame hides props, and it reports PLAY_PRECOMPLETE as it starts, not when it ends.
 			bool done = curFrameIdx == _eduSceneData.GetMainPersonFrameCount (result);
 			if (done)
 				HideItem (_mainPerson, _eduSceneData.GetMainPersonHoldItems(), result);
 			UpdateFx (_mainPerson, _mainPerson.Frame.fx);
 			UpdateAniFace (_mainPerson, _mainPerson.Frame);
 			UpdateSfx (_mainPerson);
-			// DoSkip clears _isPlaying while jumping, so a skip does not send PLAY_DONE.
+			// DoSkip clears _isPlaying while jumping, so a skip does not send PLAY_PRECOMPLETE.
 			if (done && _isPlaying) {
-				Event.Dispatch(EduScriptEvent.PLAY_DONE, new EduScriptEvent(_eduSceneData.SceneName, _mainPerson.Frame.aniTime));
+				Event.Dispatch(EduScriptEvent.PLAY_PRECOMPLETE, new EduScriptEvent(_eduSceneData.SceneName, _mainPerson.Frame.aniTime));
 			}
 		}
 
@@ -1090,7 +1090,7 @@ namespace Game.Education
 			}
 			_isPlaying = false;
 			if(_eduSceneData != null) {
-				Event.Dispatch(EduScriptEvent.PLAY_STOP, new EduScriptEvent(_eduSceneData.SceneName));
+				Event.Dispatch(EduScriptEvent.PLAY_COMPLETE, new EduScriptEvent(_eduSceneData.SceneName));
 			}
 		}
 

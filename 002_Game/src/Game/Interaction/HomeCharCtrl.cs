@@ -7,7 +7,6 @@ using Game.Core.Audio;
 using Game.Core.Form;
 using Game.Core.Event;
 using Game.Core.Model.Character;
-using Game.Core.Util;
 using Game.Form.Table;
 using Game.Form.Row;
 using Game.Play;

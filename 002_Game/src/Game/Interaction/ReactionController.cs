@@ -3,7 +3,6 @@ using UnityEngine;
 
 using Game.Core.Common;
 using Game.Core.Form;
-using Game.Core.Util;
 using Game.Form.Table;
 using Game.Core.Model.Character;
 using Game.Form.Row;

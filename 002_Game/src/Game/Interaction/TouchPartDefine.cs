@@ -4,6 +4,10 @@ namespace Game.Interaction {
 	/// </summary>
 	public struct TouchPartDefine {
 		/// <summary>
+		/// 無
+		/// </summary>
+		public const int NONE = 0;
+		/// <summary>
 		/// 頭
 		/// </summary>
 		public const int HEAD = 1;

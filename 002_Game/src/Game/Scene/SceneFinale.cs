@@ -1,14 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game.Audio;
 using Game.Common;
 using Game.Core.Audio;
 using Game.Core.Common;
 using Game.Core.Form;
 using Game.Core.Gui.Interface;
 using Game.Core.Gui.Panel;
-using Game.Core.Gui.Widget;
 using Game.Core.Scene;
 using Game.Form;
 using Game.Form.Row;
@@ -122,17 +120,17 @@ namespace Game.Scene
 
             if (panelFs != null)
             {
-                panelFs.Event.RemoveListener((int) PanelCharCardsFaceSelectEvent.EventType.BackBtnClicked,
+                panelFs.Event.RemoveListener(PanelCharCardsFaceSelectEventType.CLICK_BACK_BTN,
                     ClickPanelCharCardsFaceSelectBackBtn);
-                panelFs.Event.RemoveListener((int) PanelCharCardsFaceSelectEvent.EventType.SelectBtnClicked,
+                panelFs.Event.RemoveListener(PanelCharCardsFaceSelectEventType.SELECT_CG_FACE,
                     ClickPanelCharCardsFaceSelectSelectBtn);
             }
 
             if (panelVals != null)
             {
-                panelVals.Event.RemoveListener((int) PanelCharCardsValueSelectEvent.EventType.StoreBtnClicked,
+                panelVals.Event.RemoveListener(PanelCharCardsValueSelectEventType.CLICK_STORE_BTN,
                     ClickPanelCharCardsValueSelectStoreBtn);
-                panelVals.Event.RemoveListener((int) PanelCharCardsValueSelectEvent.EventType.BackBtnClicked,
+                panelVals.Event.RemoveListener(PanelCharCardsValueSelectEventType.CLICK_BACK_BTN,
                     ClickPanelCharCardsValueSelectBackBtn);
             }
 
@@ -366,7 +364,7 @@ namespace Game.Scene
                     }
                 }
                 
-                if (data.type == (int) CgType.SaveCharacter)
+                if (data.type == AlbumDesignTable.CostType)
                 {
                     _cgs.Add(data.id);
                 }
@@ -375,9 +373,9 @@ namespace Game.Scene
             PanelCharCardsFaceSelect panelFs =
                 SingletonBase<PanelManager>.Instance.GetPanel("panel_char_select_cards") as PanelCharCardsFaceSelect;
 
-            panelFs.Event.AddListener((int) PanelCharCardsFaceSelectEvent.EventType.BackBtnClicked,
+            panelFs.Event.AddListener(PanelCharCardsFaceSelectEventType.CLICK_BACK_BTN,
                 ClickPanelCharCardsFaceSelectBackBtn);
-            panelFs.Event.AddListener((int) PanelCharCardsFaceSelectEvent.EventType.SelectBtnClicked,
+            panelFs.Event.AddListener(PanelCharCardsFaceSelectEventType.SELECT_CG_FACE,
                 ClickPanelCharCardsFaceSelectSelectBtn);
 
             // The scroll view recycles items, and this callback refills an item when its index
@@ -391,7 +389,7 @@ namespace Game.Scene
                     SingletonBase<SceneGlobal>.Instance.DoSpecificTutorial(TutorialStep.SelectCharCard);
                 };
 
-                panelFs.Event.AddListener((int) PanelCharCardsFaceSelectEvent.EventType.DragBackBtnClicked, tuCb);
+                panelFs.Event.AddListener(PanelCharCardsFaceSelectEventType.ENTER_DONE, tuCb);
             }
 
             SingletonBase<PanelManager>.Instance.SwitchPanel("panel_char_select_cards");
@@ -453,17 +451,17 @@ namespace Game.Scene
 
             // Listeners are checked before they are added, because this panel setup runs every
             // time a face is selected and would otherwise add the handlers again each time.
-            if (!panelVals.Event.HasListener((int) PanelCharCardsValueSelectEvent.EventType.StoreBtnClicked,
+            if (!panelVals.Event.HasListener(PanelCharCardsValueSelectEventType.CLICK_STORE_BTN,
                     ClickPanelCharCardsValueSelectStoreBtn))
             {
-                panelVals.Event.AddListener((int) PanelCharCardsValueSelectEvent.EventType.StoreBtnClicked,
+                panelVals.Event.AddListener(PanelCharCardsValueSelectEventType.CLICK_STORE_BTN,
                     ClickPanelCharCardsValueSelectStoreBtn);
             }
 
-            if (!panelVals.Event.HasListener((int) PanelCharCardsValueSelectEvent.EventType.BackBtnClicked,
+            if (!panelVals.Event.HasListener(PanelCharCardsValueSelectEventType.CLICK_BACK_BTN,
                 ClickPanelCharCardsValueSelectBackBtn))
             {
-                panelVals.Event.AddListener((int) PanelCharCardsValueSelectEvent.EventType.BackBtnClicked,
+                panelVals.Event.AddListener(PanelCharCardsValueSelectEventType.CLICK_BACK_BTN,
                     ClickPanelCharCardsValueSelectBackBtn);
             }
 
@@ -474,7 +472,7 @@ namespace Game.Scene
                     SingletonBase<SceneGlobal>.Instance.DoSpecificTutorial(TutorialStep.SelectStoreAttr1);
                 };
 
-                panelVals.Event.AddListener((int) PanelCharCardsValueSelectEvent.EventType.DragBackBtnClick, tuCb);
+                panelVals.Event.AddListener(PanelCharCardsValueSelectEventType.ENTER_DONE, tuCb);
             }
 
 
@@ -507,8 +505,8 @@ namespace Game.Scene
         }
 
         /// <summary>
-        /// The store type always includes Brief. Equipment adds the Equipment flag, and All adds
-        /// both Equipment and Clothes; for example, with All the store type is Brief | Equipment |
+        /// The store type always includes Raw. Equipment adds the Equipment flag, and All adds
+        /// both Equipment and Clothes; for example, with All the store type is Raw | Equipment |
         /// Clothes.
         /// </summary>
         void ClickPanelCharCardsValueSelectStoreBtn(PanelCharCardsValueSelectEvent e)
@@ -516,15 +514,15 @@ namespace Game.Scene
             PanelCharCardsValueSelect.ValueType vType =
                 (PanelCharCardsValueSelect.ValueType) (int) e.Value;
 
-            int storeType = (int) CharStoreType.Brief;
+            int storeType = (int) SaveCardType.Raw;
 
             if (vType == PanelCharCardsValueSelect.ValueType.Equipment)
             {
-                storeType |= (int) CharStoreType.Equipment;
+                storeType |= (int) SaveCardType.Equipment;
             }
             else if (vType == PanelCharCardsValueSelect.ValueType.All)
             {
-                storeType |= (int) CharStoreType.Equipment | (int) CharStoreType.Clothes;
+                storeType |= (int) SaveCardType.Equipment | (int) SaveCardType.Clothes;
             }
 
             AlbumDesignTable aTable =
@@ -536,7 +534,7 @@ namespace Game.Scene
             // the start.
             if (aTable.IsCostType(_selectCgId))
             {
-                long money = SingletonBase<Player>.Instance.PlayerCurrency.Balance(Currency.CurrencyType.Gem);
+                long money = SingletonBase<Player>.Instance.PlayerCurrency.Balance(Game.Play.Currency.CurrencyType.Gem);
                 long cost = aTable.GetCost(_selectCgId);
 
                 if (cost > money)
@@ -556,7 +554,7 @@ namespace Game.Scene
                         };
 
                         SingletonBase<SceneGlobal>.Instance.Currency.EnsureBalance(
-                            Currency.CurrencyType.Gem, cost, cb);
+                            Game.Play.Currency.CurrencyType.Gem, cost, cb);
                     };
 
                     SingletonBase<SceneGlobal>.Instance.ShowNoticeMsg(SysMsgID.GoldNotEnoughToSaveCard, tryMoneyCb);
@@ -605,7 +603,7 @@ namespace Game.Scene
                         // a one-slot expansion is sent, and the save is retried once it returns.
                         if(!SingletonBase<Player>.Instance.PlayerCharacterCards.CanExpandSlot())
                         {
-                            SingletonBase<SceneGlobal>.Instance.Currency.EnsureBalance((Currency.CurrencyType)cData.type,
+                            SingletonBase<SceneGlobal>.Instance.Currency.EnsureBalance((Game.Play.Currency.CurrencyType)cData.type,
                                 SingletonBase<Player>.Instance.PlayerCharacterCards.GetExpandSlotPrice(), cb);
                         }
                         else
@@ -638,7 +636,7 @@ namespace Game.Scene
                 }
             };
 
-            if (vType == PanelCharCardsValueSelect.ValueType.None)
+            if (vType == PanelCharCardsValueSelect.ValueType.Raw)
             {
                 cb_();
             }
@@ -813,9 +811,9 @@ namespace Game.Scene
 
             if (req.Error != null)
             {
-                if (req.Error.No != (int)ErrorType.CharCardsAlreadyStored)
+                if (req.Error.No != CharCardsExcptionNo.SAVED)
                 {
-                    if (req.Error.No == (int) ErrorType.CharCardsNotEnoughSlot)
+                    if (req.Error.No == CharCardsExcptionNo.SLOT_IS_FULL)
                     {
                         SingletonBase<SceneGlobal>.Instance.ShowInfoMsg(SysMsgID.CardNotEnoughToSaveCardNew);
                     }
@@ -893,7 +891,7 @@ namespace Game.Scene
         /// </summary>
         IEnumerator WaitFinaleData(FinaleRpcRequest req)
         {
-            CommonInfo.CommonInfoRpcReq creq = SingletonBase<Player>.Instance.PlayerCommonInfo.SendRelationDataReq();
+            Play.CommonInfo.CommonInfoRpcReq creq = SingletonBase<Player>.Instance.PlayerCommonInfo.SendRelationDataReq();
             CharCardsRpcRequest ccreq = SingletonBase<Player>.Instance.PlayerCharacterCards.RequestInitData();
 
             while (!req.IsDone)
@@ -960,7 +958,7 @@ namespace Game.Scene
                 CharacterDesignData cdata = ctable.GetDesignData(charId);
                 SysMsgDesignTable stable =
                     SingletonBase<DesignTableManager>.Instance.GetDesignTable<SysMsgDesignTable>();
-                SysMsgDesignData sData = stable.GetDesignData((int) SysMsgID.GetServantText);
+                SysMsgDesignData sData = stable.GetDesignData((int) SysMsgID.EndingRelationshipTittle);
 
                 if (cdata != null)
                 {
@@ -992,7 +990,7 @@ namespace Game.Scene
                     // Gold balance is appended as the last row of the record column, with no
                     // trailing blank line.
                     record = string.Format("{0}{1}", record,
-                        SingletonBase<Player>.Instance.PlayerCurrency.Balance(Currency.CurrencyType.Gold).ToString());
+                        SingletonBase<Player>.Instance.PlayerCurrency.Balance(Game.Play.Currency.CurrencyType.Gold).ToString());
 
                     string relationshipTittle = string.Empty;
                     string relationship = string.Empty;
@@ -1053,7 +1051,7 @@ namespace Game.Scene
                 ItemDesignData finaleItem = iTable.GetDesignData(finaleItemID);
 
                 panel.SetRewardData(attrSum, attrsReward, relationSum, relationshipReward, finaleReward,
-                    SingletonBase<Player>.Instance.PlayerFinale.FirstFinale ? (int) SysMsgID.FinalReward1 : (int) SysMsgID.FinalReward2,
+                    SingletonBase<Player>.Instance.PlayerFinale.FirstFinale ? (int) SysMsgID.FirstFinaleBouns : (int) SysMsgID.OtherTimesFinaleBouns,
                     attrsItem.icon, relationshipItemItem.icon, finaleItem.icon);
             }
 

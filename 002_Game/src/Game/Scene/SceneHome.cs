@@ -236,25 +236,25 @@ namespace Game.Scene
             // The HasListener checks keep this registration idempotent. The scene can start again
             // while the player singletons still hold the handlers, so the same handler never fires
             // twice.
-            if (!playerSchedule.Event.HasListener((int)ScheduleEventType.ScheduleStart, ScheduleStart))
+            if (!playerSchedule.Event.HasListener((int)ScheduleEvent.SCHEDULE_START, ScheduleStart))
             {
-                playerSchedule.Event.AddListener((int)ScheduleEventType.ScheduleStart, ScheduleStart);
+                playerSchedule.Event.AddListener((int)ScheduleEvent.SCHEDULE_START, ScheduleStart);
             }
-            if (!playerSchedule.Event.HasListener((int)ScheduleEventType.GotoAssistSubscene, GoAssistSubscene))
+            if (!playerSchedule.Event.HasListener((int)ScheduleEvent.GO_ASSIST_SUBSCENE, GoAssistSubscene))
             {
-                playerSchedule.Event.AddListener((int)ScheduleEventType.GotoAssistSubscene, GoAssistSubscene);
+                playerSchedule.Event.AddListener((int)ScheduleEvent.GO_ASSIST_SUBSCENE, GoAssistSubscene);
             }
 
             //註冊服裝事件
             var playerClothes = Player.Instance.PlayerClothes;
-            if (!playerClothes.Event.HasListener((int)ClothesEventType.OnChange, ClothesOnChange))
+            if (!playerClothes.Event.HasListener(ClothesEventType.CLOTHES_ON_CHANGE, ClothesOnChange))
             {
-                playerClothes.Event.AddListener((int)ClothesEventType.OnChange, ClothesOnChange);
+                playerClothes.Event.AddListener(ClothesEventType.CLOTHES_ON_CHANGE, ClothesOnChange);
             }
 
-            if (!playerClothes.Event.HasListener((int)ClothesEventType.OnPreview, ClothesPreview))
+            if (!playerClothes.Event.HasListener(ClothesEventType.CLOTHES_PREVIEW, ClothesPreview))
             {
-                playerClothes.Event.AddListener((int)ClothesEventType.OnPreview, ClothesPreview);
+                playerClothes.Event.AddListener(ClothesEventType.CLOTHES_PREVIEW, ClothesPreview);
             }
 
             // The flag is cleared here. EnterSceneStartMenu sends the login bonus request only
@@ -299,26 +299,26 @@ namespace Game.Scene
             // These handlers are removed on disable because the sub scenes outlive this scene.
             // Stale handlers would otherwise call into a disabled scene. The casts must succeed,
             // since no null check follows.
-            subSceneStartMenu.Event.RemoveListener((int)SubSceneStartMenuEventType.SetNextSubSceneFromMenu, SetNextSubSceneFromMenu);
-            subSceneStartMenu.Event.RemoveListener((int)SubSceneStartMenuEventType.StatisticUIClose, StatisticUIOnClose);
-            subSceneStartMenu.Event.RemoveListener((int)SubSceneStartMenuEventType.GotNewMail, GotNewMail);
-            subSceneStartMenu.Event.RemoveListener((int)SubSceneStartMenuEventType.RankUp, RankUp);
-            subSceneStartMenu.Event.RemoveListener((int)SubSceneStartMenuEventType.AssistMissionComplete, ShowAssistMissionAvgFromMenu);
+            subSceneStartMenu.Event.RemoveListener(SubSceneStartMenuEventType.MENU_ON_CLICK, SetNextSubSceneFromMenu);
+            subSceneStartMenu.Event.RemoveListener(SubSceneStartMenuEventType.CLOSE_STATISTIC_UI, StatisticUIOnClose);
+            subSceneStartMenu.Event.RemoveListener(SubSceneStartMenuEventType.GOT_NEW_MAIL, GotNewMail);
+            subSceneStartMenu.Event.RemoveListener(SubSceneStartMenuEventType.RANK_UP, RankUp);
+            subSceneStartMenu.Event.RemoveListener(SubSceneStartMenuEventType.ASSIST_MISSION, ShowAssistMissionAvgFromMenu);
 
             SubSceneCharInfo subSceneCharInfo = GetSubScene("char_info") as SubSceneCharInfo;
-            subSceneCharInfo.Event.RemoveListener((int)SubSceneCharInfoEventType.ActiveMainModel, ActiveMainModel);
+            subSceneCharInfo.Event.RemoveListener(SubSceneCharInfoEventType.ACTIVE_MAIN_MODEL, ActiveMainModel);
 
             SubSceneMall subSceneMall = GetSubScene("mall") as SubSceneMall;
-            subSceneMall.Event.RemoveListener((int)SubSceneMallEventType.SetNextSubSceneFromMall, SetNextSubSceneFromMall);
+            subSceneMall.Event.RemoveListener(SubSceneMallEventType.EXIT, SetNextSubSceneFromMall);
 
             SubSceneSchedule subSceneSchedule = GetSubScene("schedule") as SubSceneSchedule;
-            subSceneSchedule.Event.RemoveListener((int)SubSceneScheduleEventType.SetNextSubSceneFromSchedule, SetNextSubSceneFromSchedule);
+            subSceneSchedule.Event.RemoveListener(SubSceneScheduleEventType.SET_NEXT_SUBSCENE, SetNextSubSceneFromSchedule);
 
             if (_vipCtrl != null)
             {
                 // The VIP handler is removed only if the controller was ever created. It is
                 // created lazily.
-                _vipCtrl.Event.RemoveListener((int)VipCtrlEventType.SetNextSubSceneFromVip, SetNextSubSceneFromVip);
+                _vipCtrl.Event.RemoveListener(VipCtrlEventType.OPEN_SCENE, SetNextSubSceneFromVip);
             }
 
             // This stops the once-a-second CountDown that SendRPC starts with InvokeRepeating.
@@ -335,12 +335,12 @@ namespace Game.Scene
             }
 
             PlayerSchedule schedule = Player.Instance.PlayerSchedule;
-            schedule.Event.RemoveListener((int)ScheduleEventType.ScheduleStart, ScheduleStart);
-            schedule.Event.RemoveListener((int)ScheduleEventType.GotoAssistSubscene, GoAssistSubscene);
+            schedule.Event.RemoveListener((int)ScheduleEvent.SCHEDULE_START, ScheduleStart);
+            schedule.Event.RemoveListener((int)ScheduleEvent.GO_ASSIST_SUBSCENE, GoAssistSubscene);
 
             PlayerClothes playerClothes = Player.Instance.PlayerClothes;
-            playerClothes.Event.RemoveListener((int)ClothesEventType.OnChange, ClothesOnChange);
-            playerClothes.Event.RemoveListener((int)ClothesEventType.OnPreview, ClothesPreview);
+            playerClothes.Event.RemoveListener(ClothesEventType.CLOTHES_ON_CHANGE, ClothesOnChange);
+            playerClothes.Event.RemoveListener(ClothesEventType.CLOTHES_PREVIEW, ClothesPreview);
 
             // Turns off the gyro that OnSceneAwake turned on.
             Input.gyro.enabled = false;
@@ -712,7 +712,7 @@ namespace Game.Scene
             PlayerMission playerMission = Player.Instance.PlayerMission;
             // This is a one-shot handler. It removes itself because PollNewAssistMissionFromPoke
             // adds it for every poke.
-            playerMission.Event.RemoveListener((int) MissionEventType.AssistPollComplete, ShowAssistMissionAvgFromPoke);
+            playerMission.Event.RemoveListener(MissionEventType.POLL_ASSIST, ShowAssistMissionAvgFromPoke);
             playerMission.HasNewAssist = false;
 
             // If the mission id did not change, for example when a poke picks oneself, there may
@@ -801,9 +801,9 @@ namespace Game.Scene
             {
                 SubSceneCharInfo subSceneCharInfo = GetSubScene(subSceneName) as SubSceneCharInfo;
                 // The listener is added once per instance, and OnSceneDisabled removes it.
-                if (!subSceneCharInfo.Event.HasListener((int)SubSceneCharInfoEventType.ActiveMainModel, ActiveMainModel))
+                if (!subSceneCharInfo.Event.HasListener(SubSceneCharInfoEventType.ACTIVE_MAIN_MODEL, ActiveMainModel))
                 {
-                    subSceneCharInfo.Event.AddListener((int)SubSceneCharInfoEventType.ActiveMainModel, ActiveMainModel);
+                    subSceneCharInfo.Event.AddListener(SubSceneCharInfoEventType.ACTIVE_MAIN_MODEL, ActiveMainModel);
                 }
 
                 // Moves the character to the left so it is not covered by the character info
@@ -825,9 +825,9 @@ namespace Game.Scene
             else if (subSceneName == "mall")
             {
                 SubSceneMall subSceneMall = GetSubScene(subSceneName) as SubSceneMall;
-                if (!subSceneMall.Event.HasListener((int)SubSceneMallEventType.SetNextSubSceneFromMall, SetNextSubSceneFromMall))
+                if (!subSceneMall.Event.HasListener(SubSceneMallEventType.EXIT, SetNextSubSceneFromMall))
                 {
-                    subSceneMall.Event.AddListener((int)SubSceneMallEventType.SetNextSubSceneFromMall, SetNextSubSceneFromMall);
+                    subSceneMall.Event.AddListener(SubSceneMallEventType.EXIT, SetNextSubSceneFromMall);
                 }
                 // The mall receives both background objects and is initialised on every entry.
                 subSceneMall.HomeBackground = _background;
@@ -843,18 +843,18 @@ namespace Game.Scene
             else if (subSceneName == "schedule")
             {
                 SubSceneSchedule subSceneSchedule = GetSubScene(subSceneName) as SubSceneSchedule;
-                if (!subSceneSchedule.Event.HasListener((int)SubSceneScheduleEventType.SetNextSubSceneFromSchedule, SetNextSubSceneFromSchedule))
+                if (!subSceneSchedule.Event.HasListener(SubSceneScheduleEventType.SET_NEXT_SUBSCENE, SetNextSubSceneFromSchedule))
                 {
-                    subSceneSchedule.Event.AddListener((int)SubSceneScheduleEventType.SetNextSubSceneFromSchedule, SetNextSubSceneFromSchedule);
+                    subSceneSchedule.Event.AddListener(SubSceneScheduleEventType.SET_NEXT_SUBSCENE, SetNextSubSceneFromSchedule);
                 }
             }
             else if (subSceneName == "vip")
             {
                 MoveModel(_centerModelPos);
                 VipCtrl vipCtrl = GetVipCtrl();
-                if (!vipCtrl.Event.HasListener((int)VipCtrlEventType.SetNextSubSceneFromVip, SetNextSubSceneFromVip))
+                if (!vipCtrl.Event.HasListener(VipCtrlEventType.OPEN_SCENE, SetNextSubSceneFromVip))
                 {
-                    vipCtrl.Event.AddListener((int)VipCtrlEventType.SetNextSubSceneFromVip, SetNextSubSceneFromVip);
+                    vipCtrl.Event.AddListener(VipCtrlEventType.OPEN_SCENE, SetNextSubSceneFromVip);
                 }
             }
 
@@ -1330,25 +1330,25 @@ namespace Game.Scene
             PreSwitchSubScene("start_menu", true);
 
             // The listeners are added after the switch is requested. OnSceneDisabled removes them.
-            if (!subSceneStartMenu.Event.HasListener((int)SubSceneStartMenuEventType.SetNextSubSceneFromMenu, SetNextSubSceneFromMenu))
+            if (!subSceneStartMenu.Event.HasListener(SubSceneStartMenuEventType.MENU_ON_CLICK, SetNextSubSceneFromMenu))
             {
-                subSceneStartMenu.Event.AddListener((int)SubSceneStartMenuEventType.SetNextSubSceneFromMenu, SetNextSubSceneFromMenu);
+                subSceneStartMenu.Event.AddListener(SubSceneStartMenuEventType.MENU_ON_CLICK, SetNextSubSceneFromMenu);
             }
-            if (!subSceneStartMenu.Event.HasListener((int)SubSceneStartMenuEventType.StatisticUIClose, StatisticUIOnClose))
+            if (!subSceneStartMenu.Event.HasListener(SubSceneStartMenuEventType.CLOSE_STATISTIC_UI, StatisticUIOnClose))
             {
-                subSceneStartMenu.Event.AddListener((int)SubSceneStartMenuEventType.StatisticUIClose, StatisticUIOnClose);
+                subSceneStartMenu.Event.AddListener(SubSceneStartMenuEventType.CLOSE_STATISTIC_UI, StatisticUIOnClose);
             }
-            if (!subSceneStartMenu.Event.HasListener((int)SubSceneStartMenuEventType.GotNewMail, GotNewMail))
+            if (!subSceneStartMenu.Event.HasListener(SubSceneStartMenuEventType.GOT_NEW_MAIL, GotNewMail))
             {
-                subSceneStartMenu.Event.AddListener((int)SubSceneStartMenuEventType.GotNewMail, GotNewMail);
+                subSceneStartMenu.Event.AddListener(SubSceneStartMenuEventType.GOT_NEW_MAIL, GotNewMail);
             }
-            if (!subSceneStartMenu.Event.HasListener((int)SubSceneStartMenuEventType.RankUp, RankUp))
+            if (!subSceneStartMenu.Event.HasListener(SubSceneStartMenuEventType.RANK_UP, RankUp))
             {
-                subSceneStartMenu.Event.AddListener((int)SubSceneStartMenuEventType.RankUp, RankUp);
+                subSceneStartMenu.Event.AddListener(SubSceneStartMenuEventType.RANK_UP, RankUp);
             }
-            if (!subSceneStartMenu.Event.HasListener((int)SubSceneStartMenuEventType.AssistMissionComplete, ShowAssistMissionAvgFromMenu))
+            if (!subSceneStartMenu.Event.HasListener(SubSceneStartMenuEventType.ASSIST_MISSION, ShowAssistMissionAvgFromMenu))
             {
-                subSceneStartMenu.Event.AddListener((int)SubSceneStartMenuEventType.AssistMissionComplete, ShowAssistMissionAvgFromMenu);
+                subSceneStartMenu.Event.AddListener(SubSceneStartMenuEventType.ASSIST_MISSION, ShowAssistMissionAvgFromMenu);
             }
 
             //如果是從教育訓練回來，進來要秀角色動作用的
@@ -1678,9 +1678,9 @@ namespace Game.Scene
         private void PollNewAssistMissionFromPoke()
         {
             PlayerMission playerMission = Player.Instance.PlayerMission;
-            if (!playerMission.Event.HasListener((int)MissionEventType.AssistPollComplete, ShowAssistMissionAvgFromPoke))
+            if (!playerMission.Event.HasListener(MissionEventType.POLL_ASSIST, ShowAssistMissionAvgFromPoke))
             {
-                playerMission.Event.AddListener((int)MissionEventType.AssistPollComplete, ShowAssistMissionAvgFromPoke);
+                playerMission.Event.AddListener(MissionEventType.POLL_ASSIST, ShowAssistMissionAvgFromPoke);
             }
             // Success is handled by the AssistPollComplete listener. This wait only deals with a
             // timeout.

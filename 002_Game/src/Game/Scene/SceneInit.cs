@@ -1,14 +1,8 @@
 using UnityEngine;
 using Game.Core.Scene;
-using Game.Core.Network;
-using Game.Core.UI;
 using Game.Core.Audio;
-using Game.Core.Campus;
-using Game.Core.ABSystem;
-using Game.UI;
 using Game.Core.Common;
 using CodeStage.AdvancedFPSCounter;
-using Game.Core.Data;
 using Prime31;
 
 namespace Game.Scene

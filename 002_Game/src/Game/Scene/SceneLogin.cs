@@ -13,9 +13,6 @@ using Game.Play.Statistic;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Game.Asset;
-using Game.Async;
-using Game.Audio;
 using Game.Avg;
 using Game.Conf.Setup;
 using Game.Core;
@@ -167,8 +164,8 @@ namespace Game.Scene {
       Transform parent = _panelLoginAnchor.transform;
       Action<PanelBase> onLoad = delegate(PanelBase panel) {
         var panelLogin = panel as PanelLogin;
-        panelLogin.Event.AddListener(PanelLoginEventType.StartButtonClick, OnClickLoginStartButtonEvent);
-        panelLogin.Event.AddListener(PanelLoginEventType.RedeemButtonClick, OnClickLoginRedeemButtonEvent);
+        panelLogin.Event.AddListener(PanelLoginEventType.CLICK_START_BUTTON, OnClickLoginStartButtonEvent);
+        panelLogin.Event.AddListener(PanelLoginEventType.CLICK_REDEEM_BUTTON, OnClickLoginRedeemButtonEvent);
       };
       yield return StartCoroutine(LoadPanel(name, parent, active, onLoad));
     }
@@ -178,7 +175,7 @@ namespace Game.Scene {
       Transform parent = _panelNamingAnchor.transform;
       Action<PanelBase> onLoad = delegate(PanelBase panel) {
         var panelNaming = panel as PanelNaming;
-        panelNaming.Event.AddListener(PanelNamingEventType.ConfirmButtonClick, OnClickNamingConfirmButtonEvent);
+        panelNaming.Event.AddListener(PanelNamingEventType.CLICK_CONFIRM_BUTTON, OnClickNamingConfirmButtonEvent);
       };
       yield return StartCoroutine(LoadPanel(name, parent, active, onLoad));
     }
@@ -188,8 +185,8 @@ namespace Game.Scene {
       Transform parent = _panelRedeemAnchor.transform;
       Action<PanelBase> onLoad = delegate(PanelBase panel) {
         var panelRedeem = (PanelRedeem)panel;
-        panelRedeem.Event.AddListener(PanelRedeemEventType.ConfirmButtonClick, OnClickRedeemConfirmButtonEvent);
-        panelRedeem.Event.AddListener(PanelRedeemEventType.CancelButtonClick, OnClickRedeemCancelButtonEvent);
+        panelRedeem.Event.AddListener(PanelRedeemEventType.CLICK_CONFIRM_BUTTON, OnClickRedeemConfirmButtonEvent);
+        panelRedeem.Event.AddListener(PanelRedeemEventType.CLICK_CANCEL_BUTTON, OnClickRedeemCancelButtonEvent);
       };
       yield return StartCoroutine(LoadPanel(name, parent, active, onLoad));
     }
@@ -739,7 +736,7 @@ namespace Game.Scene {
             }
             // Unexpected error
             if (tokenReq.Error != null) {
-              if (tokenReq.Error.No != (int)ConnectionError.AukInvalid) {
+              if (tokenReq.Error.No != AccExceptionNo.WEB_API_ACC_NOT_FOUND) {
                 Log.Error("Failed to ask login token: {0}", tokenReq.Error);
                 fnOnErrorBreak(SysMsgID.AskLoginAccError, tokenReq.Error.No);
                 yield break;
@@ -765,25 +762,25 @@ namespace Game.Scene {
       var req = playerSession.Establish(randomServerAddress.Host, randomServerAddress.Port, username, password, 30f);
       // Listeners are added before the wait so events during the handshake are caught. They stay
       // attached on failure until Reset removes them.
-      playerSession.Event.AddListener(SessionEventType.Disconnected, OnSessionDisconnectedEvent);
-      playerSession.Event.AddListener(SessionEventType.LoggedIn, OnSessionLoggedInEvent);
-      playerSession.Event.AddListener(SessionEventType.LoggedOut, OnSessionLoggedOutEvent);
-      playerSession.Event.AddListener(SessionEventType.Concurrent, OnSessionConcurrentEvent);
-      playerSession.Event.AddListener(SessionEventType.TooManyHeartbeatLost, OnSessionTooManyHeartbeatsLostEvent);
+      playerSession.Event.AddListener(SessionEventType.SESSION_DISCONNECTED, OnSessionDisconnectedEvent);
+      playerSession.Event.AddListener(SessionEventType.SESSION_LOGGED_IN, OnSessionLoggedInEvent);
+      playerSession.Event.AddListener(SessionEventType.SESSION_LOGGED_OUT, OnSessionLoggedOutEvent);
+      playerSession.Event.AddListener(SessionEventType.SESSION_CONCURRENT, OnSessionConcurrentEvent);
+      playerSession.Event.AddListener(SessionEventType.SESSION_TOO_MANY_HEARTBEATS_LOST, OnSessionTooManyHeartbeatsLostEvent);
       while (!req.IsDone) {
         yield return null;
       }
       if (req.SessionException != null) {
         Log.Error("{0}", req.SessionException.ToString());
         switch(req.SessionException.No){
-          case (int)ConnectionError.Timeout:
-          case (int)ConnectionError.AuthTimeout:
+          case SessionExceptionNo.CONNECT_TIMEOUT:
+          case SessionExceptionNo.LOGIN_TIMEOUT:
             fnOnErrorBreak(SysMsgID.LoginTimeout, null);
             break;
-          case (int)ConnectionError.LoginLimit:
+          case SessionExceptionNo.LOGIN_LIMIT_REACHED:
             fnOnErrorBreak(SysMsgID.LoginLimitReached, null);
             break;
-          case (int)ConnectionError.AuthError:
+          case SessionExceptionNo.LOGIN_AUTH_FAILED:
             fnOnErrorBreak(SysMsgID.LoginAuthError, null);
             break;
           default:
@@ -1184,11 +1181,11 @@ namespace Game.Scene {
 
     private void RemoveSessionEventListeners() {
       var playeSession = Player.Instance.PlayerSession;
-      playeSession.Event.RemoveListener(SessionEventType.Disconnected, OnSessionDisconnectedEvent);
-      playeSession.Event.RemoveListener(SessionEventType.LoggedIn, OnSessionLoggedInEvent);
-      playeSession.Event.RemoveListener(SessionEventType.LoggedOut, OnSessionLoggedOutEvent);
-      playeSession.Event.RemoveListener(SessionEventType.Concurrent, OnSessionConcurrentEvent);
-      playeSession.Event.RemoveListener(SessionEventType.TooManyHeartbeatLost, OnSessionTooManyHeartbeatsLostEvent);
+      playeSession.Event.RemoveListener(SessionEventType.SESSION_DISCONNECTED, OnSessionDisconnectedEvent);
+      playeSession.Event.RemoveListener(SessionEventType.SESSION_LOGGED_IN, OnSessionLoggedInEvent);
+      playeSession.Event.RemoveListener(SessionEventType.SESSION_LOGGED_OUT, OnSessionLoggedOutEvent);
+      playeSession.Event.RemoveListener(SessionEventType.SESSION_CONCURRENT, OnSessionConcurrentEvent);
+      playeSession.Event.RemoveListener(SessionEventType.SESSION_TOO_MANY_HEARTBEATS_LOST, OnSessionTooManyHeartbeatsLostEvent);
     }
 
     /// <summary>

@@ -85,7 +85,7 @@ namespace Game.Scene
       {
         TitanUtil.Log.Error("{0}", new object[1]{ (object) SingletonBase<ConfigManager>.Instance.Error.ToString() });
         // Stops here with a fatal error; the login scene is never opened.
-        SingletonBase<SceneGlobal>.Instance.ShowErrorMsg(SysMsgID.FatalErrorDetail, (AsyncOp) null, new object[1]
+        SingletonBase<SceneGlobal>.Instance.ShowErrorMsg(SysMsgID.FatalErrorDetail, (Action) null, new object[1]
         {
           (object) SingletonBase<ConfigManager>.Instance.Error.No
         });

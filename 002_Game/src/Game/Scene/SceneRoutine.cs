@@ -348,9 +348,9 @@ namespace Game.Scene
 			else if (id == ScheduleIdDefine.MatialCompetition)
 			{
 				CompetitionPhase cPhase = SingletonBase<Player>.Instance.PlayerCompetition.Phase; 
-				// The competition sub-scene is used only while the competition is between NotReady
+				// The competition sub-scene is used only while the competition is between NotCompetition
 				// and Ending.
-				if (cPhase != CompetitionPhase.Ending && cPhase != CompetitionPhase.NotReady)
+				if (cPhase != CompetitionPhase.Ending && cPhase != CompetitionPhase.NotCompetition)
 				{
 					SwitchSubSceneAndUnLoad("competition");					
                     return true;
@@ -784,7 +784,7 @@ namespace Game.Scene
 			ScheduleIdDefine id = (ScheduleIdDefine)SingletonBase<Player>.Instance.PlayerSchedule[day];
 			CompetitionPhase phase = SingletonBase<Player>.Instance.PlayerCompetition.Phase;
 
-			if (id == ScheduleIdDefine.MatialCompetition && phase != CompetitionPhase.NotReady && phase != CompetitionPhase.Ending)
+			if (id == ScheduleIdDefine.MatialCompetition && phase != CompetitionPhase.NotCompetition && phase != CompetitionPhase.Ending)
 			{
 				bool needAvg = false;
 				bool nextCheckCompetitionOp = false;

@@ -650,11 +650,11 @@ namespace Game.Scene
 		{
 			if (_panelBattle != null)
 			{
-				if (!_panelBattle.Event.HasListener(PanelBattleEvent.FasterButtonClicked, OnFasterButtonClicked))
-					_panelBattle.Event.AddListener(PanelBattleEvent.FasterButtonClicked, OnFasterButtonClicked);
+				if (!_panelBattle.Event.HasListener(PanelBattleEventType.FASTER_ON_PRESS, OnFasterButtonClicked))
+					_panelBattle.Event.AddListener(PanelBattleEventType.FASTER_ON_PRESS, OnFasterButtonClicked);
 
-				if (!_panelBattle.Event.HasListener(PanelBattleEvent.ResultFinished, OnResultFinished))
-					_panelBattle.Event.AddListener(PanelBattleEvent.ResultFinished, OnResultFinished);
+				if (!_panelBattle.Event.HasListener(PanelBattleEventType.RESULT_ON_FINISHED, OnResultFinished))
+					_panelBattle.Event.AddListener(PanelBattleEventType.RESULT_ON_FINISHED, OnResultFinished);
 			
 				_panelBattle.SetDesignTable
 				(
@@ -673,14 +673,14 @@ namespace Game.Scene
 		{
 			if (_panelSkill != null)
 			{
-				if (!_panelSkill.Event.HasListener(PanelSkillEvent.StrategySelected, OnStrategySelected))
-					_panelSkill.Event.AddListener(PanelSkillEvent.StrategySelected, OnStrategySelected);
+				if (!_panelSkill.Event.HasListener(PanelSkillEventType.STRATEGY_ON_CLICK, OnStrategySelected))
+					_panelSkill.Event.AddListener(PanelSkillEventType.STRATEGY_ON_CLICK, OnStrategySelected);
 
-				if (!_panelSkill.Event.HasListener(PanelSkillEvent.OpenToolTip, OnOpenToolTip))
-					_panelSkill.Event.AddListener(PanelSkillEvent.OpenToolTip, OnOpenToolTip);
+				if (!_panelSkill.Event.HasListener(PanelSkillEventType.OPEN_TOOL_TIP_ON_CLICK, OnOpenToolTip))
+					_panelSkill.Event.AddListener(PanelSkillEventType.OPEN_TOOL_TIP_ON_CLICK, OnOpenToolTip);
 
-				if (!_panelSkill.Event.HasListener(PanelSkillEvent.ClickSkillBar, OnClickSkillBar))
-					_panelSkill.Event.AddListener(PanelSkillEvent.ClickSkillBar, OnClickSkillBar);
+				if (!_panelSkill.Event.HasListener(PanelSkillEventType.SKILL_BAR_ON_CLICK, OnClickSkillBar))
+					_panelSkill.Event.AddListener(PanelSkillEventType.SKILL_BAR_ON_CLICK, OnClickSkillBar);
 
 				_panelSkill.SetDesignTable
 				(
@@ -1068,7 +1068,7 @@ namespace Game.Scene
 			}
 		}
 
-		private void GetWeaponModel(ItemCtrl itemCtrller, ItemException itemException, params object[] args)
+		private void GetWeaponModel(ItemCtrl itemCtrller, Game.Core.Model.Item.ItemException itemException, params object[] args)
 		{
 			TaskHandle handle = (TaskHandle)args[0];
 			int modelSide = (int)args[1];
@@ -1308,33 +1308,33 @@ namespace Game.Scene
 
 			// Listeners are checked first so re-enabling the scene does not register handlers
 			// twice.
-			if (!SingletonBase<Player>.Instance.PlayerBattle.Event.HasListener(BattleEvent.SetInfoComplete, OnSetInfoComplete))
-				SingletonBase<Player>.Instance.PlayerBattle.Event.AddListener(BattleEvent.SetInfoComplete, OnSetInfoComplete);
+			if (!SingletonBase<Player>.Instance.PlayerBattle.Event.HasListener(BattleEventType.SET_INFO_COMPLETE, OnSetInfoComplete))
+				SingletonBase<Player>.Instance.PlayerBattle.Event.AddListener(BattleEventType.SET_INFO_COMPLETE, OnSetInfoComplete);
 
-			if (!SingletonBase<Player>.Instance.PlayerBattle.Event.HasListener(BattleEvent.StartPerform, OnStartPerform))
-				SingletonBase<Player>.Instance.PlayerBattle.Event.AddListener(BattleEvent.StartPerform, OnStartPerform);
+			if (!SingletonBase<Player>.Instance.PlayerBattle.Event.HasListener(BattleEventType.START_PERFORM, OnStartPerform))
+				SingletonBase<Player>.Instance.PlayerBattle.Event.AddListener(BattleEventType.START_PERFORM, OnStartPerform);
 
-			if (!SingletonBase<Player>.Instance.PlayerBattle.Event.HasListener(BattleEvent.SetIsDone, OnSetIsDone))
-				SingletonBase<Player>.Instance.PlayerBattle.Event.AddListener(BattleEvent.SetIsDone, OnSetIsDone);
+			if (!SingletonBase<Player>.Instance.PlayerBattle.Event.HasListener(BattleEventType.SET_IS_DONE, OnSetIsDone))
+				SingletonBase<Player>.Instance.PlayerBattle.Event.AddListener(BattleEventType.SET_IS_DONE, OnSetIsDone);
 		}
 
 		private void UnInit()
 		{
-			SingletonBase<Player>.Instance.PlayerBattle.Event.RemoveListener(BattleEvent.SetInfoComplete, OnSetInfoComplete);
-			SingletonBase<Player>.Instance.PlayerBattle.Event.RemoveListener(BattleEvent.StartPerform, OnStartPerform);
-			SingletonBase<Player>.Instance.PlayerBattle.Event.RemoveListener(BattleEvent.SetIsDone, OnSetIsDone);
+			SingletonBase<Player>.Instance.PlayerBattle.Event.RemoveListener(BattleEventType.SET_INFO_COMPLETE, OnSetInfoComplete);
+			SingletonBase<Player>.Instance.PlayerBattle.Event.RemoveListener(BattleEventType.START_PERFORM, OnStartPerform);
+			SingletonBase<Player>.Instance.PlayerBattle.Event.RemoveListener(BattleEventType.SET_IS_DONE, OnSetIsDone);
 
 			if (_panelBattle != null)
 			{
-				_panelBattle.Event.RemoveListener(PanelBattleEvent.FasterButtonClicked, OnFasterButtonClicked);
-				_panelBattle.Event.RemoveListener(PanelBattleEvent.ResultFinished, OnResultFinished);
+				_panelBattle.Event.RemoveListener(PanelBattleEventType.FASTER_ON_PRESS, OnFasterButtonClicked);
+				_panelBattle.Event.RemoveListener(PanelBattleEventType.RESULT_ON_FINISHED, OnResultFinished);
 				_panelBattle.SetActive(false);
 			}
 			if (_panelSkill != null)
 			{
-				_panelSkill.Event.RemoveListener(PanelSkillEvent.StrategySelected, OnStrategySelected);
-				_panelSkill.Event.RemoveListener(PanelSkillEvent.OpenToolTip, OnOpenToolTip);
-				_panelSkill.Event.RemoveListener(PanelSkillEvent.ClickSkillBar, OnClickSkillBar);
+				_panelSkill.Event.RemoveListener(PanelSkillEventType.STRATEGY_ON_CLICK, OnStrategySelected);
+				_panelSkill.Event.RemoveListener(PanelSkillEventType.OPEN_TOOL_TIP_ON_CLICK, OnOpenToolTip);
+				_panelSkill.Event.RemoveListener(PanelSkillEventType.SKILL_BAR_ON_CLICK, OnClickSkillBar);
 
 				_panelSkill.SetActive(false);
 			}

@@ -184,9 +184,9 @@ namespace Game.Scene
             {
                 // Guard against adding the handler twice when the same panel is reused on a later
                 // visit.
-                if (!_panelCompetition.Event.HasListener(PanelCompetition.EventIdDefine.OnShowCompetitorOver, OnShowCompetitorOver))
+                if (!_panelCompetition.Event.HasListener(PanelCompetitionEventType.SHOW_COMPETITOR_OVER, OnShowCompetitorOver))
                 {
-                    _panelCompetition.Event.AddListener(PanelCompetition.EventIdDefine.OnShowCompetitorOver, OnShowCompetitorOver);
+                    _panelCompetition.Event.AddListener(PanelCompetitionEventType.SHOW_COMPETITOR_OVER, OnShowCompetitorOver);
                 }
 
                 _panelCompetition.SetDesignTable(SingletonBase<DesignTableManager>.Instance.GetDesignTable<CharacterDesignTable>());
@@ -290,27 +290,27 @@ namespace Game.Scene
 
             // The HasListener checks keep repeated enables from adding a handler twice, which
             // would start the load twice.
-            if (!SingletonBase<Player>.Instance.PlayerCompetition.Event.HasListener(CompetitionEvent.EventIdDefine.OnOpenSceneCompetition, OnOpenSceneCompetition))
+            if (!SingletonBase<Player>.Instance.PlayerCompetition.Event.HasListener(CompetitionEventType.ON_OPEN_COMPETITION, OnOpenSceneCompetition))
             {
-                SingletonBase<Player>.Instance.PlayerCompetition.Event.AddListener(CompetitionEvent.EventIdDefine.OnOpenSceneCompetition, OnOpenSceneCompetition);
+                SingletonBase<Player>.Instance.PlayerCompetition.Event.AddListener(CompetitionEventType.ON_OPEN_COMPETITION, OnOpenSceneCompetition);
             }
 
-            if (!SingletonBase<Player>.Instance.PlayerCompetition.Event.HasListener(CompetitionEvent.EventIdDefine.OnSetIsDone, OnSetIsDone))
+            if (!SingletonBase<Player>.Instance.PlayerCompetition.Event.HasListener(CompetitionEventType.SET_IS_DONE, OnSetIsDone))
             {
-                SingletonBase<Player>.Instance.PlayerCompetition.Event.AddListener(CompetitionEvent.EventIdDefine.OnSetIsDone, OnSetIsDone);
+                SingletonBase<Player>.Instance.PlayerCompetition.Event.AddListener(CompetitionEventType.SET_IS_DONE, OnSetIsDone);
             }
         }
 
         private void UnInit()
         {
-            SingletonBase<Player>.Instance.PlayerCompetition.Event.RemoveListener(CompetitionEvent.EventIdDefine.OnOpenSceneCompetition, OnOpenSceneCompetition);
-            SingletonBase<Player>.Instance.PlayerCompetition.Event.RemoveListener(CompetitionEvent.EventIdDefine.OnSetIsDone, OnSetIsDone);
+            SingletonBase<Player>.Instance.PlayerCompetition.Event.RemoveListener(CompetitionEventType.ON_OPEN_COMPETITION, OnOpenSceneCompetition);
+            SingletonBase<Player>.Instance.PlayerCompetition.Event.RemoveListener(CompetitionEventType.SET_IS_DONE, OnSetIsDone);
 
             if (_panelCompetition != null)
             {
                 // The panel can outlive this scene, so its handler is removed and it is hidden,
                 // not destroyed. The music object is child of this scene and is destroyed.
-                _panelCompetition.Event.RemoveListener(PanelCompetition.EventIdDefine.OnShowCompetitorOver, OnShowCompetitorOver);
+                _panelCompetition.Event.RemoveListener(PanelCompetitionEventType.SHOW_COMPETITOR_OVER, OnShowCompetitorOver);
                 _panelCompetition.SetActive(false);
             }
 

@@ -245,10 +245,10 @@ namespace Game.Scene
 			// A panel that failed to cast to PanelJob stays null, and no listeners are attached.
 			if(_panelJob != null)
 			{
-				_panelJob.Event.AddListener(PanelJob.Event.Receive, ReceiveOnClick);
-				_panelJob.Event.AddListener(PanelJob.Event.Refresh, RefreshOnClick);
-				_panelJob.Event.AddListener(PanelJob.Event.Abort, AbortOnClick);
-				_panelJob.Event.AddListener(PanelJob.Event.Close, CloseOnClick);
+				_panelJob.Event.AddListener(PanelJobEventType.RECEIVE_ON_CLICK, ReceiveOnClick);
+				_panelJob.Event.AddListener(PanelJobEventType.REFRESH_ON_CLICK, RefreshOnClick);
+				_panelJob.Event.AddListener(PanelJobEventType.ABORT_ON_CLICK, AbortOnClick);
+				_panelJob.Event.AddListener(PanelJobEventType.CLOSE_ON_CLICK, CloseOnClick);
 				_panelJob.SetActive(true);		
 			}		
 		}
@@ -270,7 +270,7 @@ namespace Game.Scene
 
 			Action fnYes = () =>
 			{
-				SingletonBase<SceneGlobal>.Instance.Currency.EnsureBalance((Currency.CurrencyType)_refreshCurrType, _refreshCurrAmount, fnCurrBalance);
+				SingletonBase<SceneGlobal>.Instance.Currency.EnsureBalance((Game.Play.Currency.CurrencyType)_refreshCurrType, _refreshCurrAmount, fnCurrBalance);
 			};
 
 			Form.Table.ItemDesignTable itemDesignTable = SingletonBase<Core.Form.DesignTableManager>.Instance.GetDesignTable<Form.Table.ItemDesignTable>();
@@ -287,7 +287,7 @@ namespace Game.Scene
 			{
 				// The abort checks the balance locally against the fee and shows an error instead
 				// of sending the request.
-				long balance = SingletonBase<Player>.Instance.PlayerCurrency.Balance((Currency.CurrencyType)_abortCurrType);
+				long balance = SingletonBase<Player>.Instance.PlayerCurrency.Balance((Game.Play.Currency.CurrencyType)_abortCurrType);
 				if(balance < _abortCurrAmount)
 				{
 					SingletonBase<SceneGlobal>.Instance.ShowErrorMsg(SysMsgID.MissionJobAbortNoEnoughGold);
@@ -333,10 +333,10 @@ namespace Game.Scene
 			// not stack duplicate handlers.
 			if(_panelJob != null)
 			{
-				_panelJob.Event.RemoveListener(PanelJob.Event.Receive, ReceiveOnClick);
-				_panelJob.Event.RemoveListener(PanelJob.Event.Refresh, RefreshOnClick);
-				_panelJob.Event.RemoveListener(PanelJob.Event.Abort, AbortOnClick);
-				_panelJob.Event.RemoveListener(PanelJob.Event.Close, CloseOnClick);
+				_panelJob.Event.RemoveListener(PanelJobEventType.RECEIVE_ON_CLICK, ReceiveOnClick);
+				_panelJob.Event.RemoveListener(PanelJobEventType.REFRESH_ON_CLICK, RefreshOnClick);
+				_panelJob.Event.RemoveListener(PanelJobEventType.ABORT_ON_CLICK, AbortOnClick);
+				_panelJob.Event.RemoveListener(PanelJobEventType.CLOSE_ON_CLICK, CloseOnClick);
 				_panelJob.SetActive(false);
 			}
 		}
@@ -363,7 +363,7 @@ namespace Game.Scene
 			if(_missionData == null)
 			{
 				Form.Table.SysMsgDesignTable sysMsgDesignTable = SingletonBase<Core.Form.DesignTableManager>.Instance.GetDesignTable<Form.Table.SysMsgDesignTable>();
-				Form.Row.SysMsgDesignData	sysMsgDesignData = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionJobDefaultTitle);
+				Form.Row.SysMsgDesignData	sysMsgDesignData = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionNoData);
 				str = sysMsgDesignData != null ? sysMsgDesignData.text : string.Empty;
 			}
 			else
@@ -396,9 +396,9 @@ namespace Game.Scene
 			int endId = dateDesignTable.GetWeekEndId(deadlineId);
 			string strStart = string.Empty;
 			string strEnd = string.Empty;
-			Form.Row.SysMsgDesignData msgDateData = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionJobTimeDateFormat);
-			Form.Row.SysMsgDesignData msgLessonMorning = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionJobTimeLessonMorning);
-			Form.Row.SysMsgDesignData msgLessonAfternoon = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionJobTimeLessonAfternoon);
+			Form.Row.SysMsgDesignData msgDateData = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionDateWithoutYear);
+			Form.Row.SysMsgDesignData msgLessonMorning = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionDateAM);
+			Form.Row.SysMsgDesignData msgLessonAfternoon = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionDatePM);
 			Form.Row.DateDesignData dateData;
 
 			dateData = dateDesignTable.GetDesignData(startId);
@@ -480,7 +480,7 @@ namespace Game.Scene
 					string symbol = _missionData.CheckList[i].cmp == 1 ? ">=" : "<";
 					
 					Form.Row.CharacterDesignData charData = characterDesignTable.GetDesignData(charId);
-					Form.Row.SysMsgDesignData msgData = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionJobCondIntimate);
+					Form.Row.SysMsgDesignData msgData = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionConditionRS);
 					if(charData != null && msgData != null)
 					{
 						string strName = string.Format(msgData.text, charData.shortName);
@@ -532,8 +532,8 @@ namespace Game.Scene
 				return str;
 				
 			Form.Row.ScheduleDesignData scheduleDesignData = scheduleDesignTable.GetDesignData(_missionData.Case.v1);
-			Form.Row.SysMsgDesignData msgRaise = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionJobAttrRaise);
-			Form.Row.SysMsgDesignData msgDrop = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionJobAttrDrop);
+			Form.Row.SysMsgDesignData msgRaise = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionJobAttrChangeUp);
+			Form.Row.SysMsgDesignData msgDrop = sysMsgDesignTable.GetDesignData((int)SysMsgID.MissionJobAttrChangeDown);
 			if(scheduleDesignData == null || msgRaise == null || msgDrop == null)
 				return str;
 			

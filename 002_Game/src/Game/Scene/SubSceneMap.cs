@@ -76,11 +76,11 @@ namespace Game.Scene
 		/// </summary>
 		protected override void OnSceneEnabled()
 		{
-			if (!SingletonBase<Player>.Instance.PlayerMap.Event.HasListener (MapEvent.EventType.OnMapLockStatusChanged, OnLockStatusChanged)) {
-				SingletonBase<Player>.Instance.PlayerMap.Event.AddListener (MapEvent.EventType.OnMapLockStatusChanged, OnLockStatusChanged);
+			if (!SingletonBase<Player>.Instance.PlayerMap.Event.HasListener (MapEventType.LOCK_STATUS_CHANGED, OnLockStatusChanged)) {
+				SingletonBase<Player>.Instance.PlayerMap.Event.AddListener (MapEventType.LOCK_STATUS_CHANGED, OnLockStatusChanged);
 			}
-			if (!SingletonBase<Player>.Instance.PlayerChat.Event.HasListener (ChatEvent.EventType.OnNewChatMessage, NewChatMessage)) {
-				SingletonBase<Player>.Instance.PlayerChat.Event.AddListener (ChatEvent.EventType.OnNewChatMessage, NewChatMessage);
+			if (!SingletonBase<Player>.Instance.PlayerChat.Event.HasListener (ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage)) {
+				SingletonBase<Player>.Instance.PlayerChat.Event.AddListener (ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage);
 			}
 
 			// The request starts before the flag is cleared. The coroutine first yields at its
@@ -96,28 +96,28 @@ namespace Game.Scene
 		/// </summary>
 		protected override void OnSceneDisabled()
 		{
-			SingletonBase<Player>.Instance.PlayerMap.Event.RemoveListener (MapEvent.EventType.OnMapLockStatusChanged, OnLockStatusChanged);
-			SingletonBase<Player>.Instance.PlayerChat.Event.RemoveListener (ChatEvent.EventType.OnNewChatMessage, NewChatMessage);
+			SingletonBase<Player>.Instance.PlayerMap.Event.RemoveListener (MapEventType.LOCK_STATUS_CHANGED, OnLockStatusChanged);
+			SingletonBase<Player>.Instance.PlayerChat.Event.RemoveListener (ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage);
 
 			if (null != _panelSchoolMap) {
-				_panelSchoolMap.Event.RemoveListener (PanelSchoolMapEvent.EventType.SwitchToCity, OnSwitchToCity);
-				_panelSchoolMap.Event.RemoveListener (PanelSchoolMapEvent.EventType.MapEntryIdSelected, OnSchoolMapIdSelected);
-				_panelSchoolMap.Event.RemoveListener (PanelSchoolMapEvent.EventType.MapIdIconPointerEnter, OnSchoolMapIdShowTip);
-				_panelSchoolMap.Event.RemoveListener (PanelSchoolMapEvent.EventType.MapIdIconPointerExit, OnSchoolCloseTip);
+				_panelSchoolMap.Event.RemoveListener (PanelSchoolMapEventType.SWITCH_MAP_ON_CLICK, OnSwitchToCity);
+				_panelSchoolMap.Event.RemoveListener (PanelSchoolMapEventType.MAP_ITEM_ON_CLICK, OnSchoolMapIdSelected);
+				_panelSchoolMap.Event.RemoveListener (PanelSchoolMapEventType.MAP_ITEM_ON_TIP, OnSchoolMapIdShowTip);
+				_panelSchoolMap.Event.RemoveListener (PanelSchoolMapEventType.CLOSE_ITEM_TIP, OnSchoolCloseTip);
 				_panelSchoolMap.SetActive (false);
 			}
 
 			if (null != _panelCityMap) {
-				_panelCityMap.Event.RemoveListener (PanelCityMapEvent.EventType.SwitchToSchool, OnSwitchToSchool);
-				_panelCityMap.Event.RemoveListener (PanelCityMapEvent.EventType.MapEntryIdSelected, OnCityMapIdSelected);
-				_panelCityMap.Event.RemoveListener (PanelCityMapEvent.EventType.MapIdIconPointerEnter, OnCityMapIdShowTip);
-				_panelCityMap.Event.RemoveListener (PanelCityMapEvent.EventType.MapIdIconPointerExit, OnCityCloseTip);
+				_panelCityMap.Event.RemoveListener (PanelCityMapEventType.SWITCH_MAP_ON_CLICK, OnSwitchToSchool);
+				_panelCityMap.Event.RemoveListener (PanelCityMapEventType.MAP_ITEM_ON_CLICK, OnCityMapIdSelected);
+				_panelCityMap.Event.RemoveListener (PanelCityMapEventType.MAP_ITEM_ON_TIP, OnCityMapIdShowTip);
+				_panelCityMap.Event.RemoveListener (PanelCityMapEventType.CLOSE_ITEM_TIP, OnCityCloseTip);
 				_panelCityMap.SetActive (false);
 			}
 
 			if (null != _panelMapui) {
 				_panelMapui.SetActive (false);
-				_panelMapui.Event.RemoveListener (PanelMapEvent.ChildPanelEvent.OnClickItemButton,
+				_panelMapui.Event.RemoveListener (PanelMapEventType.CHATROOM_ON_CLICK,
 					ChatroomOnClick);
 			}
 
@@ -483,20 +483,20 @@ namespace Game.Scene
 		private void InitPanelSchoolMap()
 		{
 			if (null != _panelSchoolMap) {
-				if (!_panelSchoolMap.Event.HasListener (PanelSchoolMapEvent.EventType.SwitchToCity, OnSwitchToCity)) {
-					_panelSchoolMap.Event.AddListener (PanelSchoolMapEvent.EventType.SwitchToCity, OnSwitchToCity);
+				if (!_panelSchoolMap.Event.HasListener (PanelSchoolMapEventType.SWITCH_MAP_ON_CLICK, OnSwitchToCity)) {
+					_panelSchoolMap.Event.AddListener (PanelSchoolMapEventType.SWITCH_MAP_ON_CLICK, OnSwitchToCity);
 				}
 
-				if (!_panelSchoolMap.Event.HasListener (PanelSchoolMapEvent.EventType.MapEntryIdSelected, OnSchoolMapIdSelected)) {
-					_panelSchoolMap.Event.AddListener (PanelSchoolMapEvent.EventType.MapEntryIdSelected, OnSchoolMapIdSelected);
+				if (!_panelSchoolMap.Event.HasListener (PanelSchoolMapEventType.MAP_ITEM_ON_CLICK, OnSchoolMapIdSelected)) {
+					_panelSchoolMap.Event.AddListener (PanelSchoolMapEventType.MAP_ITEM_ON_CLICK, OnSchoolMapIdSelected);
 				}
 
-				if (!_panelSchoolMap.Event.HasListener (PanelSchoolMapEvent.EventType.MapIdIconPointerEnter, OnSchoolMapIdShowTip)) {
-					_panelSchoolMap.Event.AddListener (PanelSchoolMapEvent.EventType.MapIdIconPointerEnter, OnSchoolMapIdShowTip);
+				if (!_panelSchoolMap.Event.HasListener (PanelSchoolMapEventType.MAP_ITEM_ON_TIP, OnSchoolMapIdShowTip)) {
+					_panelSchoolMap.Event.AddListener (PanelSchoolMapEventType.MAP_ITEM_ON_TIP, OnSchoolMapIdShowTip);
 				}
 
-				if (!_panelSchoolMap.Event.HasListener (PanelSchoolMapEvent.EventType.MapIdIconPointerExit, OnSchoolCloseTip)) {
-					_panelSchoolMap.Event.AddListener (PanelSchoolMapEvent.EventType.MapIdIconPointerExit, OnSchoolCloseTip);
+				if (!_panelSchoolMap.Event.HasListener (PanelSchoolMapEventType.CLOSE_ITEM_TIP, OnSchoolCloseTip)) {
+					_panelSchoolMap.Event.AddListener (PanelSchoolMapEventType.CLOSE_ITEM_TIP, OnSchoolCloseTip);
 				}
 
 				var mapInfo = SingletonBase<Player>.Instance.PlayerMap.EntryInfo;
@@ -508,20 +508,20 @@ namespace Game.Scene
 		private void InitPanelCityMap()
 		{
 			if (null != _panelCityMap) {
-				if (!_panelCityMap.Event.HasListener (PanelCityMapEvent.EventType.SwitchToSchool, OnSwitchToSchool)) {
-					_panelCityMap.Event.AddListener (PanelCityMapEvent.EventType.SwitchToSchool, OnSwitchToSchool);
+				if (!_panelCityMap.Event.HasListener (PanelCityMapEventType.SWITCH_MAP_ON_CLICK, OnSwitchToSchool)) {
+					_panelCityMap.Event.AddListener (PanelCityMapEventType.SWITCH_MAP_ON_CLICK, OnSwitchToSchool);
 				}
 
-				if (!_panelCityMap.Event.HasListener (PanelCityMapEvent.EventType.MapEntryIdSelected, OnCityMapIdSelected)) {
-					_panelCityMap.Event.AddListener (PanelCityMapEvent.EventType.MapEntryIdSelected, OnCityMapIdSelected);
+				if (!_panelCityMap.Event.HasListener (PanelCityMapEventType.MAP_ITEM_ON_CLICK, OnCityMapIdSelected)) {
+					_panelCityMap.Event.AddListener (PanelCityMapEventType.MAP_ITEM_ON_CLICK, OnCityMapIdSelected);
 				}
 
-				if (!_panelCityMap.Event.HasListener (PanelCityMapEvent.EventType.MapIdIconPointerEnter, OnCityMapIdShowTip)) {
-					_panelCityMap.Event.AddListener (PanelCityMapEvent.EventType.MapIdIconPointerEnter, OnCityMapIdShowTip);
+				if (!_panelCityMap.Event.HasListener (PanelCityMapEventType.MAP_ITEM_ON_TIP, OnCityMapIdShowTip)) {
+					_panelCityMap.Event.AddListener (PanelCityMapEventType.MAP_ITEM_ON_TIP, OnCityMapIdShowTip);
 				}
 
-				if (!_panelCityMap.Event.HasListener (PanelCityMapEvent.EventType.MapIdIconPointerExit, OnCityCloseTip)) {
-					_panelCityMap.Event.AddListener (PanelCityMapEvent.EventType.MapIdIconPointerExit, OnCityCloseTip);
+				if (!_panelCityMap.Event.HasListener (PanelCityMapEventType.CLOSE_ITEM_TIP, OnCityCloseTip)) {
+					_panelCityMap.Event.AddListener (PanelCityMapEventType.CLOSE_ITEM_TIP, OnCityCloseTip);
 				}
 
 				var mapInfo = SingletonBase<Player>.Instance.PlayerMap.EntryInfo;
@@ -539,9 +539,9 @@ namespace Game.Scene
 					SingletonBase<DesignTableManager>.Instance.GetDesignTable<SysMsgDesignTable> (),
 					SingletonBase<Player>.Instance.PlayerSchedule.Day);
 
-				if (!_panelMapui.Event.HasListener (PanelMapEvent.ChildPanelEvent.OnClickItemButton,
+				if (!_panelMapui.Event.HasListener (PanelMapEventType.CHATROOM_ON_CLICK,
 					    ChatroomOnClick)) {
-					_panelMapui.Event.AddListener (PanelMapEvent.ChildPanelEvent.OnClickItemButton,
+					_panelMapui.Event.AddListener (PanelMapEventType.CHATROOM_ON_CLICK,
 						ChatroomOnClick);
 				}
 			}
@@ -564,14 +564,14 @@ namespace Game.Scene
 				// have added.
 				_chatroomCtrl.doneCb = delegate {
 					_panelMapui.SetActive (true);
-					if (!SingletonBase<Player>.Instance.PlayerChat.Event.HasListener (ChatEvent.EventType.OnNewChatMessage, NewChatMessage)) {
-						SingletonBase<Player>.Instance.PlayerChat.Event.AddListener (ChatEvent.EventType.OnNewChatMessage, NewChatMessage);
+					if (!SingletonBase<Player>.Instance.PlayerChat.Event.HasListener (ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage)) {
+						SingletonBase<Player>.Instance.PlayerChat.Event.AddListener (ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage);
 					}
 				};
 				
 				_chatroomCtrl.openedCb = delegate {
 					_panelMapui.SetActive (false);
-					SingletonBase<Player>.Instance.PlayerChat.Event.RemoveListener (ChatEvent.EventType.OnNewChatMessage, NewChatMessage);
+					SingletonBase<Player>.Instance.PlayerChat.Event.RemoveListener (ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage);
 				};
 			}
 		}

@@ -157,8 +157,8 @@ namespace Game.Scene
 		private void InitPanelPoke()
 		{
 			if (null != _panelPoke) {
-				_panelPoke.Event.AddListener (PanelPokeEvent.EventType.PokeSlotOnClick, PokeSlotOnClick);
-				_panelPoke.Event.AddListener (PanelPokeEvent.EventType.OnPokeFinished, PokeOnFinish);
+				_panelPoke.Event.AddListener (PanelPokeEventType.SLOT_ON_CLICK, PokeSlotOnClick);
+				_panelPoke.Event.AddListener (PanelPokeEventType.POKE_ON_FINISH, PokeOnFinish);
 				_panelPoke.SetDesignTable (SingletonBase<DesignTableManager>.Instance.GetDesignTable<ItemDesignTable> ());
 				_panelPoke.SetActive (true);
 			}
@@ -244,16 +244,16 @@ namespace Game.Scene
 
 			// This is added with no HasListener check. It relies on UnInit running before the next
 			// enable.
-			SingletonBase<Player>.Instance.PlayerMission.Event.AddListener (MissionEvent.EventType.OnPokeSlot, PokeSlotOnSelect);
+			SingletonBase<Player>.Instance.PlayerMission.Event.AddListener (MissionEventType.POKE_SLOT_SELECT, PokeSlotOnSelect);
 		}
 
 		private void UnInit()
 		{
-			SingletonBase<Player>.Instance.PlayerMission.Event.RemoveListener (MissionEvent.EventType.OnPokeSlot, PokeSlotOnSelect);
+			SingletonBase<Player>.Instance.PlayerMission.Event.RemoveListener (MissionEventType.POKE_SLOT_SELECT, PokeSlotOnSelect);
 
 			if (null != _panelPoke) {
-				_panelPoke.Event.RemoveListener (PanelPokeEvent.EventType.PokeSlotOnClick, PokeSlotOnClick);
-				_panelPoke.Event.RemoveListener (PanelPokeEvent.EventType.OnPokeFinished, PokeOnFinish);
+				_panelPoke.Event.RemoveListener (PanelPokeEventType.SLOT_ON_CLICK, PokeSlotOnClick);
+				_panelPoke.Event.RemoveListener (PanelPokeEventType.POKE_ON_FINISH, PokeOnFinish);
 				_panelPoke.SetActive (false);
 			}
 		}

@@ -6,14 +6,12 @@ using System.Collections.Generic;
 using TitanUtil;
 using Game.Core.Common;
 using Game.Core.Scene;
-using Game.Core.Aud;
 using Game.Core.Gui.Panel;
 using Game.Core.Model.Character;
 using Game.Core;
 using Game.Core.Form;
 using Game.Core.Gui;
 
-using Game.ThreeDimensions;
 using Form = Game.Form;
 using Game.Gui.Panel ;
 using Game.Form.Table;
@@ -137,14 +135,14 @@ namespace Game.ShareInfo
             
             // Listeners are added in WaitRpc only when absent; removing them here keeps a reopen
             // from stacking duplicate handlers.
-            if (panel.Event.HasListener(PanelShareInfo.EmHandlerEvent.mUiInfoBackBtn, OnClickBack)) 
+            if (panel.Event.HasListener(PanelShareInfoEventType.BACK_ON_CLICK, OnClickBack)) 
             {
-                panel.Event.RemoveListener(PanelShareInfo.EmHandlerEvent.mUiInfoBackBtn, OnClickBack);
+                panel.Event.RemoveListener(PanelShareInfoEventType.BACK_ON_CLICK, OnClickBack);
             }
 
-            if (panel.Event.HasListener(PanelShareInfo.EmHandlerEvent.mEquipmentItemBtn, OnClickEqItem))
+            if (panel.Event.HasListener(PanelShareInfoEventType.EQ_ITME_ON_CLICK, OnClickEqItem))
             {
-                panel.Event.RemoveListener(PanelShareInfo.EmHandlerEvent.mEquipmentItemBtn, OnClickEqItem);
+                panel.Event.RemoveListener(PanelShareInfoEventType.EQ_ITME_ON_CLICK, OnClickEqItem);
             }
         }
 
@@ -188,10 +186,10 @@ namespace Game.ShareInfo
         }
         void OnClickEqItem(PanelShareInfoEvent e) 
         {
-            // The event value is the slot index, offset from the Equipment backpack type in the
-            // same way as the icon loop in WaitRpc. For example, slot 2 reads key Equipment + 2.
+            // The event value is the slot index, offset from the Weapon item type in the
+            // same way as the icon loop in WaitRpc. For example, slot 2 reads key Weapon + 2.
             int light = (int)e.Value;
-            int itemType = (int)EmBackpackType.Equipment + light;
+            int itemType = (int)ItemType.Weapon + light;
             if (_data.Backpack.ContainsKey(itemType))
             {
                 var item = _data.Backpack[itemType];
@@ -199,7 +197,7 @@ namespace Game.ShareInfo
 
                 // Only the id and level come from the shared data; the other fields are zeroed for
                 // display.
-                Stash.VrItem vrItem = new Stash.VrItem(item.id, 0, item.level,0, 0, 0, false);
+                Backpack.Stash.VrItem vrItem = new Backpack.Stash.VrItem(item.id, 0, item.level,0, 0, 0, false);
 
                 panel.SetEquipmentDetailAndActive(vrItem);
             }
@@ -349,13 +347,13 @@ namespace Game.ShareInfo
             }
 
             var panel = SingletonBase<PanelManager>.Instance.GetPanel<PanelShareInfo>("panel_friendinfo");
-            if (panel.Event.HasListener(PanelShareInfo.EmHandlerEvent.mUiInfoBackBtn, OnClickBack) == false)
+            if (panel.Event.HasListener(PanelShareInfoEventType.BACK_ON_CLICK, OnClickBack) == false)
             {
-                panel.Event.AddListener(PanelShareInfo.EmHandlerEvent.mUiInfoBackBtn, OnClickBack);
+                panel.Event.AddListener(PanelShareInfoEventType.BACK_ON_CLICK, OnClickBack);
             }
-            if (panel.Event.HasListener(PanelShareInfo.EmHandlerEvent.mEquipmentItemBtn, OnClickEqItem) == false)
+            if (panel.Event.HasListener(PanelShareInfoEventType.EQ_ITME_ON_CLICK, OnClickEqItem) == false)
             {
-                panel.Event.AddListener(PanelShareInfo.EmHandlerEvent.mEquipmentItemBtn, OnClickEqItem);
+                panel.Event.AddListener(PanelShareInfoEventType.EQ_ITME_ON_CLICK, OnClickEqItem);
             }
 
             _data = req.data;
@@ -381,7 +379,7 @@ namespace Game.ShareInfo
             ShareInfoData.ShareInfoBackpackEquipment horse = null;
             // A player without a mount shows the fixed system message 314 instead of a mount type
             // label.
-            _data.Backpack.TryGetValue((int)EmBackpackType.Parasaur, out horse);
+            _data.Backpack.TryGetValue((int)ItemType.Mount, out horse);
             if (horse != null)
             {
                 ItemDesignTable iTable = SingletonBase<DesignTableManager>.Instance.GetDesignTable<ItemDesignTable>();
@@ -417,9 +415,9 @@ namespace Game.ShareInfo
             //equip
             for (int i = 0; i < panel.ItemIconArray.Length; i++)
             {
-                // Each icon slot i maps to backpack key Equipment + i. Empty slots are hidden so
+                // Each icon slot i maps to backpack key Weapon + i. Empty slots are hidden so
                 // stale icons from a previous player do not remain.
-                int key = (int)EmBackpackType.Equipment + i;
+                int key = (int)ItemType.Weapon + i;
                 if(_data.Backpack.ContainsKey(key))
                 {
                     ShareInfoData.ShareInfoBackpackEquipment eq = _data.Backpack[key];

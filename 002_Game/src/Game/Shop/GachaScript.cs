@@ -633,7 +633,7 @@ public partial class GachaScript : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.Space))
         {
-            _player.PlayerShop.Event.Dispatch(ShopEvent.Timing.END, new ShopEvent());
+            _player.PlayerShop.Event.Dispatch(ShopEventType.CLOSE_GACHA, new ShopEvent());
         }
     }
 
@@ -855,8 +855,8 @@ public partial class GachaScript : MonoBehaviour
                     {
                         // Listeners are added on every pass through Stop and removed only in
                         // Result1; a run that is skipped before Result1 leaves them attached.
-                        _panelGacha.Event.AddListener(PanelGachaEvent.Timing.OPEN_ICON_ITEM, OpenIconItemDone);
-                        _panelGacha.Event.AddListener(PanelGachaEvent.Timing.OPEN_CARD_Result1, OpenCardDone);
+                        _panelGacha.Event.AddListener(PanelGachaEventType.OPEN_ICON_ITEM_DONE, OpenIconItemDone);
+                        _panelGacha.Event.AddListener(PanelGachaEventType.OPEN_CARD_DONE, OpenCardDone);
                     }
 
                     StartCoroutine(ShowResult());
@@ -871,8 +871,8 @@ public partial class GachaScript : MonoBehaviour
                 {
                     if (_panelGacha)
                     {
-                        _panelGacha.Event.RemoveListener(PanelGachaEvent.Timing.OPEN_ICON_ITEM, OpenIconItemDone);
-                        _panelGacha.Event.RemoveListener(PanelGachaEvent.Timing.OPEN_CARD_Result1, OpenCardDone);
+                        _panelGacha.Event.RemoveListener(PanelGachaEventType.OPEN_ICON_ITEM_DONE, OpenIconItemDone);
+                        _panelGacha.Event.RemoveListener(PanelGachaEventType.OPEN_CARD_DONE, OpenCardDone);
                     }
 
 

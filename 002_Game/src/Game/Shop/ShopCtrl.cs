@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-using TitanUtil;
-using TitanProto;
 
 using Game.Common;
 using Game.Core.Common;
@@ -13,7 +11,6 @@ using Game.Gui.Panel;
 using Game.Play.Shop;
 using Game.Play;
 using Game.Play.TokenSystem;
-using Game.Form.Common;
 using Game.Form.Table;
 using Game.Form.Row;
 using Game.Scene;
@@ -167,15 +164,15 @@ namespace Game.Shop
 
       // Removes the union of both open paths; the token listeners are removed even after a plain
       // store session, where they were never added.
-      panel.Event.RemoveListener(PanelStoreEvent.EventType.HomeClick, HomeOnClick);
+      panel.Event.RemoveListener(PanelStoreEventType.HOME_ON_CLICK, HomeOnClick);
 
-      SingletonBase<Player>.Instance.PlayerShop.Event.RemoveListener(ShopEvent.EventType.SetShopComplete, SetListComplete);
-      SingletonBase<Player>.Instance.PlayerShop.Event.RemoveListener(ShopEvent.EventType.BuyReply, BuyReply);
+      SingletonBase<Player>.Instance.PlayerShop.Event.RemoveListener(ShopEventType.SET_LIST_COMPLETE, SetListComplete);
+      SingletonBase<Player>.Instance.PlayerShop.Event.RemoveListener(ShopEventType.BUY_REPLY, BuyReply);
 
-      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.RemoveListener(TokenSystemEvent.EventType.PointUpdate, UpdateToken);
-      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.RemoveListener(TokenSystemEvent.EventType.StateUpdate, UpdateToken);
-      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.RemoveListener(TokenSystemEvent.EventType.AchieveReward, GetRewardFin);
-      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.RemoveListener(TokenSystemEvent.EventType.LevelUp, UpdateToken);
+      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.RemoveListener(TokenSystemEventType.ADD_TOKEN_COUNT, UpdateToken);
+      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.RemoveListener(TokenSystemEventType.GET_EXCHANGE_DATA, UpdateToken);
+      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.RemoveListener(TokenSystemEventType.BUY_FINISH, GetRewardFin);
+      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.RemoveListener(TokenSystemEventType.REMOVE_EXCHANGE_DATA, UpdateToken);
     }
     void OnDestroy()
     {
@@ -275,10 +272,10 @@ namespace Game.Shop
         SingletonBase<Player>.Instance.PlayerShop.panelType = PanelType.Mall;
 
       PanelStore panel = SingletonBase<PanelManager>.Instance.GetPanel<PanelStore>("panel_store");
-      panel.Event.AddListener(PanelStoreEvent.EventType.HomeClick, HomeOnClick);
+      panel.Event.AddListener(PanelStoreEventType.HOME_ON_CLICK, HomeOnClick);
 
-      SingletonBase<Player>.Instance.PlayerShop.Event.AddListener(ShopEvent.EventType.SetShopComplete, SetListComplete);
-      SingletonBase<Player>.Instance.PlayerShop.Event.AddListener(ShopEvent.EventType.BuyReply, BuyReply);
+      SingletonBase<Player>.Instance.PlayerShop.Event.AddListener(ShopEventType.SET_LIST_COMPLETE, SetListComplete);
+      SingletonBase<Player>.Instance.PlayerShop.Event.AddListener(ShopEventType.BUY_REPLY, BuyReply);
 
       if(ctrl != null)
       {
@@ -322,17 +319,17 @@ namespace Game.Shop
         panel.ModelCtrl.transform.position = panel.modelPosition.transform.position;
       }
 
-      panel.Event.AddListener(PanelStoreEvent.EventType.HomeClick, HomeOnClick);
+      panel.Event.AddListener(PanelStoreEventType.HOME_ON_CLICK, HomeOnClick);
 
-      SingletonBase<Player>.Instance.PlayerShop.Event.AddListener(ShopEvent.EventType.SetShopComplete, SetListComplete);
-      SingletonBase<Player>.Instance.PlayerShop.Event.AddListener(ShopEvent.EventType.BuyReply, BuyReply);
+      SingletonBase<Player>.Instance.PlayerShop.Event.AddListener(ShopEventType.SET_LIST_COMPLETE, SetListComplete);
+      SingletonBase<Player>.Instance.PlayerShop.Event.AddListener(ShopEventType.BUY_REPLY, BuyReply);
 
       // LevelUp, PointUpdate and StateUpdate all refresh the token display, and StateUpdate also
       // closes the shop once the token system turns disabled.
-      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.AddListener(TokenSystemEvent.EventType.LevelUp, UpdateToken);
-      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.AddListener(TokenSystemEvent.EventType.PointUpdate, UpdateToken);
-      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.AddListener(TokenSystemEvent.EventType.StateUpdate, UpdateToken);
-      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.AddListener(TokenSystemEvent.EventType.AchieveReward, GetRewardFin);
+      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.AddListener(TokenSystemEventType.REMOVE_EXCHANGE_DATA, UpdateToken);
+      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.AddListener(TokenSystemEventType.ADD_TOKEN_COUNT, UpdateToken);
+      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.AddListener(TokenSystemEventType.GET_EXCHANGE_DATA, UpdateToken);
+      SingletonBase<Player>.Instance.PlayerTokenSystem.Event.AddListener(TokenSystemEventType.BUY_FINISH, GetRewardFin);
 
       // open shop window
       panel.SetActive(true);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game.Play.Shop;
-using Game.Form.Common;
 using Game.Core.Common;
 using Game.Core.Form;
 using Game.Form.Table;

@@ -6,11 +6,9 @@ using TitanUtil;
 using Game.Core.Common;
 using Game.Core.Scene;
 using Game.Core.Form;
-using Game.Form.Common;
 using Game.Form.Table;
 using Game.Form.Row;
 using Game.Core.Model.Character;
-using Game.Core.Db.Table;
 using Game.Interaction;
 using Game.Gui.Panel;
 

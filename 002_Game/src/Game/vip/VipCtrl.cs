@@ -17,7 +17,6 @@ using Game.Play.Vip;
 using Game.Form.Row;
 using Game.Form.Table;
 using Game.Shop;
-using Game.Page;
 using Game.Scene;
 using Game.Gui.Panel;
 using Game.Core.Form;
@@ -176,9 +175,9 @@ namespace Game.vip
             }
 
             PanelVip panelVip = SingletonBase<PanelManager>.Instance.GetPanel("panel_vip") as PanelVip;
-            panelVip.Event.RemoveListener(PanelVipEvent.EventType.BackBtn, this.OnClickBackBtn);
-            panelVip.Event.RemoveListener(PanelVipEvent.EventType.EnterBtn, this.OnClickEnterBtn);
-            panelVip.Event.RemoveListener(PanelVipEvent.EventType.StoreBtn, this.OnClickStoreBtn);
+            panelVip.Event.RemoveListener(PanelVipEventType.CLICK_BACK_BTN, this.OnClickBackBtn);
+            panelVip.Event.RemoveListener(PanelVipEventType.CLICK_ENTER_BTN, this.OnClickEnterBtn);
+            panelVip.Event.RemoveListener(PanelVipEventType.CLICK_STORE_BTN, this.OnClickStoreBtn);
 			// Stops the per-second countdown so a hidden controller does not keep updating the
 			// panel.
 			CancelInvoke("updateTime");
@@ -325,7 +324,7 @@ namespace Game.vip
 		
         private void OnClickStoreBtn(PanelVipEvent e)
         {			
-			PanelVip panelvip= SingletonBase<PanelManager>.Instance.GetPanel<PanelVip>(PanelVip.UniqueId);
+			PanelVip panelvip= SingletonBase<PanelManager>.Instance.GetPanel<PanelVip>(PanelNameDefine.PANEL_VIP);
 			SceneBase curScene = SingletonBase<SceneManager>.Instance.CurScene;
             ShopId shopid =ShopId.Vip;
             SceneHome sh = curScene as SceneHome;
@@ -387,7 +386,7 @@ namespace Game.vip
                         this.Event.Dispatch(1,new VipCtrlEvent("backpack"));
                         this.IsDone = true;
                     }
-                    else if (status == SceneGlobalBackpack.EnsureSpaceResult.Expand)
+                    else if (status == SceneGlobalBackpack.EnsureSpaceResult.Ok)
                     {
                         // After expanding, the store button is handled again so the shop opens if
                         // room now exists.
@@ -419,16 +418,16 @@ namespace Game.vip
 
             // _anchor must be set through SetAnchor before OpenVip, or this cast dereferences
             // null.
-            LoadPanelRequest preq = SingletonBase<PanelManager>.Instance.LoadPanel(PanelVip.UniqueId, (this._anchor as MonoBehaviour).transform);
+            LoadPanelRequest preq = SingletonBase<PanelManager>.Instance.LoadPanel(PanelNameDefine.PANEL_VIP, (this._anchor as MonoBehaviour).transform);
             while (!preq.IsDone)
             {
                 yield return null;
             }
 
-            PanelVip panelVip = SingletonBase<PanelManager>.Instance.GetPanel<PanelVip>(PanelVip.UniqueId);
-            panelVip.Event.AddListener(PanelVipEvent.EventType.BackBtn, this.OnClickBackBtn);
-            panelVip.Event.AddListener(PanelVipEvent.EventType.EnterBtn, this.OnClickEnterBtn);
-            panelVip.Event.AddListener(PanelVipEvent.EventType.StoreBtn, this.OnClickStoreBtn);
+            PanelVip panelVip = SingletonBase<PanelManager>.Instance.GetPanel<PanelVip>(PanelNameDefine.PANEL_VIP);
+            panelVip.Event.AddListener(PanelVipEventType.CLICK_BACK_BTN, this.OnClickBackBtn);
+            panelVip.Event.AddListener(PanelVipEventType.CLICK_ENTER_BTN, this.OnClickEnterBtn);
+            panelVip.Event.AddListener(PanelVipEventType.CLICK_STORE_BTN, this.OnClickStoreBtn);
 
             panelVip.SetActive(true);
             
@@ -480,7 +479,7 @@ namespace Game.vip
 				if( req.status.ContainsKey(3) == false ) req.status.Add(3, 0);
 				
 			}
-            PanelVip panelVip = SingletonBase<PanelManager>.Instance.GetPanel<PanelVip>(PanelVip.UniqueId);
+            PanelVip panelVip = SingletonBase<PanelManager>.Instance.GetPanel<PanelVip>(PanelNameDefine.PANEL_VIP);
             foreach (var i in req.status)
             {
                 int id = i.Key;
@@ -521,7 +520,7 @@ namespace Game.vip
             }
 
     
-            PanelVip panelVip = SingletonBase<PanelManager>.Instance.GetPanel<PanelVip>(PanelVip.UniqueId);
+            PanelVip panelVip = SingletonBase<PanelManager>.Instance.GetPanel<PanelVip>(PanelNameDefine.PANEL_VIP);
             panelVip.SetBuyStatus(req.level, req.expire);
             _status[req.level - 1] = req.expire;
 			if(_flag == 2)

@@ -190,7 +190,7 @@ namespace Game.Backpack.Refine
 				if (longPressDuration > 0) {
 					UILongPress com = itemTrans.gameObject.GetAddComponent<UILongPress>();
 					com.duration = longPressDuration;
-					com.Event.AddListener((int)UIBaseLongPressEvent.TYPE.END, OnItemBtnLongPress);
+					com.Event.AddListener(UILongPressEvent.LONG_PRESS, OnItemBtnLongPress);
 				}
 			}
 			

@@ -358,7 +358,7 @@ namespace Game.Backpack.Refine
 
 		void OnExpBarUpdateStart()
 		{
-			expBar.Event.AddListener((int)UIDynamicBarEvent.UPDATE_DONE, OnExpBarUpdateDone);
+			expBar.Event.AddListener(UIDynamicBarEvent.UPDATE_TO_VALUE_DONE, OnExpBarUpdateDone);
 			
 			ExpBarUpdate();
 		}
@@ -368,7 +368,7 @@ namespace Game.Backpack.Refine
 			// Steps one level per finished update until the new level is reached, then stops
 			// listening.
 			if (_expBarCurrLv == _expBarLastLv) {
-				expBar.Event.RemoveListener((int)UIDynamicBarEvent.UPDATE_DONE, OnExpBarUpdateDone);
+				expBar.Event.RemoveListener(UIDynamicBarEvent.UPDATE_TO_VALUE_DONE, OnExpBarUpdateDone);
 				return;
 			}
 			

@@ -324,7 +324,7 @@ namespace Game.Backpack.Refine
 		{
 			// Red when the player's gold is below the total; with no player set the normal colour
 			// is kept.
-			if (_player != null && _player.PlayerCurrency.Balance(Currency.CurrencyType.Gold) < value)
+			if (_player != null && _player.PlayerCurrency.Balance(Game.Play.Currency.CurrencyType.Gold) < value)
 			{
 				moneyLbl.color = _colorConsumeMoneyOver;
 			}

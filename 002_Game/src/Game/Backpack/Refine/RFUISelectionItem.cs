@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using TitanUtil;
 using Game.Core.Event;
 using Game.Core.Extension;
 using Game.Backpack.Stash;

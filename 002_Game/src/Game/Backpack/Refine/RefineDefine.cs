@@ -13,8 +13,8 @@ namespace Game.Backpack.Refine
         public const string FORMAT_EVOLVE = "{0}~{1}";
         public const string FORMAT_MAX = "MAX";
         
-        public const CurrencyType CONSUME_CURRENCY_TYPE = CurrencyType.cash;
-        public const CurrencyType ROLLBACK_CURRENCY_TYPE = CurrencyType.gold;
+        public const CurrencyType CONSUME_CURRENCY_TYPE = CurrencyType.Gem;
+        public const CurrencyType ROLLBACK_CURRENCY_TYPE = CurrencyType.Gold;
         /// <summary>
         /// Fixed refund amount paid in ROLLBACK_CURRENCY_TYPE.
         /// </summary>

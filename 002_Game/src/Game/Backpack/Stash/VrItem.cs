@@ -96,7 +96,7 @@ namespace Game.Backpack.Stash
             set
             {
                 _isCarry = value;
-                Event.Dispatch(VrItemEvent.UPDATE_EQUIP, new VrItemEvent(this));
+                Event.Dispatch(VrItemEvent.IS_CARRY_CHANGE, new VrItemEvent(this));
             }
         }
 
@@ -109,7 +109,7 @@ namespace Game.Backpack.Stash
             set
             {
                 _locked = value;
-                Event.Dispatch(VrItemEvent.UPDATE_LOCK, new VrItemEvent(this));
+                Event.Dispatch(VrItemEvent.LOCKED_CHANGE, new VrItemEvent(this));
             }
         }
 
@@ -122,7 +122,7 @@ namespace Game.Backpack.Stash
             set
             {
                 _newest = value;
-                Event.Dispatch(VrItemEvent.UPDATE_NEWEST, new VrItemEvent(this));
+                Event.Dispatch(VrItemEvent.NEWEST_CHANGE, new VrItemEvent(this));
             }
         }
 
@@ -312,7 +312,7 @@ namespace Game.Backpack.Stash
             itemDesignData = itemDesignTable.GetDesignData(id);
             if (itemDesignData == null)
             {
-                GetError(ITEM_ERROR_INVALID_IID, id);
+                GetError(ItemExceptionNo.INVALID_ITEM, id);
                 return;
             }
             
@@ -351,19 +351,19 @@ namespace Game.Backpack.Stash
 
             if (this.attack > 0)
             {
-                valueData = valueDesignTable.GetDesignData((int)(ValueType.ATK));
+                valueData = valueDesignTable.GetDesignData((int)(Play.Attrs.BattleAttrType.Attack));
                 _attrStr = string.Format("{0}{1}+{2} ", _attrStr, valueData.name, this.attack);
                 attrIdx++;
             }
             if (this.dodge > 0)
             {
-                valueData = valueDesignTable.GetDesignData((int)(ValueType.DODGE));
+                valueData = valueDesignTable.GetDesignData((int)(Play.Attrs.BattleAttrType.Dodge));
                 _attrStr = string.Format("{0}{1}+{2} ", _attrStr, valueData.name, this.dodge);
                 attrIdx++;
             }
             if (this.precision > 0)
             {
-                valueData = valueDesignTable.GetDesignData((int)(ValueType.HIT));
+                valueData = valueDesignTable.GetDesignData((int)(Play.Attrs.BattleAttrType.Precision));
                 // A line break is added only when exactly two stats are already written, so the
                 // second line begins with the third stat.
                 if (attrIdx == 2)
@@ -378,7 +378,7 @@ namespace Game.Backpack.Stash
             }
             if (this.luck > 0)
             {
-                valueData = valueDesignTable.GetDesignData((int)(ValueType.LUCK));
+                valueData = valueDesignTable.GetDesignData((int)(Play.Attrs.BattleAttrType.Luck));
                 if (attrIdx == 2)
                 {
                     _attrStr = string.Format("{0}\n{1}+{2} ", _attrStr, valueData.name, this.luck);

@@ -85,7 +85,7 @@ namespace Game.Backpack.Stash
         /// new item is set, and any other slot holding the same sid is zeroed so an item sits in
         /// one slot only.
         /// </summary>
-        public void ChangeCarries(int carryIdx, bool isCarry, int sid, bool buffer)
+        public void ChangeCarries(int carryIdx, bool isCarry, int sid, bool buffer = false)
         {
             if (!isCarry)
             {
@@ -144,7 +144,7 @@ namespace Game.Backpack.Stash
             carries.Clear();
         }
 
-        public void ChangeLock(int sid, bool isLock, bool buffer)
+        public void ChangeLock(int sid, bool isLock, bool buffer = false)
         {
             VrItem item = GetBySid(sid) as VrItem;
             item.locked = isLock;
@@ -252,7 +252,7 @@ namespace Game.Backpack.Stash
         /// 取得該裝備欄位的VrItem
         /// </summary>
         /// <param name="baseZero">true採0編號，否則採1編號</param>
-        public Dictionary<int, VrItem> GetCarriesItem(bool baseZero)
+        public Dictionary<int, VrItem> GetCarriesItem(bool baseZero = false)
         {
             Dictionary<int, VrItem> carryDic = new Dictionary<int, VrItem>();
             foreach (int carryIdx in carries.Keys)

@@ -1,4 +1,3 @@
-using Game.Battle.CharacterController;
 
 namespace Game.Battle.Event
 {

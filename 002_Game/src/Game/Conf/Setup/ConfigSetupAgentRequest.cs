@@ -1,4 +1,3 @@
-using TitanUtil;
 using Game.Core;
 using Game.Core.Async;
 using Game.Core.Common;

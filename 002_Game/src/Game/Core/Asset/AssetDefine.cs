@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using TitanProto.Exports;
 
 namespace Game.Core.Asset
 {

@@ -726,7 +726,7 @@ namespace Game.Core.Asset
                     Time.realtimeSinceStartup - waitTime > AssetDefine.downloadFileMaxTime)
                 {
                     # region asset exception
-                    AssetException assetException = new AssetException((int)AssetExceptionType.AssetbundleLoadedTimeout, fileloader.Path);
+                    AssetException assetException = new AssetException(AssetExceptionNo.DOWNLOAD_HOLDER_TIMEOUT, fileloader.Path);
                     # endregion
 
                     _holderLoading = false;
@@ -744,7 +744,7 @@ namespace Game.Core.Asset
             if (fileloader.error != null)
             {
                 #region asset exception
-                AssetException assetException = new AssetException((int)AssetExceptionType.AssetbundleLoadingError, fileloader.Path, fileloader.error);
+                AssetException assetException = new AssetException(AssetExceptionNo.DOWNLOAD_HOLDER_ERROR_WITH_ERROR, fileloader.Path, fileloader.error);
                 #endregion
                 InitAssetBundleHolder();
                 _holderLastUpdateTime = Time.realtimeSinceStartup;
@@ -775,7 +775,7 @@ namespace Game.Core.Asset
                 }
                 #region asset exception
                 // Reached when the bundle loaded but contained no catalogue object.
-                AssetException assetException = new AssetException((int)AssetExceptionType.AssetbundleHolderNotFind);
+                AssetException assetException = new AssetException(AssetExceptionNo.DOWNLOAD_HOLDER_ERROR);
                 #endregion
                 InitAssetBundleHolder();
                 _holderLastUpdateTime = Time.realtimeSinceStartup;
@@ -792,11 +792,11 @@ namespace Game.Core.Asset
             switch (state)
             {
                 case LoadFileState.DoAbdDownload:
-                    return new AssetException((int)AssetExceptionType.AssetbundleDownloadTimeout, unit.CurHandlingFileInfo.Address);
+                    return new AssetException(AssetExceptionNo.DOWNLOAD_ABD_TIMEOUT, unit.CurHandlingFileInfo.Address);
                 case LoadFileState.DoLoad:
-                    return new AssetException((int)AssetExceptionType.LoadWWWTimeout, unit.CurHandlingFileInfo.Address);
+                    return new AssetException(AssetExceptionNo.LOAD_OBJECT_TIMEOUT, unit.CurHandlingFileInfo.Address);
                 case LoadFileState.DoFileDownload:
-                    return new AssetException((int)AssetExceptionType.FileDownloadTimeout, unit.CurHandlingFileInfo.Address);
+                    return new AssetException(AssetExceptionNo.DOWNLOAD_FILE_TIMEOUT, unit.CurHandlingFileInfo.Address);
             }
             return null;
             # endregion
@@ -808,11 +808,11 @@ namespace Game.Core.Asset
             switch (state)
             {
                 case LoadFileState.DoAbdDownload:
-                    return new AssetException((int)AssetExceptionType.AssetbundleDownloadError, unit.CurHandlingFileInfo.Address, unit.CurFileLoader.error);
+                    return new AssetException(AssetExceptionNo.DOWNLOAD_ABD_ERROR, unit.CurHandlingFileInfo.Address, unit.CurFileLoader.error);
                 case LoadFileState.DoLoad:
-                    return new AssetException((int)AssetExceptionType.AssetbundleLoadError, unit.CurHandlingFileInfo.Address, unit.CurFileLoader.error);
+                    return new AssetException(AssetExceptionNo.LOAD_OBJECT_ERROR, unit.CurHandlingFileInfo.Address, unit.CurFileLoader.error);
                 case LoadFileState.DoFileDownload:
-                    return new AssetException((int)AssetExceptionType.FileDownloadError, unit.CurHandlingFileInfo.Address, unit.CurFileLoader.error);
+                    return new AssetException(AssetExceptionNo.DOWNLOAD_FILE_ERROR, unit.CurHandlingFileInfo.Address, unit.CurFileLoader.error);
             }
             return null;
             # endregion
@@ -831,11 +831,11 @@ namespace Game.Core.Asset
                     return retException;
                 case LoadFileState.DoLoad:
                     if (obj == null)
-                        return retException = new AssetException((int)AssetExceptionType.LoadObjectNotFind, fileName, loadFile.type, unit.CurHandlingFileInfo.Address);
+                        return retException = new AssetException(AssetExceptionNo.LOAD_OBJECT_NOT_IN_BUNDLE, fileName, loadFile.type, unit.CurHandlingFileInfo.Address);
                     break;
                 case LoadFileState.DoFileDownload:
                     if (obj == null)
-                        return retException = new AssetException((int)AssetExceptionType.DownloadObjectNotFind, fileName, loadFile.type, unit.CurHandlingFileInfo.Address);
+                        return retException = new AssetException(AssetExceptionNo.DOWNLOAD_FILE_FAILURE, fileName, loadFile.type, unit.CurHandlingFileInfo.Address);
                     break;
             }
             return retException;
@@ -976,7 +976,7 @@ namespace Game.Core.Asset
                 if (string.IsNullOrEmpty(currEleNameToLoadFiles.Key))
                 {
                     #region asset exception
-                    AssetException assetException = new AssetException((int)AssetExceptionType.LoadEmptyList, string.Empty, unit.CurHandlingFileInfo.Address);
+                    AssetException assetException = new AssetException(AssetExceptionNo.LOAD_OBJECT_NAME_NOT_MATCH, string.Empty, unit.CurHandlingFileInfo.Address);
                     #endregion
                     List<LoadFile> list = currEleNameToLoadFiles.Value;
                     for (var j = 0; j < list.Count; j++)
@@ -1011,7 +1011,7 @@ namespace Game.Core.Asset
                         AssetException assetException = null;
                         if (unit.CurFileLoader.error != null)
                         {
-                            assetException = new AssetException((int)AssetExceptionType.AssetbundleLoadError, unit.CurHandlingFileInfo.Address, unit.CurFileLoader.error);
+                            assetException = new AssetException(AssetExceptionNo.LOAD_OBJECT_ERROR, unit.CurHandlingFileInfo.Address, unit.CurFileLoader.error);
                             try
                             {
                                 loadFiles[j].cb(null, assetException, loadFiles[j].args);
@@ -1032,7 +1032,7 @@ namespace Game.Core.Asset
                         // callback then receives null.
                         if (obj == null)
                         {
-                            assetException = new AssetException((int)AssetExceptionType.LoadEmptyList, filename, unit.CurHandlingFileInfo.Address);
+                            assetException = new AssetException(AssetExceptionNo.LOAD_OBJECT_NAME_NOT_MATCH, filename, unit.CurHandlingFileInfo.Address);
                         }
 
                         _waitCbTime += 0.01f;

@@ -349,7 +349,7 @@ namespace Game.Core.Asset
             // A missing file name or address fails at once with a null asset.
             if (string.IsNullOrEmpty(assetUri.FileName) || string.IsNullOrEmpty(assetUri.Address))
             {
-                AssetException ex = new AssetException((int)EAssetError.GethFileFormatError, assetUri.FileName, assetUri.Address);
+                AssetException ex = new AssetException(AssetExceptionNo.LOAD_OBJECT_FILE_OR_ADDRESS_EMPTY, assetUri.FileName, assetUri.Address);
                 ReturnObject(key, cb, ex, args);
                 return true;
             }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Game.Core.Util;
 using System.Collections.Generic;
 
 namespace Game.Core.Asset

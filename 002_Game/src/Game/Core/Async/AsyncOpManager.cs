@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using Game.Core.Util;
 
 namespace Game.Core.Async
 {

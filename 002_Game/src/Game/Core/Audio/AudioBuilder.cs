@@ -248,7 +248,7 @@ namespace Game.Core.Audio
                     audioCtrl = BuildFromAudioAsset(handle.AudioAsset);
 
                     // process all audio options
-                    if (BitwiseFlagHelper.HasFlag((int)handle.OptionFlags, (int)AudioBuilderOption.LoopPlay))
+                    if (BitwiseFlagHelper.HasFlag((int)handle.OptionFlags, (int)AudioBuilderOption.Looping))
                     {
                         audioCtrl.Loop = true;
                     }

@@ -1,6 +1,5 @@
 using Game.Core.Async;
 using Game.Core.Common;
-using Game.Core.Util;
 using UnityEngine;
 
 namespace Game.Core.Audio

@@ -1,5 +1,4 @@
 using System;
-using Game.SysMgr;
 
 namespace Game.Core.Common
 {

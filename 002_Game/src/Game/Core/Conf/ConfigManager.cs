@@ -13,7 +13,6 @@ using AssetUri = Asset.AssetUri;
 using AssetData = Asset.AssetData;
 using AssetsManager = Asset.AssetsManager;
 using TypeControl = Asset.TypeControl;
-using LoadPriority = Asset.LoadPriority;
 using LogUtil = TitanUtil.Log;
 
 /// <summary>

@@ -60,12 +60,28 @@ public class EventDispatcher<TEvent> where TEvent : EventBase
 		var d = this[eventType];
 		if (d != null) {
 			foreach (var i in d.GetInvocationList()) {
-				if (i == handler) {
+				if (i.Equals(handler)) {
 					return true;
 				}
 			}
 		}
 		return false;
+	}
+
+	// Forms for callers that name the event type; T is TEvent itself.
+	public void AddListener<T>(int eventType, Action<TEvent> handler) where T : TEvent
+	{
+		AddListener(eventType, handler);
+	}
+
+	public void RemoveListener<T>(int eventType, Action<TEvent> handler) where T : TEvent
+	{
+		RemoveListener(eventType, handler);
+	}
+
+	public bool HasListener<T>(int eventType, Action<TEvent> handler) where T : TEvent
+	{
+		return HasListener(eventType, handler);
 	}
 	#endregion
 	#endregion

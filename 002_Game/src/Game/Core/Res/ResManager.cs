@@ -143,7 +143,7 @@ namespace Game.Core.Res
 				}
 				else
 				{
-					resException = new ResException(ErrorCodeRes.TypeNotMatch, new object[]
+					resException = new ResException(ResExceptionNo.RESOURCE_CAST_ERROR, new object[]
 					{
 						resObj.GetType().ToString(),
 						typeof(T).ToString()
@@ -193,7 +193,7 @@ namespace Game.Core.Res
 				ResException ex = null;
 				if (sceneUid != GameRuntime.LoadedSceneUid)
 				{
-					ex = new ResException(ErrorCodeRes.SceneChanged, new object[]
+					ex = new ResException(ResExceptionNo.ASYNC_OP_ABORT, new object[]
 					{
 						sceneName,
 						GameRuntime.LoadedSceneName
@@ -201,7 +201,7 @@ namespace Game.Core.Res
 				}
 				else if (assetException != null)
 				{
-					ex = new ResException(ErrorCodeRes.FailedToLoadAsset, new object[]
+					ex = new ResException(ResExceptionNo.ASSET_LOAD_ERROR, new object[]
 					{
 						assetException.ToString()
 					});
@@ -214,7 +214,7 @@ namespace Game.Core.Res
 					}
 					catch (Exception ex2)
 					{
-						ex = new ResException(ErrorCodeRes.FailedToBuildRes, new object[]
+						ex = new ResException(ResExceptionNo.RESOURCE_BUILD_ERROR, new object[]
 						{
 							ex2.ToString()
 						});

@@ -31,10 +31,10 @@ namespace Game.Core.Res
 					switch (this.InternalError.No)
 					{
 					case 4:
-						this._resException = new ResException(ErrorCodeRes.Timeout, new object[0]);
+						this._resException = new ResException(ResExceptionNo.ASYNC_OP_TIMEOUT, new object[0]);
 						break;
 					default:
-						this._resException = new ResException(ErrorCodeRes.InternalError, new object[]
+						this._resException = new ResException(ResExceptionNo.ASYNC_OP_ERROR, new object[]
 						{
 							this.InternalError.ToString()
 						});

@@ -31,5 +31,6 @@ namespace Game.Core.Scene
     {
         Main,
         Sub,
+        Home,
     }
 }

@@ -28,6 +28,10 @@ using Game.Core.Gui.Panel;
 namespace Game.Core.Scene {
 	public sealed class SceneGlobal : SceneBase, IAchievementHandler {
 
+		public static SceneGlobal Instance {
+			get { return SingletonBase<SceneGlobal>.Instance; }
+		}
+
 		public EventDispatcher<SceneGlobalEvent> Event { get; private set; }
 
 		public void OnPreloginToDoSomething() {
@@ -63,7 +67,7 @@ namespace Game.Core.Scene {
 		}
 
 		protected override void OnSubSceneIsDone(string subSceneName) {
-			Event.Dispatch(SceneGlobalEvent.SubSceneIsDone, new SceneGlobalEvent(subSceneName));
+			Event.Dispatch(SceneGlobalEventType.ON_SUB_SCENE_IS_DONE, new SceneGlobalEvent(subSceneName));
 		}
 
 		private void CloseAllSystemPanel() {
@@ -197,7 +201,7 @@ namespace Game.Core.Scene {
 		}
 
 		// System error message and sound usually
-		public void ShowErrorMsg(SysMsgID contentID, Action cb, params object[] contentArgs) {
+		public void ShowErrorMsg(SysMsgID contentID, Action cb = null, params object[] contentArgs) {
 			QueryData data = new QueryData();
 			data.SetContent(contentID, contentArgs);
 			data.SetMiddleBtn(SysMsgID.PanelSysBtnConfirm, cb);
@@ -206,7 +210,7 @@ namespace Game.Core.Scene {
 		}
 
 		// System message that need yes or no message
-		public void ShowNoticeMsg(SysMsgID contentID, Action confirmCb, Action cancelCb, params object[] contentArgs) {
+		public void ShowNoticeMsg(SysMsgID contentID, Action confirmCb = null, Action cancelCb = null, params object[] contentArgs) {
 			QueryData data = new QueryData();
 			data.SetContent(contentID, contentArgs);
 			data.SetLeftBtn(SysMsgID.PanelSysBtnConfirm, confirmCb);
@@ -216,7 +220,7 @@ namespace Game.Core.Scene {
 		}
 
 		// System message that only need accept
-		public void ShowInfoMsg(SysMsgID contentID, Action confirmCb, params object[] contentArgs) {
+		public void ShowInfoMsg(SysMsgID contentID, Action confirmCb = null, params object[] contentArgs) {
 			QueryData data = new QueryData();
 			data.SetContent(contentID, contentArgs);
 			data.SetMiddleBtn(SysMsgID.PanelSysBtnConfirm, confirmCb);
@@ -224,7 +228,7 @@ namespace Game.Core.Scene {
 			ShowMsg(data);
 		}
 
-		public void ShowInfoMsgWithoutBtn(SysMsgID contentID, float time, Action cb, params object[] contentArgs) {
+		public void ShowInfoMsgWithoutBtn(SysMsgID contentID, float time, Action cb = null, params object[] contentArgs) {
 			QueryData data = new QueryData();
 			// Auto-close needs both a non-zero time and a callback. Otherwise the message stays
 			// until it is closed some other way, because it has no buttons.
@@ -359,8 +363,8 @@ namespace Game.Core.Scene {
 		#endregion
 
 		public void RegisterPlayerEvent() {
-			SingletonBase<Player>.Instance.PlayerCommonInfo.Event.AddListener(CommonInfoEvent.LevelUp, ShowLvUpNotice);
-			SingletonBase<Player>.Instance.PlayerSchedule.Event.AddListener(ScheduleEvent.NewSunday, OnSunDay);
+			SingletonBase<Player>.Instance.PlayerCommonInfo.Event.AddListener(CommonInfoEvent.LEVEL_UP, ShowLvUpNotice);
+			SingletonBase<Player>.Instance.PlayerSchedule.Event.AddListener(ScheduleEvent.ON_SUNDAY, OnSunDay);
 		}
 		#region ToolTip
 
@@ -632,12 +636,12 @@ namespace Game.Core.Scene {
 			if (_panelChangeNotice.IsActive && exPanel != _panelChangeNotice) {
 				_panelChangeNotice.SetActive(false);
 			}
-			Event.Dispatch(SceneGlobalEvent.PanelClosed, new SceneGlobalEvent(exPanel));
+			Event.Dispatch(SceneGlobalEventType.CLOSE_ALL_SYSTEM_PANEL_EXCEPT_SPRCIFIC_PANEL, new SceneGlobalEvent(exPanel));
 		}
 
 		// Close all sub scenes execpt specific sub scene
 		private void CloseAllSubSceneExceptSpecificSubScene(SceneBase subScene) {
-			Event.Dispatch(SceneGlobalEvent.SubSceneClosed, new SceneGlobalEvent(subScene));
+			Event.Dispatch(SceneGlobalEventType.CLOSE_ALL_SUB_SCENE_EXCEPT_SPRCIFIC_SUB_SCENE, new SceneGlobalEvent(subScene));
 		}
 
 		/// <summary>
@@ -651,7 +655,7 @@ namespace Game.Core.Scene {
 				SetActive(false);
 				return;
 			}
-			_panelTransitions.Event.AddListener(PanelTransitionsEvent.Open, ChangePanelTransitionsHint);
+			_panelTransitions.Event.AddListener(PanelTransitionsEventType.CHANGE_HINT, ChangePanelTransitionsHint);
 			if (_panelTransitions2 == null) {
 				Log.Warn("Don't have transitions panel2.");
 				SetActive(false);
@@ -677,7 +681,7 @@ namespace Game.Core.Scene {
 				SetActive(false);
 				return;
 			}
-			_panelAchievementHint.Event.AddListener(PanelAchievementHintEvent.Closed, ChangePanelAchievementHint);
+			_panelAchievementHint.Event.AddListener(PanelAchievementHintEventType.CHANGE_HINT, ChangePanelAchievementHint);
 			if (_boxcollider == null) {
 				Log.Warn("Don't have box collider.");
 				SetActive(false);
@@ -685,7 +689,7 @@ namespace Game.Core.Scene {
 			}
 			// Initialize components
 			SetColliderEnable(false);
-			Event.Dispatch(SceneGlobalEvent.GlobalReady);
+			Event.Dispatch(SceneGlobalEventType.CHECK_GAMEOBJECT_WHEN_START);
 		}
 
 		// Do prelogin operation
@@ -700,7 +704,7 @@ namespace Game.Core.Scene {
 			// login. Item and input key are kept.
 			_currency = null;
 			_backpack = null;
-			Event.Dispatch(SceneGlobalEvent.Prelogin);
+			Event.Dispatch(SceneGlobalEventType.ON_PRELOGIN_DO);
 		}
 
 		#endregion
@@ -769,7 +773,7 @@ namespace Game.Core.Scene {
 			if (result != null) {
 				switch (result.ResultType) {
 				case ResultTypes.Gained:
-					DoShowAchievementHint((int)SysMsgID.PanelAchievementHintDesc, result.Design.Name);
+					DoShowAchievementHint((int)SysMsgID.AchievementNewAchieved, result.Design.Name);
 					break;
 				default:
 					ChangePanelAchievementHint(null);
@@ -813,15 +817,15 @@ namespace Game.Core.Scene {
 		}
 
 		private void SetAchievementNotice() {
-			Event.Dispatch(SceneGlobalEvent.AchvNoticeDataUpdated, new SceneGlobalEvent());
+			Event.Dispatch(SceneGlobalEventType.ON_SET_ACHV_NOTICE, new SceneGlobalEvent());
 		}
 
 		private void AchievementReceiveItem() {
-			Event.Dispatch(SceneGlobalEvent.AchvReceiveItem, new SceneGlobalEvent());
+			Event.Dispatch(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD, new SceneGlobalEvent());
 		}
 
 		private void AchievementReceiveItemAll() {
-			Event.Dispatch(SceneGlobalEvent.AchvReceiveItemAll, new SceneGlobalEvent());
+			Event.Dispatch(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD_ALL, new SceneGlobalEvent());
 		}
 
 		public void OnAchievementReady() {

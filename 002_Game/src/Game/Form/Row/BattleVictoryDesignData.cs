@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TitanProto.Design.Row;
 
 namespace Game.Form.Row
 {

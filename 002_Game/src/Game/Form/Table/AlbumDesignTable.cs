@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Game.Core.Common;
 using Game.Core.Form;
 using Game.Form.Row;
-using UnityEngine.Rendering;
 
 namespace Game.Form.Table
 {

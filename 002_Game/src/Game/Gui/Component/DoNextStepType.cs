@@ -11,5 +11,9 @@ namespace Game.Gui.Component {
 		/// 進行教學設定(非此UI(Button)觸發)
 		/// </summary>
 		ClickOtherUI,
+		/// <summary>
+		/// 全螢幕點擊進行下一步
+		/// </summary>
+		Screen,
 	}
 }

@@ -36,7 +36,7 @@ namespace Game.Gui.Component {
             PlayerCurrency currency = SingletonBase<Player>.Instance.PlayerCurrency;
             // Registered in OnEnable and removed in OnDisable, so a disabled bar gets no updates
             // and holds no listener.
-            currency.Event.AddListener((int)PlayerCurrency.EventType.BALANCE_CHANGED, OnBalanceChangedEvent);
+            currency.Event.AddListener(CurrencyEventType.BALANCE_CHANGED, OnBalanceChangedEvent);
 
             // Filled right away, because a change made while the bar was disabled raised no event
             // for it.
@@ -54,7 +54,7 @@ namespace Game.Gui.Component {
             }
 
             PlayerCurrency currency = SingletonBase<Player>.Instance.PlayerCurrency;
-            currency.Event.RemoveListener((int)PlayerCurrency.EventType.BALANCE_CHANGED, OnBalanceChangedEvent);           
+            currency.Event.RemoveListener(CurrencyEventType.BALANCE_CHANGED, OnBalanceChangedEvent);           
         }
 
         private void OnBalanceChangedEvent(CurrencyEvent e)

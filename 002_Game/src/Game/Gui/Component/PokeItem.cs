@@ -1,7 +1,6 @@
 using Game.Core.Common;
 using Game.Core.Extension;
 using Game.Form.Row;
-using TitanUtil;
 using UnityEngine;
 using Game.Backpack;
 

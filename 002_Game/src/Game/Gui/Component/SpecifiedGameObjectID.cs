@@ -1,4 +1,3 @@
-using TitanUtil;
 using UnityEngine;
 
 namespace Game.Gui.Component

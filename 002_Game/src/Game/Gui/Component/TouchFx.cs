@@ -1,8 +1,6 @@
 using Game.Core.Common;
-using Game.Core.Util;
 using System;
 using System.Collections.Generic;
-using TitanUtil;
 using UnityEngine;
 
 namespace Game.Gui.Component

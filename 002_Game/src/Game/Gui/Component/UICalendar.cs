@@ -1,6 +1,5 @@
 using Game.Common;
 using Game.Core.Common;
-using Game.Core.Timing;
 using Game.Form.Row;
 using Game.Form.Table;
 

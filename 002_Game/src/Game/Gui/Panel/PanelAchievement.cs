@@ -773,8 +773,8 @@ public class PanelAchievement : PanelBase {
             }
             // The stamina messages take the count before the name, while other items take the name
             // before the count.
-            if (itemID == (int)ItemType.STAMINA ||
-                        itemID == (int)ItemType.STAMINA_MAX)
+            if (itemID == (int)Game.Backpack.ItemType.STAMINA ||
+                        itemID == (int)Game.Backpack.ItemType.STAMINA_MAX)
             {
                 sysMsgID = (int)SystemMsg.Achievement_Reward_Item_Stamina;
                 sysMsgObjs = new object[2] { rewardItemCount, itemName };

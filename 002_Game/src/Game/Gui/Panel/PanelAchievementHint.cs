@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Game.Core.Common;
 using Game.Core.Event;
 using Game.Core.Extension;
 using Game.Core.Gui.Panel;

@@ -607,20 +607,20 @@ namespace Game.Gui.Panel
 
             avgOptions.Active = false;
             avgOptions.Depth = optionsDepth;
-            avgOptions.Event.AddListener(AvgUIOptionsEvent.EventType.Selected, OnAvgOptionsSelected);
+            avgOptions.Event.AddListener(AvgUIOptionsEvent.SELECTED, OnAvgOptionsSelected);
 
             avgPresentOptions.Active = false;
-            avgPresentOptions.Event.AddListener(AvgUIPresentOptionsEvent.EventType.Selected, OnAvgPresentOptionsSelected);
-            avgPresentOptions.Event.AddListener(AvgUIPresentOptionsEvent.EventType.OpenShop, OnAvgPresentOptionsOpenShop);
+            avgPresentOptions.Event.AddListener(AvgUIPresentOptionsEvent.SELECTED, OnAvgPresentOptionsSelected);
+            avgPresentOptions.Event.AddListener(AvgUIPresentOptionsEvent.SHOP, OnAvgPresentOptionsOpenShop);
 
             avgFaster.Active = false;
             avgFaster.Depth = optionsDepth;
-            avgFaster.Event.AddListener(AvgUIButtonEvent.EventType.Click, OnAvgFasterEvent);
+            avgFaster.Event.AddListener(AvgUIButtonEvent.CLICK, OnAvgFasterEvent);
 
             avgLog.Active = true;
             avgLog.Depth = optionsDepth;
-            avgLog.Event.AddListener(AvgUILogEvent.EventType.ScrollViewCloseDone, OnAvgLogEvent);
-            avgLog.Event.AddListener(AvgUILogEvent.EventType.ScrollViewOpenDone, OnAvgLogEvent);
+            avgLog.Event.AddListener(AvgUILogEvent.LOG_CLOSE, OnAvgLogEvent);
+            avgLog.Event.AddListener(AvgUILogEvent.LOG_OPEN, OnAvgLogEvent);
 
             avgDialogue.Depth = optionsDepth;
 
@@ -630,11 +630,11 @@ namespace Game.Gui.Panel
             // so it runs apart from the background fade.
             GameObject fadeBlackSprGO = NGUITools.AddChild(fx.CameraShake.transform.parent.gameObject, fx.Fade.gameObject);
             _fxFadeBlackSpr = fadeBlackSprGO.GetComponent<FxFade>();
-            _fxFadeBlackSpr.Event.AddListener(FxFadeEvent.EventType.InDone, OnFxFadeBlackSprEvent);
-            _fxFadeBlackSpr.Event.AddListener(FxFadeEvent.EventType.OutDone, OnFxFadeBlackSprEvent);
+            _fxFadeBlackSpr.Event.AddListener(FxFadeEvent.FADE_IN, OnFxFadeBlackSprEvent);
+            _fxFadeBlackSpr.Event.AddListener(FxFadeEvent.FADE_OUT, OnFxFadeBlackSprEvent);
 
-            fx.Fade.Event.AddListener(FxFadeEvent.EventType.InDone, OnFxFadeSprEvent);
-            fx.Fade.Event.AddListener(FxFadeEvent.EventType.OutDone, OnFxFadeSprEvent);
+            fx.Fade.Event.AddListener(FxFadeEvent.FADE_IN, OnFxFadeSprEvent);
+            fx.Fade.Event.AddListener(FxFadeEvent.FADE_OUT, OnFxFadeSprEvent);
 
             //-------------eventFx
             _eventFxAgent = new FxCtrlAgent(this.transform);
@@ -680,21 +680,21 @@ namespace Game.Gui.Panel
 
                 ResetFaster();
 
-                avgOptions.Event.RemoveListener(AvgUIOptionsEvent.EventType.Selected, OnAvgOptionsSelected);
+                avgOptions.Event.RemoveListener(AvgUIOptionsEvent.SELECTED, OnAvgOptionsSelected);
 
-                avgPresentOptions.Event.RemoveListener(AvgUIPresentOptionsEvent.EventType.Selected, OnAvgPresentOptionsSelected);
-                avgPresentOptions.Event.RemoveListener(AvgUIPresentOptionsEvent.EventType.OpenShop, OnAvgPresentOptionsOpenShop);
+                avgPresentOptions.Event.RemoveListener(AvgUIPresentOptionsEvent.SELECTED, OnAvgPresentOptionsSelected);
+                avgPresentOptions.Event.RemoveListener(AvgUIPresentOptionsEvent.SHOP, OnAvgPresentOptionsOpenShop);
 
-                avgFaster.Event.RemoveListener(AvgUIButtonEvent.EventType.Click, OnAvgFasterEvent);
+                avgFaster.Event.RemoveListener(AvgUIButtonEvent.CLICK, OnAvgFasterEvent);
 
-                avgLog.Event.RemoveListener(AvgUILogEvent.EventType.ScrollViewCloseDone, OnAvgLogEvent);
-                avgLog.Event.RemoveListener(AvgUILogEvent.EventType.ScrollViewOpenDone, OnAvgLogEvent);
+                avgLog.Event.RemoveListener(AvgUILogEvent.LOG_CLOSE, OnAvgLogEvent);
+                avgLog.Event.RemoveListener(AvgUILogEvent.LOG_OPEN, OnAvgLogEvent);
                 
-                fx.Fade.Event.RemoveListener(FxFadeEvent.EventType.InDone, OnFxFadeSprEvent);
-                fx.Fade.Event.RemoveListener(FxFadeEvent.EventType.OutDone, OnFxFadeSprEvent);
+                fx.Fade.Event.RemoveListener(FxFadeEvent.FADE_IN, OnFxFadeSprEvent);
+                fx.Fade.Event.RemoveListener(FxFadeEvent.FADE_OUT, OnFxFadeSprEvent);
 
-                _fxFadeBlackSpr.Event.RemoveListener(FxFadeEvent.EventType.InDone, OnFxFadeBlackSprEvent);
-                _fxFadeBlackSpr.Event.RemoveListener(FxFadeEvent.EventType.OutDone, OnFxFadeBlackSprEvent);
+                _fxFadeBlackSpr.Event.RemoveListener(FxFadeEvent.FADE_IN, OnFxFadeBlackSprEvent);
+                _fxFadeBlackSpr.Event.RemoveListener(FxFadeEvent.FADE_OUT, OnFxFadeBlackSprEvent);
                 
                 GameObject.Destroy(_fxFadeBlackSpr.gameObject);
                 _fxFadeBlackSpr = null;
@@ -743,8 +743,8 @@ namespace Game.Gui.Panel
                 {
                     if (assetsMgr != null)
                     {
-                        assetsMgr.Event.RemoveListener(Game.Avg.Event.AssetsMgrEvent.EventType.Complete, OnAssetMgrComplete);
-                        assetsMgr.Event.RemoveListener(Game.Avg.Event.AssetsMgrEvent.EventType.Progress, OnAssetMgrProgress);
+                        assetsMgr.Event.RemoveListener(Game.Avg.Event.AssetsMgrEvent.PRELOAD_COMPLETE, OnAssetMgrComplete);
+                        assetsMgr.Event.RemoveListener(Game.Avg.Event.AssetsMgrEvent.PRELOAD_PROGRESS, OnAssetMgrProgress);
                         assetsMgr.Dispose();
                     }
                 };
@@ -768,8 +768,8 @@ namespace Game.Gui.Panel
                         _assetsMgrs = new List<AssetsMgr>();
                     }
 
-                    value.Event.AddListener(Game.Avg.Event.AssetsMgrEvent.EventType.Complete, OnAssetMgrComplete);
-                    value.Event.AddListener(Game.Avg.Event.AssetsMgrEvent.EventType.Progress, OnAssetMgrProgress);
+                    value.Event.AddListener(Game.Avg.Event.AssetsMgrEvent.PRELOAD_COMPLETE, OnAssetMgrComplete);
+                    value.Event.AddListener(Game.Avg.Event.AssetsMgrEvent.PRELOAD_PROGRESS, OnAssetMgrProgress);
                     _assetsMgrs.Add(value);
                 }
             }
@@ -847,7 +847,7 @@ namespace Game.Gui.Panel
                 else if (_avgPlayData.ending.type == EndingType.Shop)
                 {
                     // Offline mode has no shop, so the scene ends directly.
-                    if (GameRuntime.Mode == GameMode.offline)
+                    if (GameRuntime.Mode == GameRuntimeMode.Editor)
                     {
                         DoPlayEnding();
                     }
@@ -857,7 +857,7 @@ namespace Game.Gui.Panel
                         var characterModel = avgCharPoss.GetModel(AvgCharPos.center);
 
                         _inShopping = true;
-                        Event.Dispatch(PanelAvgEvent.EventType.OpenShop, new PanelAvgEvent(ShopId.Random, bgID, characterModel));
+                        Event.Dispatch(PanelAvgEvent.OPEN_SHOP, new PanelAvgEvent(ShopId.Random, bgID, characterModel));
                     }
                 }
             }
@@ -931,7 +931,7 @@ namespace Game.Gui.Panel
             }
             else
             {
-                Event.Dispatch(PanelAvgEvent.EventType.EndPlay, new PanelAvgEvent(triggerAvgID, triggerEventID));
+                Event.Dispatch(PanelAvgEvent.PLAY_COMPLETE, new PanelAvgEvent(triggerAvgID, triggerEventID));
             }
         }
 
@@ -1357,7 +1357,7 @@ namespace Game.Gui.Panel
             var bgID = _avgPlayData.GetBackground(_curFrameIdx);
             var charctorModel = avgCharPoss.GetModel(AvgCharPos.center);
             _inShopping = true;
-            Event.Dispatch(PanelAvgEvent.EventType.OpenShop, new PanelAvgEvent(ShopId.Gift, bgID, charctorModel));
+            Event.Dispatch(PanelAvgEvent.OPEN_SHOP, new PanelAvgEvent(ShopId.Gift, bgID, charctorModel));
         }
 
         private void OnAvgFasterEvent(AvgUIButtonEvent evt)
@@ -1371,7 +1371,7 @@ namespace Game.Gui.Panel
 
         private void OnAvgLogEvent(AvgUILogEvent evt)
         {
-            bool pause = (evt.EventType == AvgUILogEvent.EventType.ScrollViewOpenDone);
+            bool pause = (evt.EventType == AvgUILogEvent.LOG_OPEN);
             PlayPause(pause);
         }
 
@@ -1392,13 +1392,13 @@ namespace Game.Gui.Panel
                 return;
             }
 
-            if (evt != null && evt.EventType == FxFadeEvent.EventType.InDone)
+            if (evt != null && evt.EventType == FxFadeEvent.FADE_IN)
             {
                 LoadBg(_avgPlayData.GetBackground(_curFrameIdx));
             }
 
             //FadeIn
-            if (evt == null || evt.EventType == FxFadeEvent.EventType.InDone)
+            if (evt == null || evt.EventType == FxFadeEvent.FADE_IN)
             {
                 ClearPrevFxZoomIn(curFrame.effect, curFrame.charPos);
                 UpdateMemory(_avgPlayData.GetMemory(_curFrameIdx));
@@ -1406,7 +1406,7 @@ namespace Game.Gui.Panel
             }
 
             //FadeOut
-            if (evt == null || evt.EventType == FxFadeEvent.EventType.OutDone)
+            if (evt == null || evt.EventType == FxFadeEvent.FADE_OUT)
             {
                 // Scene loading progress is set to complete only once per scene, when the first
                 // frame finishes.
@@ -1431,11 +1431,11 @@ namespace Game.Gui.Panel
         private void OnFxFadeBlackSprEvent(FxFadeEvent evt)
         {
             // FadeBlack goes to black and then straight back.
-            if (evt.EventType == FxFadeEvent.EventType.InDone)
+            if (evt.EventType == FxFadeEvent.FADE_IN)
             {
                 _fxFadeBlackSpr.FadeOut();
             }
-            else if (evt.EventType == FxFadeEvent.EventType.OutDone)
+            else if (evt.EventType == FxFadeEvent.FADE_OUT)
             {
             }   
         }

@@ -214,7 +214,7 @@ namespace Game.Gui.Panel
 			// The Esc listener only attaches if SceneGlobal was assigned before the first enable.
 			if (this._sceneGlobal != null)
 			{
-				this._sceneGlobal.Event.AddListener((int)SceneGlobalEnum.KeyEscDown, OnSceneGlobalKeyEscDown);
+				this._sceneGlobal.Event.AddListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 			}
 		}
 		void UnInit()
@@ -233,7 +233,7 @@ namespace Game.Gui.Panel
 
 			if (this._sceneGlobal != null)
 			{
-				this._sceneGlobal.Event.RemoveListener((int)SceneGlobalEnum.KeyEscDown, OnSceneGlobalKeyEscDown);
+				this._sceneGlobal.Event.RemoveListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 			}
 			this._sceneGlobal = null;
 		}

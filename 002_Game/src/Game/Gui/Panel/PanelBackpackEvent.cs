@@ -1,7 +1,6 @@
 using Game.Backpack;
 using Game.Backpack.Stash;
 using Game.Core.Event;
-using Game.Log;
 using System;
 
 namespace Game.Gui.Panel

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TitanUtil = Titan.Util.Util;
 
 using Game.Core.Common;
 using Game.Core.Event;
@@ -14,6 +13,7 @@ using Game.Gui.Component;
 
 using Game.Play.Battle;
 using Game.Form.Table;
+using Game.Form.Row;
 
 namespace Game.Gui.Panel
 {
@@ -317,7 +317,7 @@ namespace Game.Gui.Panel
             _isFaster = !_isFaster;
             RefreshFasterButtonIcon();
 
-            Event.Dispatch((int)PanelBattleEvent.FasterSpeedChanged, new PanelBattleEvent(_isFaster));
+            Event.Dispatch(PanelBattleEventType.FASTER_ON_PRESS, new PanelBattleEvent(_isFaster));
         }
 
         private void RefreshFasterButtonIcon()
@@ -340,16 +340,16 @@ namespace Game.Gui.Panel
             // 為確保新手保護期間播動畫時，點下主介面區域，一定會結束，這裡才送這個event給logic
             // （如此一來，保護中點下主介面，只會發生快放，不會變慢）
             bool isFaster = active ? _isFaster : false;
-            Event.Dispatch((int)PanelBattleEvent.FasterSpeedChanged, new PanelBattleEvent(isFaster));
+            Event.Dispatch(PanelBattleEventType.FASTER_ON_PRESS, new PanelBattleEvent(isFaster));
         }
 
         private IEnumerator ShowPlayerCutInPage()
         {
             yield return new WaitForSeconds(_CUTIN_DELAY);
 
-            // The advantage badge appears only on the side that has the advantage. Plus means the
-            // player has it and Minus means the enemy has it.
-            if (_performInfo.restraint == (int)BattleRestraint.Plus)
+            // The advantage badge appears only on the side that has the advantage. Win means the
+            // player has it and Loss means the enemy has it.
+            if (_performInfo.restraint == (int)BattleRestraint.Win)
             {
                 _playerDamageInfo.StgAdvantage.gameObject.SetActive(true);
             }
@@ -362,7 +362,7 @@ namespace Game.Gui.Panel
         {
             yield return new WaitForSeconds(_CUTIN_DELAY);
 
-            if (_performInfo.restraint == (int)BattleRestraint.Minus)
+            if (_performInfo.restraint == (int)BattleRestraint.Loss)
             {
                 _enemyDamageInfo.StgAdvantage.gameObject.SetActive(true);
             }
@@ -443,8 +443,8 @@ namespace Game.Gui.Panel
                     return;
                 }
 
-                bool playerRestraint = (_performInfo.restraint == (int)BattleRestraint.Plus) ? true : false;
-                bool enemyRestraint = (_performInfo.restraint == (int)BattleRestraint.Minus) ? true : false;
+                bool playerRestraint = (_performInfo.restraint == (int)BattleRestraint.Win) ? true : false;
+                bool enemyRestraint = (_performInfo.restraint == (int)BattleRestraint.Loss) ? true : false;
 
                 _playerDamageInfo.KnightWhite.gameObject.SetActive(playerRestraint);
                 _playerDamageInfo.AttrWhite.gameObject.SetActive(playerRestraint);
@@ -748,8 +748,8 @@ namespace Game.Gui.Panel
 
         private void ShowResultWinOrLoss(int rank)
         {
-            // Rank D counts as a loss. Every other rank shows the win text.
-            int sysmsgId = (rank == (int)BattleRank.D) ? 413 : 412;
+            // Rank C counts as a loss. Every other rank shows the win text.
+            int sysmsgId = (rank == (int)BattleRank.C) ? 413 : 412;
             ChangeUILabelText(_resultResult, sysmsgId, null);
             _resultResult.gameObject.SetActive(true);
         }
@@ -842,7 +842,7 @@ namespace Game.Gui.Panel
             if (!_isResultFinished)
                 return;
 
-            Event.Dispatch((int)PanelBattleEvent.SettlementBtnClick, new PanelBattleEvent());
+            Event.Dispatch(PanelBattleEventType.RESULT_ON_FINISHED, new PanelBattleEvent());
         }
 
         #endregion
@@ -1100,10 +1100,10 @@ namespace Game.Gui.Panel
 
         private bool IsWin(int result)
         {
-            if (result == (int)BattleResult.PlayerWin ||
-                result == (int)BattleResult.PlayerRecover ||
-                result == (int)BattleResult.PlayerWinCrit ||
-                result == (int)BattleResult.PlayerRecoverCrit)
+            if (result == (int)BattleResult.WinNormal ||
+                result == (int)BattleResult.WinRound ||
+                result == (int)BattleResult.WinFall ||
+                result == (int)BattleResult.WinHeadShot)
             {
                 return true;
             }
@@ -1116,10 +1116,10 @@ namespace Game.Gui.Panel
         /// </summary>
         private bool IsSmash(int result)
         {
-            if (result == (int)BattleResult.PlayerWinCrit ||
-                result == (int)BattleResult.PlayerRecoverCrit ||
-                result == (int)BattleResult.EnemyWinCrit ||
-                result == (int)BattleResult.EnemyRecoverCrit)
+            if (result == (int)BattleResult.WinFall ||
+                result == (int)BattleResult.WinHeadShot ||
+                result == (int)BattleResult.LossFall ||
+                result == (int)BattleResult.LossHeadShot)
             {
                 return true;
             }
@@ -1128,7 +1128,7 @@ namespace Game.Gui.Panel
         }
 
         /// <summary>
-        /// BattleRank.D maps to the C icon. Any other rank gives 0, which
+        /// BattleRank.C maps to the C icon. Any other rank gives 0, which
         /// ChangeUISpriteAtlasAndIcon treats as "leave the sprite unchanged".
         /// </summary>
         private int GetRankIconID(int rank)
@@ -1142,7 +1142,7 @@ namespace Game.Gui.Panel
                 iconID = (int)RankIcon.A;
             else if (rank == (int)BattleRank.B)
                 iconID = (int)RankIcon.B;
-            else if (rank == (int)BattleRank.D)
+            else if (rank == (int)BattleRank.C)
                 iconID = (int)RankIcon.C;
 
             return iconID;
@@ -1197,13 +1197,13 @@ namespace Game.Gui.Panel
             int sysMsgID = 0;
             switch ((BattleAttackEva)attackEva)
             {
-                case BattleAttackEva.Witch:
+                case BattleAttackEva.Good:
                     sysMsgID = 443;
                     break;
-                case BattleAttackEva.GoodJob:
+                case BattleAttackEva.Excellent:
                     sysMsgID = 442;
                     break;
-                case BattleAttackEva.Normal:
+                case BattleAttackEva.Critical:
                     sysMsgID = 444;
                     break;
                 default:

@@ -6,7 +6,6 @@ using Game.Core.Gui;
 using Game.Gui.Component;
 using UnityEngine;
 using Game.Play.Currency;
-using TitanProto.Billing;
 using Game.Core.Form;
 using Game.Common;
 using Game.Core.Common;

@@ -6,7 +6,6 @@ using Game.Common;
 using Game.Core.Event;
 using Game.Core.Extension;
 using Game.Core.Gui.Panel;
-using Game.Core.Table;
 using Game.Core.Util;
 using Game.Education;
 using Game.Gui.Component;
@@ -66,11 +65,11 @@ namespace Game.Gui.Panel
             // Level and rank notices go to the level-only view, unless the same flags also carry
             // item or attribute changes. In that case the combined view shows the level line above
             // the icons.
-            if ((BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) ChangeNoticeType.UniqueEvent))
-                || (BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) ChangeNoticeType.UniqueEvent2)))
+            if ((BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) NoticeType.LevelChange))
+                || (BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) NoticeType.RankChange)))
             {
-                if ((BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) ChangeNoticeType.PlayerItemChange))
-                    || (BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) ChangeNoticeType.AttrChange)))
+                if ((BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) NoticeType.ItemChange))
+                    || (BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) NoticeType.AttrChange)))
                 {
                     _onlyLvGo.SetActive(false);
                     _itemAttrLvGo.DoShow(data);
@@ -331,9 +330,9 @@ namespace Game.Gui.Panel
             var changeValueList = data.GetChangeValueList();
             bool isHeight = false;
 
-            // Only the level flag (UniqueEvent) enlarges this view. The rank flag alone never
+            // Only the level flag (LevelChange) enlarges this view. The rank flag alone never
             // reaches here with a level line.
-            if (BitwiseFlagHelper.HasFlag((int)data.NoticeType, (int)ChangeNoticeType.UniqueEvent))
+            if (BitwiseFlagHelper.HasFlag((int)data.NoticeType, (int)NoticeType.LevelChange))
             {
                 _levelWordTittle.SetActive(true);
                 _lvWordGo.SetActive(true);
@@ -355,7 +354,7 @@ namespace Game.Gui.Panel
                 _lvWordGo.SetActive(false);
             }
 
-            if (BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) ChangeNoticeType.PlayerItemChange))
+            if (BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) NoticeType.ItemChange))
             {
                 // The item or attribute title is hidden when the level title already shows.
                 // activeInHierarchy is read here, so the view must already be active, which
@@ -393,7 +392,7 @@ namespace Game.Gui.Panel
                     _attrIconList[i].gameObject.SetActive(false);
                 }
             }
-            else if (BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) ChangeNoticeType.AttrChange))
+            else if (BitwiseFlagHelper.HasFlag((int) data.NoticeType, (int) NoticeType.AttrChange))
             {
                 _attrWordTittle.SetActive(!_levelWordTittle.activeInHierarchy);
                 _orignalAttrIcon.gameObject.SetActive(true);
@@ -522,11 +521,11 @@ namespace Game.Gui.Panel
         {
             SetActive(true);
             // The level flag wins over the rank flag when both are set.
-            if (BitwiseFlagHelper.HasFlag((int)data.NoticeType, (int)ChangeNoticeType.UniqueEvent))
+            if (BitwiseFlagHelper.HasFlag((int)data.NoticeType, (int)NoticeType.LevelChange))
             {
                 _lvLabelString.SetNewIdAndChangeText(42, new object[] { data.GetLv() });
             }
-            else if (BitwiseFlagHelper.HasFlag((int)data.NoticeType, (int)ChangeNoticeType.UniqueEvent2))
+            else if (BitwiseFlagHelper.HasFlag((int)data.NoticeType, (int)NoticeType.RankChange))
             {
                 // The rank value is turned into an enum member name to use as the title. A value
                 // with no matching member gives null.

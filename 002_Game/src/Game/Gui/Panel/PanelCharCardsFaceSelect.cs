@@ -6,8 +6,6 @@ using Game.Core.Extension;
 using Game.Core.Gui;
 using Game.Core.Gui.Component;
 using Game.Core.Gui.Panel;
-using Game.Core.Table;
-using Game.Core.Util;
 using Game.Gui.Component;
 using Game.Play.CommonInfo;
 using UnityEngine;
@@ -146,7 +144,7 @@ namespace Game.Gui.Panel
             // for every time it has opened.
             EventDelegate.Add(_playTween.onFinished, () =>
             {
-                Event.Dispatch((int)PanelCharCardsFaceSelectEventType.OnOpenPanelTweenFinish);
+                Event.Dispatch(PanelCharCardsFaceSelectEventType.ENTER_DONE);
             },true);
 
 		    _playTween.Play(true);
@@ -161,12 +159,12 @@ namespace Game.Gui.Panel
 
         private void SelectCard(int idx)
         {
-            Event.Dispatch((int)PanelCharCardsFaceSelectEventType.FaceSelectBtn, new PanelCharCardsFaceSelectEvent(idx));
+            Event.Dispatch(PanelCharCardsFaceSelectEventType.SELECT_CG_FACE, new PanelCharCardsFaceSelectEvent(idx));
         }
 
         private void ClickBackBtn()
         {
-            Event.Dispatch((int)PanelCharCardsFaceSelectEventType.ClickBackBtn);
+            Event.Dispatch(PanelCharCardsFaceSelectEventType.CLICK_BACK_BTN);
         }
 
         /// <summary>

@@ -2,8 +2,8 @@ using System;
 using Game.Core.Event;
 using Game.Core.Extension;
 using Game.Core.Gui;
+using Game.Core.Gui.Component;
 using Game.Core.Gui.Panel;
-using Game.Core.Locale;
 using Game.Gui.Component;
 using Game.Play.Attrs;
 using Game.Play.CommonInfo;
@@ -139,7 +139,7 @@ namespace Game.Gui.Panel
 
             EventDelegate.Add(_playTween.onFinished, () =>
             {
-                Event.Dispatch((int)PanelCharCardsValueSelectEventType.OnOpenPanelTweenFinish);    
+                Event.Dispatch(PanelCharCardsValueSelectEventType.ENTER_DONE);    
             },true);
 
             _playTween.Play(true);
@@ -170,7 +170,7 @@ namespace Game.Gui.Panel
 
         private void OnClickSelectBtn(ValueType type)
         {
-            Event.Dispatch((int)PanelCharCardsValueSelectEventType.ClickSelectBtn, new PanelCharCardsValueSelectEvent(type));
+            Event.Dispatch(PanelCharCardsValueSelectEventType.CLICK_STORE_BTN, new PanelCharCardsValueSelectEvent(type));
         }
 
         private void OnClickBackBtn()
@@ -178,7 +178,7 @@ namespace Game.Gui.Panel
             // The close tween starts before listeners are told, and the panel disables itself when
             // the tween ends.
             ClosePanel();
-            Event.Dispatch((int)PanelCharCardsValueSelectEventType.ClickBackBtn);
+            Event.Dispatch(PanelCharCardsValueSelectEventType.CLICK_BACK_BTN);
         }
 
         #endregion

@@ -462,7 +462,7 @@ namespace Game.Gui.Panel
             _playerInfoUI.srEquipCount.text = value.ToString();
         }
 
-        public void SetRelationship(int charId, int value, bool mainChar)
+        public void SetRelationship(int charId, int value, bool mainChar = false)
         {
             // One tenth of the full heart width per 100 points of affection. With a heart 200
             // wide, itembase is 20 and a value of 350 gives a width of 60.

@@ -4,14 +4,9 @@ using Game.Core.Extension;
 using Game.Core.Gui;
 using Game.Core.Gui.Component;
 using Game.Core.Gui.Panel;
-using Game.Core.Locale;
-using Game.Core.Table;
-using Game.Core.Util;
 using Game.Gui.Component;
 using Game.Play.Attrs;
 using Game.Play.CommonInfo;
-using Game.Play.Component;
-using HighlightingSystem;
 using UnityEngine;
 
 namespace Game.Gui.Panel

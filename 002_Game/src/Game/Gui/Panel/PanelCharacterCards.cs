@@ -5,7 +5,6 @@ using Game.Core.Gui;
 using Game.Core.Gui.Component;
 using Game.Gui.Component;
 using Game.Gui.Event;
-using TitanUtil;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

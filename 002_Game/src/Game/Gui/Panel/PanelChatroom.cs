@@ -229,7 +229,7 @@ namespace Game.Gui.Panel
     /// </summary>
     public void SetChannelNo(int chno)
     {
-      SysMsgDesignData data = _sysMsgTable.GetDesignData((int)SysMsgDesignDefine.TextForCRChannel);
+      SysMsgDesignData data = _sysMsgTable.GetDesignData((int)Game.Common.SysMsgID.ChannelCurrentText);
       _chno = chno;
       _channelLabel.text = string.Format(data.text, chno);
     }
@@ -293,9 +293,9 @@ namespace Game.Gui.Panel
         return;
       }
       // A missing design text gives an empty label rather than an exception.
-      SysMsgDesignData data = _sysMsgTable.GetDesignData((int)SysMsgDesignDefine.TextForCRChannelButtonNG);
+      SysMsgDesignData data = _sysMsgTable.GetDesignData((int)Game.Common.SysMsgID.ChannelFullBtnText);
       string ngContext = data == null ? string.Empty : data.text;
-      data = _sysMsgTable.GetDesignData((int)SysMsgDesignDefine.TextForCRChannelButtonOK);
+      data = _sysMsgTable.GetDesignData((int)Game.Common.SysMsgID.ChannelBtnText);
       string okContext = data == null ? string.Empty : data.text;
       for(int i=0; i<_channelList.Count; i++)
       {
@@ -377,7 +377,7 @@ namespace Game.Gui.Panel
         int channelNo = _channelList[btnNo];
         if(channelNo != _chno)
         {
-          Event.Dispatch(PanelChatroomEvent.EventID.ChannelSelected, new PanelChatroomEvent(channelNo));
+          Event.Dispatch(PanelChatroomEventType.CHANNEL_SELECT, new PanelChatroomEvent(channelNo));
         }
       }
       _channelUI.gameObject.SetActive(false);
@@ -386,7 +386,7 @@ namespace Game.Gui.Panel
     private void ChannelSelectOnClick()
     {
       _channelUI.SetActive(true);
-      Event.Dispatch(PanelChatroomEvent.EventID.RequestChannelList, new PanelChatroomEvent());
+      Event.Dispatch(PanelChatroomEventType.CHANNEL_UI_ON_OPEN, new PanelChatroomEvent());
     }
 
     private void ChannelCloseOnClick()
@@ -423,7 +423,7 @@ namespace Game.Gui.Panel
     private void CloseOnClick()
     {
       SetActive(false);
-      Event.Dispatch(PanelChatroomEvent.EventID.Quit, new PanelChatroomEvent());
+      Event.Dispatch(PanelChatroomEventType.CLOSE_ON_CLICK, new PanelChatroomEvent());
     }
     
     /// <summary>
@@ -433,7 +433,7 @@ namespace Game.Gui.Panel
     {
       if(_uiInput.value != string.Empty)
       {
-        Event.Dispatch(PanelChatroomEvent.EventID.SendMeesage, new PanelChatroomEvent(_uiInput.value));
+        Event.Dispatch(PanelChatroomEventType.SEND_MESSAGE, new PanelChatroomEvent(_uiInput.value));
       }
       _inputLabel.text = string.Empty;
       _uiInput.value = string.Empty;

@@ -7,7 +7,6 @@ using Game.Core.Gui.Panel;
 using Game.Map;
 using Game.Core.Asset;
 using Game.Core.Scene;
-using Game.Gui.Navigation;
 using Game.Form.Table;
 using Game.Form.Row;
 using Game.Play.Map;
@@ -86,21 +85,21 @@ namespace Game.Gui.Panel {
 
     private void OnButtonSelect(GameObject go) {
       int mapId = go.GetComponent<MapItem>().MapId;
-      this.Event.Dispatch(PanelCityMapEvent.EventID.ChangeMap, new PanelCityMapEvent(mapId));
+      this.Event.Dispatch(PanelCityMapEventType.MAP_ITEM_ON_CLICK, new PanelCityMapEvent(mapId));
     }
 
     private void OnButtonOpenTip(GameObject go) {
       // The tip button is a child of its MapItem, so the id is read from the parent.
       int mapId = go.GetComponentInParent<MapItem>().MapId;
-      this.Event.Dispatch(PanelCityMapEvent.EventID.OpenTip, new PanelCityMapEvent(mapId));
+      this.Event.Dispatch(PanelCityMapEventType.MAP_ITEM_ON_TIP, new PanelCityMapEvent(mapId));
     }
 
     private void OnButtonCloseTip(GameObject go) {
-      this.Event.Dispatch(PanelCityMapEvent.EventID.CloseTip);
+      this.Event.Dispatch(PanelCityMapEventType.CLOSE_ITEM_TIP);
     }
 
     private void OnChangeMapMode(GameObject go) {
-      this.Event.Dispatch(PanelCityMapEvent.EventID.Quit, new PanelCityMapEvent());
+      this.Event.Dispatch(PanelCityMapEventType.SWITCH_MAP_ON_CLICK, new PanelCityMapEvent());
     }
 
     private void RefreshEntryButton() {

@@ -6,13 +6,10 @@ using Game.Core.Gui.Panel;
 using Game.Core.Gui.Component;
 using Game.Form.Table;
 using Game.Form.Row;
-using Action.Custom;
-using Proto;
 using Game.Core.Extension;
 using Game.Core.Asset;
 using Game.Core.Common;
 using Game.Core.Scene;
-using Game.Gui.Navigation;
 
 namespace Game.Gui.Panel
 {
@@ -152,12 +149,12 @@ namespace Game.Gui.Panel
       if(go == _prePageBtn.gameObject)
       {
         _curPage = Mathf.Max(1, _curPage - 1);
-        Event.Dispatch(PanelCommercialEvent.EventID.ChangePage, new PanelCommercialEvent(_curPage));
+        Event.Dispatch(PanelCommercialEventType.CLICK_CHANGE_PAGE, new PanelCommercialEvent(_curPage));
       }
       else if(go == _nextPageBtn.gameObject)
       {
         _curPage = Mathf.Min(_maxPage, _curPage + 1);
-        Event.Dispatch(PanelCommercialEvent.EventID.ChangePage, new PanelCommercialEvent(_curPage));
+        Event.Dispatch(PanelCommercialEventType.CLICK_CHANGE_PAGE, new PanelCommercialEvent(_curPage));
       }
     }
 
@@ -165,13 +162,13 @@ namespace Game.Gui.Panel
     {
       ClosePanel();
       SingletonBase<SceneGlobal>.Instance.InputKey.Lock = true;
-      Event.Dispatch(PanelCommercialEvent.EventID.Quit, new PanelCommercialEvent());
+      Event.Dispatch(PanelCommercialEventType.CLICK_BACK_BTN, new PanelCommercialEvent());
     }
 
     public void ClosePanel()
     {
       SetActive(false);      
-      Event.Dispatch(PanelCommercialEvent.EventID.Quit);
+      Event.Dispatch(PanelCommercialEventType.CLICK_BACK_BTN);
     }
 
     private void CheckTime()
@@ -251,12 +248,12 @@ namespace Game.Gui.Panel
     {
       if(type == (int)CommercialType.commonUpdate)
       {
-        SysMsgDesignData sysMsgData = _sysMsgTable.GetDesignData((int)SysMsgDesignDefine.TextForComUpdate);
+        SysMsgDesignData sysMsgData = _sysMsgTable.GetDesignData((int)Game.Common.SysMsgID.CommercialCommonUpdate);
         _updateType.text = sysMsgData.text;
       }
       else if(type == (int)CommercialType.activeUpdate)
       {
-        SysMsgDesignData sysMsgData = _sysMsgTable.GetDesignData((int)SysMsgDesignDefine.TextForActUpdate);
+        SysMsgDesignData sysMsgData = _sysMsgTable.GetDesignData((int)Game.Common.SysMsgID.CommercialActiveUpdate);
         _updateType.text = sysMsgData.text;
       }
     }

@@ -344,7 +344,7 @@ namespace Game.Gui.Panel
 
             // 等最後一個演完再停一下後切面板
             yield return new WaitForSeconds(_PERFORM_INTERVAL);
-            this.Event.Dispatch((int)Type.Close_Competition, new PanelCompetitionEvent());
+            this.Event.Dispatch(PanelCompetitionEventType.SHOW_COMPETITOR_OVER, new PanelCompetitionEvent());
         }
 
         /// <summary>

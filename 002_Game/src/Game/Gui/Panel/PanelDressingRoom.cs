@@ -92,7 +92,7 @@ namespace Game.Gui.Panel
                 // 註冊長按事件
                 var longPress = _clothesItemList[i].gameObject.GetAddComponent<UILongPress>();
                 longPress.duration = _longPressDuration;
-                longPress.Event.AddListener((int)UILongPressEvent.Type.OnLongPress, ListButtonOnLongPress);
+                longPress.Event.AddListener((int)UILongPressEvent.LONG_PRESS, ListButtonOnLongPress);
             }
 
             if (this._dragArea != null)
@@ -267,7 +267,7 @@ namespace Game.Gui.Panel
                 return;
             }
 
-            this.Event.Dispatch((int)Type.ZoomIn, new PanelDressingRoomEvent());
+            this.Event.Dispatch(PanelDressingRoomEventType.ZOOM_IN_ON_CLICK, new PanelDressingRoomEvent());
         }
 
         private void ZoomOutOnClick()
@@ -277,7 +277,7 @@ namespace Game.Gui.Panel
                 return;
             }
 
-            this.Event.Dispatch((int)Type.ZoomOut, new PanelDressingRoomEvent());
+            this.Event.Dispatch(PanelDressingRoomEventType.ZOOM_OUT_ON_CLICK, new PanelDressingRoomEvent());
         }
 
         private void CameraOnClick()
@@ -287,22 +287,22 @@ namespace Game.Gui.Panel
                 return;
             }
 
-            this.Event.Dispatch((int)Type.ZoomDefault, new PanelDressingRoomEvent());
+            this.Event.Dispatch(PanelDressingRoomEventType.CAMERA_ON_CLICK, new PanelDressingRoomEvent());
         }
 
         private void HomeOnClick()
         {
-            this.Event.Dispatch((int)Type.Home, new PanelDressingRoomEvent());
+            this.Event.Dispatch(PanelDressingRoomEventType.HOME_ON_CLICK, new PanelDressingRoomEvent());
         }
 
         private void ShopOnClick()
         {
-            this.Event.Dispatch((int)Type.Shop, new PanelDressingRoomEvent());
+            this.Event.Dispatch(PanelDressingRoomEventType.SHOP_ON_CLICK, new PanelDressingRoomEvent());
         }
 
         private void AreaOnDrag(GameObject go, Vector2 delta)
         {
-            this.Event.Dispatch((int)Type.CharRotate, new PanelDressingRoomEvent(delta));
+            this.Event.Dispatch(PanelDressingRoomEventType.ON_DRAG, new PanelDressingRoomEvent(delta));
         }
 
         private void AreaOnClick(GameObject go)
@@ -345,7 +345,7 @@ namespace Game.Gui.Panel
             }
 
             this._curClothesIdx = idx;
-            this.Event.Dispatch((int)Type.ChangeClothes, new PanelDressingRoomEvent(idx));
+            this.Event.Dispatch(PanelDressingRoomEventType.CLOTHES_ON_CLICK, new PanelDressingRoomEvent(idx));
         }
 
         private void ListButtonOnLongPress(UILongPressEvent e)

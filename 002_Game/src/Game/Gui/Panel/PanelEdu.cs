@@ -380,9 +380,9 @@ namespace Game.Gui.Panel
             EduUIResult effect = null;
             // The Sick schedule overrides the reported result. A Rest schedule overrides even
             // that, and None has no effect entry, so rest days show no result.
-            if (_eduPlayInfo.scheduleID == (int)EduMode.Sick)
+            if (_eduPlayInfo.scheduleID == (int)Game.Play.Schedule.ScheduleIdDefine.Sick)
                 state = ResultState.Sick;
-            if (scheddata.type == (int)ScheduleType.Rest)
+            if (scheddata.type == Game.Play.Schedule.ScheduleType.REST)
                 state = ResultState.None;
             if (_resultEffects.ContainsKey(state))
                 effect = _resultEffects[state];

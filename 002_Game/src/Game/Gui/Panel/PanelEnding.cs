@@ -6,7 +6,6 @@ using Game.Core.Gui.Component;
 using Game.Core.Gui.Interface;
 using Game.Core.Gui.Panel;
 using Game.Gui.Component;
-using MESP;
 using Game.Avg;
 
 namespace Game.Gui.Panel
@@ -575,6 +574,13 @@ namespace Game.Gui.Panel
 	/// </summary>
 	public sealed class PanelEndingEvent : EventBase
 	{
+		public enum EventType
+		{
+			MenuEnd = 1,
+			StaffEnd = 2,
+			RewardEnd = 3,
+		}
+
 		private object _value;
 		public PanelEndingEvent()
 		:base()

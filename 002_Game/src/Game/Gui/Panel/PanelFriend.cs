@@ -712,9 +712,8 @@ namespace Game.Gui.Panel
 
         public void AcceptReply(FriendErrno errno, string acc)
         {
-            // FriendErrno.Error is the success value here, and every other value is shown as an
-            // error.
-            if (errno != FriendErrno.Error)
+            // Only Success is silent; every other value is shown as an error.
+            if (errno != FriendErrno.Success)
             {
                 ShowErrorMsg(errno);
             }
@@ -725,7 +724,7 @@ namespace Game.Gui.Panel
 
         public void RejectReply(FriendErrno errno, string acc)
         {
-            if (errno != FriendErrno.Error)
+            if (errno != FriendErrno.Success)
             {
                 ShowErrorMsg(errno);
             }
@@ -759,7 +758,7 @@ namespace Game.Gui.Panel
         /// </summary>
         public void SearchReply(FriendErrno errno, FriendStruct friend)
         {
-            if (errno == FriendErrno.Error)
+            if (errno == FriendErrno.Success)
             {
                 SetSearchFriend(friend);
             }
@@ -834,7 +833,7 @@ namespace Game.Gui.Panel
 
         public void InviteReply(FriendErrno errno)
         {
-            if (errno != FriendErrno.Error)
+            if (errno != FriendErrno.Success)
             {
                 ShowErrorMsg(errno);
             }

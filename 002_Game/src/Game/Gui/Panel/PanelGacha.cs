@@ -15,7 +15,6 @@ using Game.Form.Row;
 using Game.Form.Table;
 using Game.Play.Shop;
 using Game.Core.Scene;
-using Game.Core.Util;
 using Game.Gui.Component;
 
 using TitanUtil;
@@ -152,12 +151,12 @@ namespace Game.Gui.Panel
             // button to its starting state.
             Reset();
 
-            SceneGlobal.Instance.Event.AddListener(SceneGlobalEvent.Type.KeyEscDown, OnSceneGlobalKeyEscDown);
+            SceneGlobal.Instance.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         protected override void OnPanelDisable()
         {
-            SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEvent.Type.KeyEscDown, OnSceneGlobalKeyEscDown);
+            SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         protected override void OnPanelDestroy()
@@ -357,13 +356,13 @@ namespace Game.Gui.Panel
         {
             switch (currencyType)
             {
-                // Gem and VIP points both use the gold coin sprite, gold uses silver, and any
+                // Gem and fan points both use the gold coin sprite, gold uses silver, and any
                 // other type also falls back to the gold coin.
                 case (int)Play.Currency.CurrencyType.Gem:
                     return "icon_coin_gold";
                 case (int)Play.Currency.CurrencyType.Gold:
                     return "icon_coin_silver";
-                case (int)Play.Currency.CurrencyType.VipPoint:
+                case (int)Play.Currency.CurrencyType.FPoint:
                     return "icon_coin_gold";
                 default:
                     return "icon_coin_gold";
@@ -422,7 +421,7 @@ namespace Game.Gui.Panel
 
         private void Hit(GameObject go)
         {
-            Event.Dispatch(PanelGachaEvent.Type.OpenAndCloseGacha, new PanelGachaEvent());
+            Event.Dispatch(PanelGachaEventType.GACHA_ON_CLICK, new PanelGachaEvent());
         }
 
         public void GetGachaCard(int count, Transform start)
@@ -444,7 +443,7 @@ namespace Game.Gui.Panel
 
             ItemDesignData temp = _iTbl.GetDesignData(id);
             // Legendary and above get the gold frame; everything lower gets purple.
-            if (temp.rare >= (int)ItemRareLevel.Legendary)
+            if (temp.rare >= (int)Backpack.ItemRare.SR)
             {
                 _iconPurples[count].SetActive(false);
                 _iconGolds[count].SetActive(true);
@@ -477,7 +476,7 @@ namespace Game.Gui.Panel
             // A zero duration makes any press count as a long press at once. A listener is added
             // each time an icon is set, so repeated draws can stack listeners on the same icon.
             longPress.duration = 0f;
-            longPress.Event.AddListener(UILongPressEvent.Type.LongPress, LongPressOpenCard);
+            longPress.Event.AddListener(UILongPressEvent.LONG_PRESS, LongPressOpenCard);
         }
 
         private Transform GetGachaItemPos(int count)
@@ -579,7 +578,7 @@ namespace Game.Gui.Panel
         {
             yield return new WaitForSeconds(1f);
 
-            Event.Dispatch(PanelGachaEvent.Type.UnlockClick, new PanelGachaEvent());
+            Event.Dispatch(PanelGachaEventType.OPEN_ICON_ITEM_DONE, new PanelGachaEvent());
         }
 
         /// <summary>
@@ -633,7 +632,7 @@ namespace Game.Gui.Panel
             _cardLabel[3].text = NumToString(temp.hit);
             _cardLabel[4].text = NumToString(temp.dodge);
             _cardLabel[5].text = NumToString(temp.luck);
-            if (temp.rare >= (int)ItemRareLevel.Legendary)
+            if (temp.rare >= (int)Backpack.ItemRare.SR)
             {
                 _cardGold.SetActive(true);
                 _cardPurple.SetActive(false);
@@ -691,7 +690,7 @@ namespace Game.Gui.Panel
 
             SceneGlobal.Instance.ShowAchievementHint();
 
-            Event.Dispatch(PanelGachaEvent.Type.OpenCardDone, new PanelGachaEvent());
+            Event.Dispatch(PanelGachaEventType.OPEN_CARD_DONE, new PanelGachaEvent());
         }
 
         private void LongPressOpenCard(UILongPressEvent evt)
@@ -783,12 +782,12 @@ namespace Game.Gui.Panel
         #region Event
         private void Skip(GameObject o)
         {
-            _player.PlayerShop.Event.Dispatch(ShopEvent.Type.SkipGacha, new ShopEvent());
+            _player.PlayerShop.Event.Dispatch(ShopEventType.SKIP_GACHA, new ShopEvent());
         }
 
         private void Back(GameObject o)
         {
-            _player.PlayerShop.Event.Dispatch(ShopEvent.Type.OnQuitGachaButtonClick, new ShopEvent());
+            _player.PlayerShop.Event.Dispatch(ShopEventType.CLOSE_GACHA, new ShopEvent());
         }
 
         private void PickOne(GameObject pickup)
@@ -884,7 +883,7 @@ namespace Game.Gui.Panel
                     {
                         if (result == SceneGlobalBackpack.EnsureSpaceResult.GoBackpack)
                         {
-                            Event.Dispatch(PanelGachaEvent.Type.GotoBackpack, new PanelGachaEvent());
+                            Event.Dispatch(PanelGachaEventType.TURN_BACKPACK, new PanelGachaEvent());
                         }
                     });
                     _sceneGlobal.Backpack.EnsureSpace(callback);
@@ -911,11 +910,11 @@ namespace Game.Gui.Panel
 
             if (_nowPickupType == PickupType.One)
             {
-                if (currencyType == (int)CostType.Gem)
+                if (currencyType == (int)Play.Currency.CurrencyType.Gem)
                 {
                     msgID = SysMsgID.GachaMsgGem;
                 }
-                else if (currencyType == (int)CostType.Gold)
+                else if (currencyType == (int)Play.Currency.CurrencyType.Gold)
                 {
                     msgID = SysMsgID.GachaMsgGold;
                 }
@@ -924,22 +923,22 @@ namespace Game.Gui.Panel
             {
                 if (gift_drop_id > 0)
                 {
-                    if (currencyType == (int)CostType.Gem)
+                    if (currencyType == (int)Play.Currency.CurrencyType.Gem)
                     {
                         msgID = SysMsgID.GachaMsgWithGiftGem;
                     }
-                    else if (currencyType == (int)CostType.Gold)
+                    else if (currencyType == (int)Play.Currency.CurrencyType.Gold)
                     {
                         msgID = SysMsgID.GachaMsgWithGiftGold;
                     }
                 }
                 else
                 {
-                    if (currencyType == (int)CostType.Gem)
+                    if (currencyType == (int)Play.Currency.CurrencyType.Gem)
                     {
                         msgID = SysMsgID.GachaMsgGem;
                     }
-                    else if (currencyType == (int)CostType.Gold)
+                    else if (currencyType == (int)Play.Currency.CurrencyType.Gold)
                     {
                         msgID = SysMsgID.GachaMsgGold;
                     }

@@ -123,7 +123,7 @@ namespace Game.Gui.Panel
 				return;
 			}
 
-			Event.Dispatch((int) Panel.PanelJob.PanelJobEvent.ReceiveButtonClick, new PanelJobEvent());
+			Event.Dispatch(PanelJobEventType.RECEIVE_ON_CLICK, new PanelJobEvent());
 		}
 
 		private void RefreshButtonOnClick(GameObject go)
@@ -133,7 +133,7 @@ namespace Game.Gui.Panel
 				return;
 			}
 
-			Event.Dispatch((int) Panel.PanelJob.PanelJobEvent.RefreshButtonClick, new PanelJobEvent());
+			Event.Dispatch(PanelJobEventType.REFRESH_ON_CLICK, new PanelJobEvent());
 		}
 
 		private void AbortButtonOnClick(GameObject go)
@@ -143,7 +143,7 @@ namespace Game.Gui.Panel
 				return;
 			}
 
-			Event.Dispatch((int) Panel.PanelJob.PanelJobEvent.AbortButtonClick, new PanelJobEvent());
+			Event.Dispatch(PanelJobEventType.ABORT_ON_CLICK, new PanelJobEvent());
 		}
 
 		private void CloseButtonOnClick(GameObject go)
@@ -286,7 +286,7 @@ namespace Game.Gui.Panel
 				_isLeaving = false;
 				// Event is cleared in UnInit, so this callback assumes the panel is not destroyed
 				// before the leave tween ends.
-				Event.Dispatch((int) Panel.PanelJob.PanelJobEvent.DestroyButtonClick, new PanelJobEvent());
+				Event.Dispatch(PanelJobEventType.CLOSE_ON_CLICK, new PanelJobEvent());
 			};
 
 			PlayTweenGroup(TweenGroup.Leave, true, action);

@@ -81,12 +81,12 @@ namespace Game.Gui.Panel
 
 		private void OnClickStartButton(GameObject button)
 		{
-			Event.Dispatch((int) Panel.PanelLogin.PanelLoginEvent.StartButtonClick, new PanelLoginEvent());
+			Event.Dispatch(PanelLoginEventType.CLICK_START_BUTTON, new PanelLoginEvent());
 		}
 
 		private void OnClickRedeemButton(GameObject button)
 		{
-			Event.Dispatch((int) Panel.PanelLogin.PanelLoginEvent.RedeemButtonClick, new PanelLoginEvent());
+			Event.Dispatch(PanelLoginEventType.CLICK_REDEEM_BUTTON, new PanelLoginEvent());
 		}
 	}
 }

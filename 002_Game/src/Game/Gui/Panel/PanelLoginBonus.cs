@@ -163,9 +163,9 @@ namespace Game.Gui.Panel
 
 		private void OnPlayTweenGroupFinished(int group)
 		{
-			if (group == (int) PanelLoginBonusTweenGroup.Get)
+			if (group == (int) PanelLoginBonusTweenGroup.Leaving)
 			{
-				Event.Dispatch((int) Panel.PanelLoginBonus.PanelLoginBonusEvent.GetPlayTweenFinish);
+				Event.Dispatch(PanelLoginBonusEventType.UI_ON_CLOSE);
 			}
 		}
 

@@ -136,7 +136,7 @@ namespace Game.Gui.Panel
 
 		private void OnPlayTweenGroupFinished(int group)
 		{
-			Event.Dispatch((int) Panel.PanelMailbox.PanelMailboxEvent.PlayTweenGroupFinish,
+			Event.Dispatch(PanelMailboxEventType.PLAY_TWEEN_FINISHED,
 				new PanelMailboxEvent(group));
 		}
 
@@ -259,12 +259,12 @@ namespace Game.Gui.Panel
 
 		private void ReceiveAllButtonOnClick(GameObject go)
 		{
-			Event.Dispatch((int) Panel.PanelMailbox.PanelMailboxEvent.ReceiveAllButtonClick, new PanelMailboxEvent());
+			Event.Dispatch(PanelMailboxEventType.RECEIVE_ALL_ON_CLICK, new PanelMailboxEvent());
 		}
 
 		private void HomeButtonOnClick(GameObject go)
 		{
-			Event.Dispatch((int) Panel.PanelMailbox.PanelMailboxEvent.HomeButtonClick, new PanelMailboxEvent());
+			Event.Dispatch(PanelMailboxEventType.HOME_ON_CLICK, new PanelMailboxEvent());
 		}
 
 		private void ListButtonOnClick(GameObject go)
@@ -280,7 +280,7 @@ namespace Game.Gui.Panel
 			// event.
 			if (index != -1 && !_mailList[index].read)
 			{
-				Event.Dispatch((int) Panel.PanelMailbox.PanelMailboxEvent.ListButtonClick, new PanelMailboxEvent(index));
+				Event.Dispatch(PanelMailboxEventType.MAIL_ON_CLICK, new PanelMailboxEvent(index));
 			}
 		}
 

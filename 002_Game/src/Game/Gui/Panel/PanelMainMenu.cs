@@ -8,7 +8,6 @@ using TitanUtil;
 
 using Game.Core.Gui.Panel;
 using Game.Core.Extension;
-using Game.Core.Locale;
 using Game.Core.Event;
 using Game.Core.Gui.Component;
 using Game.Form.Row;
@@ -21,6 +20,26 @@ namespace Game.Gui.Panel
     public class PanelMainMenu : PanelBase
     {
         #region Constant Field
+        /// <summary>
+        /// Diary page index, the same as _diaryPage and the _diaryPageNotices order.
+        /// </summary>
+        public enum DiaryButtonNotice
+        {
+            Assist = 0,
+            Daily = 1,
+            MainEvent = 2,
+            CharEvent = 3,
+        }
+
+        /// <summary>
+        /// System menu button index, the same as the _sysBtns order.
+        /// </summary>
+        public enum SystemButtonNotice
+        {
+            Friend = 0,
+            Mail = 1,
+            Achievement = 4,
+        }
         #endregion Constant Field
 
         #region Static Field

@@ -120,12 +120,12 @@ namespace Game.Gui.Panel
 			{
 				if (!NamingUnicode.IsCharValid(_nameInput.value[i]))
 				{
-					Event.Dispatch((uint)PanelNamingEvent.EventType.Confirm, new PanelNamingEvent(false));
+					Event.Dispatch((int)PanelNamingEvent.EventType.Confirm, new PanelNamingEvent(false));
 					return;
 				}
 			}
 			
-			Event.Dispatch((uint)PanelNamingEvent.EventType.Confirm, new PanelNamingEvent(true));
+			Event.Dispatch((int)PanelNamingEvent.EventType.Confirm, new PanelNamingEvent(true));
 		}
 		#endregion
 	}

@@ -150,7 +150,7 @@ namespace Game.Gui.Panel
 				return;
 			}
 			
-			Event.Dispatch((uint)PanelPokeEvent.EventType.PokeSlot, new PanelPokeEvent(slotID));
+			Event.Dispatch((int)PanelPokeEvent.EventType.PokeSlot, new PanelPokeEvent(slotID));
 		}
 		
 		/// <summary>
@@ -163,7 +163,7 @@ namespace Game.Gui.Panel
 				return;
 			}
 			
-			Event.Dispatch((uint)PanelPokeEvent.EventType.PokeSlot, new PanelPokeEvent(0));
+			Event.Dispatch((int)PanelPokeEvent.EventType.PokeSlot, new PanelPokeEvent(0));
 		}
 		#endregion
 
@@ -393,7 +393,7 @@ namespace Game.Gui.Panel
 			{
 				_isLeaving = false;
 				// Leave is dispatched only after the leave tween has finished.
-				Event.Dispatch((uint)PanelPokeEvent.EventType.Leave, new PanelPokeEvent());
+				Event.Dispatch((int)PanelPokeEvent.EventType.Leave, new PanelPokeEvent());
 			};
 			
 			PlayTweenGroup(TweenGroup.Leave, true, Cb_PanelExitOnFinished);

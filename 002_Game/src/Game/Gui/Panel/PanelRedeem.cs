@@ -152,12 +152,12 @@ namespace Game.Gui.Panel
 		
 		private void OnClickConfirmButton(GameObject button)
 		{
-			Event.Dispatch((uint)PanelRedeemEvent.EventType.Confirm, new PanelRedeemEvent());
+			Event.Dispatch((int)PanelRedeemEvent.EventType.Confirm, new PanelRedeemEvent());
 		}
 		
 		private void OnClickCancelButton(GameObject button)
 		{
-			Event.Dispatch((uint)PanelRedeemEvent.EventType.Cancel, new PanelRedeemEvent());
+			Event.Dispatch((int)PanelRedeemEvent.EventType.Cancel, new PanelRedeemEvent());
 		}
 		#endregion
 	}

@@ -244,7 +244,7 @@ namespace Game.Gui.Panel
 				_cooldown -= interval;
 				if (_cooldown <= 0)
 				{
-					Event.Dispatch ((uint)PanelRedeemCodeEvent.EventType.OnTimeout, new PanelRedeemCodeEvent());
+					Event.Dispatch ((int)PanelRedeemCodeEvent.EventType.OnTimeout, new PanelRedeemCodeEvent());
 					yield break;
 				}
 				continue;
@@ -273,17 +273,17 @@ namespace Game.Gui.Panel
 		{
 			PlayTweenGroupFinishedEventArgs eventArgs = new PlayTweenGroupFinishedEventArgs();
 			eventArgs.Group = group;
-			Event.Dispatch((uint)PanelRedeemCodeEvent.EventType.TweenGroupFinished, new PanelRedeemCodeEvent(eventArgs));
+			Event.Dispatch((int)PanelRedeemCodeEvent.EventType.TweenGroupFinished, new PanelRedeemCodeEvent(eventArgs));
 		}
 		
 		private void OnClickHomeButton(GameObject button)
 		{
-			Event.Dispatch((uint)PanelRedeemCodeEvent.EventType.Home, new PanelRedeemCodeEvent());
+			Event.Dispatch((int)PanelRedeemCodeEvent.EventType.Home, new PanelRedeemCodeEvent());
 		}
 		
 		private void OnClickGenerateButton(GameObject button)
 		{
-			Event.Dispatch((uint)PanelRedeemCodeEvent.EventType.GenerateRedeemCode, new PanelRedeemCodeEvent());
+			Event.Dispatch((int)PanelRedeemCodeEvent.EventType.GenerateRedeemCode, new PanelRedeemCodeEvent());
 		}
 		#endregion
 	}

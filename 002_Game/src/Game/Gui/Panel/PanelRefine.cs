@@ -216,10 +216,10 @@ namespace Game.Gui.Panel
             }
 
             //选中界面长按装备显示装备属性详情界面事件
-            selection.Event.AddListener(RFUISelection.EVENT_ITEM_LONG_PRESS, ItemLongPress);
+            selection.Event.AddListener(RFUISelectionEvent.ITEM_LONG_PRESS, ItemLongPress);
             
             //装备强化信息界面长按装备显示装备属性详情界面事件
-            info.Event.AddListener(RFUIInfo.EVENT_ITEM_LONG_PRESS, ItemLongPress);
+            info.Event.AddListener(RFUIInfoEvent.ITEM_LONG_PRESS, ItemLongPress);
 
             //"退出"按钮
             backBtn.gameObject.GetAddComponent<UIEventListener>().onClick = OnBackBtnClick;
@@ -445,7 +445,7 @@ namespace Game.Gui.Panel
             for (int i = 0; i < source.Length; i++)
             {
                 VrItem item = source[i];
-                if(item.itemDesignData.itemCase != ItemCase.Equipment)
+                if(item.itemDesignData.itemCase != (int)ItemCase.Equipment)
                 {
                     continue;
                 }
@@ -607,9 +607,9 @@ namespace Game.Gui.Panel
                 resultInfo.DataBind(result, oldItem, newItem);
                 resultInfo.PlayAnimaion(cbResultInfoAnimation);
             };
-            // A Neutral result skips the result screen, goes straight back to Info and ends the
+            // A None result skips the result screen, goes straight back to Info and ends the
             // refining state.
-            if (result == RefineResult.Neutral)
+            if (result == RefineResult.None)
             {
                 CbRefineBreak();
             }

@@ -143,12 +143,12 @@ namespace Game.Gui.Panel
                 _lessonList[i].gameObject.GetAddComponent<UIEventListener>().onPress = ListButtonOnPress;
                 _lessonList[i].scheduleButton.gameObject.GetAddComponent<UIEventListener>().onClick = ScheduleButtonOnClick;
                 var iMove = _lessonList[i].gameObject.GetComponent<UIMoveItem>();
-                iMove.Event.AddListener((int)MoveItemEvent.EventId.DRAG, MenuIconOnDrag);
-                iMove.Event.AddListener((int)MoveItemEvent.EventId.DROP, MenuIconOnDrop);
-                iMove.Event.AddListener((int)MoveItemEvent.EventId.MOVE, MenuIconOnMove);
+                iMove.Event.AddListener((int)MoveItemEvent.ITEM_ON_DRAG, MenuIconOnDrag);
+                iMove.Event.AddListener((int)MoveItemEvent.ITEM_ON_DROP, MenuIconOnDrop);
+                iMove.Event.AddListener((int)MoveItemEvent.ITEM_ON_MOVE, MenuIconOnMove);
                 var longPress = _lessonList[i].gameObject.GetAddComponent<UILongPress>();
                 longPress.duration = _longPressDuration;
-                longPress.Event.AddListener((int)UILongPressEvent.EventId.FIRE_ONCE, ListButtonOnLongPress);
+                longPress.Event.AddListener((int)UILongPressEvent.LONG_PRESS, ListButtonOnLongPress);
             }
             
             // Button colours and slot atlases are copied from the first lesson row, so the list
@@ -516,7 +516,7 @@ namespace Game.Gui.Panel
         void OnPlayTweenGroupFinished(int group)
         {
             isTweenPlaying = false;
-            Event.Dispatch((int) PanelScheduleEvent.EventId.TWEEN_FINISHED, new PanelScheduleEvent(group));
+            Event.Dispatch(PanelScheduleEventType.PLAY_TWEEN_FINISHED, new PanelScheduleEvent(group));
         }
 
         private void SwitchToAttributeUI()
@@ -719,13 +719,13 @@ namespace Game.Gui.Panel
             iGameObj.gameObject.GetAddComponent<UIEventListener>().onPress = ListButtonOnPress;
             iLessItem.scheduleButton.gameObject.GetAddComponent<UIEventListener>().onClick = ScheduleButtonOnClick;
             var iMove = iGameObj.gameObject.GetComponent<UIMoveItem>();
-            iMove.Event.AddListener((int)MoveItemEvent.EventId.DRAG, MenuIconOnDrag);
-            iMove.Event.AddListener((int)MoveItemEvent.EventId.DROP, MenuIconOnDrop);
-            iMove.Event.AddListener((int)MoveItemEvent.EventId.MOVE, MenuIconOnMove);
+            iMove.Event.AddListener((int)MoveItemEvent.ITEM_ON_DRAG, MenuIconOnDrag);
+            iMove.Event.AddListener((int)MoveItemEvent.ITEM_ON_DROP, MenuIconOnDrop);
+            iMove.Event.AddListener((int)MoveItemEvent.ITEM_ON_MOVE, MenuIconOnMove);
             _lessonList.Add(iLessItem);
             var iLongPress = iGameObj.gameObject.GetAddComponent<UILongPress>();
             iLongPress.duration = _longPressDuration;
-            iLongPress.Event.AddListener((int)UILongPressEvent.EventId.FIRE_ONCE, ListButtonOnLongPress);
+            iLongPress.Event.AddListener((int)UILongPressEvent.LONG_PRESS, ListButtonOnLongPress);
         }
 
         /// <summary>
@@ -768,7 +768,7 @@ namespace Game.Gui.Panel
                     ScheduleDesignData iData = _scheduleTable.GetDesignData(_curList[i].scheduleId);
                     // Jobs are limited by how many times the player can still do them, minus the
                     // days already holding that job.
-                    if (iData.type == (int)Schedule.Type.JOB)
+                    if (iData.type == ScheduleType.WORKPUBLISH)
                     {
                         int iOwnItem = _playerSchedule.GetJobScheduleCanDoTimes(_curList[i].scheduleId);
                         int iScheduled = GetScheduleCount(_curList[i].scheduleId);
@@ -1293,7 +1293,7 @@ namespace Game.Gui.Panel
                 return index;
             }
             ScheduleDesignData iData = _scheduleTable.GetDesignData(scheduleId);
-            if (iData.type != (int)Schedule.Type.JOB)
+            if (iData.type != ScheduleType.WORKPUBLISH)
             {
                 return index;
             }
@@ -1553,12 +1553,12 @@ namespace Game.Gui.Panel
         {
             if (go == _scheduleToggle[0].gameObject)
             {
-                Event.Dispatch((int)PanelScheduleEvent.EventId.SCHEDULE_TOGGLE_ON, new PanelScheduleEvent(0));
+                Event.Dispatch(PanelScheduleEventType.SCHEDULE_TOGGLE_ON_CLICK, new PanelScheduleEvent(0));
             }
 
             if (go == _scheduleToggle[1].gameObject)
             {
-                Event.Dispatch((int)PanelScheduleEvent.EventId.SCHEDULE_TOGGLE_ON, new PanelScheduleEvent(1));
+                Event.Dispatch(PanelScheduleEventType.SCHEDULE_TOGGLE_ON_CLICK, new PanelScheduleEvent(1));
             }
         }
 
@@ -1587,7 +1587,7 @@ namespace Game.Gui.Panel
         /// <param name="go">Go.</param>
         private void OkButtonOnClick(GameObject go)
         {
-            Event.Dispatch((int)PanelScheduleEvent.EventId.SET_SCHEDULE, new PanelScheduleEvent(_schedule));
+            Event.Dispatch(PanelScheduleEventType.OK_ON_CLICK, new PanelScheduleEvent(_schedule));
         }
 
         /// <summary>
@@ -1596,7 +1596,7 @@ namespace Game.Gui.Panel
         /// <param name="go">Go.</param>
         private void HomeButtonOnClick(GameObject go)
         {
-            Event.Dispatch((int)PanelScheduleEvent.EventId.BACKTO_HOME, new PanelScheduleEvent());
+            Event.Dispatch(PanelScheduleEventType.HOME_ON_CLICK, new PanelScheduleEvent());
         }
 
         /// <summary>
@@ -1724,7 +1724,7 @@ namespace Game.Gui.Panel
         /// <param name="go">Go.</param>
         private void PlusGemOnClick(GameObject go)
         {
-            Event.Dispatch((int)PanelScheduleEvent.EventId.PLUS_GEM, new PanelScheduleEvent());
+            Event.Dispatch(PanelScheduleEventType.PLUS_GEM_ON_CLICK, new PanelScheduleEvent());
         }
 
         /// <summary>
@@ -1733,7 +1733,7 @@ namespace Game.Gui.Panel
         /// <param name="go">Go.</param>
         private void PlusGoldOnClick(GameObject go)
         {
-            Event.Dispatch((int)PanelScheduleEvent.EventId.PLUS_GOLD, new PanelScheduleEvent());
+            Event.Dispatch(PanelScheduleEventType.PLUS_GOLD_ON_CLICK, new PanelScheduleEvent());
         }
 
         /// <summary>

@@ -1,17 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 using TitanUtil;
-using Game.Core.Module;
 using Game.Core.Gui;
 using Game.Core.Gui.Panel;
-using Game.Core.Gui.Handler;
 using Game.Core.Event;
 using Game.Core.Audio;
 using Game.Core.Common;
 using Game.Core.Extension;
-using Game.Core.Sequence;
-using Game.Resource;
-using Game.Data;
 using Game.Map;
 using Game.Play.Map;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Game.Core.Extension;
 
 namespace Game.Gui.Panel {
 	public class PanelSkill : Game.Core.Gui.Panel.PanelBase {
@@ -312,7 +313,7 @@ namespace Game.Gui.Panel {
 				countDown -= Time.deltaTime;
 			}
 			// When the timer runs out with nothing picked, attack is chosen for the player.
-			StrategySelected((int)Game.Play.Battle.BattleSkillAttack.Strategy.Attack);
+			StrategySelected((int)Game.Play.Battle.BattleStrategy.Attack);
 		}
 
 		private void SetPlayerInfoPage(){
@@ -339,8 +340,8 @@ namespace Game.Gui.Panel {
 					Dictionary<int,float> bufferedAttributes = _baseInfo.buffedAttrs;
 					Dictionary<int,float> updatedAttributes = GetUpdatedAttrs(bufferedAttributes, assistTypeID);
 					SetAttrInfo(updatedAttributes, _playerInfo, _playerAttrGraph);
-					if( updatedAttributes.ContainsKey((int)Formula.Global.ATTRIBUTE_ID.LUCK)){
-						_luck = (int) updatedAttributes[(int)Formula.Global.ATTRIBUTE_ID.LUCK];
+					if( updatedAttributes.ContainsKey((int)Play.Attrs.BattleAttrType.Luck)){
+						_luck = (int) updatedAttributes[(int)Play.Attrs.BattleAttrType.Luck];
 					}
 				}else{
 					TitanUtil.Log.Error("Assist item ID {0} is missing",assistIID);
@@ -381,10 +382,10 @@ namespace Game.Gui.Panel {
 		}
 
 		private void SetAttrInfo( Dictionary<int, float> attrs, CharacterInfo charaInfo, AttributeGraph attrGraph){
-			charaInfo.Attack.text = string.Format("{0}",attrs[(int)Formula.Global.ATTRIBUTE_ID.ATTACK].ToString("0"));
-			charaInfo.Precision.text = string.Format("{0}",attrs[(int)Formula.Global.ATTRIBUTE_ID.PRECISION].ToString("0"));
-			charaInfo.Dodge.text = string.Format("{0}",attrs[(int)Formula.Global.ATTRIBUTE_ID.DODGE].ToString("0"));
-			charaInfo.Luck.text = string.Format("{0}",attrs[(int)Formula.Global.ATTRIBUTE_ID.LUCK].ToString("0"));
+			charaInfo.Attack.text = string.Format("{0}",attrs[(int)Play.Attrs.BattleAttrType.Attack].ToString("0"));
+			charaInfo.Precision.text = string.Format("{0}",attrs[(int)Play.Attrs.BattleAttrType.Precision].ToString("0"));
+			charaInfo.Dodge.text = string.Format("{0}",attrs[(int)Play.Attrs.BattleAttrType.Dodge].ToString("0"));
+			charaInfo.Luck.text = string.Format("{0}",attrs[(int)Play.Attrs.BattleAttrType.Luck].ToString("0"));
 
 			SetSpecialValueText(charaInfo.FatalAttack,GetFatalAttackValue(attrs));
 			SetSpecialValueText(charaInfo.FatalDodge,GetFatalDodgeValue(attrs));
@@ -399,19 +400,19 @@ namespace Game.Gui.Panel {
 			// Each stat fills the diamond graph in proportion to the shared bracket, capped at
 			// full size. With bracket 1000 and attack 500, the right-top height and left-top width
 			// are both 67 of 134.
-			heightPercent = Math.Min( (float)(attrs[(int)Formula.Global.ATTRIBUTE_ID.ATTACK] / attrDisplayBracket), 1.0f);
+			heightPercent = Math.Min( (float)(attrs[(int)Play.Attrs.BattleAttrType.Attack] / attrDisplayBracket), 1.0f);
 			attrGraph.RightTop.height = (int)(heightPercent * attrDisplayHeight);
 			attrGraph.LeftTop.width = (int)(heightPercent * attrDisplayHeight);
 
-			heightPercent = Math.Min( (float)(attrs[(int)Formula.Global.ATTRIBUTE_ID.PRECISION] / attrDisplayBracket), 1.0f);
+			heightPercent = Math.Min( (float)(attrs[(int)Play.Attrs.BattleAttrType.Precision] / attrDisplayBracket), 1.0f);
 			attrGraph.LeftTop.height = (int)(heightPercent * attrDisplayHeight);
 			attrGraph.LeftBottom.width = (int)(heightPercent * attrDisplayHeight);
 
-			heightPercent = Math.Min( (float)(attrs[(int)Formula.Global.ATTRIBUTE_ID.DODGE] / attrDisplayBracket), 1.0f);
+			heightPercent = Math.Min( (float)(attrs[(int)Play.Attrs.BattleAttrType.Dodge] / attrDisplayBracket), 1.0f);
 			attrGraph.RightBottom.height = (int)(heightPercent * attrDisplayHeight);
 			attrGraph.RightTop.width = (int)(heightPercent * attrDisplayHeight);
 
-			heightPercent = Math.Min( (float)(attrs[(int)Formula.Global.ATTRIBUTE_ID.LUCK] / attrDisplayBracket), 1.0f);
+			heightPercent = Math.Min( (float)(attrs[(int)Play.Attrs.BattleAttrType.Luck] / attrDisplayBracket), 1.0f);
 			attrGraph.LeftBottom.height = (int)(heightPercent * attrDisplayHeight);
 			attrGraph.RightBottom.width = (int)(heightPercent * attrDisplayHeight);
 		}
@@ -421,13 +422,13 @@ namespace Game.Gui.Panel {
 			object[] args = { uiLabel.text };
 			int iconID = 0;
 			if( value >= 80.0f ){
-				iconID = (int)Game.Gui.Component.UILabelString.AttrMastery.Advanced;
+				iconID = (int)Game.Common.SysMsgID.BattleSpecialValueVeryHigh;
 			}else if( value < 80.0f && value >= 50.0f ){
-				iconID = (int)Game.Gui.Component.UILabelString.AttrMastery.Upper;
+				iconID = (int)Game.Common.SysMsgID.BattleSpecialValueHigh;
 			}else if( value < 50.0f && value >= 20.0f ){
-				iconID = (int)Game.Gui.Component.UILabelString.AttrMastery.Middle;
+				iconID = (int)Game.Common.SysMsgID.BattleSpecialValueMedium;
 			}else{
-				iconID = (int)Game.Gui.Component.UILabelString.AttrMastery.Low;
+				iconID = (int)Game.Common.SysMsgID.BattleSpecialValueLow;
 			}
 
 			component.SetNewIdAndChangeText( iconID, args );
@@ -442,8 +443,8 @@ namespace Game.Gui.Panel {
 			float maxAttr = 0.0f;
 			Dictionary<int,float> playerAttr = _baseInfo != null ? _baseInfo.baseAttrs : null;
 			if( playerAttr != null ){
-				// This loop relies on the attack to luck IDs being consecutive in ATTRIBUTE_ID.
-				for( int i = (int)Formula.Global.ATTRIBUTE_ID.ATTACK; i <= (int)Formula.Global.ATTRIBUTE_ID.LUCK ; i++ ){
+				// This loop relies on the attack to luck IDs being consecutive in BattleAttrType.
+				for( int i = (int)Play.Attrs.BattleAttrType.Attack; i <= (int)Play.Attrs.BattleAttrType.Luck ; i++ ){
 					if( playerAttr.ContainsKey(i) && playerAttr[i] > maxAttr ){
 						maxAttr = playerAttr[i];
 					}
@@ -451,7 +452,7 @@ namespace Game.Gui.Panel {
 			}
 			Dictionary<int,float> enemyAttr = GetEnemyBaseAttrs();
 			if( enemyAttr != null ){
-				for( int i = (int)Formula.Global.ATTRIBUTE_ID.ATTACK; i <= (int)Formula.Global.ATTRIBUTE_ID.LUCK ; i++ ){
+				for( int i = (int)Play.Attrs.BattleAttrType.Attack; i <= (int)Play.Attrs.BattleAttrType.Luck ; i++ ){
 					if( enemyAttr.ContainsKey(i) && enemyAttr[i] > maxAttr ){
 						maxAttr = enemyAttr[i];
 					}
@@ -486,10 +487,10 @@ namespace Game.Gui.Panel {
 			// base stat exceeds overVal, multiple is added once to the factor of 1.
 			if( enemyDesignData.IsGrow() ){
 				float maxBaseAttr = Mathf.Max( new float[]{
-					_baseInfo.baseAttrs[(int)Formula.Global.ATTRIBUTE_ID.ATTACK],
-					_baseInfo.baseAttrs[(int)Formula.Global.ATTRIBUTE_ID.PRECISION],
-					_baseInfo.baseAttrs[(int)Formula.Global.ATTRIBUTE_ID.DODGE],
-					_baseInfo.baseAttrs[(int)Formula.Global.ATTRIBUTE_ID.LUCK]});
+					_baseInfo.baseAttrs[(int)Play.Attrs.BattleAttrType.Attack],
+					_baseInfo.baseAttrs[(int)Play.Attrs.BattleAttrType.Precision],
+					_baseInfo.baseAttrs[(int)Play.Attrs.BattleAttrType.Dodge],
+					_baseInfo.baseAttrs[(int)Play.Attrs.BattleAttrType.Luck]});
 				if( maxBaseAttr > enemyDesignData.overVal ){
 					int diffAttr = (int)(maxBaseAttr - enemyDesignData.overVal);
 					// diffAttr is an int, so if intervalVal is also an int this divides as
@@ -501,10 +502,10 @@ namespace Game.Gui.Panel {
 				}
 			}
 
-			result.Add((int)Formula.Global.ATTRIBUTE_ID.ATTACK, (float)(enemyDesignData.attack * multiplePercent));
-			result.Add((int)Formula.Global.ATTRIBUTE_ID.PRECISION, (float)(enemyDesignData.precision * multiplePercent));
-			result.Add((int)Formula.Global.ATTRIBUTE_ID.DODGE, (float)(enemyDesignData.dodge * multiplePercent));
-			result.Add((int)Formula.Global.ATTRIBUTE_ID.LUCK, (float)(enemyDesignData.luck * multiplePercent));
+			result.Add((int)Play.Attrs.BattleAttrType.Attack, (float)(enemyDesignData.attack * multiplePercent));
+			result.Add((int)Play.Attrs.BattleAttrType.Precision, (float)(enemyDesignData.precision * multiplePercent));
+			result.Add((int)Play.Attrs.BattleAttrType.Dodge, (float)(enemyDesignData.dodge * multiplePercent));
+			result.Add((int)Play.Attrs.BattleAttrType.Luck, (float)(enemyDesignData.luck * multiplePercent));
 
 			return result;
 		}
@@ -512,11 +513,11 @@ namespace Game.Gui.Panel {
 		private float GetFatalAttackValue( Dictionary<int,float> attr ){
 			float result = 0.0f;
 			if( attr != null ){
-				if( attr.ContainsKey((int) Formula.Global.ATTRIBUTE_ID.FATAL_ATTACK_PERCENT) ){
-					result += attr[ (int) Formula.Global.ATTRIBUTE_ID.FATAL_ATTACK_PERCENT ];
+				if( attr.ContainsKey((int) Play.Attrs.InvisibleAttrType.HeadshotChance) ){
+					result += attr[ (int) Play.Attrs.InvisibleAttrType.HeadshotChance ];
 				}
-				if( attr.ContainsKey((int) Formula.Global.ATTRIBUTE_ID.FATAL_ATTACK_BASE) ){
-					result += attr[ (int) Formula.Global.ATTRIBUTE_ID.FATAL_ATTACK_BASE ];
+				if( attr.ContainsKey((int) Play.Attrs.InvisibleAttrType.FallChance) ){
+					result += attr[ (int) Play.Attrs.InvisibleAttrType.FallChance ];
 				}
 			}
 			return result;
@@ -525,11 +526,11 @@ namespace Game.Gui.Panel {
 		private float GetFatalDodgeValue( Dictionary<int,float> attr ){
 			float result = 0.0f;
 			if( attr != null ){
-				if( attr.ContainsKey((int) Formula.Global.ATTRIBUTE_ID.FATAL_DODGE_PERCENT) ){
-					result += attr[ (int) Formula.Global.ATTRIBUTE_ID.FATAL_DODGE_PERCENT ];
+				if( attr.ContainsKey((int) Play.Attrs.InvisibleAttrType.ResistHeadshotChance) ){
+					result += attr[ (int) Play.Attrs.InvisibleAttrType.ResistHeadshotChance ];
 				}
-				if( attr.ContainsKey((int) Formula.Global.ATTRIBUTE_ID.FATAL_DODGE_BASE) ){
-					result += attr[ (int) Formula.Global.ATTRIBUTE_ID.FATAL_DODGE_BASE ];
+				if( attr.ContainsKey((int) Play.Attrs.InvisibleAttrType.ResistFallChance) ){
+					result += attr[ (int) Play.Attrs.InvisibleAttrType.ResistFallChance ];
 				}
 			}
 			return result;
@@ -538,8 +539,8 @@ namespace Game.Gui.Panel {
 		private float GetCriticalValue( Dictionary<int,float> attr ){
 			float result = 0.0f;
 			if( attr != null ){
-				if( attr.ContainsKey((int) Formula.Global.ATTRIBUTE_ID.CRITICAL_ATTACK_PERCENT) ){
-					result += attr[ (int) Formula.Global.ATTRIBUTE_ID.CRITICAL_ATTACK_PERCENT ];
+				if( attr.ContainsKey((int) Play.Attrs.InvisibleAttrType.CriticalHitChance) ){
+					result += attr[ (int) Play.Attrs.InvisibleAttrType.CriticalHitChance ];
 				}
 			}
 			return result;
@@ -624,7 +625,7 @@ namespace Game.Gui.Panel {
 			}
 
 			Event.Dispatch(
-				(int)Game.Play.BattleScene.UiEvent.OpenSkillInfo,
+				PanelSkillEventType.SKILL_BAR_ON_CLICK,
 				new PanelSkillEvent(active,skillName));
 		}
 
@@ -735,10 +736,10 @@ namespace Game.Gui.Panel {
 			// The attack weight is reduced by luck times POINTGAIN_PER_LUCK, and the result is 0
 			// when the weight is below luck. The check compares against luck alone, so if the gain
 			// per luck is above 1 the result can go negative.
-			if( originalPointTable.ContainsKey((int)Game.Play.Battle.BattleSkillAttack.Strategy.Attack)){
-				originalPointTable[(int)Game.Play.Battle.BattleSkillAttack.Strategy.Attack] 
-					= originalPointTable[(int)Game.Play.Battle.BattleSkillAttack.Strategy.Attack] >= _luck ? 
-						(originalPointTable[(int)Game.Play.Battle.BattleSkillAttack.Strategy.Attack] - _luck * (int)Game.Play.Battle.BattleSkillAttack.POINTGAIN_PER_LUCK) : 0;
+			if( originalPointTable.ContainsKey((int)Game.Play.Battle.BattleStrategy.Attack)){
+				originalPointTable[(int)Game.Play.Battle.BattleStrategy.Attack] 
+					= originalPointTable[(int)Game.Play.Battle.BattleStrategy.Attack] >= _luck ? 
+						(originalPointTable[(int)Game.Play.Battle.BattleStrategy.Attack] - _luck * (int)Game.Play.Battle.BattleSkillAttack.POINTGAIN_PER_LUCK) : 0;
 			}
 
 			return originalPointTable;
@@ -798,11 +799,11 @@ namespace Game.Gui.Panel {
 					// Slot 1 is the non-covered slot and is never picked here.
 					if(assistSlot == _NON_COVERED_SLOT){
 						continue;
-					}else if( IsAssistUsed(equippedAssist[assistSlot], (int)Game.Play.Battle.BattleController.AssistType.Self)){
+					}else if( IsAssistUsed(equippedAssist[assistSlot], (int)Game.Play.Battle.BattleAssistType.Self)){
 						continue;
 					}else{
 						_selectedAssistIID = equippedAssist[assistSlot];
-						_selectedAssistType = (int)Game.Play.Battle.BattleController.AssistType.Self;
+						_selectedAssistType = (int)Game.Play.Battle.BattleAssistType.Self;
 						isSetAssist = true;
 						break;
 					}
@@ -817,7 +818,7 @@ namespace Game.Gui.Panel {
 
 			if( !isSetAssist ){
 				_selectedAssistIID = _DEFAULT_ASSIST;
-				_selectedAssistType = (int)Game.Play.Battle.BattleController.AssistType.Self;
+				_selectedAssistType = (int)Game.Play.Battle.BattleAssistType.Self;
 				isSetAssist = true;
 			}
 
@@ -852,9 +853,9 @@ namespace Game.Gui.Panel {
 			_backpackAssistType.Clear();
 			int friendAssistIID = _baseInfo.friendAssist;
 			// The default ID is never offered as a friend assist.
-			if( friendAssistIID != _DEFAULT_ASSIST && !IsAssistUsed(friendAssistIID,(int)Game.Play.Battle.BattleController.AssistType.Friend)){
+			if( friendAssistIID != _DEFAULT_ASSIST && !IsAssistUsed(friendAssistIID,(int)Game.Play.Battle.BattleAssistType.Friend)){
 				_backpackAssistIID.Add(friendAssistIID);
-				_backpackAssistType.Add((int)Game.Play.Battle.BattleController.AssistType.Friend);
+				_backpackAssistType.Add((int)Game.Play.Battle.BattleAssistType.Friend);
 			}
 
 			List<int> backpackAssistIID = _baseInfo.backpackAssist;
@@ -864,15 +865,15 @@ namespace Game.Gui.Panel {
 				if( assistIID == nonCoveredSlotIID ){
 					continue;
 				}
-				if( !IsAssistUsed(assistIID, (int)Game.Play.Battle.BattleController.AssistType.Self) ){
+				if( !IsAssistUsed(assistIID, (int)Game.Play.Battle.BattleAssistType.Self) ){
 					_backpackAssistIID.Add(assistIID);
-					_backpackAssistType.Add((int)Game.Play.Battle.BattleController.AssistType.Self);
+					_backpackAssistType.Add((int)Game.Play.Battle.BattleAssistType.Self);
 				}
 			}
 
 			if( _backpackAssistIID.Count <= 0  ){
 				_backpackAssistIID.Add(_DEFAULT_ASSIST);
-				_backpackAssistType.Add((int)Game.Play.Battle.BattleController.AssistType.Self);
+				_backpackAssistType.Add((int)Game.Play.Battle.BattleAssistType.Self);
 			}
 		}
 
@@ -909,14 +910,14 @@ namespace Game.Gui.Panel {
 				return true;
 			}
 			bool result = false;
-			if( assistType == (int)Game.Play.Battle.BattleController.AssistType.Self){
+			if( assistType == (int)Game.Play.Battle.BattleAssistType.Self){
 				List<int> usedSelfAssist = _baseInfo.usedSelfAssist;
 				for( int i = 0; i < usedSelfAssist.Count; i++ ){
 					if( usedSelfAssist[i] == assistIID ){
 						result = true;
 					}
 				}
-			}else if( assistType == (int)Game.Play.Battle.BattleController.AssistType.Friend){
+			}else if( assistType == (int)Game.Play.Battle.BattleAssistType.Friend){
 				List<int> usedFriendIID = _baseInfo.usedFriendAssist;
 				for( int i = 0; i < usedFriendIID.Count; i++ ){
 					if( usedFriendIID[i] == assistIID ){
@@ -958,10 +959,10 @@ namespace Game.Gui.Panel {
 				
 			// The equipped mark applies to self assists only. An item also counts as equipped only
 			// if it sits in a slot other than slot 1.
-			bool isAssistEquipped = assistItem.Type == (int)Game.Play.Battle.BattleController.AssistType.Self ? IsAssistEquipped( assistItem.ItemID ) : false;
+			bool isAssistEquipped = assistItem.Type == (int)Game.Play.Battle.BattleAssistType.Self ? IsAssistEquipped( assistItem.ItemID ) : false;
 			assistItem.Equipped.gameObject.SetActive( isAssistEquipped );
 
-			bool isFriend = assistItem.Type == (int)Game.Play.Battle.BattleController.AssistType.Friend ? true : false;
+			bool isFriend = assistItem.Type == (int)Game.Play.Battle.BattleAssistType.Friend ? true : false;
 			assistItem.Friend.gameObject.SetActive( isFriend );
 
 			// An entry counts as the selection only if both its ID and its type match, because the
@@ -1012,21 +1013,21 @@ namespace Game.Gui.Panel {
 			if( _isBackpackOpening ){
 				return;
 			}
-			StrategySelected((int)Game.Play.Battle.BattleSkillAttack.Strategy.Attack);
+			StrategySelected((int)Game.Play.Battle.BattleStrategy.Attack);
 		}
 
 		private void OnPrecisionSelected(GameObject go){
 			if( _isBackpackOpening ){
 				return;
 			}
-			StrategySelected((int)Game.Play.Battle.BattleSkillAttack.Strategy.Precision);
+			StrategySelected((int)Game.Play.Battle.BattleStrategy.Precision);
 		}
 
 		private void OnDodgeSelected(GameObject go){
 			if( _isBackpackOpening ){
 				return;
 			}
-			StrategySelected((int)Game.Play.Battle.BattleSkillAttack.Strategy.Dodge);
+			StrategySelected((int)Game.Play.Battle.BattleStrategy.Dodge);
 		}
 
 		private void OnOpenBackpack(GameObject go){
@@ -1086,7 +1087,7 @@ namespace Game.Gui.Panel {
 			}
 			int attrDescId = (int) Enum.GetValues(typeof(AttrDesc)).GetValue(listIndex);
 			Event.Dispatch(
-				(int)Game.Play.BattleScene.UiEvent.OpenAttrDesc,
+				PanelSkillEventType.OPEN_TOOL_TIP_ON_CLICK,
 				new PanelSkillEvent(press,attrDescId));
 		}
 
@@ -1234,7 +1235,7 @@ namespace Game.Gui.Panel {
 			int assistIID = _selectedAssistIID;
 			int assistType = _selectedAssistType;
 			Event.Dispatch(
-				(int)Game.Play.BattleScene.UiEvent.StrategySelected,
+				PanelSkillEventType.STRATEGY_ON_CLICK,
 				new PanelSkillEvent(strategy,assistIID,assistType));
 		}
 	}

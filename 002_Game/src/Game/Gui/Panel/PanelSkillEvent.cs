@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game.Core.Event;
-using Game.Spirit;
 
 namespace Game.Gui.Panel
 {
@@ -19,6 +18,14 @@ namespace Game.Gui.Panel
         public PanelSkillEvent(object value1)
         {
             _value1 = value1;
+        }
+        /// <summary>
+        /// Value3 stays null with this constructor.
+        /// </summary>
+        public PanelSkillEvent(object value1, object value2)
+        {
+            _value1 = value1;
+            _value2 = value2;
         }
         public PanelSkillEvent(object value1, object value2, object value3)
         {

@@ -99,7 +99,7 @@ namespace Game.Gui.Panel
 		/// </summary>
 		private void ChatOnClick(GameObject go)
 		{
-			Event.Dispatch ((uint)PanelMapEvent.EventType.ChatBtnOnClick, new PanelMapEvent ());
+			Event.Dispatch ((int)PanelMapEvent.EventType.ChatBtnOnClick, new PanelMapEvent ());
 		}
 		
 		private void UnInit()

@@ -905,7 +905,7 @@ namespace Game.Gui.Panel
         }
 
         /// <summary>
-        /// Gems and shells share the gold icon. Gold uses the silver icon. Any other type also
+        /// Gems and fan points share the gold icon. Gold uses the silver icon. Any other type also
         /// falls back to the gold icon.
         /// </summary>
         private string GetCoinSpriteName(int currencyType)
@@ -918,7 +918,7 @@ namespace Game.Gui.Panel
                 case (int)CurrencyType.Gold:
                     return ICON_COIN_SILVER;
 
-                case (int)CurrencyType.Shell:
+                case (int)CurrencyType.FPoint:
                     return ICON_COIN_GOLD;
             }
 

@@ -1,26 +1,11 @@
 using UnityEngine;
 using Game.Core;
 using Game.Core.Extension;
-using Game.Core.Cache.Item.Hash;
-using Game.Core.Cache.Item;
-using Game.Core.Config.Item.Hash;
-using Game.Core.Config.Item;
 using Game.Core.Event;
-using Game.Core.Event.Hash;
-using Game.Core.Gui.Hash;
-using Game.Core.Gui.Inventory;
-using Game.Core.Gui.Inventory.Hash;
 using Game.Core.Gui.Panel;
-using Game.Core.Gui.Panel.Hash;
-using Game.Core.Input;
 using Game.Core.Model.Item;
-using Game.Core.Model.Item.Hash;
-using Game.Core.Model.Network.Hash;
-using Game.Core.Model.Network;
-using Game.Core.Kernel;
 using LogUtil = TitanUtil.Log;
 using Game.Common;
-using Game.GamePlay;
 using Time = UnityEngine.Time;
 
 namespace Game.Gui.Panel

@@ -1,31 +1,10 @@
 using System;
 using UnityEngine;
 using Game.Core;
-using Game.Core.Cache.Hash;
-using Game.Core.Config.Hash;
 using Game.Core.Event;
-using Game.Core.Event.Hash;
-using Game.Core.Gui.Hash;
 using Game.Core.Gui.Interface;
-using Game.Core.Gui.Interface.Hash;
 using Game.Core.Gui.Panel;
-using Game.Core.Gui.Panel.Hash;
-using Game.Core.Input;
-using Game.Core.Kernel;
-using Game.Core.Model.Actor;
-using Game.Core.Model.Actor.Hash;
-using Game.Core.Model.BattleField;
-using Game.Core.Model.Character.Hash;
 using Game.Core.Model.Character;
-using Game.Core.Model.Network.Hash;
-using Game.Core.Model.Network;
-using Game.Core.Net;
-using Game.Core.SceneHandler;
-using Game.Core.Bar.Hash;
-using Game.Core.Bar;
-using Game.Core.SceneHandler.Hash;
-using Game.Core.State.Hash;
-using Game.Core.State;
 using LogUtil = TitanUtil.Log;
 using Game.Core.Extension;
 
@@ -37,6 +16,12 @@ namespace Game.Gui.Panel
 	/// </summary>
 	public class PanelTransitions: PanelBase, ILoadingBehavior
 	{
+		private enum TweenGroup
+		{
+			FlyIn = 1,
+
+			FlyOut,
+		}
 
 		[Serializable]
 		private class HintSpriteConfig
@@ -343,7 +328,7 @@ namespace Game.Gui.Panel
 			// resets _time.
 			if (Time.realtimeSinceStartup - _time >= ChangeHitTime)
 			{
-				Event.Dispatch(TransitionsChangeHintText);
+				Event.Dispatch(PanelTransitionsEventType.CHANGE_HINT);
 			}		
 		}
 		

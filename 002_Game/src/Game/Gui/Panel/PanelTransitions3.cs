@@ -1,11 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using Game.Core.Cache.Hash;
-using Game.Core.Config.Hash;
 using Game.Core.Gui.Panel;
 using Game.Core.Gui.Interface;
 using TitanUtil;
+using Game.Core.Extension;
 
 
 namespace Game.Gui.Panel

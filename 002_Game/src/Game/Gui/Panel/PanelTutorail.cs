@@ -54,7 +54,7 @@ namespace Game.Gui.Panel
 
                 _stepComponents[step].gameObject.SetActive(true);
                 _activeStepGo = _stepComponents[step].gameObject;
-                if(_stepComponents[step].Type == TutorialStepComponent.TutorialStepType.Screen)
+                if(_stepComponents[step].Type == DoNextStepType.Screen)
                 {
                     //全螢幕點擊, 找child, BoxCollider畫吃點擊事件,放下一步
                     BoxCollider[] boxCollider = _activeStepGo.GetComponentsInChildren<BoxCollider>(true);

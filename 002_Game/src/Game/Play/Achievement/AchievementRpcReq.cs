@@ -38,12 +38,12 @@ namespace Game.Play.Achievement
             get {
                 if (_achievementException == null && InternalError != null) {
                     switch (InternalError.No) {
-                        case ErrorNo.RpcTimeout: {
-                            _achievementException = new AchievementException(ExceptionNo.RpcTimeout);
+                        case AsyncOpException.TIMEOUT: {
+                            _achievementException = new AchievementException(ExceptionNo.RPC_ASYNC_OP_TIMEOUT);
                             break;
                         }
                         default: {
-                            _achievementException = new AchievementException(ExceptionNo.InternalError, InternalError.ToString());
+                            _achievementException = new AchievementException(ExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                             break;
                         }
                     }
@@ -74,15 +74,15 @@ namespace Game.Play.Achievement
                 case AchievementRpcErrno.Success:
                     return null;
                 case AchievementRpcErrno.InitError:
-                    return new AchievementException(ExceptionNo.InitDataError);
+                    return new AchievementException(ExceptionNo.RPC_INIT_ERROR);
                 case AchievementRpcErrno.PollError:
-                    return new AchievementException(ExceptionNo.PollError);
+                    return new AchievementException(ExceptionNo.RPC_POLL_ERROR);
                 case AchievementRpcErrno.RewardError:
-                    return new AchievementException(ExceptionNo.RewardError);
+                    return new AchievementException(ExceptionNo.RPC_REWARD_ERROR);
                 case AchievementRpcErrno.RewardAllError:
-                    return new AchievementException(ExceptionNo.RewardAllError);
+                    return new AchievementException(ExceptionNo.RPC_REWARD_ALL_ERROR);
                 default:
-                    return new AchievementException(ExceptionNo.UnknownError, errno);
+                    return new AchievementException(ExceptionNo.RPC_UNKNOWN_ERROR, errno);
             }
         }
 

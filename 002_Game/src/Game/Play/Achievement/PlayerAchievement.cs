@@ -27,14 +27,14 @@ namespace Game.Play.Achievement
         private void TestHandler()
         {
             if (_handler == null) {
-                throw new AchievementException(ExceptionNo.NoHandler);
+                throw new AchievementException(ExceptionNo.INVALID_HANDLER);
             }
         }
 
         private void TestModelStatus()
         {
             if (!_model.IsReady) {
-                throw new AchievementException(ExceptionNo.InitDataNotReady);
+                throw new AchievementException(ExceptionNo.DATA_MODEL_NOT_READY);
             }
         }
         

@@ -4,7 +4,6 @@ using Game.Core.Async;
 using Game.Core.Common;
 using System.Collections.Generic;
 using SolbeNix;
-using TitanUtil;
 
 namespace Game.Play.Backpack
 {
@@ -44,11 +43,11 @@ namespace Game.Play.Backpack
                     {
                         // A timeout maps to its own code so callers can tell it apart from other
                         // operation failures.
-                        case AsyncOpExceptionNo.TimeUp:
-                            RpcException = new BackpackRpcException(BackpackRpcException.TimeOut);
+                        case AsyncOpExceptionNo.OP_TIMEOUT:
+                            RpcException = new BackpackRpcException(BackpackRpcExceptionNo.RPC_ASYNC_OP_TIMEOUT);
                             break;
                         default:
-                            RpcException = new BackpackRpcException(BackpackRpcException.OpError, InternalError.ToString());
+                            RpcException = new BackpackRpcException(BackpackRpcExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                             break;
                     }
                 }
@@ -77,12 +76,12 @@ namespace Game.Play.Backpack
                 case BackpackRpcError.Success:
                     return null;
                 case BackpackRpcError.CooldownNotOver:
-                    return new BackpackRpcException(BackpackRpcException.CooldownNotOver);
+                    return new BackpackRpcException(BackpackRpcExceptionNo.RPC_COOLDOWN_NOT_OVER);
                 case BackpackRpcError.RefineFault:
                 case BackpackRpcError.RefineInvalidFeeds:
-                    return new BackpackRpcException(BackpackRpcException.RefineFault);
+                    return new BackpackRpcException(BackpackRpcExceptionNo.RPC_REFINE_INVALIDE_FEEDS);
                 default:
-                    return new BackpackRpcException(BackpackRpcException.UnknownError, (int)errno);
+                    return new BackpackRpcException(BackpackRpcExceptionNo.RPC_UNKNOWN_ERROR, (int)errno);
             }
         }
 

@@ -15,17 +15,17 @@ namespace Game.Play.Backpack
         {
             switch (no)
             {
-                case TimeOut:
+                case BackpackRpcExceptionNo.RPC_ASYNC_OP_TIMEOUT:
                     return "RPC operation timeout";
-                case OpError:
+                case BackpackRpcExceptionNo.RPC_ASYNC_OP_ERROR:
                     return String.Format("RPC operation error: {0}", args[0]);
-                case CooldownNotOver:
+                case BackpackRpcExceptionNo.RPC_COOLDOWN_NOT_OVER:
                     return "RPC cooldown is not over";
-                case UnknownError:
+                case BackpackRpcExceptionNo.RPC_UNKNOWN_ERROR:
                     return String.Format("RPC unknown error: (0x{0:X4})", args[0]);
-                case JsonDecodeError:
+                case BackpackRpcExceptionNo.RPC_DECODE_ERROR:
                     return String.Format("RPC json decode error: {0}", args[0]);
-                case RefineFault:
+                case BackpackRpcExceptionNo.RPC_REFINE_INVALIDE_FEEDS:
                     return "RPC include not feedable item";
                 // An unknown code gives an empty message rather than throwing.
                 default:

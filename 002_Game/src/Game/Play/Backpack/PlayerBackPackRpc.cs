@@ -262,7 +262,7 @@ namespace Game.Play.Backpack
             _EventRouteType routeType = _EventRouteType.Global;
             PlayerBackpackEvent ev = null;
 
-            if (errCode != BackpackRpcError.Ok)
+            if (errCode != BackpackRpcError.Success)
             {// 发生错误
                 ev = new PlayerBackpackEvent() { rpcError = BackpackReqRpc.ToException(errCode) };
                 TitanUtil.Log.Error("get error({0})", errCode);
@@ -303,7 +303,7 @@ namespace Game.Play.Backpack
                 return;
             }
 
-            if (errCode != BackpackRpcError.Ok)
+            if (errCode != BackpackRpcError.Success)
             {// 发生错误
                 BackpackReqRpc req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<BackpackReqRpc>(id);
                 // Error replies always complete the op as a BackpackReqRpc. This holds even for
@@ -490,11 +490,11 @@ namespace Game.Play.Backpack
             }
             catch (Exception e)
             {
-                error = new BackpackRpcException(BackpackRpcError.ParserError, e.ToString());
+                error = new BackpackRpcException(BackpackRpcExceptionNo.RPC_DECODE_ERROR, e.ToString());
             }
             finally
             {
-                // Runs even when parsing failed, so the op always completes, with a ParserError in
+                // Runs even when parsing failed, so the op always completes, with a decode error in
                 // that case. Backpacks parsed before the failure stay replaced.
                 BackpackReqRpc req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<BackpackReqRpc>(id);
                 req.Done(error);
@@ -522,7 +522,7 @@ namespace Game.Play.Backpack
             }
             catch (Exception e)
             {
-                error = new BackpackRpcException(BackpackRpcError.ParserError, e.ToString());
+                error = new BackpackRpcException(BackpackRpcExceptionNo.RPC_DECODE_ERROR, e.ToString());
             }
 
             if (error != null)
@@ -636,10 +636,10 @@ namespace Game.Play.Backpack
 
 		private void HandleRefineRply(UInt64 id, List<UInt32> intargs, List<String> strargs)
 		{
-			// A result index not defined in RefineResult falls back to NONE. intargs[1] is the sid
+			// A result index not defined in RefineResult falls back to None. intargs[1] is the sid
 			// of the resulting item.
 			int resultIndex = (int)intargs[0];
-			RefineResult result = System.Enum.IsDefined(typeof(RefineResult), resultIndex) ? (RefineResult)resultIndex : RefineResult.NONE;
+			RefineResult result = System.Enum.IsDefined(typeof(RefineResult), resultIndex) ? (RefineResult)resultIndex : RefineResult.None;
 			int randomSid = (int)intargs[1];
 			string strarg = ConvertJsonArray(strargs[0]);
 			VrItem oldItem = null;
@@ -683,12 +683,12 @@ namespace Game.Play.Backpack
             }
             catch (Exception e)
             {
-                error = new BackpackRpcException(BackpackRpcError.ParserError, e.ToString());
+                error = new BackpackRpcException(BackpackRpcExceptionNo.RPC_DECODE_ERROR, e.ToString());
             }
             finally
             {
                 // Always fills the op with whatever was parsed and completes it, passing a
-                // ParserError if parsing failed.
+                // decode error if parsing failed.
                 BackpackRefineRpc req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<BackpackRefineRpc>(id);
                 req.result = result;
                 req.oldItem = oldItem;

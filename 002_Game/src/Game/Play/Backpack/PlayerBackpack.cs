@@ -25,6 +25,14 @@ namespace Game.Play.Backpack
 		/// split their buffered entries into batches that stay under it.
 		/// </summary>
 		const Int32 RPC_ARRAY_LIMIT = 31; // RPC最多支持31个长整数数组
+
+        /// <summary>
+        /// Event ids on which server-pushed backpack notices are dispatched.
+        /// </summary>
+        private enum _EventRouteType
+        {
+            Global = PlayerBackpackEvent.BACKPACK_UPDATE,
+        }
         
         /*********************************** Member value ************************************/
         public Core.Event.EventDispatcher<PlayerBackpackEvent> Event;
@@ -319,26 +327,26 @@ namespace Game.Play.Backpack
 			//	Search the Backpack
             switch (itemData.type)
             {
-                case (Int32)ItemType.Equipment_Weapon:
-                case (Int32)ItemType.Equipment_Top:
-                case (Int32)ItemType.Equipment_Bottom:
-                case (Int32)ItemType.SliverCoin:
+                case (Int32)ItemType.Weapon:
+                case (Int32)ItemType.Armor:
+                case (Int32)ItemType.Decoration:
+                case (Int32)ItemType.Mount:
                     {
                         bp = this[BackpackType.Equipment];
                         break;
                     }
 
 
-                case (Int32)ItemType.KeyMaterial:
-                case (Int32)ItemType.Normal:
-                case (Int32)ItemType.Card:
-                case (Int32)ItemType.Gatcha:
+                case (Int32)ItemType.Event:
+                case (Int32)ItemType.Potion:
+                case (Int32)ItemType.Interaction:
+                case (Int32)ItemType.Consume:
                     {
                         bp = this[BackpackType.ElseItem];
                         break;
                     }
 
-                case (Int32)ItemType.Buff:
+                case (Int32)ItemType.BattleAid:
                     {
                         bp = this[BackpackType.BattleAid];
                         break;

@@ -20,21 +20,21 @@ namespace Game.Play.Battle
         {
             switch (no)
             {
-                case TimeOut:
+                case BattleExceptionNo.RPC_ASYNC_OP_TIMEOUT:
                     return "RPC async operation timeout";
-                case OpError:
+                case BattleExceptionNo.RPC_ASYNC_OP_ERROR:
                     return String.Format("RPC async operation error: {0}", args[0]);
-                case CooldownNotOver:
+                case BattleExceptionNo.RPC_COOLDOWN_NOT_OVER:
                     return "RPC cooldown is not over";
-                case UnknownError:
+                case BattleExceptionNo.RPC_UNKNOWN_ERROR:
                     return String.Format("RPC unknown error: (0x{0:X4})", (int)args[0]);
-                case ProgressError:
+                case BattleExceptionNo.RPC_PROGRESS_ERROR:
                     return "Progress error: there is no battle";
-                case EnemyError:
+                case BattleExceptionNo.RPC_ENEMY_ERROR:
                     return String.Format("Enemy error: enemy(id: {0}) is not exist", (int)args[0]);
-                case AssistError:
+                case BattleExceptionNo.RPC_ASSIST_ERROR:
                     return String.Format("Assist Error: assist(id: {0}) is used in previous round", (int)args[0]);
-                case ModeError:
+                case BattleExceptionNo.RPC_MODE_ERROR:
                     return String.Format("Mode error: unknown mode: {0}", (int)args[0]);
                 default:
                     return String.Empty;

@@ -40,11 +40,11 @@ namespace Game.Play.Battle
                 {
                     switch (InternalError.No)
                     {
-                        case AsyncOpExceptionNo.TimeUp:
-                            _battleException = new BattleException(BattleException.TimeOut);
+                        case AsyncOpExceptionNo.OP_TIMEOUT:
+                            _battleException = new BattleException(BattleExceptionNo.RPC_ASYNC_OP_TIMEOUT);
                             break;
                         default:
-                            _battleException = new BattleException(BattleException.OpError, InternalError.ToString());
+                            _battleException = new BattleException(BattleExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                             break;
                     }
                 }
@@ -75,17 +75,17 @@ namespace Game.Play.Battle
                 case BattleRpcErrno.Success:
                     return null;
                 case BattleRpcErrno.CooldownNotOver:
-                    return new BattleException(BattleException.CooldownNotOver);
+                    return new BattleException(BattleExceptionNo.RPC_COOLDOWN_NOT_OVER);
                 case BattleRpcErrno.ProgressError:
-                    return new BattleException(BattleException.ProgressError);
+                    return new BattleException(BattleExceptionNo.RPC_PROGRESS_ERROR);
                 case BattleRpcErrno.AssistError:
-                    return new BattleException(BattleException.AssistError, (int)args[0]);
+                    return new BattleException(BattleExceptionNo.RPC_ASSIST_ERROR, (int)args[0]);
                 case BattleRpcErrno.EnemyError:
-                    return new BattleException(BattleException.EnemyError, (int)args[0]);
+                    return new BattleException(BattleExceptionNo.RPC_ENEMY_ERROR, (int)args[0]);
                 case BattleRpcErrno.ModeError:
-                    return new BattleException(BattleException.ModeError, (int)args[0]);
+                    return new BattleException(BattleExceptionNo.RPC_MODE_ERROR, (int)args[0]);
                 default:
-                    return new BattleException(BattleException.UnknownError, errno);
+                    return new BattleException(BattleExceptionNo.RPC_UNKNOWN_ERROR, errno);
             }
         }
 

@@ -210,20 +210,20 @@ namespace Game.Play.Battle
             {
                 // The Error event goes out before any End event, and before the pending request
                 // completes.
-                Event.Dispatch(BattleEventID.Error, new BattleEvent((int)errorCode));
+                Event.Dispatch(BattleEventType.GET_RPC_ERROR, new BattleEvent((int)errorCode));
 
                 switch ((BattleRpcErrno)errorCode)
                 {
                     case BattleRpcErrno.ProgressError:
                         // No battle is in progress on the server, so the client ends it as well.
-                        Event.Dispatch(BattleEventID.End, new BattleEvent());
+                        Event.Dispatch(BattleEventType.SET_IS_DONE, new BattleEvent());
                         break;
                     case BattleRpcErrno.AssistError:
                         arg1 = (int)intArgs[1];
                         break;
                     case BattleRpcErrno.EnemyError:
                         arg1 = (int)intArgs[1];
-                        Event.Dispatch(BattleEventID.End, new BattleEvent());
+                        Event.Dispatch(BattleEventType.SET_IS_DONE, new BattleEvent());
                         break;
                     case BattleRpcErrno.ModeError:
                         arg1 = (int)intArgs[1];
@@ -254,11 +254,11 @@ namespace Game.Play.Battle
             IsBattleFinished = (_baseInfo.enemy == 0 ? true : false);
             if (IsBattleFinished)
             {
-                Event.Dispatch(BattleEventID.End, new BattleEvent());
+                Event.Dispatch(BattleEventType.SET_IS_DONE, new BattleEvent());
             }
             else 
             {
-                Event.Dispatch(BattleEventID.Start, new BattleEvent());
+                Event.Dispatch(BattleEventType.SET_INFO_COMPLETE, new BattleEvent());
             }
         }
 
@@ -281,7 +281,7 @@ namespace Game.Play.Battle
                 var jRewardInfo = jReplyInfo["3"].ToObject<JArray>();
                 SetRewardInfo(jRewardInfo);
             }
-            Event.Dispatch(BattleEventID.Round, new BattleEvent());
+            Event.Dispatch(BattleEventType.START_PERFORM, new BattleEvent());
         }
 
         private void GMStart()

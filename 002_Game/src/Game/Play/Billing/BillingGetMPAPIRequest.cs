@@ -3,6 +3,7 @@ using System;
 using Game.Core.WebApi;
 using Game.Conf;
 using UnityEngine;
+using Object = System.Object;
 using Game.Core.Conf;
 
 namespace Game.Play.Billing {

@@ -1,5 +1,4 @@
 using Game.Core.Async;
-using TitanUtil;
 using System;
 using System.Collections.Generic;
 using Game.Core.Common;
@@ -46,9 +45,9 @@ namespace Game.Play.Channel {
         public override ExceptionBase Error {
             get {
                 if(RpcException == null && InternalError != null) {
-                    var eno = (AsyncOpErrorNo) InternalError.No;
+                    var eno = InternalError.No;
                     switch(eno) {
-                        case AsyncOpErrorNo.Timeout: {
+                        case AsyncOpException.TIMEOUT: {
                             RpcException = new ChannelRpcException(ChannelRpcException.ERRNO_TIMEOUT);
                             break;
                         }

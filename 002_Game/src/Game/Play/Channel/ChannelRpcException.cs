@@ -1,6 +1,5 @@
 using Game.Core.Common;
 using System;
-using TitanUtil;
 
 namespace Game.Play.Channel {
 

@@ -1,4 +1,3 @@
-using Game.Core.Template;
 using Game.Play.Finale;
 using System;
 using System.Collections.Generic;

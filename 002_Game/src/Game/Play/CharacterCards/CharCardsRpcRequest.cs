@@ -78,11 +78,11 @@ namespace Game.Play.CharacterCards
                 {
                     switch (InternalError.No)
                     {
-                        case (int)TimeoutAsyncOpBase.Errno.Timeout:
-                            RpcException = new CharCardsException((int)CharCardsExceptionErrno.Timeout, Id);
+                        case AsyncOpException.TIMEOUT:
+                            RpcException = new CharCardsException(CharCardsExcptionNo.RPC_ASYNC_OP_TIMEOUT, Id);
                             break;
                         default:
-                            RpcException = new CharCardsException((int)CharCardsExceptionErrno.Internal, InternalError.ToString());
+                            RpcException = new CharCardsException(CharCardsExcptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                             break;
                     }
                 }
@@ -112,16 +112,16 @@ namespace Game.Play.CharacterCards
             switch (errno)
             {
                 case CharCardsRpcErrno.Success: return null;
-                case CharCardsRpcErrno.CardsSlotsIsFull: return new CharCardsException((int)CharCardsExceptionErrno.CardSlotsIsFull);
-                case CharCardsRpcErrno.DesignError: return new CharCardsException((int)CharCardsExceptionErrno.DesignError);
-                case CharCardsRpcErrno.GoldNotEnough: return new CharCardsException((int)CharCardsExceptionErrno.GoldNotEnough);
-                case CharCardsRpcErrno.UidNotFind: return new CharCardsException((int)CharCardsExceptionErrno.UidNotFind);
-                case CharCardsRpcErrno.GemNotEnoughToExpand: return new CharCardsException((int)CharCardsExceptionErrno.GemNotEnough);
-                case CharCardsRpcErrno.MaxSlots: return new CharCardsException((int)CharCardsExceptionErrno.MaxSlots);
-                case CharCardsRpcErrno.DontHaveCgOwnership: return new CharCardsException((int)CharCardsExceptionErrno.DontHaveCgOwnership);
-                case CharCardsRpcErrno.Saved: return new CharCardsException((int)CharCardsExceptionErrno.Saved);
-                case CharCardsRpcErrno.WithdrawFailure: return new CharCardsException((int)CharCardsExceptionErrno.WithdrawFailure);
-                default: return new CharCardsException((int)CharCardsExceptionErrno.UnknownError, errno);
+                case CharCardsRpcErrno.CardsSlotsIsFull: return new CharCardsException(CharCardsExcptionNo.SLOT_IS_FULL);
+                case CharCardsRpcErrno.DesignError: return new CharCardsException(CharCardsExcptionNo.DESIGN_ERROR);
+                case CharCardsRpcErrno.GoldNotEnough: return new CharCardsException(CharCardsExcptionNo.GOLD_NOT_ENOUGH);
+                case CharCardsRpcErrno.UidNotFind: return new CharCardsException(CharCardsExcptionNo.UID_NOT_FIND);
+                case CharCardsRpcErrno.GemNotEnoughToExpand: return new CharCardsException(CharCardsExcptionNo.GEM_NOT_ENOUGH);
+                case CharCardsRpcErrno.MaxSlots: return new CharCardsException(CharCardsExcptionNo.MAX_SLOTS);
+                case CharCardsRpcErrno.DontHaveCgOwnership: return new CharCardsException(CharCardsExcptionNo.DONT_HAVE_CG);
+                case CharCardsRpcErrno.Saved: return new CharCardsException(CharCardsExcptionNo.SAVED);
+                case CharCardsRpcErrno.WithdrawFailure: return new CharCardsException(CharCardsExcptionNo.WITHDRAW_FAILURE);
+                default: return new CharCardsException(CharCardsExcptionNo.RPC_UNKNOWN_ERROR, errno);
             }
         }
 

@@ -1,5 +1,4 @@
 using Game.Core.Common;
-using Game.Core.Template;
 using Game.Play.Attrs;
 using Game.Play.Finale;
 using System;

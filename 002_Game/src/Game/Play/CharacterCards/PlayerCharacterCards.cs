@@ -168,7 +168,7 @@ namespace Game.Play.CharacterCards
             _charCards.Remove(uid);
             _deleteCards[uid] = card;
 
-            Event.Dispatch((int)CharCardsEvent.EventType.DeleteCardPrepared);
+            Event.Dispatch(CharCardsEventType.CLIENT_DELETE_CARD);
         }
         public bool CanExpandSlot()
         {
@@ -198,7 +198,7 @@ namespace Game.Play.CharacterCards
         {
             _fakeExpandSlots++;
 
-            Event.Dispatch((int)CharCardsEvent.EventType.ExpandSlotPrepare);
+            Event.Dispatch(CharCardsEventType.CLIENT_EXPAND_SLOT);
         }
         /// <summary>
         /// Sends every staged change in one go: one expand request for all staged slots and one
@@ -330,7 +330,7 @@ namespace Game.Play.CharacterCards
                 else if (replyString.Equals("end"))
                 {
                     _isReady = true;
-                    Event.Dispatch((int)CharCardsEvent.EventType.Ready);
+                    Event.Dispatch(CharCardsEventType.GET_PANEL_NEED_DATA);
                 }
                 else
                 {
@@ -348,19 +348,19 @@ namespace Game.Play.CharacterCards
 
             _fakeExpandSlots = 0;
 
-            Event.Dispatch((int)CharCardsEvent.EventType.ExpandSlotComplete, new CharCardsEvent(CharCardsRpcRequest.ToCharCardsException(rpcErrno)));
+            Event.Dispatch(CharCardsEventType.EXPAND_SLOT, new CharCardsEvent(CharCardsRpcRequest.ToCharCardsException(rpcErrno)));
         }
         private void HadleDeleteCardReply(CharCardsRpcErrno rpcErrno, List<string> replyData)
         {
             // Staged deletions are cleared even on error, and the cards are not put back into
             // _charCards.
             _deleteCards.Clear();
-            Event.Dispatch((int)CharCardsEvent.EventType.DeleteCardComplete, new CharCardsEvent(CharCardsRpcRequest.ToCharCardsException(rpcErrno)));
+            Event.Dispatch(CharCardsEventType.DELETE_CARD, new CharCardsEvent(CharCardsRpcRequest.ToCharCardsException(rpcErrno)));
         }
 
         private void HandleSaveCardReply(CharCardsRpcErrno rpcErrno,List<string> replyData)
         {
-            Event.Dispatch((int)CharCardsEvent.EventType.SaveCardComplete, new CharCardsEvent(CharCardsRpcRequest.ToCharCardsException(rpcErrno)));
+            Event.Dispatch(CharCardsEventType.SAVE_CHAR, new CharCardsEvent(CharCardsRpcRequest.ToCharCardsException(rpcErrno)));
         }
     }
 }

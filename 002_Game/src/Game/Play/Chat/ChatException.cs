@@ -15,10 +15,10 @@ namespace Game.Play.Chat
         {
             switch(no)
             {
-                case (int)ChatExceptionErrno.Timeout: return "RPC async operation timeout";
-                case (int)ChatExceptionErrno.Internal: return string.Format("RPC async operation error: {0}", args[0]);
-                case (int)ChatExceptionErrno.CooldownNotOver: return "RPC cooldown is not over";
-                case (int)ChatExceptionErrno.UnknownError: return string.Format("RPC unknown error: (0x{0:X4})", ((int)args[0]));
+                case ChatExceptionNo.RPC_ASYNC_OP_TIMEOUT: return "RPC async operation timeout";
+                case ChatExceptionNo.RPC_ASYNC_OP_ERROR: return string.Format("RPC async operation error: {0}", args[0]);
+                case ChatExceptionNo.RPC_COOLDOWN_NOT_OVER: return "RPC cooldown is not over";
+                case ChatExceptionNo.RPC_UNKNOWN_ERROR: return string.Format("RPC unknown error: (0x{0:X4})", ((int)args[0]));
                 default: return string.Empty;
             }
         }

@@ -35,12 +35,12 @@ namespace Game.Play.Chat
                 {
                     switch (InternalError.No)
                     {
-                        case (int)TimeoutAsyncOpBase.Errno.Timeout:
-                            _chatException = new ChatException((int)ChatExceptionErrno.Timeout);
+                        case AsyncOpException.TIMEOUT:
+                            _chatException = new ChatException(ChatExceptionNo.RPC_ASYNC_OP_TIMEOUT);
                             break;
 
                         default:
-                            _chatException = new ChatException((int)ChatExceptionErrno.Internal, InternalError.ToString());
+                            _chatException = new ChatException(ChatExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                             break;
                     }
                 }
@@ -71,10 +71,10 @@ namespace Game.Play.Chat
                 case ChatRpcErrno.Success:
                     return null;
                 case ChatRpcErrno.CooldownNotOver:
-                    return new ChatException((int)ChatExceptionErrno.CooldownNotOver);
+                    return new ChatException(ChatExceptionNo.RPC_COOLDOWN_NOT_OVER);
 
                 default:
-                    return new ChatException((int)ChatExceptionErrno.UnknownError, errno);
+                    return new ChatException(ChatExceptionNo.RPC_UNKNOWN_ERROR, errno);
             }
         }
 

@@ -80,7 +80,7 @@ namespace Game.Play.Chat
                 newMsgs.Add(newMsg);
             }
 
-            Event.Dispatch((int)ChatRpc.EventType.ReceiveChat, new ChatEvent(newMsgs));
+            Event.Dispatch(ChatEventType.NEW_CHAT_MESSAGE, new ChatEvent(newMsgs));
         }
 
         private void TruncateData()

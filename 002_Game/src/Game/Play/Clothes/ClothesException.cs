@@ -15,10 +15,10 @@ namespace Game.Play.Clothes
         {
             switch(no)
             {
-                case (int)ClothesExceptionErrno.Timeout: return "RPC async operation timeout";
-                case (int)ClothesExceptionErrno.Internal: return string.Format("RPC async operation error: {0}", args[0]);
-                case (int)ClothesExceptionErrno.CooldownNotOver: return "RPC cooldown is not over";
-                case (int)ClothesExceptionErrno.UnknownError: return string.Format("RPC unknown error: (0x{0:X4})", ((int)args[0]));
+                case ClothesExceptionNo.RPC_ASYNC_OP_TIMEOUT: return "RPC async operation timeout";
+                case ClothesExceptionNo.RPC_ASYNC_OP_ERROR: return string.Format("RPC async operation error: {0}", args[0]);
+                case ClothesExceptionNo.RPC_COOLDOWN_NOT_OVER: return "RPC cooldown is not over";
+                case ClothesExceptionNo.RPC_UNKNOWN_ERROR: return string.Format("RPC unknown error: (0x{0:X4})", ((int)args[0]));
                 default: return string.Empty;
             }
         }

@@ -16,12 +16,12 @@ namespace Game.Play.Competition
     /// <summary>
     /// Code 34 here is ScheduleError 1 shifted by 33.
     /// </summary>
-    public static class CompetitionExceptionNo
+    public enum CompetitionExceptionNo
     {
-        public const int RPC_ASYNC_OP_TIMEOUT = 16;
-        public const int RPC_ASYNC_OP_ERROR = 17;
-        public const int RPC_COOLDOWN_NOT_OVER = 32;
-        public const int RPC_UNKNOWN_ERROR = 33;
-        public const int RPC_SCHEDULE_ERROR = 34;
+        RpcAsyncOpTimeout = 16,
+        RpcAsyncOpError = 17,
+        RpcCooldownNotOver = 32,
+        RpcUnknownError = 33,
+        ScheduleError = 34,
     }
 }

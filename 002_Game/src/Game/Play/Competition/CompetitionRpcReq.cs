@@ -11,6 +11,8 @@ namespace Game.Play.Competition
     /// </summary>
     public class CompetitionRpcReq : AsyncOpBase
     {
+        private CompetitionException _competitionException;
+
         public CompetitionRpcReq(ulong id, float timeout) : base(id, timeout)
         {
             _competitionException = null;
@@ -33,7 +35,7 @@ namespace Game.Play.Competition
                 {
                     switch (InternalError.No)
                     {
-                        case (int)AsyncException.AsyncOpTimeout:
+                        case AsyncOpException.TIMEOUT:
                             _competitionException = new CompetitionException((int)CompetitionExceptionNo.RpcAsyncOpTimeout);
                             break;
                         default:

@@ -136,7 +136,7 @@ namespace Game.Play.Competition
                     // still raises CheckedNextDay so listeners refresh.
                     scheduleDay = (int)intArgs1[1];
                     _phase = CompetitionPhase.NotCompetition;
-                    Event.Dispatch(CompetitionEventId.CheckedNextDay, new CompetitionEvent());
+                    Event.Dispatch(CompetitionEventType.SET_IS_DONE, new CompetitionEvent());
                     break;
             }
 
@@ -153,7 +153,7 @@ namespace Game.Play.Competition
         {
             // info[1] holds the phase for every success reply that carries one.
             _phase = (CompetitionPhase)info[1];
-            Event.Dispatch(CompetitionEventId.Updated, new CompetitionEvent());
+            Event.Dispatch(CompetitionEventType.PHASE_VERIFIED, new CompetitionEvent());
         }
         void SetCompetitorList(List<uint> info, List<uint> competitorList)
         {
@@ -171,19 +171,19 @@ namespace Game.Play.Competition
             {
                 _competitorList.Add((int)competitorList[i]);
             }
-            Event.Dispatch(CompetitionEventId.Status, new CompetitionEvent());
+            Event.Dispatch(CompetitionEventType.ON_OPEN_COMPETITION, new CompetitionEvent());
         }
         void CheckedNextDay(List<uint> info)
         {
             _phase = (CompetitionPhase)info[1];
             _nextAvg = (int)info[2];
             _showOpAvg = true;
-            Event.Dispatch(CompetitionEventId.CheckedNextDay, new CompetitionEvent());
+            Event.Dispatch(CompetitionEventType.SET_IS_DONE, new CompetitionEvent());
         }
         void CompetitionEnding()
         {
             _phase = CompetitionPhase.Ending;
-            Event.Dispatch(CompetitionEventId.Ending, new CompetitionEvent());
+            Event.Dispatch(CompetitionEventType.ON_COMPETITION_ENDING, new CompetitionEvent());
         }
         private CompetitionPhase _phase;
         private List<int> _competitorList;

@@ -10,6 +10,8 @@ namespace Game.Play.Currency
     /// </summary>
     public class CurrencyRpcRequest : AsyncOpBase
     {
+        private CurrencyException _currencyException;
+
         public CurrencyRpcRequest(ulong id, float timeout) : base(id, timeout)
         {
             _currencyException = null;
@@ -25,7 +27,7 @@ namespace Game.Play.Currency
                 {
                     switch (InternalError.No)
                     {
-                        case (int)AsyncException.AsyncOpTimeout:
+                        case AsyncOpException.TIMEOUT:
                             _currencyException = new CurrencyException((int)CurrencyExceptionNo.RpcAsyncOpTimeout);
                             break;
                         default:

@@ -48,7 +48,7 @@ namespace Game.Play.Currency
                     var eventArgs = new BalanceChangedEventArgs();
                     eventArgs.Type = type;
                     eventArgs.Delta = value - oldValue;
-                    Event.Dispatch(CurrencyEventId.BalanceChanged, new CurrencyEvent(eventArgs));
+                    Event.Dispatch(CurrencyEventType.BALANCE_CHANGED, new CurrencyEvent(eventArgs));
                 }
             }
         }
@@ -299,7 +299,7 @@ namespace Game.Play.Currency
                 _prepaidFlags[type] = true;
                 var eventArgs = new PrepaidEventArgs();
                 eventArgs.Type = type;
-                Event.Dispatch(CurrencyEventId.Prepaid, new CurrencyEvent(eventArgs));
+                Event.Dispatch(CurrencyEventType.PREPAID, new CurrencyEvent(eventArgs));
             }
             // else ignore
         }

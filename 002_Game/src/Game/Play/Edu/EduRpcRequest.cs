@@ -1,4 +1,3 @@
-using TitanUtil;
 using SolbeNix;
 using Game.Education;
 using Game.Core.Common;
@@ -71,10 +70,10 @@ namespace Game.Play.Edu
 					switch (InternalError.No)
 					{
 					case 4:
-						RpcException = new EduException(EduException.RPC_ASYNCOP_TIMEOUT, Id);
+						RpcException = new EduException(EduExcptionNo.RPC_ASYNC_OP_TIMEOUT, Id);
 						break;
 					default:
-						RpcException = new EduException(EduException.RPC_ASYNCOP_ERROR, InternalError.ToString());
+						RpcException = new EduException(EduExcptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
 						break;
 					}
 				}

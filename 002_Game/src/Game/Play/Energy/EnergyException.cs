@@ -5,7 +5,7 @@ namespace Game.Play.Energy
 	public sealed class EnergyException : ExceptionBase
 	{
 		/// <summary>
-		/// Own codes sit at 32 and up, beside the base class's RPC timeout and error codes.
+		/// Own codes sit at 32 and up, beside the RPC timeout and error codes of EnergyExceptionNo.
 		/// </summary>
 		public const int COOLDOWN_NOT_OVER = 32;
 		public const int RPC_UNKNOWN_ERROR = 33;
@@ -19,9 +19,9 @@ namespace Game.Play.Energy
 		{
 			switch (no)
 			{
-			case RPC_ASYNCOP_TIMEOUT:
+			case EnergyExceptionNo.RPC_ASYNC_OP_TIMEOUT:
 				return "RPC async operation timeout";
-			case RPC_ASYNCOP_ERROR:
+			case EnergyExceptionNo.RPC_ASYNC_OP_ERROR:
 				return string.Format("RPC async operation error: {0}", args[0]);
 			case COOLDOWN_NOT_OVER:
 				return "RPC cooldown is not over";

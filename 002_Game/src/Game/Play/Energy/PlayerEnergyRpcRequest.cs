@@ -37,10 +37,10 @@ namespace Game.Play.Energy
 					switch (InternalError.No)
 					{
 					case 4:
-						_energyException = new EnergyException(ExceptionBase.RPC_ASYNCOP_TIMEOUT);
+						_energyException = new EnergyException(EnergyExceptionNo.RPC_ASYNC_OP_TIMEOUT);
 						break;
 					default:
-						_energyException = new EnergyException(ExceptionBase.RPC_ASYNCOP_ERROR, InternalError.ToString());
+						_energyException = new EnergyException(EnergyExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
 						break;
 					}
 				}

@@ -27,9 +27,9 @@ namespace Game.Play.Event
 					"bad triggering status, '{0}' expected, got '{1}'",
 					(bool)args[0],
 					(bool)args[1]);
-			case RPC_ASYNCOP_TIMEOUT:
+			case EventExceptionNo.RPC_ASYNC_OP_TIMEOUT:
 				return "RPC async operation timeout";
-			case RPC_ASYNCOP_ERROR:
+			case EventExceptionNo.RPC_ASYNC_OP_ERROR:
 				return string.Format("RPC async operation error: {0}", args[0]);
 			default:
 				return string.Empty;

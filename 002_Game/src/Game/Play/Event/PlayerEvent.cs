@@ -89,7 +89,7 @@ namespace Game.Play.Event
 		{
 			TestTriggeringStatus(false);
 			TestEventResultHandler();
-			ServerRpc.PlayerEventServerCmd((uint)RpcCmd.Poll, 0, string.Empty);
+			ServerRpc.PlayerEventServerCmd((uint)RpcRequestCmd.Poll, 0, string.Empty);
 		}
 		
 		/// <summary>
@@ -99,7 +99,7 @@ namespace Game.Play.Event
 		{
 			TestTriggeringStatus(false);
 			TestEventResultHandler();
-			ServerRpc.PlayerEventServerCmd((uint)RpcCmd.Trigger, eventID, string.Empty);
+			ServerRpc.PlayerEventServerCmd((uint)RpcRequestCmd.Trigger, eventID, string.Empty);
 		}
 		
 		/// <summary>
@@ -109,7 +109,7 @@ namespace Game.Play.Event
 		{
 			TestTriggeringStatus(true);
 			// The UID is sent before clearing, since Clear empties it.
-			ServerRpc.PlayerEventServerCmd((uint)RpcCmd.Finish, 0, _triggeringEvent.UID);
+			ServerRpc.PlayerEventServerCmd((uint)RpcRequestCmd.Finish, 0, _triggeringEvent.UID);
 			_triggeringEvent.Clear();
 		}
 		

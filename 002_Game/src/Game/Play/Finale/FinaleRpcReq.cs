@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Game.Core.Async;
 using Game.Core.Common;
 using JetBrains.Annotations;
-using TitanProto;
 using SolbeNix;
 
 namespace Game.Play.Finale
@@ -60,12 +59,12 @@ namespace Game.Play.Finale
                 {
                     switch (InternalError.No)
                     {
-                        case SystemEcode.Timeout:
-                            RpcException = new FinaleException(FinaleEcode.Timeout);
+                        case AsyncOpException.TIMEOUT:
+                            RpcException = new FinaleException(FinaleExcptionNo.RPC_ASYNC_OP_TIMEOUT);
                             break;
 
                         default:
-                            RpcException = new FinaleException(FinaleEcode.NetworkError, InternalError.ToString());
+                            RpcException = new FinaleException(FinaleExcptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                             break;
                     }
                 }
@@ -94,18 +93,18 @@ namespace Game.Play.Finale
                     return null;
 
                 case FinaleRpcErrno.CooldownNotOver:
-                    return new FinaleException(FinaleEcode.CooldownNotOver);
+                    return new FinaleException(FinaleException.COOLDOWN_NOT_OVER);
                 case FinaleRpcErrno.GetFailure:
-                    return new FinaleException(FinaleEcode.GetFinaleFailure);
+                    return new FinaleException(FinaleException.GET_DATA_FAILURE);
                 case FinaleRpcErrno.TodayIsNotFinalDay:
                     // The current schedule day is passed along so the message can show it.
-                    return new FinaleException(FinaleEcode.TodayIsNotFinalDay, SingletonBase<Player>.Instance.PlayerSchedule.Day);
+                    return new FinaleException(FinaleException.TODAY_NOT_FINAL_DAY, SingletonBase<Player>.Instance.PlayerSchedule.Day);
                 case FinaleRpcErrno.GiveRewareFailure:
-                    return new FinaleException(FinaleEcode.GiveRewareFailure);
+                    return new FinaleException(FinaleException.GIVE_REWARD_FAILURE);
 
                 default:
                     // Unlisted errnos are kept as an argument for the message text.
-                    return new FinaleException(FinaleEcode.RpcUnknownError, errno);
+                    return new FinaleException(FinaleException.RPC_UNKNOWN_ERROR, errno);
             }
         }
 

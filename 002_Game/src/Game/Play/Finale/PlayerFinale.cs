@@ -4,9 +4,7 @@ using Game.Core.Common;
 using Game.Core.Event;
 using Game.Core.Scene;
 using JetBrains.Annotations;
-using TitanProto;
 using SolbeNix;
-using TitanUtil;
 
 namespace Game.Play.Finale
 {
@@ -190,7 +188,7 @@ namespace Game.Play.Finale
                         // On error the stored results are left untouched and listeners receive the
                         // converted exception.
                         req.Done(FinaleRpcRequest.ToFinaleException(error));
-                        Event.Dispatch(FinaleEvent.OnGetFinaleData, new FinaleEvent(req.Error as FinaleException));
+                        Event.Dispatch(FinaleEventType.GET_DATA_FIN, new FinaleEvent(req.Error as FinaleException));
                         break;
                     }
                     
@@ -268,7 +266,7 @@ namespace Game.Play.Finale
                     // The order passed here decides which Future each array fills. See SetFutures.
                     SetFutures(charGratitude, relationship, knight);
                     req.Done(FinaleRpcRequest.ToFinaleException(error));
-                    Event.Dispatch(FinaleEvent.OnGetFinaleData, new FinaleEvent(req.Error as FinaleException));
+                    Event.Dispatch(FinaleEventType.GET_DATA_FIN, new FinaleEvent(req.Error as FinaleException));
                     break;
                 }
 

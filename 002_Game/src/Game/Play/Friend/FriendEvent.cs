@@ -1,7 +1,6 @@
 using Game.Core.Event;
 using Game.Core.Common;
 using Game.Friend;
-using TitanProto;
 
 namespace Game.Play.Friend
 {

@@ -1,7 +1,6 @@
 using System;
 using Game.Common;
 using Game.Core.Common;
-using TitanProto;
 
 namespace Game.Play.Friend
 {
@@ -16,14 +15,14 @@ namespace Game.Play.Friend
         {
             switch (no)
             {
-                case FriendEcode.Timeout:
+                case FriendExceptionNo.RPC_ASYNC_OP_TIMEOUT:
                     return "RPC async operation timeout";
-                case FriendEcode.InnerError:
+                case FriendExceptionNo.RPC_ASYNC_OP_ERROR:
                     // InnerError expects the error text as args[0].
                     return String.Format("RPC async operation error: {0}", args[0]);
-                case FriendEcode.CooldownNotOver:
+                case FriendExceptionNo.RPC_COOLDOWN_NOT_OVER:
                     return "RPC cooldown is not over";
-                case FriendEcode.RpcUnknownError:
+                case FriendExceptionNo.RPC_UNKNOWN_ERROR:
                     // RpcUnknownError expects args[0] to cast to int, for example the
                     // FriendRpcErrno passed by ToFriendException.
                     return String.Format("RPC unknown error: (0x{0:X4})", (int)args[0]);

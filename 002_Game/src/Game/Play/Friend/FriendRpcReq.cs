@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Game.Core.Async;
 using Game.Core.Common;
 using JetBrains.Annotations;
-using TitanProto;
+using SolbeNix;
 
 namespace Game.Play.Friend
 {
@@ -40,12 +40,12 @@ namespace Game.Play.Friend
                 {
                     switch (InternalError.No)
                     {
-                        case SystemEcode.Timeout:
-                            _friendException = new FriendException(FriendEcode.Timeout);
+                        case AsyncOpException.TIMEOUT:
+                            _friendException = new FriendException(FriendExceptionNo.RPC_ASYNC_OP_TIMEOUT);
                             break;
 
                         default:
-                            _friendException = new FriendException(FriendEcode.InnerError, InternalError.ToString());
+                            _friendException = new FriendException(FriendExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
                             break;
                     }
                 }
@@ -83,10 +83,10 @@ namespace Game.Play.Friend
                     return null;
 
                 case FriendRpcErrno.CooldownNotOver:
-                    return new FriendException(FriendEcode.CooldownNotOver);
+                    return new FriendException(FriendExceptionNo.RPC_COOLDOWN_NOT_OVER);
 
                 default:
-                    return new FriendException(FriendEcode.RpcUnknownError, errno);
+                    return new FriendException(FriendExceptionNo.RPC_UNKNOWN_ERROR, errno);
             }
         }
 

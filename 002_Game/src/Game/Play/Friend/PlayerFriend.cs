@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using TitanConsole;
 using SolbeNix;
-using TitanProto;
 using Game.Common;
 using Game.Core.Async;
 using Game.Core.Common;

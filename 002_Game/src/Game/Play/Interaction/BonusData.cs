@@ -1,4 +1,3 @@
-using TitanProto;
 
 namespace Game.Play.Interaction
 {

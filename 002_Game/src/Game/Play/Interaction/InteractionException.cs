@@ -1,7 +1,6 @@
 using System;
 using Game.Common;
 using Game.Core.Common;
-using TitanProto;
 
 namespace Game.Play.Interaction
 {
@@ -16,14 +15,14 @@ namespace Game.Play.Interaction
         {
             switch (no)
             {
-                case InteractionEcode.Timeout:
+                case InteractionExceptionNo.RPC_ASYNC_OP_TIMEOUT:
                     return "RPC async operation timeout";
-                case InteractionEcode.InnerError:
+                case InteractionExceptionNo.RPC_ASYNC_OP_ERROR:
                     // InnerError expects the error text as args[0].
                     return String.Format("RPC async operation error: {0}", args[0]);
-                case InteractionEcode.CooldownNotOver:
+                case InteractionExceptionNo.RPC_COOLDOWN_NOT_OVER:
                     return "RPC cooldown is not over";
-                case InteractionEcode.RpcUnknownError:
+                case InteractionExceptionNo.RPC_UNKNOWN_ERROR:
                     // RpcUnknownError expects args[0] to cast to int. It is shown as four hex
                     // digits, for example 0x0012.
                     return String.Format("RPC unknown error: (0x{0:X4})", (int)args[0]);

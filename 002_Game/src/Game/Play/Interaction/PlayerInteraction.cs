@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine.Networking;
-using TitanUtil;
 using Newtonsoft.Json;
 using Game.Core.Event;
 using Game.Core.Scene;
@@ -42,7 +40,7 @@ namespace Game.Play.Interaction
                 _curScore = value;
                 if (_curScore < 0)
                     _curScore = 0;
-                Event.Dispatch ((int) InteractionEventEnum.UI, new InteractionEvent ());
+                Event.Dispatch (InteractionEvent.SCORE_ON_CHANGE, new InteractionEvent ());
             }
         }
 
@@ -75,7 +73,7 @@ namespace Game.Play.Interaction
             // Progress restarts at zero on every info reply and is set on the field directly, so
             // no UI event fires for it; only the Interaction event below is sent.
             _curScore = 0;
-            this.Event.Dispatch((int)InteractionEventEnum.Interaction, new InteractionEvent());
+            this.Event.Dispatch(InteractionEvent.DATA_READY, new InteractionEvent());
         }
 
         // 设置交换信息
@@ -86,7 +84,7 @@ namespace Game.Play.Interaction
             _nextAvg = (int)intArgs[1];
             _attrsBonus = JsonConvert.DeserializeObject<List<BonusData>>(strArgs[0]);
             _itemsBonus = JsonConvert.DeserializeObject<List<BonusData>>(strArgs[1]);
-            this.Event.Dispatch((int)InteractionEventEnum.Result, new InteractionEvent());
+            this.Event.Dispatch(InteractionEvent.RECEIVE_RESULT, new InteractionEvent());
         }
 
         // 夜间互动要在Player里载入，不能在scene关闭时销毁
@@ -164,7 +162,7 @@ namespace Game.Play.Interaction
                         IsGmMode = intArgs[2] == 1;
                         break;
                     case InteractionRpcErrno.NoPermission:
-                        Event.Dispatch((int)InteractionEventEnum.NoPermission, new InteractionEvent ());
+                        Event.Dispatch(InteractionEvent.NO_PERMISSION, new InteractionEvent ());
                         break;
                 }
             }

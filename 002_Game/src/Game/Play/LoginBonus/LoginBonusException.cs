@@ -20,14 +20,14 @@ namespace Game.Play.LoginBonus
             switch (no)
             {
                 // RPC异常，超时
-                case ExceptionBase.RPC_ASYNC_OP_TIMEOUT:    // 超时
+                case LoginBonusExceptionNo.RPC_ASYNC_OP_TIMEOUT:    // 超时
                     return "RPC async operation timeout";
-                case ExceptionBase.RPC_ASYNC_OP_ERROR:      // 调用过程或结果返回是发生错误 
+                case LoginBonusExceptionNo.RPC_ASYNC_OP_ERROR:      // 调用过程或结果返回是发生错误 
                     return string.Format("RPC async operation error: {0}", args[0]);
-                case ExceptionBase.RPC_COOL_DOWN:           // 冷却中
+                case LoginBonusExceptionNo.RPC_COOLDOWN_NOT_OVER:           // 冷却中
                     return "RPC cooldown is not over";
                 // RPC异常，未知错误
-                case ExceptionBase.RPC_UNKNOWN_ERROR:
+                case LoginBonusExceptionNo.RPC_UNKNOWN_ERROR:
                     return string.Format("RPC unknown error: (0x{0:X4})", (int)args[0]);
                 default:
                     return string.Empty;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine.Networking;
-using TitanUtil;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Game.Core.Event;
@@ -52,13 +50,13 @@ namespace Game.Play.LoginBonus
             if (intArgs[1] == 1)
             {
                 hasBonus = true;
-                Event.Dispatch((int)LoginBonusEventEnum.LoginBonus, new LoginBonusEvent());
+                Event.Dispatch(LoginBonusEventType.RECEIVE_LOGIN_BONUS, new LoginBonusEvent());
             }
             else
             {
                 // The same event fires with or without a bonus; listeners must read hasBonus to
                 // tell them apart.
-                Event.Dispatch((int)LoginBonusEventEnum.LoginBonus, new LoginBonusEvent());
+                Event.Dispatch(LoginBonusEventType.RECEIVE_LOGIN_BONUS, new LoginBonusEvent());
             }
             SceneGlobal.Instance.ShowAchievementHint();
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine.Networking;
 using TitanUtil;
 
 using Newtonsoft.Json;
@@ -10,7 +9,6 @@ using Game.Common;
 using Game.Core.Event;
 using Game.Core.Scene;
 using Game.Core.Common;
-using Game.Core.Collection;
 using Game.Core.Async;
 using Game.Form.Row;
 using Game.Form.Table;
@@ -106,7 +104,7 @@ namespace Game.Play.Mail
             // The count is set from the local list, not from the server, and Renewal fires even if
             // nothing was removed.
             _mailCount = _mailList.Count;
-            Event.Dispatch((int)MailEventEnum.Renewal, new MailEvent());
+            Event.Dispatch(MailEventType.CHANGE_MAIL_COUNT, new MailEvent());
         }
 
         public void RemoveReadMail()
@@ -126,7 +124,7 @@ namespace Game.Play.Mail
             // Read mail counts here too, which includes mail whose attachment was claimed, since
             // claiming marks it read.
             _mailCount = _mailList.Count;
-            Event.Dispatch((int)MailEventEnum.Renewal, new MailEvent());
+            Event.Dispatch(MailEventType.CHANGE_MAIL_COUNT, new MailEvent());
         }
 
         #region SetProperty
@@ -166,7 +164,7 @@ namespace Game.Play.Mail
                 }
                 _mailList.Add (mail);
             }               
-            Event.Dispatch((int)MailEventEnum.MailList, new MailEvent());
+            Event.Dispatch(MailEventType.RECEIVE_MAIL_LIST, new MailEvent());
         }
 
         /// <summary>
@@ -210,7 +208,7 @@ namespace Game.Play.Mail
                         SceneGlobal.Instance.ShowChangeNotice(changeData);
                     }
                     // 派发消息通知游戏更改
-                    Event.Dispatch((int)MailEventEnum.Receive, new MailEvent(i));
+                    Event.Dispatch(MailEventType.RECEIVE_ATTACHMENT, new MailEvent(i));
                     break;
                 }
             }
@@ -246,7 +244,7 @@ namespace Game.Play.Mail
             SceneGlobal.Instance.ShowInfoMsg(SysMsgID.MailReceiveSuccess);
             SceneGlobal.Instance.ShowAchievementHint();
             // 派发消息通知游戏更改
-            Event.Dispatch((int)MailEventEnum.ReceiveAll, new MailEvent(list));
+            Event.Dispatch(MailEventType.RECEIVE_ALL_ATTACHMENTS, new MailEvent(list));
         }
 
         /// <summary>
@@ -390,7 +388,7 @@ namespace Game.Play.Mail
                         // The count slot follows the error slot; it updates MailCount only, not
                         // the list.
                         _mailCount = (int)intArgs[1]; // 更改数量。
-                        Event.Dispatch((int)MailEventEnum.Renewal, new MailEvent());
+                        Event.Dispatch(MailEventType.CHANGE_MAIL_COUNT, new MailEvent());
                         break;
 
                     case MailRpcCmd.ReceiveRply:

@@ -15,33 +15,33 @@ namespace Game.Play.Map
         {
             switch (no)
             {
-                case ExceptionBase.RPC_ASYNC_OP_TIMEOUT:
+                case MapExceptionNo.RPC_ASYNC_OP_TIMEOUT:
                     return "RPC async operation timeout";
 
-                case ExceptionBase.RPC_ASYNC_OP_ERROR:
+                case MapExceptionNo.RPC_ASYNC_OP_ERROR:
                     return string.Format("RPC async operation error: {0}", args[0]);
 
-                case ExceptionBase.RPC_COOL_DOWN:
+                case MapExceptionNo.RPC_COOLDOWN_NOT_OVER:
                     return "RPC cooldown is not over";
 
-                case ExceptionBase.RPC_UNKNOWN_ERROR:
+                case MapExceptionNo.RPC_UNKNOWN_ERROR:
                     return string.Format("RPC unknown error: (0x{0:X4})", (int)args[0]);
 
-                case ExceptionBase.MAP_PROGRESS_NOT_OUTDOOR:
+                case MapExceptionNo.RPC_PROGRESS_ERROR:
                     // args[0] is the current day number; it is printed in decimal, unlike the hex
                     // unknown-error code.
                     return string.Format("Progress error: today(day {0}) is not outdoor", (int)args[0]);
 
-                case ExceptionBase.MAP_SCHEDULE_NOT_OUTDOOR:
+                case MapExceptionNo.RPC_SCHEDULE_ERROR:
                     return string.Format("Schedule error: next(day {0}) is not outdoor", (int)args[0]);
 
-                case ExceptionBase.MAP_REENTRANCE:
+                case MapExceptionNo.RPC_REENTRANCE_ERROR:
                     return "Reentrance error: can not select entry twice a day";
 
-                case ExceptionBase.MAP_ENTRY_NOT_EXIST:
+                case MapExceptionNo.RPC_ENTRYEXIST_ERROR:
                     return string.Format("Entry exist error: entry(ID {0}) is not exist", (int)args[0]);
 
-                case ExceptionBase.MAP_ENTRY_LOCKED:
+                case MapExceptionNo.RPC_LOCKSTATUS_ERROR:
                     return string.Format("Lock status error: entry(ID {0}) is not unlocked yet", (int)args[0]);
 
                 // Codes that are not listed give an empty message and throw no exception.

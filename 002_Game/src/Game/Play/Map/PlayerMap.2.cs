@@ -229,9 +229,9 @@ namespace Game.Play.Map
             }
             else
             {
-                // Every failed reply raises EntryError with the errno, whatever command it
+                // Every failed reply raises GET_RPC_ERROR with the errno, whatever command it
                 // answers.
-                Event.Dispatch(MapEventType.EntryError, new MapEvent((int)errno));
+                Event.Dispatch(MapEventType.GET_RPC_ERROR, new MapEvent((int)errno));
 
                 switch (errno)
                 {
@@ -240,13 +240,13 @@ namespace Game.Play.Map
                             // These error codes carry a sub parameter in intArgs[1], which ends up
                             // in the MapException message arguments.
                             subErrorPara = (int)intArgs[1];
-                            Event.Dispatch(MapEventType.EntryBuffFailed, new MapEvent());
+                            Event.Dispatch(MapEventType.SET_IS_DONE, new MapEvent());
                             break;
                         }
                     case MapRpcErrno.ScheduleError:
                         {
                             subErrorPara = (int)intArgs[1];
-                            Event.Dispatch(MapEventType.EntryBuffFailed, new MapEvent());
+                            Event.Dispatch(MapEventType.SET_IS_DONE, new MapEvent());
                             break;
                         }
                     // ReentranceError carries no sub parameter, so subErrorPara stays 0.
@@ -328,7 +328,7 @@ namespace Game.Play.Map
             _isEnteredHospital = (mapId == 16) ? true : false; 
             _isEnteredStable = (mapId == 11) ? true : false;
 
-            Event.Dispatch(MapEventType.EntryBuffSuccess, new MapEvent());
+            Event.Dispatch(MapEventType.ENTRY_VERIFIED, new MapEvent());
         }
 
         private void SetEntryInfo(string entryInfo)
@@ -371,7 +371,7 @@ namespace Game.Play.Map
 
             LockStatus lockStatus = (LockStatus)(int)entryInfo[2];
 
-            if (lockStatus == LockStatus.LockedByOther ||
+            if (lockStatus == LockStatus.Locked ||
                 lockStatus == LockStatus.Unlocked)
             {
                 // Only map ids already known from SetEntryInfo are updated; unknown ids are
@@ -389,7 +389,7 @@ namespace Game.Play.Map
 
             // Dispatched for unknown statuses too, so listeners should read EntryInfo again rather
             // than assume a change.
-            Event.Dispatch(MapEventType.ModifyLockStatus, new MapEvent());
+            Event.Dispatch(MapEventType.LOCK_STATUS_CHANGED, new MapEvent());
         }
     }
 }

@@ -1,5 +1,3 @@
-using UnityEngine.Networking;
-using TitanUtil;
 using Newtonsoft.Json;
 using SolbeNix;
 using Game.Core.Event;
@@ -10,7 +8,6 @@ using Game.Form.Table;
 
 using Game.Core.Form;
 using Game.Form.Row;
-using Game.Scene.Map;
 using Newtonsoft.Json.Linq;
 
 

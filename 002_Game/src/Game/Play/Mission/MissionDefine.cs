@@ -1,7 +1,4 @@
 using System;
-using TitanProto;
-using TitanRuntime;
-using TitanUtil;
 
 namespace Game.Play.Mission
 {

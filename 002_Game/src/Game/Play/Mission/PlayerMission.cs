@@ -91,8 +91,8 @@ namespace Game.Play.Mission
         {
             get {
                 int assistStatus = _assistMission.status;
-                return (assistStatus == (int)MissionRpcStatus.Finished) ||
-                       (assistStatus == (int)MissionRpcStatus.Collected);
+                return (assistStatus == (int)MissionStatus.Success) ||
+                       (assistStatus == (int)MissionStatus.Rewarded);
             }
         }
 
@@ -108,7 +108,7 @@ namespace Game.Play.Mission
                 // Only Finished counts as claimable; Collected missions do not.
                 for (int i = 0; i < _dailyMission.Count; i++)
                 {
-                    if (_dailyMission[i].status == (int)MissionRpcStatus.Finished)
+                    if (_dailyMission[i].status == (int)MissionStatus.Success)
                     {
                         return true;
                     }
@@ -322,7 +322,7 @@ namespace Game.Play.Mission
             // Any nonzero count sets the flag; the setter lets the UI clear it without another
             // poll.
             _hasNewAssist = (_newAssist == 0 )? false : true;
-            Event.Dispatch(MissionEventType.AssistPollSucceed, new MissionEvent());
+            Event.Dispatch(MissionEventType.POLL_ASSIST, new MissionEvent());
         }
 
         /// <summary>
@@ -331,9 +331,9 @@ namespace Game.Play.Mission
         private void AssistInfo(List<UInt32> intArgs, List<string> strArgs)
         {
             _assistMission = JsonConvert.DeserializeObject<MissionInfo>(strArgs[0]);
-            // Fires AssistPollSucceed, the same event as AssistPoll, so listeners cannot tell the
+            // Fires ASSIST_INFO, the same event id as AssistPoll, so listeners cannot tell the
             // two replies apart.
-            Event.Dispatch(MissionEventType.AssistPollSucceed, new MissionEvent());
+            Event.Dispatch(MissionEventType.ASSIST_INFO, new MissionEvent());
         }
 
 
@@ -360,7 +360,7 @@ namespace Game.Play.Mission
             ShowAttrChangeNotice(strArgs[0]);
             ShowItemChangeNotice(strArgs[1]);
             // The event carries the poked slot as Value1.
-            Event.Dispatch(MissionEventType.AssistPokeSucceed, new MissionEvent(slot, null));
+            Event.Dispatch(MissionEventType.POKE_SLOT_SELECT, new MissionEvent(slot, null));
         }
 
         /// <summary>
@@ -372,7 +372,7 @@ namespace Game.Play.Mission
             ShowAttrChangeNotice(strArgs[0]);
             //  item change,show change on scene, update item
             ShowItemChangeNotice(strArgs[1]);
-            Event.Dispatch(MissionEventType.AssistRewardSucceed, new MissionEvent());
+            Event.Dispatch(MissionEventType.ASSIST_REWARD, new MissionEvent());
         }
 
 
@@ -385,7 +385,7 @@ namespace Game.Play.Mission
             // DailyMissionOrderHandle clears the list again, so this Clear has no extra effect.
             _dailyMission.Clear();
             DailyMissionOrderHandle(strArgs[0]);
-            Event.Dispatch(MissionEventType.DailyInfoSucceed, new MissionEvent());
+            Event.Dispatch(MissionEventType.DAILY_INFO, new MissionEvent());
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace Game.Play.Mission
             //  item change,show change on scene, update item
             ShowItemChangeNotice(strArgs[2]);
 
-            Event.Dispatch(MissionEventType.DailyRewardSucceed, new MissionEvent());
+            Event.Dispatch(MissionEventType.DAILY_REWARD, new MissionEvent());
         }
 
         /// <summary>
@@ -442,11 +442,11 @@ namespace Game.Play.Mission
             // becomes [C, B, A].
             for (int i = 0; i < dailyInfo.Count; i++)
             {
-                if (dailyInfo[i].status == (int)MissionRpcStatus.Collected)
+                if (dailyInfo[i].status == (int)MissionStatus.Rewarded)
                 {
                     arrangeUncollected.Add(dailyInfo[i]);
                 }
-                else if (dailyInfo[i].status == (int)MissionRpcStatus.Enabled)
+                else if (dailyInfo[i].status == (int)MissionStatus.Proceeding)
                 {
                     arrangeUnfinished.Add(dailyInfo[i]);
                 }

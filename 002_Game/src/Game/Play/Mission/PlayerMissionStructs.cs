@@ -13,7 +13,7 @@ namespace Game.Play.Mission
         public Int32 id;
         public Int32 prog;
         /// <summary>
-        /// Holds a MissionRpcStatus value as an int, compared by casting the enum.
+        /// Holds a MissionStatus value as an int, compared by casting the enum.
         /// </summary>
         public Int32 status;
         public Int32 start;

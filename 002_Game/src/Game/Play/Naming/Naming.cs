@@ -58,7 +58,7 @@ namespace Game.Play.Naming
 				// check name validity
 				if (!NamingUnicode.IsNameValid(name))
 				{
-					rpcReq.Done(new NamingException(NamingException.EntryId.InvalidName));
+					rpcReq.Done(new NamingException(NamingExceptionNo.INVALID_NAME));
 					return rpcReq;
 				}
 
@@ -68,7 +68,7 @@ namespace Game.Play.Naming
 				// inclusive.
 				if (width < 2 || width > 16)
 				{
-					rpcReq.Done(new NamingException(NamingException.EntryId.InvalidNameWidth));
+					rpcReq.Done(new NamingException(NamingExceptionNo.INVALID_NAME_WIDTH));
 					return rpcReq;
 				}
 
@@ -189,11 +189,11 @@ namespace Game.Play.Naming
 				{
 					switch (InternalError.No)
 					{
-					case AsyncOpBase.AsyncOpException.EntryId.AsyncOpTimeout:
-						_namingException = new NamingException(NamingException.EntryId.RpcTimeout);
+					case AsyncOpException.TIMEOUT:
+						_namingException = new NamingException(NamingExceptionNo.RPC_ASYNC_OP_TIMEOUT);
 						break;
 					default:
-						_namingException = new NamingException(NamingException.EntryId.RpcError, InternalError.ToString());
+						_namingException = new NamingException(NamingExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
 						break;
 					}
 				}
@@ -227,10 +227,10 @@ namespace Game.Play.Naming
 			case NamingRpcErrno.Success:
 				return null;
 			case NamingRpcErrno.CooldownNotOver:
-				return new NamingException(NamingException.EntryId.RpcCooldownNotOver);
+				return new NamingException(NamingExceptionNo.RPC_COOLDOWN_NOT_OVER);
 			default:
 				// Unmapped server codes keep the raw errno, which ToMessage formats as hex.
-				return new NamingException(NamingException.EntryId.RpcUnknownError, errno);
+				return new NamingException(NamingExceptionNo.RPC_UNKNOWN_ERROR, errno);
 			}
 		}
 
@@ -254,17 +254,17 @@ namespace Game.Play.Naming
 		{
 			switch (no)
 			{
-			case EntryId.RpcTimeout:
+			case NamingExceptionNo.RPC_ASYNC_OP_TIMEOUT:
 				return "RPC async operation timeout";
-			case EntryId.RpcError:
+			case NamingExceptionNo.RPC_ASYNC_OP_ERROR:
 				return String.Format("RPC async operation error: {0}", args[0]);
-			case EntryId.InvalidName:
+			case NamingExceptionNo.INVALID_NAME:
 				return "Invalid name";
-			case EntryId.InvalidNameWidth:
+			case NamingExceptionNo.INVALID_NAME_WIDTH:
 				return "Invalid name width";
-			case EntryId.RpcCooldownNotOver:
+			case NamingExceptionNo.RPC_COOLDOWN_NOT_OVER:
 				return "RPC cooldown is not over";
-            case EntryId.RpcUnknownError:
+            case NamingExceptionNo.RPC_UNKNOWN_ERROR:
                 return String.Format("RPC unknown error: (0x{0:X4})", (int)args[0]);
 			default:
 				return string.Empty;

@@ -291,7 +291,7 @@ namespace Game.Play.Ownership
 					// Ownership arrives in batches; each is merged, and the request completes only
 					// on the batch marked finish.
 					var deserializedObject = JsonConvert.DeserializeObject<OwnershipStruct>(json);
-					SetOwnership(deserializedObject.chars, (int)OwnershipEvent.EventNo.ReloadDataDone);
+					SetOwnership(deserializedObject.chars, OwnershipEventType.GET_OWNERSHIP_DATA);
 
 					// HasManagedAsyncOp guards against the request having timed out before the
 					// last batch arrived.
@@ -308,7 +308,7 @@ namespace Game.Play.Ownership
 					if (errno == OwnershipRpcErrno.Success)
 					{
 						var deserializedObject = JsonConvert.DeserializeObject<OwnershipStruct>(json);
-						SetOwnership(deserializedObject.chars, (int)OwnershipEvent.EventNo.AddOwnership);
+						SetOwnership(deserializedObject.chars, OwnershipEventType.BUY_CHARACTER);
 					}
 					
 					// No existence check here, unlike the other replies, so the op is expected to
@@ -317,7 +317,7 @@ namespace Game.Play.Ownership
 					req.Done(OwnershipRpcRequest.ToOwnershipException((OwnershipRpcErrno)no));
 					if (errno != OwnershipRpcErrno.Success)
 					{
-						this.Event.Dispatch((int)OwnershipEvent.EventNo.BuyError, new OwnershipEvent(OwnershipRpcRequest.ToOwnershipException((OwnershipRpcErrno)no)));
+						this.Event.Dispatch(OwnershipEventType.BUY_CHARACTER_ERROR, new OwnershipEvent(OwnershipRpcRequest.ToOwnershipException((OwnershipRpcErrno)no)));
 					}
 				}
 				break;
@@ -341,7 +341,7 @@ namespace Game.Play.Ownership
 							_alreadyGetCgs = true;
 						}
 
-						this.Event.Dispatch((int)OwnershipEvent.EventNo.ReloadCgDataDone, new OwnershipEvent());
+						this.Event.Dispatch(OwnershipEventType.GET_CGS, new OwnershipEvent());
 					}
 				}
 				break;
@@ -486,11 +486,11 @@ namespace Game.Play.Ownership
 				{
 					switch (InternalError.No)
 					{
-					case AsyncOpBase.AsyncOpException.EntryId.AsyncOpTimeout:
-						RpcException = new OwnershipException(OwnershipException.EntryId.RpcTimeout);
+					case AsyncOpException.TIMEOUT:
+						RpcException = new OwnershipException(OwnershipExcptionNo.RPC_ASYNC_OP_TIMEOUT);
 						break;
 					default:
-						RpcException = new OwnershipException(OwnershipException.EntryId.RpcError, InternalError.ToString());
+						RpcException = new OwnershipException(OwnershipExcptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
 						break;
 					}
 				}
@@ -520,21 +520,21 @@ namespace Game.Play.Ownership
 			case OwnershipRpcErrno.Success:
 				return null;
 			case OwnershipRpcErrno.AlreadyHaveCharacter:
-				return new OwnershipException(OwnershipException.EntryId.AlreadyHaveCharacter);
+				return new OwnershipException(OwnershipExcptionNo.ALREADY_HAVE_CHARACTER);
 			case OwnershipRpcErrno.AlreadyHaveClothes:
-				return new OwnershipException(OwnershipException.EntryId.AlreadyHaveClothes);
+				return new OwnershipException(OwnershipExcptionNo.ALREADY_HAVE_CLOTHES);
 			case OwnershipRpcErrno.GemNotEnough:
-				return new OwnershipException(OwnershipException.EntryId.GemNotEnough);
+				return new OwnershipException(OwnershipExcptionNo.GEM_NOT_ENOUGH);
 			case OwnershipRpcErrno.GemWithdrawFailure:
-				return new OwnershipException(OwnershipException.EntryId.GemWithdrawFailure);
+				return new OwnershipException(OwnershipExcptionNo.GEM_WITHDRAW_FAILURE);
 			case OwnershipRpcErrno.NotHaveDefaultClothes:
-				return new OwnershipException(OwnershipException.EntryId.NotHaveDefaultClothes);
+				return new OwnershipException(OwnershipExcptionNo.NOT_HAVE_DEFAULT_CLOTHES);
 			case OwnershipRpcErrno.SdClothesDesignError:
-				return new OwnershipException(OwnershipException.EntryId.SdClothesDesignError);
+				return new OwnershipException(OwnershipExcptionNo.SD_CLOTHES_DESIGN_ERROR);
 			case OwnershipRpcErrno.CooldownNotOver:
-				return new OwnershipException(OwnershipException.EntryId.RpcCooldownNotOver);
+				return new OwnershipException(OwnershipExcptionNo.RPC_COOLDOWN_NOT_OVER);
 			default:
-				return new OwnershipException(OwnershipException.EntryId.RpcUnknownError, errno);
+				return new OwnershipException(OwnershipExcptionNo.RPC_UNKNOWN_ERROR, errno);
 			}
 		}
 
@@ -556,21 +556,21 @@ namespace Game.Play.Ownership
 		{
 			switch (no)
 			{
-			case EntryId.RpcCooldownNotOver:
+			case OwnershipExcptionNo.RPC_COOLDOWN_NOT_OVER:
 				return "RPC cooldown is not over";
-			case EntryId.RpcUnknownError:
+			case OwnershipExcptionNo.RPC_UNKNOWN_ERROR:
 				return String.Format("RPC unknown error: (0x{0:X4})", (int)args[0]);
-			case EntryId.AlreadyHaveCharacter:
+			case OwnershipExcptionNo.ALREADY_HAVE_CHARACTER:
 				return "Server error : You already have this character.";
-			case EntryId.AlreadyHaveClothes:
+			case OwnershipExcptionNo.ALREADY_HAVE_CLOTHES:
 				return "Server error : You already have this clothes.";
-			case EntryId.GemNotEnough:
+			case OwnershipExcptionNo.GEM_NOT_ENOUGH:
 				return "Server error : Your gem is not enough.";
-			case EntryId.GemWithdrawFailure:
+			case OwnershipExcptionNo.GEM_WITHDRAW_FAILURE:
 				return "Server error : Withdraw gem failure.";
-			case EntryId.NotHaveDefaultClothes:
+			case OwnershipExcptionNo.NOT_HAVE_DEFAULT_CLOTHES:
 				return "Server error : Design character don't have default clothes.";
-			case EntryId.SdClothesDesignError:
+			case OwnershipExcptionNo.SD_CLOTHES_DESIGN_ERROR:
 				return "Server error : Design sd clothes error.";
 			default:
 				return string.Empty;

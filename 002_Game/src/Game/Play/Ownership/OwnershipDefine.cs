@@ -1,7 +1,3 @@
-using TitanProto;
-using TitanRuntime;
-using TitanUtil;
-using Game.RPC;
 
 namespace Game.Play.Ownership
 {

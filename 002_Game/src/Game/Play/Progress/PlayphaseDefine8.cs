@@ -1,8 +1,5 @@
 using System;
-using TitanProto;
 using System.Net.Sockets;
-using TitanUtil;
-using TitanRuntime;
 
 namespace Game.Play.Progress
 {

@@ -6,7 +6,6 @@ using Game.Core.Async;
 using Game.Core.Common;
 using Game.Core.Form;
 using Game.Form.Table;
-using GameUI;
 using SolbeNix;
 
 namespace Game.Play.Progress
@@ -128,7 +127,7 @@ namespace Game.Play.Progress
 		{
 			if (!ProgressPhasesInfo.sceneLayerPhase.ContainsKey(phase))
 			{
-				return new ProgressRpcException(ProgressException.EntryId.RpcInvalidPhase,phase);
+				return new ProgressRpcException(ProgressRpcExceptionNo.RPC_INVALID_PHASE,phase);
 			}
 			// Phase changes only for a phase present in the scene map, so GetPhaseSceneName always
 			// finds it afterward.
@@ -180,11 +179,11 @@ namespace Game.Play.Progress
 				{
 					switch (InternalError.No)
 					{
-					case AsyncOpBase.AsyncOpException.EntryId.AsyncOpTimeout:
-						RpcException = new ProgressRpcException(ProgressException.EntryId.RpcTimeout);
+					case AsyncOpException.TIMEOUT:
+						RpcException = new ProgressRpcException(ProgressRpcExceptionNo.RPC_ASYNC_OP_TIMEOUT);
 						break;
 					default:
-						RpcException = new ProgressRpcException(ProgressException.EntryId.RpcError, InternalError.ToString());
+						RpcException = new ProgressRpcException(ProgressRpcExceptionNo.RPC_ASYNC_OP_ERROR, InternalError.ToString());
 						break;
 					}
 				}
@@ -208,9 +207,9 @@ namespace Game.Play.Progress
 			case ProgressRpcError.Success:
 				return null;
 			case ProgressRpcError.CooldownNotOver:
-				return new ProgressRpcException(ProgressException.EntryId.RpcCooldownNotOver);
+				return new ProgressRpcException(ProgressRpcExceptionNo.RPC_COOLDOWN_NOT_OVER);
 			default:
-				return new ProgressRpcException(ProgressException.EntryId.RpcUnknownError, (int)errno);
+				return new ProgressRpcException(ProgressRpcExceptionNo.RPC_UNKNOWN_ERROR, (int)errno);
 			}
 		}
 
@@ -232,15 +231,15 @@ namespace Game.Play.Progress
 		{
 			switch (no)
 			{
-			case ProgressException.EntryId.RpcTimeout:
+			case ProgressRpcExceptionNo.RPC_ASYNC_OP_TIMEOUT:
 				return "RPC operation timeout";
-			case ProgressException.EntryId.RpcError:
+			case ProgressRpcExceptionNo.RPC_ASYNC_OP_ERROR:
 				return String.Format("RPC operation error: {0}", args[0]);
-			case ProgressException.EntryId.RpcInvalidPhase:
+			case ProgressRpcExceptionNo.RPC_INVALID_PHASE:
 				return String.Format("RPC invalid phase: {0}", args[0]);
-			case ProgressException.EntryId.RpcCooldownNotOver:
+			case ProgressRpcExceptionNo.RPC_COOLDOWN_NOT_OVER:
 				return "RPC cooldown is not over";
-			case ProgressException.EntryId.RpcUnknownError:
+			case ProgressRpcExceptionNo.RPC_UNKNOWN_ERROR:
 				return String.Format("RPC unknown error: (0x{0:X4})", args[0]);
 			default:
 				return string.Empty;

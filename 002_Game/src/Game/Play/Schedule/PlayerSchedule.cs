@@ -14,7 +14,6 @@ using Game.Schedule;
 using Game.Common;
 
 using TitanUtil;
-using TitanProto;
 
 namespace Game.Play.Schedule
 {

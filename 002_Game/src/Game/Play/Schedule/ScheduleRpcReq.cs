@@ -5,8 +5,6 @@ using UnityEngine;
 using Game.Core.Async;
 using Game.Core.Common;
 
-using TitanUtil;
-using TitanProto;
 using SolbeNix;
 
 using Game.Common;

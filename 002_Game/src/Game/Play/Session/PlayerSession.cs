@@ -6,7 +6,6 @@ using Game.Core.Event;
 using Game.Core.Common;
 
 using TitanUtil;
-using TitanProto;
 using SolbeNix;
 
 namespace Game.Play.Session

@@ -1,6 +1,3 @@
-using TitanProto;
-using TitanUtil;
-using TitanRuntime;
 
 namespace Game.Play.Session
 {

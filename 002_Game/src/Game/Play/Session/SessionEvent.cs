@@ -3,7 +3,6 @@ using System;
 using Game.Core.Async;
 using Game.Play.Session;
 using Game.Core.Common;
-using TitanUtil;
 using Game.Core.Event;
 
 namespace Game.Play.Session

@@ -1,8 +1,6 @@
 using Game.Core.Async;
 using Game.Core.Common;
 
-using TitanUtil;
-using TitanProto;
 using SolbeNix;
 
 namespace Game.Play.Session

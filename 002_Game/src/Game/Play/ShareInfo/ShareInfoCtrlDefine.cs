@@ -1,6 +1,3 @@
-using TitanProto;
-using TitanRuntime;
-using TitanUtil;
 
 namespace Game.Play.ShareInfo
 {

@@ -8,14 +8,8 @@ using Game.Core.Form;
 using Game.Core.Scene;
 using Game.Form.Row;
 using Game.Form.Table;
-using Game.Network.Protocol;
-using Game.Play.Inventory;
 using Game.Play.Session;
 using Game.Scene.Global;
-using Game.Stage.Global;
-using TitanAssetLoader;
-using TitanLib;
-using TitanRT.Protocol;
 using SolbeNix;
 using TitanUtil;
 using UnityEngine;
@@ -220,7 +214,7 @@ namespace Game.Play.Shop
 		{
 			ShopBuyErrno errid = (ShopBuyErrno)args[(int)ShopReadIndex.ERROR_ID];
 
-			if( errid == ShopBuyErrno.SUCCESS ){
+			if( errid == ShopBuyErrno.Success ){
 				int shopID = (int)args[(int)ShopReadIndex.SHOP_ID];
 				int productID = (int)args[(int)ShopReadIndex.PRODUCT_ID];
 				int amount = (int)args[(int)ShopReadIndex.AMOUNT];
@@ -247,7 +241,7 @@ namespace Game.Play.Shop
 					
 					// Audiograph pieces get no item-change notice, but the level-up notice still
 					// plays.
-					if(itemData.type != (int)ItemType.AUDIOGRAPH_PIECE){
+					if(itemData.type != (int)Game.Backpack.ItemType.AUDIOGRAPH_PIECE){
 						ChangeNoticeData cData = new ChangeNoticeData(NoticeType.ItemChange);
 						cData.SetChangeIdAndValue(itemID, itemAmount);
 						SingletonBase<SceneGlobal>.Instance.ShowChangeNotice(cData);

@@ -1,7 +1,4 @@
 using System;
-using TitanProto;
-using TitanRuntime;
-using TitanUtil;
 
 namespace Game.Play.Shop
 {
@@ -110,6 +107,19 @@ namespace Game.Play.Shop
     {
         idxID = 0,
         idxAmount = 1
+    }
+
+    /// <summary>
+    /// Positions in a buy or gacha reply. Integer 0 is the ShopRpcErrno, so the shop errno is integer 1
+    /// and the ids follow in request order; REWARD indexes the string arguments.
+    /// </summary>
+    public enum ShopReadIndex
+    {
+        REWARD = 0,
+        ERROR_ID = 1,
+        SHOP_ID = 2,
+        PRODUCT_ID = 3,
+        AMOUNT = 4
     }
 
     /// <summary>

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Game.Core.Event;
-using Game.Network.Protocol;
-using TitanRT.Protocol;
 
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -21,10 +19,10 @@ namespace Game.Play.Shop
 		public int shopID = 0;
 		
 		//	enum shop buy
-		public ShopBuyErrno buyErrno = ShopBuyErrno.SUCCESS;
+		public ShopBuyErrno buyErrno = ShopBuyErrno.Success;
 		
 		//	enum shop gacha
-		public ShopGachaErrno gachaErrno = ShopGachaErrno.SUCCESS;
+		public ShopGachaErrno gachaErrno = ShopGachaErrno.Success;
 		
 		//	value
 		public int rpShopID;
@@ -59,7 +57,7 @@ namespace Game.Play.Shop
 		{
 			// On failure every value field is set to -1 so listeners need not read missing data.
 			this.buyErrno	=	(ShopBuyErrno)args[(int)ShopReadIndex.ERROR_ID];
-			if( this.buyErrno == ShopBuyErrno.SUCCESS )
+			if( this.buyErrno == ShopBuyErrno.Success )
 			{
 				this.rpShopID		=	(int)args[(int)ShopReadIndex.SHOP_ID];
 				this.rpProductID	=	(int)args[(int)ShopReadIndex.PRODUCT_ID];

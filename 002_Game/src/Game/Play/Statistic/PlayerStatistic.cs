@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Game.Core.Async;
 using Game.Core.Common;
-using TitanUtil;
 
 namespace Game.Play.Statistic
 {

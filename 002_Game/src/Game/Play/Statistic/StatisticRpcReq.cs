@@ -7,7 +7,6 @@ using Game.Core.Common;
 using Game.Form.Row;
 using Game.Form.Table;
 using SolbeNix;
-using TitanUtil;
 
 namespace Game.Play.Statistic
 {

@@ -1,6 +1,3 @@
-using TitanProto;
-using TitanRuntime;
-using TitanUtil;
 using System.Net.Sockets;
 
 namespace Game.Play.Vip

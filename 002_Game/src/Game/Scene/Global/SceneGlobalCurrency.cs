@@ -92,7 +92,7 @@ namespace Game.Scene.Global
             return name;
         }
 
-        public void ShowNotEnoughMsg(CurrencyType currType, Action cbConfirm)
+        public void ShowNotEnoughMsg(CurrencyType currType, Action cbConfirm = null)
         {
             root.ShowInfoMsg(MSG_NOT_ENOUGH, cbConfirm, GetCurrName(currType));
         }

@@ -97,7 +97,7 @@ namespace Game.Scene.Global
                 return;
 
             if (curScene != null && curScene.GetType() == typeof(SceneHome))
-                root.Event.Dispatch((int) SceneGlobalEvent.EventTypes.Escape);
+                root.Event.Dispatch((int) SceneGlobalEventType.ON_KEY_ESC_DOWN);
             else
             {
                 // Pauses the game behind the quit dialog; cancelling sets timeScale back to 1.

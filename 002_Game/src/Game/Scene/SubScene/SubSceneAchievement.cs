@@ -294,29 +294,29 @@ namespace Game.Scene.SubScene
             {
                 // HasListener checks keep listeners from doubling when the panel is reloaded while
                 // this scene stays alive.
-                if (!_panelAchievement.Event.HasListener(PanelAchievementEvent.EventTypes.GroupTypeOnChange, GroupTypeOnChange))
+                if (!_panelAchievement.Event.HasListener(PanelAchievementEventType.GROUP_ON_CHANGE, GroupTypeOnChange))
                 {
-                    _panelAchievement.Event.AddListener(PanelAchievementEvent.EventTypes.GroupTypeOnChange, GroupTypeOnChange);
+                    _panelAchievement.Event.AddListener(PanelAchievementEventType.GROUP_ON_CHANGE, GroupTypeOnChange);
                 }
 
-                if (!_panelAchievement.Event.HasListener(PanelAchievementEvent.EventTypes.KnightOnChange, KnightOnChange))
+                if (!_panelAchievement.Event.HasListener(PanelAchievementEventType.KNIGHT_ON_CHANGE, KnightOnChange))
                 {
-                    _panelAchievement.Event.AddListener(PanelAchievementEvent.EventTypes.KnightOnChange, KnightOnChange);
+                    _panelAchievement.Event.AddListener(PanelAchievementEventType.KNIGHT_ON_CHANGE, KnightOnChange);
                 }
 
-                if (!_panelAchievement.Event.HasListener(PanelAchievementEvent.EventTypes.HomeButtonOnClick, HomeOnClick))
+                if (!_panelAchievement.Event.HasListener(PanelAchievementEventType.HOME_ON_CLICK, HomeOnClick))
                 {
-                    _panelAchievement.Event.AddListener(PanelAchievementEvent.EventTypes.HomeButtonOnClick, HomeOnClick);
+                    _panelAchievement.Event.AddListener(PanelAchievementEventType.HOME_ON_CLICK, HomeOnClick);
                 }
 
-                if (!_panelAchievement.Event.HasListener(PanelAchievementEvent.EventTypes.RewardItemOnClick, RewardItemOnClick))
+                if (!_panelAchievement.Event.HasListener(PanelAchievementEventType.REWARD_ITEM_ON_CLICK, RewardItemOnClick))
                 {
-                    _panelAchievement.Event.AddListener(PanelAchievementEvent.EventTypes.RewardItemOnClick, RewardItemOnClick);
+                    _panelAchievement.Event.AddListener(PanelAchievementEventType.REWARD_ITEM_ON_CLICK, RewardItemOnClick);
                 }
 
-                if (!_panelAchievement.Event.HasListener(PanelAchievementEvent.EventTypes.RewardItemALLOnClick, RewardItemALLOnClick))
+                if (!_panelAchievement.Event.HasListener(PanelAchievementEventType.REWARD_ITEM_ALL_ON_CLICK, RewardItemALLOnClick))
                 {
-                    _panelAchievement.Event.AddListener(PanelAchievementEvent.EventTypes.RewardItemALLOnClick, RewardItemALLOnClick);
+                    _panelAchievement.Event.AddListener(PanelAchievementEventType.REWARD_ITEM_ALL_ON_CLICK, RewardItemALLOnClick);
                 }
 
                 // The panel looks up characters, items and costs in these tables when rendering
@@ -347,11 +347,11 @@ namespace Game.Scene.SubScene
         {
             if (null != _panelAchievement)
             {
-                _panelAchievement.Event.RemoveListener(PanelAchievementEvent.EventTypes.GroupTypeOnChange, GroupTypeOnChange);
-                _panelAchievement.Event.RemoveListener(PanelAchievementEvent.EventTypes.KnightOnChange, KnightOnChange);
-                _panelAchievement.Event.RemoveListener(PanelAchievementEvent.EventTypes.HomeButtonOnClick, HomeOnClick);
-                _panelAchievement.Event.RemoveListener(PanelAchievementEvent.EventTypes.RewardItemOnClick, RewardItemOnClick);
-                _panelAchievement.Event.RemoveListener(PanelAchievementEvent.EventTypes.RewardItemALLOnClick, RewardItemALLOnClick);
+                _panelAchievement.Event.RemoveListener(PanelAchievementEventType.GROUP_ON_CHANGE, GroupTypeOnChange);
+                _panelAchievement.Event.RemoveListener(PanelAchievementEventType.KNIGHT_ON_CHANGE, KnightOnChange);
+                _panelAchievement.Event.RemoveListener(PanelAchievementEventType.HOME_ON_CLICK, HomeOnClick);
+                _panelAchievement.Event.RemoveListener(PanelAchievementEventType.REWARD_ITEM_ON_CLICK, RewardItemOnClick);
+                _panelAchievement.Event.RemoveListener(PanelAchievementEventType.REWARD_ITEM_ALL_ON_CLICK, RewardItemALLOnClick);
 
                 // The panel is hidden, not destroyed; SetAchievementInfo shows it again.
                 _panelAchievement.SetActive(false);
@@ -392,26 +392,26 @@ namespace Game.Scene.SubScene
         {
             if (active)
             {
-                if (!SceneGlobal.Instance.Event.HasListener(SceneGlobalEvent.EventTypes.InputKeyDownEsc, OnSceneGlobalKeyEscDown))
+                if (!SceneGlobal.Instance.Event.HasListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown))
                 {
-                    SceneGlobal.Instance.Event.AddListener(SceneGlobalEvent.EventTypes.InputKeyDownEsc, OnSceneGlobalKeyEscDown);
+                    SceneGlobal.Instance.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
                 }
 
-                if (!SceneGlobal.Instance.Event.HasListener(SceneGlobalEvent.EventTypes.AchievementReceiveReward, OnReceiveRewardItem))
+                if (!SceneGlobal.Instance.Event.HasListener(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD, OnReceiveRewardItem))
                 {
-                    SceneGlobal.Instance.Event.AddListener(SceneGlobalEvent.EventTypes.AchievementReceiveReward, OnReceiveRewardItem);
+                    SceneGlobal.Instance.Event.AddListener(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD, OnReceiveRewardItem);
                 }
 
-                if (!SceneGlobal.Instance.Event.HasListener(SceneGlobalEvent.EventTypes.AchievementReceiveRewardAll, OnReceiveRewardItemAll))
+                if (!SceneGlobal.Instance.Event.HasListener(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD_ALL, OnReceiveRewardItemAll))
                 {
-                    SceneGlobal.Instance.Event.AddListener(SceneGlobalEvent.EventTypes.AchievementReceiveRewardAll, OnReceiveRewardItemAll);
+                    SceneGlobal.Instance.Event.AddListener(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD_ALL, OnReceiveRewardItemAll);
                 }
             }
             else
             {
-                SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEvent.EventTypes.InputKeyDownEsc, OnSceneGlobalKeyEscDown);
-                SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEvent.EventTypes.AchievementReceiveReward, OnReceiveRewardItem);
-                SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEvent.EventTypes.AchievementReceiveRewardAll, OnReceiveRewardItemAll);
+                SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
+                SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD, OnReceiveRewardItem);
+                SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD_ALL, OnReceiveRewardItemAll);
             }
         }
 

@@ -60,12 +60,12 @@ namespace Game.Scene.SubScene
             PanelAlbum panel = SingletonBase<PanelManager>.Instance.GetPanel("panel_album") as PanelAlbum;
             if (null != panel)
             {
-                panel.Event.RemoveListener(PanelAlbumEvent.EventTypes.OnClickHomeBtn, OnClickHomeBtn);
-                panel.Event.RemoveListener(PanelAlbumEvent.EventTypes.OnClickCharacterItem, OnClickCharacterItem);
-                panel.Event.RemoveListener(PanelAlbumEvent.EventTypes.OnClickCgItem, OnClickCgItem);
+                panel.Event.RemoveListener(PanelAlbumEventType.CLICK_HOME_BTN, OnClickHomeBtn);
+                panel.Event.RemoveListener(PanelAlbumEventType.CLICK_RIGHT_ITEM, OnClickCharacterItem);
+                panel.Event.RemoveListener(PanelAlbumEventType.CLICK_LEFT_ITEM, OnClickCgItem);
             }
 
-            SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEvent.EventTypes.InputKeyDownEsc, OnSceneGlobalKeyEscDown);
+            SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         protected override void OnSceneDestroy()
@@ -299,12 +299,12 @@ namespace Game.Scene.SubScene
             PanelAlbum panelAlbum = SingletonBase<PanelManager>.Instance.GetPanel("panel_album") as PanelAlbum;
             // Listeners are added without checks; OnSceneDisabled removes them, so each enable
             // adds them once.
-            panelAlbum.Event.AddListener(PanelAlbumEvent.EventTypes.OnClickHomeBtn, OnClickHomeBtn);
-            panelAlbum.Event.AddListener(PanelAlbumEvent.EventTypes.OnClickCharacterItem, OnClickCharacterItem);
-            panelAlbum.Event.AddListener(PanelAlbumEvent.EventTypes.OnClickCgItem, OnClickCgItem);
+            panelAlbum.Event.AddListener(PanelAlbumEventType.CLICK_HOME_BTN, OnClickHomeBtn);
+            panelAlbum.Event.AddListener(PanelAlbumEventType.CLICK_RIGHT_ITEM, OnClickCharacterItem);
+            panelAlbum.Event.AddListener(PanelAlbumEventType.CLICK_LEFT_ITEM, OnClickCgItem);
             panelAlbum.SetItemChangeIndexToShowItemCb(OnCgItemChange);
 
-            SceneGlobal.Instance.Event.AddListener(SceneGlobalEvent.EventTypes.InputKeyDownEsc, OnSceneGlobalKeyEscDown);
+            SceneGlobal.Instance.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 
             InitPanelAlbumData();
 

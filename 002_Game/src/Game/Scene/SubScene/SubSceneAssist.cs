@@ -5,50 +5,18 @@ using System.Collections.Generic;
 using Game.Core.Gui.Panel;
 using Game.Core.Event;
 using Game.Core.Async;
-using Game.Core.Exception;
 using Game.Core.Common;
 using Game.Core.Scene;
-using Game.Core.SNS;
-using Game.Core.SaveData;
 using Game.Core.Audio;
-using Game.Core.Resource;
-using Game.Core.NetWorking;
-using Game.Gui.Common;
-using Game.Gui.Dialog;
 using Game.Gui.Panel;
 using Game.Play;
 using Game.Play.Friend;
 using Game.Play.Schedule;
-using Game.Tutorial;
 using Game.Avg;
-using Game.Character;
-using Game.Item;
-using Game.Chip;
-using Game.Enhance;
-using Game.Event;
-using Game.ChoiceBox;
-using Game.Penalty;
-using Game.Weapon;
-using Game.Skill;
 using Game.Schedule;
-using Game.Theme;
-using Game.Scenario;
 using Game.Shop;
-using Game.Card;
-using Game.Raid;
 using Game.Battle;
-using Game.Gem;
 using Game.Friend;
-using Game.Mission;
-using Game.Event;
-using Game.CameraSystem;
-using Game.Key;
-using Game.Register;
-using Game.Option;
-using Game.Album;
-using Game.ContinueData;
-using TitanProto;
-using TitanUtil;
 
 
 namespace Game.Scene.SubScene {
@@ -116,7 +84,7 @@ protected override void OnSceneEnabled() {
 	);
 
 	SceneGlobal.Instance.Event.AddListener(
-		SceneGlobalEvent.KeyEscDown,
+		SceneGlobalEventType.ON_KEY_ESC_DOWN,
 		OnSceneGlobalKeyEscDown
 	);
 }
@@ -125,7 +93,7 @@ protected override void OnSceneEnabled() {
 protected override void OnSceneDisabled() {
 	RemoveEvent();
 	SceneGlobal.Instance.Event.RemoveListener(
-		SceneGlobalEvent.KeyEscDown,
+		SceneGlobalEventType.ON_KEY_ESC_DOWN,
 		OnSceneGlobalKeyEscDown
 	);
 }
@@ -190,32 +158,32 @@ private void InitSingleton() {
 
 private void AddEvent() {
 	if (_player) {
-		if (!_player.PlayerFriend.Event.HasListener(FriendEvent.GetAssistInfo, GetAssistList)) {
-			_player.PlayerFriend.Event.AddListener(FriendEvent.GetAssistInfo, GetAssistList);
+		if (!_player.PlayerFriend.Event.HasListener(FriendEventType.GET_ASSIST_LIST, GetAssistList)) {
+			_player.PlayerFriend.Event.AddListener(FriendEventType.GET_ASSIST_LIST, GetAssistList);
 		}
 
-		if (!_player.PlayerFriend.Event.HasListener(FriendEvent.SetAssist, SetAssist)) {
-			_player.PlayerFriend.Event.AddListener(FriendEvent.SetAssist, SetAssist);
+		if (!_player.PlayerFriend.Event.HasListener(FriendEventType.SET_ASSIST, SetAssist)) {
+			_player.PlayerFriend.Event.AddListener(FriendEventType.SET_ASSIST, SetAssist);
 		}
 
 	}
 	if (_panelHelp) {
-		if (!_panelHelp.Event.HasListener(PanelHelpEvent.BackOnClick, BackOnClick)) {
-			_panelHelp.Event.AddListener(PanelHelpEvent.BackOnClick, BackOnClick);//back
+		if (!_panelHelp.Event.HasListener(PanelHelpEventType.BACK_ON_CLICK, BackOnClick)) {
+			_panelHelp.Event.AddListener(PanelHelpEventType.BACK_ON_CLICK, BackOnClick);//back
 		}
-		if (!_panelHelp.Event.HasListener(PanelHelpEvent.OpenFriendInfo, OpenFriendInfo)) {
-			_panelHelp.Event.AddListener(PanelHelpEvent.OpenFriendInfo, OpenFriendInfo);//開啟備案人物介面
+		if (!_panelHelp.Event.HasListener(PanelHelpEventType.INFO_ON_CLICK, OpenFriendInfo)) {
+			_panelHelp.Event.AddListener(PanelHelpEventType.INFO_ON_CLICK, OpenFriendInfo);//開啟備案人物介面
 		}
 	}
 }
 private void RemoveEvent() {
 	if (_player) {
-		_player.PlayerFriend.Event.RemoveListener(FriendEvent.GetAssistInfo, GetAssistList);
-		_player.PlayerFriend.Event.RemoveListener(FriendEvent.SetAssist, SetAssist);
+		_player.PlayerFriend.Event.RemoveListener(FriendEventType.GET_ASSIST_LIST, GetAssistList);
+		_player.PlayerFriend.Event.RemoveListener(FriendEventType.SET_ASSIST, SetAssist);
 	}
 	if (_panelHelp) {
-		_panelHelp.Event.RemoveListener(PanelHelpEvent.BackOnClick, BackOnClick);//back
-		_panelHelp.Event.RemoveListener(PanelHelpEvent.OpenFriendInfo, OpenFriendInfo);//開啟備案人物介面
+		_panelHelp.Event.RemoveListener(PanelHelpEventType.BACK_ON_CLICK, BackOnClick);//back
+		_panelHelp.Event.RemoveListener(PanelHelpEventType.INFO_ON_CLICK, OpenFriendInfo);//開啟備案人物介面
 	}
 }
 

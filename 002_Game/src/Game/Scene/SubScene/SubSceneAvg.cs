@@ -2,45 +2,19 @@ using System;
 using System.Collections;
 using Game.Core.Event;
 using Game.Core.Async;
-using Game.Core.Exception;
 using Game.Core.Audio;
 using Game.Core.Gui.Panel;
-using Game.Core.Network;
-using Game.Core.Resource;
 using Game.Core.Scene;
 using Game.Core.Common;
-using Game.Core.Localize;
-using Game.Core.SaveData;
-using Game.Core.SNS;
-using Game.Core.NetWorking;
-using Game.Gui.Common;
-using Game.Gui.Dialog;
 using Game.Gui.Panel;
 using Game.Play;
 using Game.Play.Battle;
 using Game.Play.Event;
-using Game.Tutorial;
 using Game.Avg;
-using Game.Character;
-using Game.Item;
-using Game.Chip;
-using Game.Enhance;
-using Game.Event;
-using Game.ChoiceBox;
-using Game.Penalty;
-using Game.Weapon;
-using Game.Skill;
 using Game.Schedule;
-using Game.Theme;
-using Game.Scenario;
 using Game.Play.Shop;
-using Game.Card;
-using Game.Raid;
 using Game.Battle;
 using Game.Shop;
-using Game.Gem;
-using Game.Key;
-using Game.Album;
 using TitanUtil;
 
 
@@ -385,9 +359,9 @@ public sealed class SubSceneAvg : SceneBase, IEventResultHandler {
 		}
 
 		//註冊由AVG通知AVG結束
-		_panelAvg.Event.AddListener(PanelAvgEvent.CommandComplete, OnPanelAvgPlayComplete);
+		_panelAvg.Event.AddListener(PanelAvgEvent.PLAY_COMPLETE, OnPanelAvgPlayComplete);
 		//註冊由AVG通知開啟商店
-		_panelAvg.Event.AddListener(PanelAvgEvent.Shop, OnPanelAvgOpenShop);
+		_panelAvg.Event.AddListener(PanelAvgEvent.OPEN_SHOP, OnPanelAvgOpenShop);
 
 		// The last argument is !IsContinue, so a continued play does not start from a reset state.
 		_panelAvg.SetAndPlay(TriggeringAvgID, ServerTriggerResult, !IsContinue);
@@ -444,8 +418,8 @@ public sealed class SubSceneAvg : SceneBase, IEventResultHandler {
 		}
 		
 		//移除avg相關事件
-		_panelAvg.Event.RemoveListener(PanelAvgEvent.CommandComplete, OnPanelAvgPlayComplete);
-		_panelAvg.Event.RemoveListener(PanelAvgEvent.Shop, OnPanelAvgOpenShop);
+		_panelAvg.Event.RemoveListener(PanelAvgEvent.PLAY_COMPLETE, OnPanelAvgPlayComplete);
+		_panelAvg.Event.RemoveListener(PanelAvgEvent.OPEN_SHOP, OnPanelAvgOpenShop);
 
 		Action evtDone = () =>
 		{

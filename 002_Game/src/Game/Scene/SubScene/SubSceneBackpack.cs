@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Game.Backpack;
-using Game.Backpack.Entry;
 using Game.Backpack.Refine;
 using Game.Backpack.Stash;
 using Game.Common;
@@ -10,19 +9,11 @@ using Game.Core.Common;
 using Game.Core.Form;
 using Game.Core.Gui.Panel;
 using Game.Core.Scene;
-using Game.Data;
 using Game.Form.Table;
-using Game.Gui.Camera;
 using Game.Gui.Panel;
 using Game.Play;
-using Game.Play.BackPack;
 using Game.Play.Backpack;
-using Game.Play.BackPack.Entry;
-using Game.Scene.Asset;
-using Game.Scene.View;
-using TitanProto;
 using TitanUtil;
-using TitanUtilHelper;
 using UnityEngine;
 
 namespace Game.Scene.SubScene
@@ -296,14 +287,14 @@ namespace Game.Scene.SubScene
                 if (!listen)
                     OnEvent = _panelBackpack.Event.RemoveListener;
 
-                OnEvent(PanelBackpackEvent.Type.BACK_HOME, OnPanelBackpackBackHome);
-                OnEvent(PanelBackpackEvent.Type.SWITCH_REFINE, OnPanelBackpackSwtichRefine);
-                OnEvent(PanelBackpackEvent.Type.EQUIPMENT_CARRY_CHANGE, OnEquipmentCarryChange);
-                OnEvent(PanelBackpackEvent.Type.EQUIPMENT_LOCK_CHAGNE, OnEquipmentLockChange);
-                OnEvent(PanelBackpackEvent.Type.EQUIPMENT_THROW_TRASH, OnEquipmentThrowTrash);
-                OnEvent(PanelBackpackEvent.Type.EQUIPMENT_PUSH_BUFFER, OnEquipmentPushBuffer);
-                OnEvent(PanelBackpackEvent.Type.BATTLE_AID_CARRY_CHANGE, OnBattleAidCarryChange);
-                OnEvent(PanelBackpackEvent.Type.BATTLE_AID_PUSH_BUFFER, OnBattleAidPushBuffer);
+                OnEvent(PanelBackpackEvent.BACK_HOME, OnPanelBackpackBackHome);
+                OnEvent(PanelBackpackEvent.SWITCH_REFINE, OnPanelBackpackSwtichRefine);
+                OnEvent(PanelBackpackEvent.EQUIPMENT_CARRY_CHANGE, OnEquipmentCarryChange);
+                OnEvent(PanelBackpackEvent.EQUIPMENT_LOCK_CHANGE, OnEquipmentLockChange);
+                OnEvent(PanelBackpackEvent.EQUIPMENT_THROW_TRASH, OnEquipmentThrowTrash);
+                OnEvent(PanelBackpackEvent.EQUIPMENT_PUSH_BUFFER, OnEquipmentPushBuffer);
+                OnEvent(PanelBackpackEvent.BATTLEAID_CARRY_CHANGE, OnBattleAidCarryChange);
+                OnEvent(PanelBackpackEvent.BATTLEAID_PUSH_BUFFER, OnBattleAidPushBuffer);
             }
 
             if (_panelRefine != null && panel == _panelRefine)
@@ -312,9 +303,9 @@ namespace Game.Scene.SubScene
                 if (!listen)
                     OnEvent = _panelRefine.Event.RemoveListener;
 
-                OnEvent(PanelRefineEvent.Type.SWITCH_BACKPACK, OnPanelRefineSwitchBackpack);
-                OnEvent(PanelRefineEvent.Type.REFINE_CONFIRM, OnRefineConfirm);
-                OnEvent(PanelRefineEvent.Type.REFINE_ROLLBACK, OnRefineRollback);
+                OnEvent(PanelRefineEvent.SWITCH_BACKPACK, OnPanelRefineSwitchBackpack);
+                OnEvent(PanelRefineEvent.REFINE_CONFIRM, OnRefineConfirm);
+                OnEvent(PanelRefineEvent.REFINE_ROLLBACK, OnRefineRollback);
             }
         }
 

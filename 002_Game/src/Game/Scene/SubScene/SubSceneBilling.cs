@@ -798,7 +798,7 @@ namespace Game.Scene.SubScene
 
             InitBillingPlatform();
 
-            SingletonBase<SceneGlobal>.Instance.Event.AddListener(SceneGlobalEvent.DownKey_Esc, OnSceneGlobalKeyEscDown);
+            SingletonBase<SceneGlobal>.Instance.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         void InitBillingPlatform()
@@ -835,7 +835,7 @@ namespace Game.Scene.SubScene
 
             Loading = false;
 
-            SingletonBase<SceneGlobal>.Instance.Event.RemoveListener(SceneGlobalEvent.DownKey_Esc, OnSceneGlobalKeyEscDown);
+            SingletonBase<SceneGlobal>.Instance.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         void InitUI()

@@ -105,23 +105,23 @@ namespace Game.Scene.SubScene
                 as PanelCharacterCards;
             if (panel != null)
             {
-                panel.Event.RemoveListener(PanelCharacterCardsEvent.Type.ChangePage, ChangePanelCharCardsPage);
-                panel.Event.RemoveListener(PanelCharacterCardsEvent.Type.ClosePanel, OnClosePanelCharCards);
-                panel.Event.RemoveListener(PanelCharacterCardsEvent.Type.ClickExpandSlot, PanelCharCardsClickExpandSlot);
-                panel.Event.RemoveListener(PanelCharacterCardsEvent.Type.SentDeleteCard, PanelCharCardsSentDeleteCard);
-                panel.Event.RemoveListener(PanelCharacterCardsEvent.Type.ClickShowInfo, PanelCharCardsClickShowInfo);
+                panel.Event.RemoveListener(PanelCharacterCardsEventType.CLICK_CHANGE_PAGE, ChangePanelCharCardsPage);
+                panel.Event.RemoveListener(PanelCharacterCardsEventType.CLICK_CLOSE_PANEL, OnClosePanelCharCards);
+                panel.Event.RemoveListener(PanelCharacterCardsEventType.CLICK_EXPAND_SLOT, PanelCharCardsClickExpandSlot);
+                panel.Event.RemoveListener(PanelCharacterCardsEventType.DELETE_CARD, PanelCharCardsSentDeleteCard);
+                panel.Event.RemoveListener(PanelCharacterCardsEventType.CLICK_SHOW_INFO, PanelCharCardsClickShowInfo);
             }
 
             var panelInfo = SingletonBase<PanelManager>.Instance.GetPanel("panel_char_card_info") 
                 as PanelCharInfo;
             if (panelInfo != null)
             {
-                panelInfo.Event.RemoveListener(PanelCharInfoEvent.Type.BackToPreviousPanel, PanelCardsInfoBackToPanelCharCards);
-                panelInfo.Event.RemoveListener(PanelCharInfoEvent.Type.ClickToShowFinale, PanelCardsInfoClickToShowFinale);
-                panelInfo.Event.RemoveListener(PanelCharInfoEvent.Type.DoTweenGroupEnd, PanelCardsInfoBackTweenFinish);
+                panelInfo.Event.RemoveListener(PanelCharInfoEventType.BACK_ON_CLICK, PanelCardsInfoBackToPanelCharCards);
+                panelInfo.Event.RemoveListener(PanelCharInfoEventType.FINALE_ON_CLICK, PanelCardsInfoClickToShowFinale);
+                panelInfo.Event.RemoveListener(PanelCharInfoEventType.PLAY_TWEEN_FINISHED, PanelCardsInfoBackTweenFinish);
             }
 
-            SingletonBase<SceneGlobal>.Instance.Event.RemoveListener(SceneGlobalEvent.Type.KeyEscDown, OnSceneGlobalKeyEscDown);
+            SingletonBase<SceneGlobal>.Instance.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 
             // Clearing the uid list and the current uid makes the next enable start from the list
             // view, unless SetCardUid is called again.
@@ -150,11 +150,11 @@ namespace Game.Scene.SubScene
             SetPanelCharCardsCardUI();
             SetPanelCharCardsPageText();
 
-            panel.Event.AddListener(PanelCharacterCardsEvent.Type.ChangePage, ChangePanelCharCardsPage);
-            panel.Event.AddListener(PanelCharacterCardsEvent.Type.ClosePanel, OnClosePanelCharCards);
-            panel.Event.AddListener(PanelCharacterCardsEvent.Type.ClickExpandSlot, PanelCharCardsClickExpandSlot);
-            panel.Event.AddListener(PanelCharacterCardsEvent.Type.SentDeleteCard, PanelCharCardsSentDeleteCard);
-            panel.Event.AddListener(PanelCharacterCardsEvent.Type.ClickShowInfo, PanelCharCardsClickShowInfo);
+            panel.Event.AddListener(PanelCharacterCardsEventType.CLICK_CHANGE_PAGE, ChangePanelCharCardsPage);
+            panel.Event.AddListener(PanelCharacterCardsEventType.CLICK_CLOSE_PANEL, OnClosePanelCharCards);
+            panel.Event.AddListener(PanelCharacterCardsEventType.CLICK_EXPAND_SLOT, PanelCharCardsClickExpandSlot);
+            panel.Event.AddListener(PanelCharacterCardsEventType.DELETE_CARD, PanelCharCardsSentDeleteCard);
+            panel.Event.AddListener(PanelCharacterCardsEventType.CLICK_SHOW_INFO, PanelCharCardsClickShowInfo);
         }
 
         void SetPanelCharCardsMaxPage()
@@ -589,10 +589,10 @@ namespace Game.Scene.SubScene
 
             // 添加事件處理
             var panelCardInfo = SingletonBase<PanelManager>.Instance.GetPanel("panel_char_card_info") as PanelCharInfo;
-            panelCardInfo.Event.AddListener(PanelCharInfoEvent.Type.BackToPreviousPanel, PanelCardsInfoBackToPanelCharCards);
-            panelCardInfo.Event.AddListener(PanelCharInfoEvent.Type.ClickToShowFinale, PanelCardsInfoClickToShowFinale);
-            panelCardInfo.Event.AddListener(PanelCharInfoEvent.Type.DoTweenGroupEnd, PanelCardsInfoBackTweenFinish);
-            SingletonBase<SceneGlobal>.Instance.Event.AddListener(SceneGlobalEvent.Type.KeyEscDown, OnSceneGlobalKeyEscDown);
+            panelCardInfo.Event.AddListener(PanelCharInfoEventType.BACK_ON_CLICK, PanelCardsInfoBackToPanelCharCards);
+            panelCardInfo.Event.AddListener(PanelCharInfoEventType.FINALE_ON_CLICK, PanelCardsInfoClickToShowFinale);
+            panelCardInfo.Event.AddListener(PanelCharInfoEventType.PLAY_TWEEN_FINISHED, PanelCardsInfoBackTweenFinish);
+            SingletonBase<SceneGlobal>.Instance.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 
             // This resets to page 1 and reloads the uids on every enable.
             InitPanelCharCardsData();

@@ -15,7 +15,6 @@ using Game.Core.Scene;
 using Game.Core.Gui.Panel;
 using Game.Core.Model.Character;
 using Game.Gui.Panel;
-using Game.Form.GlobalConstant;
 
 namespace Game.Scene.SubScene
 {
@@ -76,7 +75,7 @@ namespace Game.Scene.SubScene
             }
 
             ///Init input keys event
-            SceneGlobal.Instance.Event.AddListener(UnityEventType.KeyEscDown, OnSceneGlobalKeyEscDown);
+            SceneGlobal.Instance.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         protected override void OnSceneDisabled()
@@ -85,7 +84,7 @@ namespace Game.Scene.SubScene
             // four again on each load, so the other handlers can stack up on re-entry.
             if (_panelCharInfo != null)
             {
-                _panelCharInfo.Event.RemoveListener(PanelCharInfoEvent.HomeOnClick, HomeOnClick);
+                _panelCharInfo.Event.RemoveListener(PanelCharInfoEventType.BACK_ON_CLICK, HomeOnClick);
                 _panelCharInfo.gameObject.SetActive(false);
             }
 
@@ -95,7 +94,7 @@ namespace Game.Scene.SubScene
             }
 
             ///Remove input keys event
-            SceneGlobal.Instance.Event.RemoveListener(UnityEventType.KeyEscDown, OnSceneGlobalKeyEscDown);
+            SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         protected override void OnSceneDestroy()
@@ -194,10 +193,10 @@ namespace Game.Scene.SubScene
             {
                 case "panel_charinfo":
                     _panelCharInfo = PanelManager.Instance.GetPanel<PanelCharInfo>("panel_charinfo");
-                    _panelCharInfo.Event.AddListener(PanelCharInfoEvent.HomeOnClick, HomeOnClick);
-                    _panelCharInfo.Event.AddListener(PanelCharInfoEvent.CharOnClick, CharOnClick);
-                    _panelCharInfo.Event.AddListener(PanelCharInfoEvent.PlayerOnClick, PlayerOnClick);
-                    _panelCharInfo.Event.AddListener(PanelCharInfoEvent.PlayTweenFinished, PlayTweenFinished);
+                    _panelCharInfo.Event.AddListener(PanelCharInfoEventType.BACK_ON_CLICK, HomeOnClick);
+                    _panelCharInfo.Event.AddListener(PanelCharInfoEventType.CHAR_TAB_ON_CLICK, CharOnClick);
+                    _panelCharInfo.Event.AddListener(PanelCharInfoEventType.PLAYER_TAB_ON_CLICK, PlayerOnClick);
+                    _panelCharInfo.Event.AddListener(PanelCharInfoEventType.PLAY_TWEEN_FINISHED, PlayTweenFinished);
                     _panelCharInfo.PlayTweenGroup(PanelCharInfoTweenGroup.Entering);
 
                     //## Set player data to panel char info

@@ -9,7 +9,6 @@ using Game.Play;
 using Game.Play.Channel;
 using Game.Play.Chat;
 using Game.Gui.Panel;
-using TitanUtil;
 using UnityEngine;
 
 namespace Game.Scene.SubScene
@@ -52,29 +51,29 @@ namespace Game.Scene.SubScene
             PlayerChat playerChat = Player.Instance.PlayerChat;
             // HasListener checks stop duplicate subscriptions when the scene is enabled more than
             // once.
-            if (!playerChat.Event.HasListener(PlayerChatEvent.Receive, ReceiveChatMessage))
+            if (!playerChat.Event.HasListener(ChatEventType.NEW_CHAT_MESSAGE, ReceiveChatMessage))
             {
-                playerChat.Event.AddListener(PlayerChatEvent.Receive, ReceiveChatMessage);
+                playerChat.Event.AddListener(ChatEventType.NEW_CHAT_MESSAGE, ReceiveChatMessage);
             }
 
             PlayerChannel playerChannel = Player.Instance.PlayerChannel;
-            if(!playerChannel.Event.HasListener(PlayerChannelEvent.ChangeChannel, ChannelOnChange)){
-                playerChannel.Event.AddListener(PlayerChannelEvent.ChangeChannel, ChannelOnChange);
+            if(!playerChannel.Event.HasListener(PlayerChannelEvent.CHANGE, ChannelOnChange)){
+                playerChannel.Event.AddListener(PlayerChannelEvent.CHANGE, ChannelOnChange);
             }
         }
 
         protected override void OnSceneDisabled()
         {
             PlayerChat playerChat = Player.Instance.PlayerChat;
-            playerChat.Event.RemoveListener(PlayerChatEvent.Receive, ReceiveChatMessage);
+            playerChat.Event.RemoveListener(ChatEventType.NEW_CHAT_MESSAGE, ReceiveChatMessage);
             PlayerChannel playerChannel = Player.Instance.PlayerChannel;
-            playerChannel.Event.RemoveListener(PlayerChannelEvent.ChangeChannel, ChannelOnChange);
+            playerChannel.Event.RemoveListener(PlayerChannelEvent.CHANGE, ChannelOnChange);
             if (_panelChatroom != null)
             {
-                _panelChatroom.Event.RemoveListener(PanelChatroomEvent.SendChatMessage, SendChatMessage);
-                _panelChatroom.Event.RemoveListener(PanelChatroomEvent.CloseOnClick, CloseOnClick);
-                _panelChatroom.Event.RemoveListener(PanelChatroomEvent.ChannelUIOnOpen, ChannelUIOnOpen);
-                _panelChatroom.Event.RemoveListener(PanelChatroomEvent.ChannelOnSelect, ChannelOnSelect);
+                _panelChatroom.Event.RemoveListener(PanelChatroomEventType.SEND_MESSAGE, SendChatMessage);
+                _panelChatroom.Event.RemoveListener(PanelChatroomEventType.CLOSE_ON_CLICK, CloseOnClick);
+                _panelChatroom.Event.RemoveListener(PanelChatroomEventType.CHANNEL_UI_ON_OPEN, ChannelUIOnOpen);
+                _panelChatroom.Event.RemoveListener(PanelChatroomEventType.CHANNEL_SELECT, ChannelOnSelect);
             }
         }
 
@@ -93,10 +92,10 @@ namespace Game.Scene.SubScene
                     _panelChatroom.SetDesignData(DesignTableManager.Instance.GetDesignTable<SysMsgDesignTable>());
                     _panelChatroom.SetChatMessage(Player.Instance.PlayerChat.messages);
                     _panelChatroom.SetChannelNo(Player.Instance.PlayerChannel.ChannelNo);
-                    _panelChatroom.Event.AddListener(PanelChatroomEvent.SendChatMessage, SendChatMessage);
-                    _panelChatroom.Event.AddListener(PanelChatroomEvent.CloseOnClick, CloseOnClick);
-                    _panelChatroom.Event.AddListener(PanelChatroomEvent.ChannelUIOnOpen, ChannelUIOnOpen);
-                    _panelChatroom.Event.AddListener(PanelChatroomEvent.ChannelOnSelect, ChannelOnSelect);
+                    _panelChatroom.Event.AddListener(PanelChatroomEventType.SEND_MESSAGE, SendChatMessage);
+                    _panelChatroom.Event.AddListener(PanelChatroomEventType.CLOSE_ON_CLICK, CloseOnClick);
+                    _panelChatroom.Event.AddListener(PanelChatroomEventType.CHANNEL_UI_ON_OPEN, ChannelUIOnOpen);
+                    _panelChatroom.Event.AddListener(PanelChatroomEventType.CHANNEL_SELECT, ChannelOnSelect);
                     // The whole load progress comes from the panel, since nothing else is loaded
                     // here.
                     Progress += 1;
@@ -144,7 +143,7 @@ namespace Game.Scene.SubScene
 
         private IEnumerator GetChatCnt()
         {
-            PacketRequest pktReq = Player.Instance.PlayerChannel.SendCntReq();
+            ChannelReq pktReq = Player.Instance.PlayerChannel.SendCntReq();
             ChannelCntReq req = pktReq as ChannelCntReq;
             // A request of another type ends the coroutine silently.
             if (req == null) { yield break; }
@@ -166,7 +165,7 @@ namespace Game.Scene.SubScene
 
         private IEnumerator ChangeChannel(int chno)
         {
-            PacketRequest pktReq = Player.Instance.PlayerChannel.SendChangeReq(chno);
+            ChannelReq pktReq = Player.Instance.PlayerChannel.SendChangeReq(chno);
             // The change reply is handled as a ChannelCntReq; the panel's channel number is
             // updated through ChannelOnChange, not here.
             ChannelCntReq req = pktReq as ChannelCntReq;

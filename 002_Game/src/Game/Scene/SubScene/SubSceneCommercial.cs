@@ -1,18 +1,12 @@
 using UnityEngine;
-using TitanUtil;
 using Game.Core.Common;
 using Game.Core.Scene;
 using Game.Core.Gui.Panel;
 using Game.Gui.Panel;
-using Game.Core.Model.ControllerSurface;
 using Game.Core.Form;
-using Game.Core.Form.CustomizeRow;
 using Game.Form.Table;
 using Game.Form.Row;
 using Game.Play;
-using Game.Play.Story;
-using protobuf;
-using Game.Form.GlobalConstant;
 
 
 namespace Game.Scene.SubScene
@@ -50,8 +44,8 @@ namespace Game.Scene.SubScene
             // Unity's overloaded bool test, which is also false for a destroyed panel.
             if (_panelCommercial)
             {
-                _panelCommercial.Event.RemoveListener(PanelCommercialEvent.OnClickBackBtn, OnClickBackBtn);
-                _panelCommercial.Event.RemoveListener(PanelCommercialEvent.ChangeCommericalPage, ChangeCommericalPage);
+                _panelCommercial.Event.RemoveListener(PanelCommercialEventType.CLICK_BACK_BTN, OnClickBackBtn);
+                _panelCommercial.Event.RemoveListener(PanelCommercialEventType.CLICK_CHANGE_PAGE, ChangeCommericalPage);
             }
         }
 
@@ -70,8 +64,8 @@ namespace Game.Scene.SubScene
                     _panelCommercial = PanelManager.Instance.GetPanel<PanelCommercial>("panel_commercial");
                     InitPanelCommercial();
 
-                    _panelCommercial.Event.AddListener(PanelCommercialEvent.OnClickBackBtn, OnClickBackBtn);
-                    _panelCommercial.Event.AddListener(PanelCommercialEvent.ChangeCommericalPage, ChangeCommericalPage);
+                    _panelCommercial.Event.AddListener(PanelCommercialEventType.CLICK_BACK_BTN, OnClickBackBtn);
+                    _panelCommercial.Event.AddListener(PanelCommercialEventType.CLICK_CHANGE_PAGE, ChangeCommericalPage);
 
                     break;
 

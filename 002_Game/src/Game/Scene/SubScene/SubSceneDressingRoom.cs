@@ -7,11 +7,9 @@ using Game.Core.Common;
 using Game.Core.Gui;
 using Game.Core.Gui.Panel;
 using Game.Core.Scene;
-using Game.Core.Util;
 using Game.Core.Form;
 using Game.Core.Model.Character;
 using Game.Play;
-using Game.Play.Item;
 using Game.Play.Clothes;
 using Game.Play.Shop;
 using Game.Shop;
@@ -79,7 +77,7 @@ namespace Game.Scene.SubScene
                 // touch point and the model is kept so that the model does not jump to the finger.
                 // For example, touching 0.3 to the right of the model keeps it 0.3 to the left of
                 // the finger.
-                if (GameInputHelper.IsTouchDown() && _reactionCtrller.CollisionDetect() != InteractionType.NoHit) {
+                if (GameInputHelper.IsTouchDown() && _reactionCtrller.CollisionDetect() != TouchPartDefine.NONE) {
                     screenPos = GameInputHelper.GetScreenPosition();
                     // A screen point needs a depth before ScreenToWorldPoint can map it. With an
                     // orthographic camera the depth does not change x or y.
@@ -121,10 +119,10 @@ namespace Game.Scene.SubScene
             _curClothesId = Player.Instance.PlayerCommonInfo.ClothesId;
             GetDesign();
             StartCoroutine(LoadAssets());
-            if (!clothes.Event.HasListener(ClothesEvent.CLOTHES_UPDATE, ClothesOnUpdate)) {
-                clothes.Event.AddListener(ClothesEvent.CLOTHES_UPDATE, ClothesOnUpdate);
+            if (!clothes.Event.HasListener(ClothesEventType.CLOTHES_UPDATE, ClothesOnUpdate)) {
+                clothes.Event.AddListener(ClothesEventType.CLOTHES_UPDATE, ClothesOnUpdate);
             }
-            SceneGlobal.Instance.Event.AddListener(SceneGlobalEvent.KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
+            SceneGlobal.Instance.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         protected override void OnSceneDisabled()
@@ -143,8 +141,8 @@ namespace Game.Scene.SubScene
             }
 
             PlayerClothes clothes = Player.Instance.PlayerClothes;
-            clothes.Event.RemoveListener(ClothesEvent.CLOTHES_UPDATE, ClothesOnUpdate);
-            SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEvent.KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
+            clothes.Event.RemoveListener(ClothesEventType.CLOTHES_UPDATE, ClothesOnUpdate);
+            SceneGlobal.Instance.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         protected override void OnSceneDestroy()
@@ -338,15 +336,15 @@ namespace Game.Scene.SubScene
             if (_cameraUI == null) {
                 return;
             }
-            _cameraUI.Event.AddListener(PanelCameraEvent.BACK_EVT, CameraBackOnClick);
-            _cameraUI.Event.AddListener(PanelCameraEvent.BACK_PHOTO_EVT, PhotoBackOnClick);
-            _cameraUI.Event.AddListener(PanelCameraEvent.ZOOM_IN_EVT, CameraZoomInOnClick);
-            _cameraUI.Event.AddListener(PanelCameraEvent.ZOOM_OUT_EVT, CameraZoomOutOnClick);
-            _cameraUI.Event.AddListener(PanelCameraEvent.ACTION_EVT, ActionOnClick);
-            _cameraUI.Event.AddListener(PanelCameraEvent.SWITCH_EVT, SwitchOnClick);
-            _cameraUI.Event.AddListener(PanelCameraEvent.SHUTTER_EVT, ShutterOnClick);
-            _cameraUI.Event.AddListener(PanelCameraEvent.GALLERY_EVT, GalleryOnClick);
-            _cameraUI.Event.AddListener(PanelCameraEvent.SHARE_EVT, ShareOnClick);
+            _cameraUI.Event.AddListener(PanelCameraEvent.BACK_TO_VIEW, CameraBackOnClick);
+            _cameraUI.Event.AddListener(PanelCameraEvent.BACK_TO_CAMERA_ROOT, PhotoBackOnClick);
+            _cameraUI.Event.AddListener(PanelCameraEvent.ZOOM_IN, CameraZoomInOnClick);
+            _cameraUI.Event.AddListener(PanelCameraEvent.ZOOM_OUT, CameraZoomOutOnClick);
+            _cameraUI.Event.AddListener(PanelCameraEvent.CHARACTER_ACTION, ActionOnClick);
+            _cameraUI.Event.AddListener(PanelCameraEvent.SWITCH_CAMERA_SANPLE, SwitchOnClick);
+            _cameraUI.Event.AddListener(PanelCameraEvent.TAKE_PHOTO, ShutterOnClick);
+            _cameraUI.Event.AddListener(PanelCameraEvent.PHOTO_GALLERY, GalleryOnClick);
+            _cameraUI.Event.AddListener(PanelCameraEvent.SHARE_PHOTO, ShareOnClick);
         }
 
         private void RemoveCameraEventListener()
@@ -354,15 +352,15 @@ namespace Game.Scene.SubScene
             if (_cameraUI == null) {
                 return;
             }
-            _cameraUI.Event.RemoveListener(PanelCameraEvent.BACK_EVT, CameraBackOnClick);
-            _cameraUI.Event.RemoveListener(PanelCameraEvent.BACK_PHOTO_EVT, PhotoBackOnClick);
-            _cameraUI.Event.RemoveListener(PanelCameraEvent.ZOOM_IN_EVT, CameraZoomInOnClick);
-            _cameraUI.Event.RemoveListener(PanelCameraEvent.ZOOM_OUT_EVT, CameraZoomOutOnClick);
-            _cameraUI.Event.RemoveListener(PanelCameraEvent.ACTION_EVT, ActionOnClick);
-            _cameraUI.Event.RemoveListener(PanelCameraEvent.SWITCH_EVT, SwitchOnClick);
-            _cameraUI.Event.RemoveListener(PanelCameraEvent.SHUTTER_EVT, ShutterOnClick);
-            _cameraUI.Event.RemoveListener(PanelCameraEvent.GALLERY_EVT, GalleryOnClick);
-            _cameraUI.Event.RemoveListener(PanelCameraEvent.SHARE_EVT, ShareOnClick);
+            _cameraUI.Event.RemoveListener(PanelCameraEvent.BACK_TO_VIEW, CameraBackOnClick);
+            _cameraUI.Event.RemoveListener(PanelCameraEvent.BACK_TO_CAMERA_ROOT, PhotoBackOnClick);
+            _cameraUI.Event.RemoveListener(PanelCameraEvent.ZOOM_IN, CameraZoomInOnClick);
+            _cameraUI.Event.RemoveListener(PanelCameraEvent.ZOOM_OUT, CameraZoomOutOnClick);
+            _cameraUI.Event.RemoveListener(PanelCameraEvent.CHARACTER_ACTION, ActionOnClick);
+            _cameraUI.Event.RemoveListener(PanelCameraEvent.SWITCH_CAMERA_SANPLE, SwitchOnClick);
+            _cameraUI.Event.RemoveListener(PanelCameraEvent.TAKE_PHOTO, ShutterOnClick);
+            _cameraUI.Event.RemoveListener(PanelCameraEvent.PHOTO_GALLERY, GalleryOnClick);
+            _cameraUI.Event.RemoveListener(PanelCameraEvent.SHARE_PHOTO, ShareOnClick);
         }
 
         #region "ENABLE CAMERA"
@@ -692,7 +690,7 @@ namespace Game.Scene.SubScene
                     }
                     ClothesRpcReq req = Player.Instance.PlayerClothes.SendClothesReq();
                     StartCoroutine(WaitClothesRpcReq(req));
-                    Player.Instance.PlayerClothes.Event.RemoveListener(ClothesEvent.CLOTHES_PREVIEW, OnClothesPreview);
+                    Player.Instance.PlayerClothes.Event.RemoveListener(ClothesEventType.CLOTHES_PREVIEW, OnClothesPreview);
                 };
                 // When the shop opens, both panels are hidden, shop previews update the avatar,
                 // and the current selection is committed to the server first.
@@ -701,8 +699,8 @@ namespace Game.Scene.SubScene
                     _portraitUI.SetActive(false);
                     _landscapeUI.SetActive(false);
                     PlayerClothes clothes = Player.Instance.PlayerClothes;
-                    if (!clothes.Event.HasListener(ClothesEvent.CLOTHES_PREVIEW, OnClothesPreview)) {
-                        clothes.Event.AddListener(ClothesEvent.CLOTHES_PREVIEW, OnClothesPreview);
+                    if (!clothes.Event.HasListener(ClothesEventType.CLOTHES_PREVIEW, OnClothesPreview)) {
+                        clothes.Event.AddListener(ClothesEventType.CLOTHES_PREVIEW, OnClothesPreview);
                     }
                     if (_curItemId != clothes.CurClothesItemId) {
                         ClothesRpcReq req = clothes.SendChangeClothesReq(_curItemId);
@@ -737,24 +735,24 @@ namespace Game.Scene.SubScene
 
         private void AddPanelEventListener(PanelDressingRoom panel)
         {
-            panel.Event.AddListener(PanelDressingRoomEvent.HOME_EVT, HomeOnClick);
-            panel.Event.AddListener(PanelDressingRoomEvent.CLOTHES_EVT, ClothesOnClick);
-            panel.Event.AddListener(PanelDressingRoomEvent.ZOOM_IN_EVT, ZoomInOnClick);
-            panel.Event.AddListener(PanelDressingRoomEvent.ZOOM_OUT_EVT, ZoomOutOnClick);
-            panel.Event.AddListener(PanelDressingRoomEvent.CAMERA_EVT, CameraOnClick);
-            panel.Event.AddListener(PanelDressingRoomEvent.DRAG_EVT, OnDrag);
-            panel.Event.AddListener(PanelDressingRoomEvent.SHOP_EVT, ShopOnClick);
+            panel.Event.AddListener(PanelDressingRoomEventType.HOME_ON_CLICK, HomeOnClick);
+            panel.Event.AddListener(PanelDressingRoomEventType.CLOTHES_ON_CLICK, ClothesOnClick);
+            panel.Event.AddListener(PanelDressingRoomEventType.ZOOM_IN_ON_CLICK, ZoomInOnClick);
+            panel.Event.AddListener(PanelDressingRoomEventType.ZOOM_OUT_ON_CLICK, ZoomOutOnClick);
+            panel.Event.AddListener(PanelDressingRoomEventType.CAMERA_ON_CLICK, CameraOnClick);
+            panel.Event.AddListener(PanelDressingRoomEventType.ON_DRAG, OnDrag);
+            panel.Event.AddListener(PanelDressingRoomEventType.SHOP_ON_CLICK, ShopOnClick);
         }
 
         private void RemovePanelEventListener(PanelDressingRoom panel)
         {
-            panel.Event.RemoveListener(PanelDressingRoomEvent.HOME_EVT, HomeOnClick);
-            panel.Event.RemoveListener(PanelDressingRoomEvent.CLOTHES_EVT, ClothesOnClick);
-            panel.Event.RemoveListener(PanelDressingRoomEvent.ZOOM_IN_EVT, ZoomInOnClick);
-            panel.Event.RemoveListener(PanelDressingRoomEvent.ZOOM_OUT_EVT, ZoomOutOnClick);
-            panel.Event.RemoveListener(PanelDressingRoomEvent.CAMERA_EVT, CameraOnClick);
-            panel.Event.RemoveListener(PanelDressingRoomEvent.DRAG_EVT, OnDrag);
-            panel.Event.RemoveListener(PanelDressingRoomEvent.SHOP_EVT, ShopOnClick);
+            panel.Event.RemoveListener(PanelDressingRoomEventType.HOME_ON_CLICK, HomeOnClick);
+            panel.Event.RemoveListener(PanelDressingRoomEventType.CLOTHES_ON_CLICK, ClothesOnClick);
+            panel.Event.RemoveListener(PanelDressingRoomEventType.ZOOM_IN_ON_CLICK, ZoomInOnClick);
+            panel.Event.RemoveListener(PanelDressingRoomEventType.ZOOM_OUT_ON_CLICK, ZoomOutOnClick);
+            panel.Event.RemoveListener(PanelDressingRoomEventType.CAMERA_ON_CLICK, CameraOnClick);
+            panel.Event.RemoveListener(PanelDressingRoomEventType.ON_DRAG, OnDrag);
+            panel.Event.RemoveListener(PanelDressingRoomEventType.SHOP_ON_CLICK, ShopOnClick);
         }
 
         /// <summary>

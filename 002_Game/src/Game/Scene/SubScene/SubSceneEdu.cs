@@ -681,20 +681,20 @@ namespace Game.Scene.SubScene
             {
                 // Checks before adding because this runs on every enable, and a duplicate listener
                 // would fire twice.
-                if (!_panelEdu.Event.HasListener((int)PanelEduEvent.TodayOver, OnPanelEduTodayOver))
+                if (!_panelEdu.Event.HasListener(PanelEduEvent.TODAY_OVER, OnPanelEduTodayOver))
                 {
-                    _panelEdu.Event.AddListener((int)PanelEduEvent.TodayOver, OnPanelEduTodayOver);
+                    _panelEdu.Event.AddListener(PanelEduEvent.TODAY_OVER, OnPanelEduTodayOver);
                 }
 
-                if (!_panelEdu.Event.HasListener((int)PanelEduEvent.ChatRoom, ChatroomOnClick))
+                if (!_panelEdu.Event.HasListener(PanelEduEvent.CHATROOM_ON_CLICK, ChatroomOnClick))
                 {
-                    _panelEdu.Event.AddListener((int)PanelEduEvent.ChatRoom, ChatroomOnClick);
+                    _panelEdu.Event.AddListener(PanelEduEvent.CHATROOM_ON_CLICK, ChatroomOnClick);
                 }
             }
             else
             {
-                _panelEdu.Event.RemoveListener((int)PanelEduEvent.TodayOver, OnPanelEduTodayOver);
-                _panelEdu.Event.RemoveListener((int)PanelEduEvent.ChatRoom, ChatroomOnClick);   
+                _panelEdu.Event.RemoveListener(PanelEduEvent.TODAY_OVER, OnPanelEduTodayOver);
+                _panelEdu.Event.RemoveListener(PanelEduEvent.CHATROOM_ON_CLICK, ChatroomOnClick);   
             }
 
             // The player reference is reassigned on every toggle because _player is nulled when
@@ -774,9 +774,9 @@ namespace Game.Scene.SubScene
                 _chatroomCtrl.doneCb = delegate()
                     {
                         //聊天室关闭动画完成,监听聊天
-                        if (!SingletonBase<Player>.Instance.PlayerChat.Event.HasListener((int)Play.Chat.ChatEvent.AddChatMessage, NewChatMessage))
+                        if (!SingletonBase<Player>.Instance.PlayerChat.Event.HasListener(Play.Chat.ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage))
                         {
-                            SingletonBase<Player>.Instance.PlayerChat.Event.AddListener((int)Play.Chat.ChatEvent.AddChatMessage, NewChatMessage);
+                            SingletonBase<Player>.Instance.PlayerChat.Event.AddListener(Play.Chat.ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage);
                         }
                     };
 
@@ -785,7 +785,7 @@ namespace Game.Scene.SubScene
                 _chatroomCtrl.openedCb = delegate()
                     {
                         //聊天室已经打开，停止监听聊天
-                        SingletonBase<Player>.Instance.PlayerChat.Event.RemoveListener((int)Play.Chat.ChatEvent.AddChatMessage, NewChatMessage);
+                        SingletonBase<Player>.Instance.PlayerChat.Event.RemoveListener(Play.Chat.ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage);
                     };
             }
         }

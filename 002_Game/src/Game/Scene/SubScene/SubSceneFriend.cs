@@ -50,13 +50,13 @@ namespace Game.Scene.SubScene {
 																topAnchor,
 																OnPanelLoaded);
 			
-			SingletonBase<SceneGlobal>.Instance.Event.AddListener(SceneGlobalEventType.KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
+			SingletonBase<SceneGlobal>.Instance.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 		}
 
 		protected override void OnSceneDisabled()
 		{
 			RemoveEvent();
-			SingletonBase<SceneGlobal>.Instance.Event.RemoveListener(SceneGlobalEventType.KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
+			SingletonBase<SceneGlobal>.Instance.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 		}
 		
 		protected override void OnSceneDestroy()
@@ -149,11 +149,11 @@ namespace Game.Scene.SubScene {
 			}
 			
 			if(_panelFriend) {
-				if(_panelFriend.Event.HasListener(PanelFriendEventType.HOME, HomeOnClick) == false) {
-					_panelFriend.Event.AddListener(PanelFriendEventType.HOME, HomeOnClick);
+				if(_panelFriend.Event.HasListener(PanelFriendEventType.HOME_ON_CLICK, HomeOnClick) == false) {
+					_panelFriend.Event.AddListener(PanelFriendEventType.HOME_ON_CLICK, HomeOnClick);
 				}
-				if(_panelFriend.Event.HasListener(PanelFriendEventType.OPEN_FRIEND_INFO, OpenFriendInfo) == false) {
-					_panelFriend.Event.AddListener(PanelFriendEventType.OPEN_FRIEND_INFO, OpenFriendInfo);
+				if(_panelFriend.Event.HasListener(PanelFriendEventType.INFO_ON_CLICK, OpenFriendInfo) == false) {
+					_panelFriend.Event.AddListener(PanelFriendEventType.INFO_ON_CLICK, OpenFriendInfo);
 				}
 			}
 		}
@@ -173,7 +173,7 @@ namespace Game.Scene.SubScene {
 			if(_panelFriend) {
 				// OPEN_FRIEND_INFO is not removed here; when the scene is enabled again, AddEvent
 				// sees it is still registered and skips adding it.
-				_panelFriend.Event.RemoveListener(PanelFriendEventType.HOME, HomeOnClick);
+				_panelFriend.Event.RemoveListener(PanelFriendEventType.HOME_ON_CLICK, HomeOnClick);
 			}
 		}
 		

@@ -10,7 +10,6 @@ using Game.Core.Audio;
 using Game.Core.Model.Character;
 using Game.Core.Scene;
 using Game.Core.Async;
-using Game.Core.Util;
 using Game.Core.Gui.Panel;
 using Game.Core.Fx;
 using Game.Form.Table;
@@ -105,21 +104,21 @@ namespace Game.Scene.SubScene
             var playerIa = SingletonBase<Player>.Instance.PlayerInteraction;
             // The HasListener checks keep re-enabling the scene from adding the same handler
             // twice.
-            if (!playerIa.Event.HasListener((int)InteractionEventType.ScoreChanged, ScoreOnChange))
+            if (!playerIa.Event.HasListener(InteractionEvent.SCORE_ON_CHANGE, ScoreOnChange))
             {
-                playerIa.Event.AddListener((int)InteractionEventType.ScoreChanged, ScoreOnChange);
+                playerIa.Event.AddListener(InteractionEvent.SCORE_ON_CHANGE, ScoreOnChange);
             }
-            if (!playerIa.Event.HasListener((int)InteractionEventType.DataReady, DataReady))
+            if (!playerIa.Event.HasListener(InteractionEvent.DATA_READY, DataReady))
             {
-                playerIa.Event.AddListener((int)InteractionEventType.DataReady, DataReady);
+                playerIa.Event.AddListener(InteractionEvent.DATA_READY, DataReady);
             }
-            if (!playerIa.Event.HasListener((int)InteractionEventType.RceResult, ReceiveResult))
+            if (!playerIa.Event.HasListener(InteractionEvent.RECEIVE_RESULT, ReceiveResult))
             {
-                playerIa.Event.AddListener((int)InteractionEventType.RceResult, ReceiveResult);
+                playerIa.Event.AddListener(InteractionEvent.RECEIVE_RESULT, ReceiveResult);
             }
-            if (!playerIa.Event.HasListener((int)InteractionEventType.NoPermission, NoPermission))
+            if (!playerIa.Event.HasListener(InteractionEvent.NO_PERMISSION, NoPermission))
             {
-                playerIa.Event.AddListener((int)InteractionEventType.NoPermission, NoPermission);
+                playerIa.Event.AddListener(InteractionEvent.NO_PERMISSION, NoPermission);
             }
 
             GetDesign();
@@ -140,16 +139,16 @@ namespace Game.Scene.SubScene
             var playerIa = SingletonBase<Player>.Instance.PlayerInteraction;
             // NoPermission is added on enable but not removed here. The HasListener checks in
             // OnSceneEnabled still stop it being added twice.
-            playerIa.Event.RemoveListener((int)InteractionEventType.ScoreChanged, ScoreOnChange);
-            playerIa.Event.RemoveListener((int)InteractionEventType.DataReady, DataReady);
-            playerIa.Event.RemoveListener((int)InteractionEventType.RceResult, ReceiveResult);
+            playerIa.Event.RemoveListener(InteractionEvent.SCORE_ON_CHANGE, ScoreOnChange);
+            playerIa.Event.RemoveListener(InteractionEvent.DATA_READY, DataReady);
+            playerIa.Event.RemoveListener(InteractionEvent.RECEIVE_RESULT, ReceiveResult);
 
             if ((null != _panelInteraction))
             {
-                _panelInteraction.Event.RemoveListener((int)PanelInteractionEventType.ResultConfirm, ResultConfirm);
-                _panelInteraction.Event.RemoveListener((int)PanelInteractionEventType.UseItem, UseItem);
-                _panelInteraction.Event.RemoveListener((int)PanelInteractionEventType.Hint, HintOnClick);
-                _panelInteraction.Event.RemoveListener((int)PanelInteractionEventType.TouchArea, TouchAreaOnClick);
+                _panelInteraction.Event.RemoveListener(PanelInteractionEventType.RESULT_OK, ResultConfirm);
+                _panelInteraction.Event.RemoveListener(PanelInteractionEventType.USE_ITEM, UseItem);
+                _panelInteraction.Event.RemoveListener(PanelInteractionEventType.HINT_ON_CLICK, HintOnClick);
+                _panelInteraction.Event.RemoveListener(PanelInteractionEventType.TOUCH_AREA_ON_CLICK, TouchAreaOnClick);
 
                 // The panel is hidden before Destroy because Destroy takes effect only at the end
                 // of the frame.
@@ -350,11 +349,11 @@ namespace Game.Scene.SubScene
                     // Zero counts as a gain. Only a negative amount uses the drop message.
                     if (0 <= attrsBonus[i].amount)
                     {
-                        sysMsgData = sysMsgTable.GetDesignData((int)SysMsgID.RelaGetUp);
+                        sysMsgData = sysMsgTable.GetDesignData((int)SysMsgID.InteractionAttrAdd);
                     }
                     else
                     {
-                        sysMsgData = sysMsgTable.GetDesignData((int)SysMsgID.RelaDropDown);
+                        sysMsgData = sysMsgTable.GetDesignData((int)SysMsgID.InteractionAttrSub);
                     }
 
                     string sysMsg = sysMsgData.text;
@@ -373,7 +372,7 @@ namespace Game.Scene.SubScene
                     // Items with zero or negative amounts are left out of the result.
                     if (0 < itemsBonus[i].amount)
                     {
-                        var sysMsgData = sysMsgTable.GetDesignData((int)SysMsgID.ItemGet);
+                        var sysMsgData = sysMsgTable.GetDesignData((int)SysMsgID.InteractionGetItem);
                         string sysMsg = sysMsgData.text;
                         var itemData = itemTable.GetDesignData(itemsBonus[i].id);
                         var msg = string.Format(sysMsg, itemData.name, itemsBonus[i].amount);
@@ -402,18 +401,18 @@ namespace Game.Scene.SubScene
                 return;
             }
 
-            // A moving first touch counts as the double-click type and arms _onTouch itself. Any
+            // A moving first touch counts as the slide type and arms _onTouch itself. Any
             // other touch plays a reaction only if the touch area already set _onTouch.
             // PlayReaction clears the flag, so one arming gives at most one reaction.
             if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Moved)
             {
-                _curTouchType = (int)InteractionType.TouchDoubleClick;
+                _curTouchType = TouchTypeDefine.SLIDE;
                 _onTouch = true;
                 PlayReaction();
             }
             else if (Input.touchCount > 0)
             {
-                _curTouchType = (int)InteractionType.Touch;
+                _curTouchType = TouchTypeDefine.CLICK;
                 PlayReaction();
             }
 
@@ -593,7 +592,7 @@ namespace Game.Scene.SubScene
 
             int res = _reactionCtrller.CollisionDetect();
 
-            if ((int)InteractionResult.None != res)
+            if (TouchPartDefine.NONE != res)
             {
                 int score;
                 var pos = _uiCamera.ScreenToWorldPoint(GameInputHelper.GetScreenPosition(0));
@@ -625,7 +624,7 @@ namespace Game.Scene.SubScene
             _onTouch = false;
             int res = _reactionCtrller.CollisionDetect();
 
-            if ((int)InteractionResult.None != res)
+            if (TouchPartDefine.NONE != res)
             {
                 _focusCtrller.Reset();
                 CancelInvoke("SwitchFocus");
@@ -650,12 +649,12 @@ namespace Game.Scene.SubScene
 
                 // A hit on any part other than the skirt turns skirt motion off. CoolDown turns it
                 // back on only when the clothes have a skirt.
-                if ((int)InteractionResult.Skirt != res && null != _skirtCtrller)
+                if (TouchPartDefine.SKIRT != res && null != _skirtCtrller)
                 {
                     _skirtCtrller.skirtEnable = false;
                 }
 
-                if ((int)InteractionResult.Skirt == res && null != _skirtCtrller)
+                if (TouchPartDefine.SKIRT == res && null != _skirtCtrller)
                 {
                     _skirtCtrller.CheckInput();
                 }
@@ -697,21 +696,21 @@ namespace Game.Scene.SubScene
             _panelInteraction.SetCurrentScore(SingletonBase<Player>.Instance.PlayerInteraction.CurScore);
             SetItemButton();
 
-            if (!_panelInteraction.Event.HasListener((int)PanelInteractionEventType.ResultConfirm, ResultConfirm))
+            if (!_panelInteraction.Event.HasListener(PanelInteractionEventType.RESULT_OK, ResultConfirm))
             {
-                _panelInteraction.Event.AddListener((int)PanelInteractionEventType.ResultConfirm, ResultConfirm);
+                _panelInteraction.Event.AddListener(PanelInteractionEventType.RESULT_OK, ResultConfirm);
             }
-            if (!_panelInteraction.Event.HasListener((int)PanelInteractionEventType.UseItem, UseItem))
+            if (!_panelInteraction.Event.HasListener(PanelInteractionEventType.USE_ITEM, UseItem))
             {
-                _panelInteraction.Event.AddListener((int)PanelInteractionEventType.UseItem, UseItem);
+                _panelInteraction.Event.AddListener(PanelInteractionEventType.USE_ITEM, UseItem);
             }
-            if (!_panelInteraction.Event.HasListener((int)PanelInteractionEventType.Hint, HintOnClick))
+            if (!_panelInteraction.Event.HasListener(PanelInteractionEventType.HINT_ON_CLICK, HintOnClick))
             {
-                _panelInteraction.Event.AddListener((int)PanelInteractionEventType.Hint, HintOnClick);
+                _panelInteraction.Event.AddListener(PanelInteractionEventType.HINT_ON_CLICK, HintOnClick);
             }
-            if (!_panelInteraction.Event.HasListener((int)PanelInteractionEventType.TouchArea, TouchAreaOnClick))
+            if (!_panelInteraction.Event.HasListener(PanelInteractionEventType.TOUCH_AREA_ON_CLICK, TouchAreaOnClick))
             {
-                _panelInteraction.Event.AddListener((int)PanelInteractionEventType.TouchArea, TouchAreaOnClick);
+                _panelInteraction.Event.AddListener(PanelInteractionEventType.TOUCH_AREA_ON_CLICK, TouchAreaOnClick);
             }
 
             // The tutorial End listener is added without a HasListener check. TutorialEnd removes
@@ -719,7 +718,7 @@ namespace Game.Scene.SubScene
             if (SingletonBase<SceneGlobal>.Instance.IsInTutorial())
             {
                 _subSceneTutorial = (SingletonBase<SceneGlobal>.Instance.GetSubScene("tutorial") as SubSceneTutorial);
-                _subSceneTutorial.Event.AddListener((int)SubSceneTutorialEventType.End, TutorialEnd);
+                _subSceneTutorial.Event.AddListener(SubSceneTutorialEventType.INTERACTION_END, TutorialEnd);
 
                 SingletonBase<SceneGlobal>.Instance.DoSpecificTutorial(TutorialStep.InteractionFirstStep);
                 _panelInteraction.PlayTween(PanelInteractionTweenGruop.Entering);
@@ -732,7 +731,7 @@ namespace Game.Scene.SubScene
 
         private void TutorialEnd(SubSceneTutorialEvent e)
         {
-            _subSceneTutorial.Event.RemoveListener((int)SubSceneTutorialEventType.End, TutorialEnd);
+            _subSceneTutorial.Event.RemoveListener(SubSceneTutorialEventType.INTERACTION_END, TutorialEnd);
         }
 
         private void SetPanelEnd()
@@ -745,7 +744,7 @@ namespace Game.Scene.SubScene
 
             // This add has no HasListener check. The end path is reached only when SetPanelStart
             // did not run.
-            _panelInteraction.Event.AddListener((int)PanelInteractionEventType.ResultConfirm, ResultConfirm);
+            _panelInteraction.Event.AddListener(PanelInteractionEventType.RESULT_OK, ResultConfirm);
 
             _panelInteraction.gameObject.SetActive(true);
             _panelInteraction.SetCountDown(0);

@@ -40,29 +40,29 @@ namespace Game.Scene.SubScene
 		{
 			SingletonBase<PanelManager>.Instance.LoadPanelAndSwitch("panel_mail", centerAnchor, OnPanelLoaded);
 
-			SingletonBase<Player>.Instance.PlayerMail.Event.AddListener((int)MailEvents.Event_ReceiveMailList, ReceiveMailList);
-			SingletonBase<Player>.Instance.PlayerMail.Event.AddListener((int)MailEvents.Event_ReceiveAttachment, ReceiveAttachment);
-			SingletonBase<Player>.Instance.PlayerMail.Event.AddListener((int)MailEvents.Event_ReceiveAllAttachments, ReceiveAllAttachments);
-			SingletonBase<SceneGlobal>.Instance.Event.AddListener((int)SceneGlobalEvents.ESC_BUTTON_DOWN, OnSceneGlobalKeyEscDown);
+			SingletonBase<Player>.Instance.PlayerMail.Event.AddListener(MailEventType.RECEIVE_MAIL_LIST, ReceiveMailList);
+			SingletonBase<Player>.Instance.PlayerMail.Event.AddListener(MailEventType.RECEIVE_ATTACHMENT, ReceiveAttachment);
+			SingletonBase<Player>.Instance.PlayerMail.Event.AddListener(MailEventType.RECEIVE_ALL_ATTACHMENTS, ReceiveAllAttachments);
+			SingletonBase<SceneGlobal>.Instance.Event.AddListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 			StartCoroutine(SendRPC());
 		}
 
 		protected override void OnSceneDisabled() 
 		{
-			SingletonBase<Player>.Instance.PlayerMail.Event.RemoveListener((int)MailEvents.Event_ReceiveMailList, ReceiveMailList);
-			SingletonBase<Player>.Instance.PlayerMail.Event.RemoveListener((int)MailEvents.Event_ReceiveAttachment, ReceiveAttachment);
-			SingletonBase<Player>.Instance.PlayerMail.Event.RemoveListener((int)MailEvents.Event_ReceiveAllAttachments, ReceiveAllAttachments);
-			SingletonBase<SceneGlobal>.Instance.Event.RemoveListener((int)SceneGlobalEvents.ESC_BUTTON_DOWN, OnSceneGlobalKeyEscDown);
+			SingletonBase<Player>.Instance.PlayerMail.Event.RemoveListener(MailEventType.RECEIVE_MAIL_LIST, ReceiveMailList);
+			SingletonBase<Player>.Instance.PlayerMail.Event.RemoveListener(MailEventType.RECEIVE_ATTACHMENT, ReceiveAttachment);
+			SingletonBase<Player>.Instance.PlayerMail.Event.RemoveListener(MailEventType.RECEIVE_ALL_ATTACHMENTS, ReceiveAllAttachments);
+			SingletonBase<SceneGlobal>.Instance.Event.RemoveListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 
             // The panel listeners can only have been added after the panel loaded, so nothing
             // needs removing when it never loaded.
             if (_panelMailbox != null)
             {
-                _panelMailbox.Event.RemoveListener((int)Gui.Panel.PanelMailboxEvents.Mail_Click, MailOnClick);
-                _panelMailbox.Event.RemoveListener((int)Gui.Panel.PanelMailboxEvents.ReceiveAll_Click, ReceiveAllOnClick);
+                _panelMailbox.Event.RemoveListener(PanelMailboxEventType.MAIL_ON_CLICK, MailOnClick);
+                _panelMailbox.Event.RemoveListener(PanelMailboxEventType.RECEIVE_ALL_ON_CLICK, ReceiveAllOnClick);
 
-                _panelMailbox.Event.RemoveListener((int)Gui.Panel.PanelMailboxEvents.Home_ButtonClick, HomeOnClick);
-                _panelMailbox.Event.RemoveListener((int)Gui.Panel.PanelMailboxEvents.PlayTwwen_Finished, PlayTweenFinished);
+                _panelMailbox.Event.RemoveListener(PanelMailboxEventType.HOME_ON_CLICK, HomeOnClick);
+                _panelMailbox.Event.RemoveListener(PanelMailboxEventType.PLAY_TWEEN_FINISHED, PlayTweenFinished);
             }
 		}
 
@@ -86,24 +86,24 @@ namespace Game.Scene.SubScene
 
                 // Each listener is added only if it is not already registered, so loading the
                 // panel again does not attach the same handler twice.
-                if (!_panelMailbox.Event.HasListener((int)Gui.Panel.PanelMailboxEvents.Home_ButtonClick, HomeOnClick))
+                if (!_panelMailbox.Event.HasListener(PanelMailboxEventType.HOME_ON_CLICK, HomeOnClick))
                 {
-                    _panelMailbox.Event.AddListener((int)Gui.Panel.PanelMailboxEvents.Home_ButtonClick, HomeOnClick);
+                    _panelMailbox.Event.AddListener(PanelMailboxEventType.HOME_ON_CLICK, HomeOnClick);
                 }
 
-                if (!_panelMailbox.Event.HasListener((int)Gui.Panel.PanelMailboxEvents.Mail_Click, MailOnClick))
+                if (!_panelMailbox.Event.HasListener(PanelMailboxEventType.MAIL_ON_CLICK, MailOnClick))
                 {
-                    _panelMailbox.Event.AddListener((int)Gui.Panel.PanelMailboxEvents.Mail_Click, MailOnClick);
+                    _panelMailbox.Event.AddListener(PanelMailboxEventType.MAIL_ON_CLICK, MailOnClick);
                 }
 
-                if (!_panelMailbox.Event.HasListener((int)Gui.Panel.PanelMailboxEvents.ReceiveAll_Click, ReceiveAllOnClick))
+                if (!_panelMailbox.Event.HasListener(PanelMailboxEventType.RECEIVE_ALL_ON_CLICK, ReceiveAllOnClick))
                 {
-                    _panelMailbox.Event.AddListener((int)Gui.Panel.PanelMailboxEvents.ReceiveAll_Click, ReceiveAllOnClick);
+                    _panelMailbox.Event.AddListener(PanelMailboxEventType.RECEIVE_ALL_ON_CLICK, ReceiveAllOnClick);
                 }
 
-                if (!_panelMailbox.Event.HasListener((int)Gui.Panel.PanelMailboxEvents.PlayTwwen_Finished, PlayTweenFinished))
+                if (!_panelMailbox.Event.HasListener(PanelMailboxEventType.PLAY_TWEEN_FINISHED, PlayTweenFinished))
                 {
-                    _panelMailbox.Event.AddListener((int)Gui.Panel.PanelMailboxEvents.PlayTwwen_Finished, PlayTweenFinished);
+                    _panelMailbox.Event.AddListener(PanelMailboxEventType.PLAY_TWEEN_FINISHED, PlayTweenFinished);
                 }
             }
         }

@@ -5,30 +5,19 @@ using Game.Core.Scene;
 using Game.Core.Common;
 using Game.Gui.Panel;
 using Game.Shop;
-using Game.Core.Scene.SubScene;
 using Game.Core.Gui.Panel;
 using Game.Core.Event;
-using Game.Gui.Panel.UnitHelper;
 using Game.Core.Asset;
 using Game.Core.Extension;
 using Game.Play.Shop;
-using Game.Gui.CUtil;
 using Game.Core.Audio;
-using Game.Gui.Panel.UnitHelper.Column;
 using Game.Form.Table;
 using Game.Form.Row;
-using Game.Gui.Panel.State;
 using Game.Common;
 using Game.Play;
 using Game.Core.Form;
-using Game.Play.Task;
 using Game.Play.Schedule;
-using Game.Core.Gui.Window;
-using Game.Gui.Widget;
-using Game.Gui.CUtil.Joystick;
-using Game.Map.Table;
 using Game.Map;
-using Game.Gui.Window.Plan;
 using Game.Core.Model.Character;
 
 namespace Game.Scene.SubScene{
@@ -151,7 +140,7 @@ namespace Game.Scene.SubScene{
 			);
 
 			SingletonBase<SceneGlobal>.Instance.Event.AddListener(
-				(byte)SceneGlobalEvent.KeyEscDown, OnSceneGlobalKeyEscDown
+				(byte)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown
 			);
 		}
 
@@ -162,7 +151,7 @@ namespace Game.Scene.SubScene{
 		protected override void OnSceneDisabled(){
 			RemoveEvent();
 			SingletonBase<SceneGlobal>.Instance.Event.RemoveListener(
-				(byte)SceneGlobalEvent.KeyEscDown, OnSceneGlobalKeyEscDown
+				(byte)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown
 			);
 
 			// The panel is hidden rather than destroyed, so the next enable can reuse it through
@@ -223,8 +212,8 @@ namespace Game.Scene.SubScene{
 					// These listeners are added each time the gacha panel loads and again in
 					// OpenGacha when the scene already exists. RemoveEvent removes them only when
 					// the mall scene is disabled.
-					_panelGacha.Event.AddListener((byte)PanelGachaEvent.Back, GachaTurnBackpack);
-					_panelGacha.Event.AddListener((byte)PanelGachaEvent.Click, GachaOnClick);
+					_panelGacha.Event.AddListener(PanelGachaEventType.TURN_BACKPACK, GachaTurnBackpack);
+					_panelGacha.Event.AddListener(PanelGachaEventType.GACHA_ON_CLICK, GachaOnClick);
 
 					StartCoroutine(SetScriptPanel());
 					break;
@@ -290,45 +279,45 @@ namespace Game.Scene.SubScene{
 		// 加委派事件
 		private void AddEvent(){
 			if(_panelMall){
-				_panelMall.Event.AddListener((byte)PanelStoreEvent.TurnBackHome,HomeOnClick);
-				_panelMall.Event.AddListener((byte)PanelStoreEvent.BackpackTurnBack,MallTurnBackpack);
-				_panelMall.Event.AddListener((byte)PanelStoreEvent.StoreTurn,StoreClick);
-				_panelMall.Event.AddListener((byte)PanelStoreEvent.TurnGacha,VipOnClick);	//Gacha
+				_panelMall.Event.AddListener(PanelStoreEventType.HOME_ON_CLICK,HomeOnClick);
+				_panelMall.Event.AddListener(PanelStoreEventType.TURN_BACKPACK,MallTurnBackpack);
+				_panelMall.Event.AddListener(PanelStoreEventType.STORE_ON_CLICK,StoreClick);
+				_panelMall.Event.AddListener(PanelStoreEventType.VIP_ON_CLICK,VipOnClick);	//Gacha
 			}
 			if(_player){
-				_player.PlayerShop.Event.AddListener((byte)ShopEvent.SetListComplete,SetListComplete);
-				_player.PlayerShop.Event.AddListener((byte)ShopEvent.BuyReply,BuyReply);
-				_player.PlayerShop.Event.AddListener((byte)ShopEvent.PickupReply,PickupReply);
+				_player.PlayerShop.Event.AddListener((byte)ShopEventType.SET_LIST_COMPLETE,SetListComplete);
+				_player.PlayerShop.Event.AddListener((byte)ShopEventType.BUY_REPLY,BuyReply);
+				_player.PlayerShop.Event.AddListener((byte)ShopEventType.GACHA_REPLY,PickupReply);
 				
-				_player.PlayerShop.Event.AddListener((byte)ShopEvent.GachaCloseForServer,CloseGacha);
-				_player.PlayerShop.Event.AddListener((byte)ShopEvent.GachaRestartForSever,RestartGacha);
-				_player.PlayerShop.Event.AddListener((byte)ShopEvent.GachaSkipForServer,SkipGacha);
+				_player.PlayerShop.Event.AddListener((byte)ShopEventType.CLOSE_GACHA,CloseGacha);
+				_player.PlayerShop.Event.AddListener((byte)ShopEventType.RESTART_GACHA,RestartGacha);
+				_player.PlayerShop.Event.AddListener((byte)ShopEventType.SKIP_GACHA,SkipGacha);
 				//排程每日秘書
-				_player.PlayerSchedule.Event.AddListener((byte)ScheduleEvent.DailySecretaryUpdateQuota, OnUpdateQuota);
+				_player.PlayerSchedule.Event.AddListener((byte)ScheduleEvent.ADD_QUOTA, OnUpdateQuota);
 			}
 		}
 
 		// 移除委派事件
 		private void RemoveEvent(){
 			if(_panelMall){
-				_panelMall.Event.RemoveListener((byte)PanelStoreEvent.TurnBackHome,HomeOnClick);
-				_panelMall.Event.RemoveListener((byte)PanelStoreEvent.BackpackTurnBack,MallTurnBackpack);
-				_panelMall.Event.RemoveListener((byte)PanelStoreEvent.StoreTurn,StoreClick);
+				_panelMall.Event.RemoveListener(PanelStoreEventType.HOME_ON_CLICK,HomeOnClick);
+				_panelMall.Event.RemoveListener(PanelStoreEventType.TURN_BACKPACK,MallTurnBackpack);
+				_panelMall.Event.RemoveListener(PanelStoreEventType.STORE_ON_CLICK,StoreClick);
 			}
 			if(_panelGacha){
-				_panelGacha.Event.RemoveListener((byte)PanelGachaEvent.Back, GachaTurnBackpack);
-				_panelGacha.Event.RemoveListener((byte)PanelGachaEvent.Click, GachaOnClick);
+				_panelGacha.Event.RemoveListener(PanelGachaEventType.TURN_BACKPACK, GachaTurnBackpack);
+				_panelGacha.Event.RemoveListener(PanelGachaEventType.GACHA_ON_CLICK, GachaOnClick);
 			}
 			if(_player){
-				_player.PlayerShop.Event.RemoveListener((byte)ShopEvent.SetListComplete,SetListComplete);
-				_player.PlayerShop.Event.RemoveListener((byte)ShopEvent.BuyReply,BuyReply);
-				_player.PlayerShop.Event.RemoveListener((byte)ShopEvent.PickupReply,PickupReply);
+				_player.PlayerShop.Event.RemoveListener((byte)ShopEventType.SET_LIST_COMPLETE,SetListComplete);
+				_player.PlayerShop.Event.RemoveListener((byte)ShopEventType.BUY_REPLY,BuyReply);
+				_player.PlayerShop.Event.RemoveListener((byte)ShopEventType.GACHA_REPLY,PickupReply);
 				
-				_player.PlayerShop.Event.RemoveListener((byte)ShopEvent.GachaCloseForServer,CloseGacha);
-				_player.PlayerShop.Event.RemoveListener((byte)ShopEvent.GachaRestartForSever,RestartGacha);
-				_player.PlayerShop.Event.RemoveListener((byte)ShopEvent.GachaSkipForServer,SkipGacha);
+				_player.PlayerShop.Event.RemoveListener((byte)ShopEventType.CLOSE_GACHA,CloseGacha);
+				_player.PlayerShop.Event.RemoveListener((byte)ShopEventType.RESTART_GACHA,RestartGacha);
+				_player.PlayerShop.Event.RemoveListener((byte)ShopEventType.SKIP_GACHA,SkipGacha);
 				//排程每日秘書
-				_player.PlayerSchedule.Event.RemoveListener((byte)ScheduleEvent.DailySecretaryUpdateQuota, OnUpdateQuota);
+				_player.PlayerSchedule.Event.RemoveListener((byte)ScheduleEvent.ADD_QUOTA, OnUpdateQuota);
 			}
 		}
 
@@ -546,7 +535,7 @@ namespace Game.Scene.SubScene{
 			_background.SetActive(false);
 			// Esc is detached while the gacha is shown, so it cannot send the player home.
 			// CloseGacha attaches it again.
-			SingletonBase<SceneGlobal>.Instance.Event.RemoveListener((byte)SceneGlobalEvent.KeyEscDown, OnSceneGlobalKeyEscDown);
+			SingletonBase<SceneGlobal>.Instance.Event.RemoveListener((byte)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 
 			// The first open loads the prefab asynchronously, and OnGachaLoaded then loads the
 			// panel and applies render settings. Later opens reuse the scene and only switch back
@@ -555,8 +544,8 @@ namespace Game.Scene.SubScene{
 				LoadGachaPrefab();
 			}else{
 				SingletonBase<PanelManager>.Instance.SwitchPanel( "panel_gacha" );
-				_panelGacha.Event.AddListener((byte)PanelGachaEvent.Back, GachaTurnBackpack);
-				_panelGacha.Event.AddListener((byte)PanelGachaEvent.Click, GachaOnClick);
+				_panelGacha.Event.AddListener(PanelGachaEventType.TURN_BACKPACK, GachaTurnBackpack);
+				_panelGacha.Event.AddListener(PanelGachaEventType.GACHA_ON_CLICK, GachaOnClick);
 
 				//設定Gacha場景的 Render 設定
 				SceneRenderSettingConfig config = _sceneGacha.GetComponent<SceneRenderSettingConfig>();
@@ -577,7 +566,7 @@ namespace Game.Scene.SubScene{
 			_panelGacha.SetActive(false);
 			// Restores the Esc listener that OpenGacha removed before the mall panel is shown
 			// again.
-			SingletonBase<SceneGlobal>.Instance.Event.AddListener((byte)SceneGlobalEvent.KeyEscDown, OnSceneGlobalKeyEscDown);
+			SingletonBase<SceneGlobal>.Instance.Event.AddListener((byte)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 			Event.Dispatch(
 				(byte) SubSceneMallEvent.ChangeGacha,
 				new SubSceneMallEvent( )

@@ -125,7 +125,7 @@ namespace Game.Scene.SubScene
 				StartCoroutine(PreDoWhenEnable());
 			}
 
-			Event.Dispatch((int) SubScenePrologueEventId.Started, new SubScenePrologueEvent());
+			Event.Dispatch(SubScenePrologueEventType.SUB_SCENE_ACTIVE, new SubScenePrologueEvent());
 		}
 
 		protected override void OnSceneDisabled()
@@ -133,8 +133,8 @@ namespace Game.Scene.SubScene
 			PanelCharSelect panelCharSelect = SingletonBase<PanelManager>.Instance.GetPanel("panel_charselect_new") as PanelCharSelect;
 			if (panelCharSelect != null)
 			{
-				panelCharSelect.Event.RemoveListener ((int)CharSelectPanelEventID.ClickCharSelectBtn, OnClickPanelCharSelectBtn);
-				panelCharSelect.Event.RemoveListener ((int)CharSelectPanelEventID.ClickConfirmBtn,OnClickPanelCharConfirmBtn);
+				panelCharSelect.Event.RemoveListener (PanelCharSelectEventType.CLICK_SELECT_BUTTON, OnClickPanelCharSelectBtn);
+				panelCharSelect.Event.RemoveListener (PanelCharSelectEventType.CLICK_CONFIRM_BUTTON,OnClickPanelCharConfirmBtn);
 			}
 
 			if (_bgm != null)
@@ -285,8 +285,8 @@ namespace Game.Scene.SubScene
 		{
 			PanelCharSelect panelCharSelect = SingletonBase<PanelManager>.Instance.GetPanel("panel_charselect_new") as PanelCharSelect;
 			panelCharSelect.SetBgAtlas (selectCharBgID);
-			panelCharSelect.Event.AddListener((int)CharSelectPanelEventID.ClickCharSelectBtn, OnClickPanelCharSelectBtn);
-			panelCharSelect.Event.AddListener((int)CharSelectPanelEventID.ClickConfirmBtn, OnClickPanelCharConfirmBtn);
+			panelCharSelect.Event.AddListener(PanelCharSelectEventType.CLICK_SELECT_BUTTON, OnClickPanelCharSelectBtn);
+			panelCharSelect.Event.AddListener(PanelCharSelectEventType.CLICK_CONFIRM_BUTTON, OnClickPanelCharConfirmBtn);
 			List<int> myChars =  Player.Instance.PlayerOwnership.GetCharacters();
 
 
@@ -350,7 +350,7 @@ namespace Game.Scene.SubScene
 			panelCharSelect.SetAllShowDataAndIsLock ( allTextList.ToArray(), !myChars.Contains(charID) );
 
 			SysMsgDesignTable sysMsgColl = DesignTableManager.Instance.GetDesignTable<SysMsgDesignTable>();
-			SysMsgDesignData btnSelectText = myChars.Contains (charID) ? sysMsgColl.GetDesignData ((int)SysMsgID.EnterTheGame) : sysMsgColl.GetDesignData ((int)SysMsgID.Unlock);
+			SysMsgDesignData btnSelectText = myChars.Contains (charID) ? sysMsgColl.GetDesignData ((int)SysMsgID.StartGame) : sysMsgColl.GetDesignData ((int)SysMsgID.UnlockCharacter);
 			panelCharSelect.SetStartGameBtnText ( btnSelectText.text );
 		}
 
@@ -440,7 +440,7 @@ namespace Game.Scene.SubScene
 		{
 			SceneGlobal.Instance.ConnectingWordActive (true);
 			CommonInfoRpcReq request = Player.Instance.PlayerCommonInfo.SendSetNewCharacterReq(charID);
-			Player.Instance.PlayerCommonInfo.Event.AddListener ((int)CommonInfoEventID.SetCharIdComplete, SetCharIdComplete);
+			Player.Instance.PlayerCommonInfo.Event.AddListener (CommonInfoEvent.SET_CHAR_ID_COMPLETE, SetCharIdComplete);
 
 			while(!request.IsDone)
 			{
@@ -578,8 +578,8 @@ namespace Game.Scene.SubScene
 			// 发送到服务端
 			OwnershipRpcRequest request = Player.Instance.PlayerOwnership.BuyCharacter(panelCharSelect.SelectCharID);
 			StartCoroutine(WaitOwnershipRpcReq(request));
-			Player.Instance.PlayerOwnership.Event.AddListener((int)OwnershipEventID.BuyCharacterFin, BuyCharacterFin);
-			Player.Instance.PlayerOwnership.Event.AddListener((int)OwnershipEventID.BuyCharacterError, BuyCharacterFinError);
+			Player.Instance.PlayerOwnership.Event.AddListener(OwnershipEventType.BUY_CHARACTER, BuyCharacterFin);
+			Player.Instance.PlayerOwnership.Event.AddListener(OwnershipEventType.BUY_CHARACTER_ERROR, BuyCharacterFinError);
 		}
 
 
@@ -589,7 +589,7 @@ namespace Game.Scene.SubScene
 			{
 				PreLoadAllModel ();
 			}
-			Player.Instance.PlayerOwnership.Event.RemoveListener((int)OwnershipEventID.TimePointUnlockComplete, StartPrologue);
+			Player.Instance.PlayerOwnership.Event.RemoveListener(OwnershipEventType.GET_OWNERSHIP_DATA, StartPrologue);
 		}
 
 		/// <summary>
@@ -615,8 +615,8 @@ namespace Game.Scene.SubScene
 					break;
 				}
 			}
-			Player.Instance.PlayerOwnership.Event.RemoveListener((int)OwnershipEventID.BuyCharacterFin, BuyCharacterFin);
-			Player.Instance.PlayerOwnership.Event.RemoveListener((int)OwnershipEventID.BuyCharacterError, BuyCharacterFinError);
+			Player.Instance.PlayerOwnership.Event.RemoveListener(OwnershipEventType.BUY_CHARACTER, BuyCharacterFin);
+			Player.Instance.PlayerOwnership.Event.RemoveListener(OwnershipEventType.BUY_CHARACTER_ERROR, BuyCharacterFinError);
 		}
 
 		/// <summary>
@@ -627,14 +627,14 @@ namespace Game.Scene.SubScene
 		{
 			SceneGlobal.Instance.ShowInfoMsg(SysMsgID.BuyCharacterFailure);
 			Log.Error(evt.Exception.ToString());
-			Player.Instance.PlayerOwnership.Event.RemoveListener((int)OwnershipEventID.BuyCharacterFin, BuyCharacterFin);
-			Player.Instance.PlayerOwnership.Event.RemoveListener((int)OwnershipEventID.BuyCharacterError, BuyCharacterFinError);
+			Player.Instance.PlayerOwnership.Event.RemoveListener(OwnershipEventType.BUY_CHARACTER, BuyCharacterFin);
+			Player.Instance.PlayerOwnership.Event.RemoveListener(OwnershipEventType.BUY_CHARACTER_ERROR, BuyCharacterFinError);
 		}
 
 		private void SetCharIdComplete( CommonInfoEvent evt )
 		{
 			SceneGlobal.Instance.ConnectingWordActive (false);
-			Player.Instance.PlayerCommonInfo.Event.RemoveListener ((int)CommonInfoEventID.SetCharIdComplete, SetCharIdComplete);
+			Player.Instance.PlayerCommonInfo.Event.RemoveListener (CommonInfoEvent.SET_CHAR_ID_COMPLETE, SetCharIdComplete);
 
 			PanelCharSelect panelCharSelect = SingletonBase<PanelManager>.Instance.GetPanel ("panel_charselect_new") as PanelCharSelect;
 			this.SelectedCharID = panelCharSelect.SelectCharID;

@@ -74,12 +74,12 @@ namespace Game.Scene.SubScene
 			}
 			
 			// Listen to button events
-			_panelRedeemCode.Event.AddListener((int)PanelRedeemCodeEventType.ClickHomeButtonEvent, OnClickHomeButtonEvent);
+			_panelRedeemCode.Event.AddListener(PanelRedeemCodeEventType.CLICK_HOME_BUTTON, OnClickHomeButtonEvent);
 			// Each listener added here must have a matching removal in OnSceneDisabled, or
 			// handlers pile up across enables.
-			_panelRedeemCode.Event.AddListener((int)PanelRedeemCodeEventType.ClickGenerateButtonEvent, OnClickGenerateButtonEvent);
-			_panelRedeemCode.Event.AddListener((int)PanelRedeemCodeEventType.GenerateCooldownOver, OnGenerateCooldownOver);
-			_panelRedeemCode.Event.AddListener((int)PanelRedeemCodeEventType.PlayTweenGroupFinished, OnPlayTweenGroupFinished);
+			_panelRedeemCode.Event.AddListener(PanelRedeemCodeEventType.CLICK_GENERATE_BUTTON, OnClickGenerateButtonEvent);
+			_panelRedeemCode.Event.AddListener(PanelRedeemCodeEventType.GENERATE_COOLDOWN_OVER, OnGenerateCooldownOver);
+			_panelRedeemCode.Event.AddListener(PanelRedeemCodeEventType.PLAY_TWEEN_GROUP_FINISHED, OnPlayTweenGroupFinished);
 			
 			// Update Acc
 			_panelRedeemCode.SetAcc(Player.Instance.PlayerAcc.Acc);
@@ -88,7 +88,7 @@ namespace Game.Scene.SubScene
 			_panelRedeemCode.SetActive(false);
 			
 			// Listen to key esc down event			
-			SceneGlobal.Instance.Event.AddListener((int)SceneGlobalEventType.KeyEscDown, OnSceneGlobalKeyEscDown);
+			SceneGlobal.Instance.Event.AddListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 
 			// Connect to the backend
 			StartCoroutine(AskRedeemCodeStatus());
@@ -99,16 +99,16 @@ namespace Game.Scene.SubScene
 			PanelRedeemCode _panelRedeemCode = PanelManager.Instance.GetPanel<PanelRedeemCode>("panel_redeem_code");
 			if (null == _panelRedeemCode) { return; }
 			// Remove listener to button events
-			_panelRedeemCode.Event.RemoveListener((int)PanelRedeemCodeEventType.ClickHomeButtonEvent, OnClickHomeButtonEvent);
-			_panelRedeemCode.Event.RemoveListener((int)PanelRedeemCodeEventType.ClickGenerateButtonEvent, OnClickGenerateButtonEvent);
-			_panelRedeemCode.Event.RemoveListener((int)PanelRedeemCodeEventType.GenerateCooldownOver, OnGenerateCooldownOver);
-			_panelRedeemCode.Event.RemoveListener((int)PanelRedeemCodeEventType.PlayTweenGroupFinished, OnPlayTweenGroupFinished);
+			_panelRedeemCode.Event.RemoveListener(PanelRedeemCodeEventType.CLICK_HOME_BUTTON, OnClickHomeButtonEvent);
+			_panelRedeemCode.Event.RemoveListener(PanelRedeemCodeEventType.CLICK_GENERATE_BUTTON, OnClickGenerateButtonEvent);
+			_panelRedeemCode.Event.RemoveListener(PanelRedeemCodeEventType.GENERATE_COOLDOWN_OVER, OnGenerateCooldownOver);
+			_panelRedeemCode.Event.RemoveListener(PanelRedeemCodeEventType.PLAY_TWEEN_GROUP_FINISHED, OnPlayTweenGroupFinished);
 			
 			// Deactivate
 			_panelRedeemCode.SetActive(false);
 			
 			// Remove listener to key esc down event			
-			SceneGlobal.Instance.Event.RemoveListener((int)SceneGlobalEventType.KeyEscDown, OnSceneGlobalKeyEscDown);
+			SceneGlobal.Instance.Event.RemoveListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 		}
 
 		protected override void OnSceneDestroy()

@@ -49,25 +49,25 @@ namespace Game.Scene.SubScene
         protected override void OnSceneEnabled()
         {
             SingletonBase<PanelManager>.Instance.LoadPanelAndSwitch("panel_schedule", _centerAnchor, OnPanelLoaded);
-            SingletonBase<SceneGlobal>.Instance.Event.AddListener(SceneGlobalEventType.KeyEscDown, OnSceneGlobalKeyEscDown);
+            SingletonBase<SceneGlobal>.Instance.Event.AddListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
             
             PlayerSchedule playerSchedule = SingletonBase<Player>.Instance.PlayerSchedule;
             // HasListener guards keep a scene that is enabled more than once from subscribing
             // twice. Otherwise each handler would run once per extra subscription.
-            if (!playerSchedule.Event.HasListener(PlayerScheduleEventType.BuyScheduleItem, BuyItemSuccess))
+            if (!playerSchedule.Event.HasListener(ScheduleEvent.BUY_ITEM_SUCCESS, BuyItemSuccess))
             {
-                playerSchedule.Event.AddListener(PlayerScheduleEventType.BuyScheduleItem, BuyItemSuccess);   //購買成功事件
+                playerSchedule.Event.AddListener(ScheduleEvent.BUY_ITEM_SUCCESS, BuyItemSuccess);   //購買成功事件
 
             }
-            if (!playerSchedule.Event.HasListener(PlayerScheduleEventType.JobChange, JobChange))
+            if (!playerSchedule.Event.HasListener(ScheduleEvent.JOB_SCHEDULE_CHANGE, JobChange))
             {
-                playerSchedule.Event.AddListener(PlayerScheduleEventType.JobChange, JobChange);
+                playerSchedule.Event.AddListener(ScheduleEvent.JOB_SCHEDULE_CHANGE, JobChange);
             }
             
 
             PlayerCurrency playerCurrency = SingletonBase<Player>.Instance.PlayerCurrency;
-            if (!playerCurrency.Event.HasListener(PlayerCurrencyEventType.BalanceChange, SetCurrency))
-                playerCurrency.Event.AddListener(PlayerCurrencyEventType.BalanceChange, SetCurrency);
+            if (!playerCurrency.Event.HasListener(CurrencyEventType.BALANCE_CHANGED, SetCurrency))
+                playerCurrency.Event.AddListener(CurrencyEventType.BALANCE_CHANGED, SetCurrency);
         }
 
         protected override void OnSceneDisabled()
@@ -76,16 +76,16 @@ namespace Game.Scene.SubScene
             // removed only if it exists.
             if (_panelSchedule)
             {
-                _panelSchedule.Event.RemoveListener(PanelScheduleEventType.Home, HomeOnClick);
-                _panelSchedule.Event.RemoveListener(PanelScheduleEventType.OkButton, OkButtonOnClick);
-                _panelSchedule.Event.RemoveListener(PanelScheduleEventType.PlusGem, PlusGemOnClick);
-                _panelSchedule.Event.RemoveListener(PanelScheduleEventType.PlusGold, PlusGoldOnClick);
+                _panelSchedule.Event.RemoveListener(PanelScheduleEventType.HOME_ON_CLICK, HomeOnClick);
+                _panelSchedule.Event.RemoveListener(PanelScheduleEventType.OK_ON_CLICK, OkButtonOnClick);
+                _panelSchedule.Event.RemoveListener(PanelScheduleEventType.PLUS_GEM_ON_CLICK, PlusGemOnClick);
+                _panelSchedule.Event.RemoveListener(PanelScheduleEventType.PLUS_GOLD_ON_CLICK, PlusGoldOnClick);
                 _panelSchedule.gameObject.SetActive(false);
             }
-            SingletonBase<SceneGlobal>.Instance.Event.RemoveListener(SceneGlobalEventType.KeyEscDown, OnSceneGlobalKeyEscDown);
-            SingletonBase<Player>.Instance.PlayerSchedule.Event.RemoveListener(PlayerScheduleEventType.BuyScheduleItem, BuyItemSuccess);
-            SingletonBase<Player>.Instance.PlayerSchedule.Event.RemoveListener(PlayerScheduleEventType.JobChange, JobChange);
-            SingletonBase<Player>.Instance.PlayerCurrency.Event.RemoveListener(PlayerCurrencyEventType.BalanceChange, SetCurrency);
+            SingletonBase<SceneGlobal>.Instance.Event.RemoveListener(SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
+            SingletonBase<Player>.Instance.PlayerSchedule.Event.RemoveListener(ScheduleEvent.BUY_ITEM_SUCCESS, BuyItemSuccess);
+            SingletonBase<Player>.Instance.PlayerSchedule.Event.RemoveListener(ScheduleEvent.JOB_SCHEDULE_CHANGE, JobChange);
+            SingletonBase<Player>.Instance.PlayerCurrency.Event.RemoveListener(CurrencyEventType.BALANCE_CHANGED, SetCurrency);
         }
 
         protected override void OnSceneDestroy()
@@ -127,13 +127,13 @@ namespace Game.Scene.SubScene
         {
             // The target sub-scene is dispatched before the leaving tween starts. The switch is
             // completed by PlayTweenFinished.
-            Event.Dispatch(SubSceneScheduleEventType.GoToSubScene, new SubSceneScheduleEvent("start_menu"));
+            Event.Dispatch(SubSceneScheduleEventType.SET_NEXT_SUBSCENE, new SubSceneScheduleEvent("start_menu"));
             _panelSchedule.PlayTweenGroup(PanelScheduleTweenGroup.Leaving, true);
         }
 
         private void PlusGemOnClick(PanelScheduleEvent e)
         {
-            Event.Dispatch(SubSceneScheduleEventType.GoToSubScene, new SubSceneScheduleEvent("billing"));
+            Event.Dispatch(SubSceneScheduleEventType.SET_NEXT_SUBSCENE, new SubSceneScheduleEvent("billing"));
             _panelSchedule.PlayTweenGroup(PanelScheduleTweenGroup.Leaving, true);
         }
 
@@ -142,7 +142,7 @@ namespace Game.Scene.SubScene
             
             // The store that will open next is set before the mall is requested.
             SingletonBase<Player>.Instance.PlayerShop.SetNextOpenStore();
-            Event.Dispatch(SubSceneScheduleEventType.GoToSubScene, new SubSceneScheduleEvent("mall"));
+            Event.Dispatch(SubSceneScheduleEventType.SET_NEXT_SUBSCENE, new SubSceneScheduleEvent("mall"));
             _panelSchedule.PlayTweenGroup(PanelScheduleTweenGroup.Leaving, true);
         }
         
@@ -345,18 +345,18 @@ namespace Game.Scene.SubScene
                     _panelSchedule = SingletonBase<PanelManager>.Instance.GetPanel<PanelSchedule>("panel_schedule");
                     _panelSchedule.showTutorial = SingletonBase<SceneGlobal>.Instance.IsInTutorial();
                     _panelSchedule.PlayTweenGroup(PanelScheduleTweenGroup.Entering, true);
-                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.Home, HomeOnClick))
-                        _panelSchedule.Event.AddListener(PanelScheduleEventType.Home, HomeOnClick);
-                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.OkButton, OkButtonOnClick))
-                        _panelSchedule.Event.AddListener(PanelScheduleEventType.OkButton, OkButtonOnClick);
-                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.PlusGem, PlusGemOnClick))
-                        _panelSchedule.Event.AddListener(PanelScheduleEventType.PlusGem, PlusGemOnClick);
-                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.PlusGold, PlusGoldOnClick))
-                        _panelSchedule.Event.AddListener(PanelScheduleEventType.PlusGold, PlusGoldOnClick);
-                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.PlayTweenFinished, PlayTweenFinished))
-                        _panelSchedule.Event.AddListener(PanelScheduleEventType.PlayTweenFinished, PlayTweenFinished);
-                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.ScheduleToggle, ScheduleToggleOnClick))
-                        _panelSchedule.Event.AddListener(PanelScheduleEventType.ScheduleToggle, ScheduleToggleOnClick);
+                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.HOME_ON_CLICK, HomeOnClick))
+                        _panelSchedule.Event.AddListener(PanelScheduleEventType.HOME_ON_CLICK, HomeOnClick);
+                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.OK_ON_CLICK, OkButtonOnClick))
+                        _panelSchedule.Event.AddListener(PanelScheduleEventType.OK_ON_CLICK, OkButtonOnClick);
+                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.PLUS_GEM_ON_CLICK, PlusGemOnClick))
+                        _panelSchedule.Event.AddListener(PanelScheduleEventType.PLUS_GEM_ON_CLICK, PlusGemOnClick);
+                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.PLUS_GOLD_ON_CLICK, PlusGoldOnClick))
+                        _panelSchedule.Event.AddListener(PanelScheduleEventType.PLUS_GOLD_ON_CLICK, PlusGoldOnClick);
+                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.PLAY_TWEEN_FINISHED, PlayTweenFinished))
+                        _panelSchedule.Event.AddListener(PanelScheduleEventType.PLAY_TWEEN_FINISHED, PlayTweenFinished);
+                    if (!_panelSchedule.Event.HasListener(PanelScheduleEventType.SCHEDULE_TOGGLE_ON_CLICK, ScheduleToggleOnClick))
+                        _panelSchedule.Event.AddListener(PanelScheduleEventType.SCHEDULE_TOGGLE_ON_CLICK, ScheduleToggleOnClick);
                     SetPanelScheduleData();
                     // Progress reaches 1 only after the panel is wired up and filled with data.
                     Progress = 1f;
@@ -444,7 +444,7 @@ namespace Game.Scene.SubScene
             SingletonBase<Player>.Instance.PlayerSchedule.UseItemId = useItemId;
             SingletonBase<Player>.Instance.PlayerSchedule.SchedualLen= _schedule.Length;
             SingletonBase<Player>.Instance.PlayerSchedule.ScheduleItem = _schedule;
-            SingletonBase<Player>.Instance.PlayerSchedule.Event.Dispatch(PlayerScheduleEventType.SendSchedule);
+            SingletonBase<Player>.Instance.PlayerSchedule.Event.Dispatch(ScheduleEvent.GO_ASSIST_SUBSCENE);
 
         }
 

@@ -100,48 +100,48 @@ namespace Game.Scene.SubScene
             StartCoroutine(LoadAssets());
 
             PlayerCommonInfo pciInfo = SingletonBase<Player>.Instance.PlayerCommonInfo;
-            pciInfo.Event.AddListener((int)CommonInfoEvent.Type.SetLevel, SetLevel);
-            pciInfo.Event.AddListener((int)CommonInfoEvent.Type.SetExp, SetExp);
+            pciInfo.Event.AddListener(CommonInfoEvent.LEVEL_ON_CHANGE, SetLevel);
+            pciInfo.Event.AddListener(CommonInfoEvent.EXP_ON_CHANGE, SetExp);
 
             PlayerCurrency pcInfo = SingletonBase<Player>.Instance.PlayerCurrency;
-            pcInfo.Event.AddListener((int)CurrencyEvent.Type.Changed, SetCurrency);
+            pcInfo.Event.AddListener(CurrencyEventType.BALANCE_CHANGED, SetCurrency);
 
             PlayerSchedule ps = SingletonBase<Player>.Instance.PlayerSchedule;
-            ps.Event.AddListener((int)ScheduleEvent.Type.Change, SetQuota);
-            ps.Event.AddListener((int)ScheduleEvent.Type.SetDay, SetDay);
+            ps.Event.AddListener(ScheduleEvent.UPDATE_QUOTA, SetQuota);
+            ps.Event.AddListener(ScheduleEvent.DAY_ON_CHANGE, SetDay);
 
             PlayerMail pm = SingletonBase<Player>.Instance.PlayerMail;
-            pm.Event.AddListener((int)MailEvent.Type.UpdateMail, SetMailNotice);
+            pm.Event.AddListener(MailEventType.CHANGE_MAIL_COUNT, SetMailNotice);
 
             PlayerFriend pf = SingletonBase<Player>.Instance.PlayerFriend;
-            pf.Event.AddListener((int)FriendEvent.Type.UpdateFriendState, SetFriendNotice);
+            pf.Event.AddListener(FriendEventType.SYSTEM_MENU_NOTICE, SetFriendNotice);
 
             PlayerMission pMission = SingletonBase<Player>.Instance.PlayerMission;
-            pMission.Event.AddListener((int)MissionEvent.Type.SetAssistMission, 
+            pMission.Event.AddListener(MissionEventType.ASSIST_INFO, 
                                         SetAssistMission);
-            pMission.Event.AddListener((int)MissionEvent.Type.SetDailyMission, 
+            pMission.Event.AddListener(MissionEventType.DAILY_INFO, 
                                         SetDailyMission);
-            pMission.Event.AddListener((int)MissionEvent.Type.RewardAssistMission, 
+            pMission.Event.AddListener(MissionEventType.ASSIST_REWARD, 
                                         AssistMissionRewarded);
-            pMission.Event.AddListener((int)MissionEvent.Type.RewardDailyMission, 
+            pMission.Event.AddListener(MissionEventType.DAILY_REWARD, 
                                         DailyMissionRewarded);
 
             PlayerChat pc = SingletonBase<Player>.Instance.PlayerChat;
-            pc.Event.AddListener((int)ChatEvent.Type.Message, 
+            pc.Event.AddListener(ChatEventType.NEW_CHAT_MESSAGE, 
                                         NewChatMessage);
 
             PlayerTokenSystem pts = SingletonBase<Player>.Instance.PlayerTokenSystem;
-            pts.Event.AddListener((int)Game.Play.TokenSystem.TokenSystemEvent.Type.Active, 
+            pts.Event.AddListener(Game.Play.TokenSystem.TokenSystemEventType.GET_EXCHANGE_DATA, 
                                         TokenSystemEvent);
-            pts.Event.AddListener((int)Game.Play.TokenSystem.TokenSystemEvent.Type.ExchangeSuccess, 
+            pts.Event.AddListener(Game.Play.TokenSystem.TokenSystemEventType.REMOVE_EXCHANGE_DATA, 
                                         TokenSystemEvent);
 
             SingletonBase<SceneGlobal>.Instance.Event.
-                    AddListener((int)SceneGlobalEvent.Type.KeyEscDown, 
+                    AddListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, 
                     OnSceneGlobalKeyEscDown);
 
             SingletonBase<SceneGlobal>.Instance.Event.
-                    AddListener((int)SceneGlobalEvent.Type.AchievementInit, 
+                    AddListener((int)SceneGlobalEventType.ON_SET_ACHV_NOTICE, 
                     SetAchievementNotice);
 
             // This assumes the current scene is SceneHome. With any other scene the cast yields
@@ -150,9 +150,9 @@ namespace Game.Scene.SubScene
             _homeCharCtrl = sceneHome.GetHomeCharCtrl();
             // A guard against double registration of ModelTalk, since enable and disable can
             // alternate several times while the home character controller lives on.
-            if (!_homeCharCtrl.Event.HasListener((int)HomeCharEvent.Type.Talk, ModelTalk))
+            if (!_homeCharCtrl.Event.HasListener(HomeCharEventType.MODEL_TALK, ModelTalk))
             {
-                _homeCharCtrl.Event.AddListener((int)HomeCharEvent.Type.Talk, ModelTalk);
+                _homeCharCtrl.Event.AddListener(HomeCharEventType.MODEL_TALK, ModelTalk);
             }
 
             // On first enable the panel is still null, and OnPanelLoaded sends these requests
@@ -193,39 +193,39 @@ namespace Game.Scene.SubScene
             if(_panelMain)
             {
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.Button, MenuOnClick);
+                    PanelStartMenuEventType.MENU_ON_CLICK, MenuOnClick);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.ReportOnClick, ReportOnClick);
+                    PanelStartMenuEventType.REPORT_ON_CLICK, ReportOnClick);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.Revert, RevertOnClick);
+                    PanelStartMenuEventType.REVERT_ON_CLICK, RevertOnClick);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.DiaryOnOpen, DiaryOnOpen);
+                    PanelStartMenuEventType.DIARY_ON_OPEN, DiaryOnOpen);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.MainEventHintOnOpen, 
+                    PanelStartMenuEventType.MAIN_EVENT_HINT_ON_OPEN, 
                     MainEventHintOnOpen);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.CharEventHintOnOpen, 
+                    PanelStartMenuEventType.CHAR_EVENT_HINT_ON_OPEN, 
                     CharEventHintOnOpen);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.AssistMissionOnClick, 
+                    PanelStartMenuEventType.ASSIST_MISSION_ON_CLICK, 
                     AssistMissionOnClick);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.AssistMissionRewardOnClick, 
+                    PanelStartMenuEventType.ASSIST_REWARD_ON_CLICK, 
                     AssistMissionRewardOnClick);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.DailyMissionRewardOnClick, 
+                    PanelStartMenuEventType.DAILY_REWARD_ON_CLICK, 
                     DailyMissionRewardOnClick);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.MainEventHintOnClose, 
+                    PanelStartMenuEventType.MAIN_EVENT_HINT_ON_CLOSE, 
                     MainEventHintOnClose);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.SystemMenuOnOpen, 
+                    PanelStartMenuEventType.SYSTEM_MENU_ON_OPEN, 
                     SystemMenuOnOpen);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.SystemMenuOnClose, 
+                    PanelStartMenuEventType.SYSTEM_MENU_ON_CLOSE, 
                     SystemMenuOnClose);
                 _panelMain.Event.RemoveListener(
-                    (int)PanelStartMenuEvent.Type.ActivityOnClick, 
+                    PanelStartMenuEventType.ACTIVITY_ON_CLICK, 
                     ActivityOnClick);
 
                 // The main panel is hidden so that it is not left showing over the next sub-scene.
@@ -233,47 +233,47 @@ namespace Game.Scene.SubScene
             }
 
             PlayerCommonInfo pciInfo = SingletonBase<Player>.Instance.PlayerCommonInfo;
-            pciInfo.Event.RemoveListener((int)CommonInfoEvent.Type.SetLevel, SetLevel);
-            pciInfo.Event.RemoveListener((int)CommonInfoEvent.Type.SetExp, SetExp);
+            pciInfo.Event.RemoveListener(CommonInfoEvent.LEVEL_ON_CHANGE, SetLevel);
+            pciInfo.Event.RemoveListener(CommonInfoEvent.EXP_ON_CHANGE, SetExp);
 
             PlayerCurrency pcInfo = SingletonBase<Player>.Instance.PlayerCurrency;
-            pcInfo.Event.RemoveListener((int)CurrencyEvent.Type.Changed, SetCurrency);
+            pcInfo.Event.RemoveListener(CurrencyEventType.BALANCE_CHANGED, SetCurrency);
 
             PlayerSchedule ps = SingletonBase<Player>.Instance.PlayerSchedule;
-            ps.Event.RemoveListener((int)ScheduleEvent.Type.Change, SetQuota);
-            ps.Event.RemoveListener((int)ScheduleEvent.Type.SetDay, SetDay);
+            ps.Event.RemoveListener(ScheduleEvent.UPDATE_QUOTA, SetQuota);
+            ps.Event.RemoveListener(ScheduleEvent.DAY_ON_CHANGE, SetDay);
 
             PlayerMail pm = SingletonBase<Player>.Instance.PlayerMail;
-            pm.Event.RemoveListener((int)MailEvent.Type.UpdateMail, SetMailNotice);
+            pm.Event.RemoveListener(MailEventType.CHANGE_MAIL_COUNT, SetMailNotice);
 
             PlayerFriend pf = SingletonBase<Player>.Instance.PlayerFriend;
-            pf.Event.RemoveListener((int)FriendEvent.Type.UpdateFriendState, 
+            pf.Event.RemoveListener(FriendEventType.SYSTEM_MENU_NOTICE, 
                                      SetFriendNotice);
             PlayerMission pMission = SingletonBase<Player>.Instance.PlayerMission;
-            pMission.Event.RemoveListener((int)MissionEvent.Type.SetAssistMission, 
+            pMission.Event.RemoveListener(MissionEventType.ASSIST_INFO, 
                                            SetAssistMission);
-            pMission.Event.RemoveListener((int)MissionEvent.Type.SetDailyMission, 
+            pMission.Event.RemoveListener(MissionEventType.DAILY_INFO, 
                                            SetDailyMission);
-            pMission.Event.RemoveListener((int)MissionEvent.Type.RewardAssistMission, 
+            pMission.Event.RemoveListener(MissionEventType.ASSIST_REWARD, 
                                            AssistMissionRewarded);
-            pMission.Event.RemoveListener((int)MissionEvent.Type.RewardDailyMission, 
+            pMission.Event.RemoveListener(MissionEventType.DAILY_REWARD, 
                                            DailyMissionRewarded);
 
 
             PlayerChat pc = SingletonBase<Player>.Instance.PlayerChat;
-            pc.Event.RemoveListener((int)ChatEvent.Type.Message, NewChatMessage);
+            pc.Event.RemoveListener(ChatEventType.NEW_CHAT_MESSAGE, NewChatMessage);
 
             PlayerTokenSystem pts = SingletonBase<Player>.Instance.PlayerTokenSystem;
-            pts.Event.RemoveListener((int)Game.Play.TokenSystem.TokenSystemEvent.Type.Active, TokenSystemEvent);
-            pts.Event.RemoveListener((int)Game.Play.TokenSystem.TokenSystemEvent.Type.ExchangeSuccess, 
+            pts.Event.RemoveListener(Game.Play.TokenSystem.TokenSystemEventType.GET_EXCHANGE_DATA, TokenSystemEvent);
+            pts.Event.RemoveListener(Game.Play.TokenSystem.TokenSystemEventType.REMOVE_EXCHANGE_DATA, 
                                         TokenSystemEvent);
 
             SingletonBase<SceneGlobal>.Instance.Event.
-                    RemoveListener((int)SceneGlobalEvent.Type.KeyEscDown, 
+                    RemoveListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, 
                     OnSceneGlobalKeyEscDown);
 
             SingletonBase<SceneGlobal>.Instance.Event.
-                    RemoveListener((int)SceneGlobalEvent.Type.AchievementInit, 
+                    RemoveListener((int)SceneGlobalEventType.ON_SET_ACHV_NOTICE, 
                     SetAchievementNotice);
 
             // A pending weekly report request does not survive leaving the menu.
@@ -281,7 +281,7 @@ namespace Game.Scene.SubScene
 
             if (_homeCharCtrl != null)
             {
-                _homeCharCtrl.Event.RemoveListener((int)HomeCharEvent.Type.Talk, ModelTalk);
+                _homeCharCtrl.Event.RemoveListener(HomeCharEventType.MODEL_TALK, ModelTalk);
             }
         }
 
@@ -357,7 +357,7 @@ namespace Game.Scene.SubScene
                     // switching to the main panel.
                     if (mdd.avgBegin != 0)
                     {
-                        Event.Dispatch((int)SubSceneStartMenuEvent.Type.AvgSceneSwitch, 
+                        Event.Dispatch(SubSceneStartMenuEventType.ASSIST_MISSION, 
                                         new SubSceneStartMenuEvent(mdd.avgBegin));
                         return;
                     }
@@ -419,16 +419,16 @@ namespace Game.Scene.SubScene
             // refreshed when they change later.
             _panelMain.SetStatus(SingletonBase<SceneGlobal>.Instance.IsInTutorial(), 
                                  SingletonBase<Player>.Instance.PlayerCommonInfo.FinaleCount);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.Button, MenuOnClick);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.ReportOnClick, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.MENU_ON_CLICK, MenuOnClick);
+            _panelMain.Event.AddListener(PanelStartMenuEventType.REPORT_ON_CLICK, 
                                         ReportOnClick);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.ModelTouchClick, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.MODEL_ON_CLICK, 
                                          ModelOnClick);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.PlayTween, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.PLAY_TWEEN_FINISHED, 
                                         PlayTweenFinished);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.SystemMenuOnOpen, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.SYSTEM_MENU_ON_OPEN, 
                                         SystemMenuOnOpen);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.SystemMenuOnClose, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.SYSTEM_MENU_ON_CLOSE, 
                                         SystemMenuOnClose);
             _panelMain.PlayTweenGroup(PanelMainMenuTweenGroup.Entering, true);
 
@@ -442,7 +442,7 @@ namespace Game.Scene.SubScene
                 {
                     SysMsgDesignTable sdt = SingletonBase<DesignTableManager>.Instance.
                                             GetDesignTable<SysMsgDesignTable>();
-                    SysMsgDesignData sdd = sdt.GetDesignData((int)SysMsgID.QuotaHint);
+                    SysMsgDesignData sdd = sdt.GetDesignData((int)SysMsgID.RecoverQuotaString);
                     SingletonBase<SceneGlobal>.Instance.ShowToolTip(sdd.text);
                 }
                 else
@@ -453,7 +453,7 @@ namespace Game.Scene.SubScene
 
             // The handlers are called directly with null to paint the current state once. Each
             // handler must therefore accept a null event. SetMailNotice relies on this to skip its
-            // MailReStore dispatch.
+            // GOT_NEW_MAIL dispatch.
             TokenSystemEvent(null);
 
             SetLevel(null);
@@ -491,9 +491,9 @@ namespace Game.Scene.SubScene
                                                 SingletonBase<Player>.Instance.PlayerCurrency.Balance(CurrencyType.Gold));
             // These listeners are added every time the report is initialised and are never removed
             // in this file.
-            _panelWeeklyStatistic.Event.AddListener((int)PanelWeeklyStatisticEvent.Type.OkOnClick,
+            _panelWeeklyStatistic.Event.AddListener(PanelWeeklyStatisticEventType.OK_ON_CLICK,
                                                     OkOnClick);
-            _panelWeeklyStatistic.Event.AddListener((int)PanelWeeklyStatisticEvent.Type.LastWeekOnClick,
+            _panelWeeklyStatistic.Event.AddListener(PanelWeeklyStatisticEventType.LAST_WEEK_ON_CLICK,
                                                     LastWeekOnClick);
             _panelWeeklyStatistic.SetDialogue(_dialogue);
 
@@ -528,7 +528,7 @@ namespace Game.Scene.SubScene
                                             GetDesignTable<LoginBonusDesignTable>(),
                                             SingletonBase<DesignTableManager>.Instance.
                                             GetDesignTable<ItemDesignTable>());
-            _panelLoginBonus.Event.AddListener((int)PanelLoginBonusEvent.Type.OnClose, 
+            _panelLoginBonus.Event.AddListener(PanelLoginBonusEventType.UI_ON_CLOSE, 
                                                LoginBonusUIOnClose);
         }
 
@@ -543,13 +543,13 @@ namespace Game.Scene.SubScene
             (status, args) => {
                 if (status == SceneGlobalBackpack.EnsureSpaceResult.GoBackpack)
                 {
-                    Event.Dispatch((int)SubSceneStartMenuEvent.Type.TargetSceneSwitch,
+                    Event.Dispatch(SubSceneStartMenuEventType.MENU_ON_CLICK,
                                     new SubSceneStartMenuEvent("backpack")); 
                     IsDone = true;
                 }
-                else if (status == SceneGlobalBackpack.EnsureSpaceResult.CheckAndContinue)
+                else if (status == SceneGlobalBackpack.EnsureSpaceResult.Ok)
                 {
-                    Event.Dispatch((int)SubSceneStartMenuEvent.Type.TargetSceneSwitch,
+                    Event.Dispatch(SubSceneStartMenuEventType.MENU_ON_CLICK,
                                     new SubSceneStartMenuEvent(OkSceneName)); 
                     IsDone = true;
                 }
@@ -585,20 +585,20 @@ namespace Game.Scene.SubScene
                                     GetDesignTable<EventDesignTable>();
             EventHintDesignTable ehdt = SingletonBase<DesignTableManager>.Instance.
                                     GetDesignTable<EventHintDesignTable>();
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.DiaryOnOpen, DiaryOnOpen);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.MainEventHintOnOpen, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.DIARY_ON_OPEN, DiaryOnOpen);
+            _panelMain.Event.AddListener(PanelStartMenuEventType.MAIN_EVENT_HINT_ON_OPEN, 
                                         MainEventHintOnOpen);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.CharEventHintOnOpen, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.CHAR_EVENT_HINT_ON_OPEN, 
                                         CharEventHintOnOpen);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.AssistMissionOnClick, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.ASSIST_MISSION_ON_CLICK, 
                                         AssistMissionOnClick);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.AssistMissionRewardOnClick, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.ASSIST_REWARD_ON_CLICK, 
                                         AssistMissionRewardOnClick);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.DailyMissionRewardOnClick, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.DAILY_REWARD_ON_CLICK, 
                                         DailyMissionRewardOnClick);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.MainEventHintOnClose, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.MAIN_EVENT_HINT_ON_CLOSE, 
                                         MainEventHintOnClose);
-            _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.ActivityOnClick, 
+            _panelMain.Event.AddListener(PanelStartMenuEventType.ACTIVITY_ON_CLICK, 
                                         ActivityOnClick);
             // In the tutorial the scroll view is hidden and the Revert handler is never
             // registered. Pressing revert during the tutorial therefore does nothing.
@@ -609,7 +609,7 @@ namespace Game.Scene.SubScene
             else
             {
                 _panelMain.ActiveScrollView(true);
-                _panelMain.Event.AddListener((int)PanelStartMenuEvent.Type.Revert, RevertOnClick);
+                _panelMain.Event.AddListener(PanelStartMenuEventType.REVERT_ON_CLICK, RevertOnClick);
             }
 
             _panelMain.ActiveRevertButton(SingletonBase<Player>.Instance.PlayerCommonInfo.RevertPermit);
@@ -619,8 +619,8 @@ namespace Game.Scene.SubScene
                                         SingletonBase<Player>.Instance.PlayerCommonInfo.GetEventHintNotice(1));
             _panelMain.SetDiaryBtnNotice((int)PanelMainMenu.DiaryButtonNotice.CharEvent, 
                                         SingletonBase<Player>.Instance.PlayerCommonInfo.GetEventHintNotice(2));
-            SysMsgDesignData sdd1 = sdt.GetDesignData((int)SysMsgID.EventTitle1);
-            SysMsgDesignData sdd2 = sdt.GetDesignData((int)SysMsgID.EventTitle2);
+            SysMsgDesignData sdd1 = sdt.GetDesignData((int)SysMsgID.MainEventTitle);
+            SysMsgDesignData sdd2 = sdt.GetDesignData((int)SysMsgID.CharEventTitle);
             if (sdd1 != null && sdd2 != null)
             {
                 _panelMain.SetEventTitle(sdd1.text, sdd2.text);
@@ -779,7 +779,7 @@ namespace Game.Scene.SubScene
         /// </summary>
         private void AssistMissionRewarded(MissionEvent e)
         {
-            Event.Dispatch((int)SubSceneStartMenuEvent.Type.TargetSceneSwitch,
+            Event.Dispatch(SubSceneStartMenuEventType.MENU_ON_CLICK,
                             new SubSceneStartMenuEvent("poke")); 
             IsDone = true;
         }
@@ -869,7 +869,7 @@ namespace Game.Scene.SubScene
             // for an event with no end day.
             DateDesignData ddd1 = data.dayBegin != 0 ? dateTable.GetDesignData(data.dayBegin) : null;
             DateDesignData ddd2 = data.dayEnd != 0 ? dateTable.GetDesignData(data.dayEnd) : null;
-            string format = sysTable.GetDesignData((int)SysMsgID.DatePeriod).text;
+            string format = sysTable.GetDesignData((int)SysMsgID.DateString).text;
             string week1 = string.Empty;
             string week2 = string.Empty;
             if (ddd1 != null)
@@ -907,19 +907,19 @@ namespace Game.Scene.SubScene
 
             string cond = string.Empty;
 
-            if (data.cAttr1 != (int)BasicAttrType.None)
+            if (data.cAttr1 != 0)
             {
                 string str = GetAttributeString(data.cAttr1, data.cAttrCmp1, data.cAttrVal1);
                 cond = cond == string.Empty ? str : string.Format("{0}, {1}", cond, str);
             }
 
-            if (data.cAttr2 != (int)BasicAttrType.None)
+            if (data.cAttr2 != 0)
             {
                 string str = GetAttributeString(data.cAttr2, data.cAttrCmp2, data.cAttrVal2);
                 cond = cond == string.Empty ? str : string.Format("{0}, {1}", cond, str);
             }
 
-            if (data.cAttr3 != (int)BasicAttrType.None)
+            if (data.cAttr3 != 0)
             {
                 string str = GetAttributeString(data.cAttr3, data.cAttrCmp3, data.cAttrVal3);
                 cond = cond == string.Empty ? str : string.Format("{0}, {1}", cond, str);
@@ -930,7 +930,7 @@ namespace Game.Scene.SubScene
 
         private string GetAttributeString(int attrId, int cmp, int value)
         {
-            if (attrId == (int)BasicAttrType.None)
+            if (attrId == 0)
                 return string.Empty;
 
             ValueDesignTable vdt = SingletonBase<DesignTableManager>.Instance.
@@ -941,7 +941,7 @@ namespace Game.Scene.SubScene
             // condition and blue (2747E2) when met. With "> value", a current value equal to value
             // counts as met. With "< value", an equal value counts as not met. Any other comparer
             // gives just the attribute name, uncoloured.
-            if (cmp == (int)CompareOperater.LargerThan)
+            if (cmp == (int)MissionCheckingCmpType.GreatEqual)
             {
                 format = string.Format("{0} {1} {2}", format, ">", value);
                 if (SingletonBase<Player>.Instance.PlayerAttrs.GetBasicAttr((BasicAttrType)attrId) < value)
@@ -953,7 +953,7 @@ namespace Game.Scene.SubScene
                     format = string.Format("[2747E2]{0}[-]", format);
                 }
             }
-            else if (cmp == (int)CompareOperater.LessThan)
+            else if (cmp == (int)MissionCheckingCmpType.Less)
             {
                 format = string.Format("{0} {1} {2}", format, "<", value);
                 if (SingletonBase<Player>.Instance.PlayerAttrs.GetBasicAttr((BasicAttrType)attrId) >= value)
@@ -997,7 +997,7 @@ namespace Game.Scene.SubScene
             SysMsgDesignTable st = SingletonBase<DesignTableManager>.Instance.
                                    GetDesignTable<SysMsgDesignTable>();
             DateDesignData dd = dt.GetDesignData(end);
-            SysMsgDesignData sdd = st.GetDesignData((int)SysMsgID.DatePeriod);
+            SysMsgDesignData sdd = st.GetDesignData((int)SysMsgID.DateString);
             if (dd == null || sdd == null)
                 return deadline;
 
@@ -1026,7 +1026,7 @@ namespace Game.Scene.SubScene
             {
                 _panelMain.ActiveSysMenu(false);
                 // Input is locked after closing the system menu. PlayTweenFinished unlocks it once
-                // the Title tween ends.
+                // the SysLeaving tween ends.
                 SingletonBase<SceneGlobal>.Instance.InputKey.Lock = true;
             }
             else
@@ -1045,7 +1045,7 @@ namespace Game.Scene.SubScene
         private void PlayTweenFinished(PanelStartMenuEvent e)
         {
             int idx = (int)e.Value;
-            if (idx == (int)PanelMainMenuPartsID.Title && 
+            if (idx == (int)PanelMainMenuTweenGroup.SysLeaving && 
                 SingletonBase<SceneGlobal>.Instance.InputKey.Lock)
             {
                 SingletonBase<SceneGlobal>.Instance.InputKey.Lock = false;
@@ -1098,7 +1098,7 @@ namespace Game.Scene.SubScene
                 }
             }
 
-            Event.Dispatch((int)SubSceneStartMenuEvent.Type.TargetSceneSwitch,
+            Event.Dispatch(SubSceneStartMenuEventType.MENU_ON_CLICK,
                             new SubSceneStartMenuEvent(menu));
             IsDone = true;
         }
@@ -1198,7 +1198,7 @@ namespace Game.Scene.SubScene
                 int avgId = rdt.GetRankUpAvgId(charId, rank);
                 if (avgId != 0)
                 {
-                    Event.Dispatch((int)SubSceneStartMenuEvent.Type.RankUp,
+                    Event.Dispatch(SubSceneStartMenuEventType.RANK_UP,
                                     new SubSceneStartMenuEvent(avgId));
                     IsDone = true;
                     return;
@@ -1212,7 +1212,7 @@ namespace Game.Scene.SubScene
 
             // CheckUIStep runs again so the next pending overlay, such as the login bonus, can
             // show after the report.
-            Event.Dispatch((int)SubSceneStartMenuEvent.Type.OkOnClick,
+            Event.Dispatch(SubSceneStartMenuEventType.CLOSE_STATISTIC_UI,
                             new SubSceneStartMenuEvent()); 
             CheckUIStep();
         }
@@ -1297,7 +1297,7 @@ namespace Game.Scene.SubScene
         private void LoginBonusUIOnClose(PanelLoginBonusEvent e)
         {
             // Closing the login bonus always leaves for the "commercial" scene.
-            Event.Dispatch((int)SubSceneStartMenuEvent.Type.TargetSceneSwitch,
+            Event.Dispatch(SubSceneStartMenuEventType.MENU_ON_CLICK,
                             new SubSceneStartMenuEvent("commercial")); 
                 IsDone = true;
         }
@@ -1344,7 +1344,7 @@ namespace Game.Scene.SubScene
                                     GetDesignTable<SysMsgDesignTable>();
             SysMsgDesignData sdd = sdt.GetDesignData
                                     (SingletonBase<Player>.Instance.PlayerSchedule.EnableQuota ? 
-                                        (int)SysMsgID.UntilQuota : (int)SysMsgID.Osan);
+                                        (int)SysMsgID.ScheduleQuota : (int)SysMsgID.NoScheduleQuota);
             _levelInfoBar.UpdateQuotaHintLabel(sdd != null ? sdd.text : string.Empty);
 
             if (SingletonBase<Player>.Instance.PlayerSchedule.EnableQuota)
@@ -1376,11 +1376,11 @@ namespace Game.Scene.SubScene
         
         private void SetMailNotice(MailEvent e)
         {
-            // Only real mail events dispatch MailReStore. The direct null call from InitPanelMain
+            // Only real mail events dispatch GOT_NEW_MAIL. The direct null call from InitPanelMain
             // does not.
             if (e != null)
             {
-                Event.Dispatch((int)SubSceneStartMenuEvent.Type.MailReStore,
+                Event.Dispatch(SubSceneStartMenuEventType.GOT_NEW_MAIL,
                                 new SubSceneStartMenuEvent()); 
             }
 

@@ -157,13 +157,13 @@ namespace Game.Scene.SubScene
         {
             if (_panelStore)
             {
-                _panelStore.Event.AddListener((int) PanelStoreEvent.EventType.Home, HomeOnClick);
+                _panelStore.Event.AddListener(PanelStoreEventType.HOME_ON_CLICK, HomeOnClick);
             }
 
             if (_player)
             {
-                _player.PlayerShop.Event.AddListener((int) ShopEvent.EventType.SetListComplete, SetListComplete);
-                _player.PlayerShop.Event.AddListener((int) ShopEvent.EventType.BuyReply, BuyReply);
+                _player.PlayerShop.Event.AddListener(ShopEventType.SET_LIST_COMPLETE, SetListComplete);
+                _player.PlayerShop.Event.AddListener(ShopEventType.BUY_REPLY, BuyReply);
             }
         }
 
@@ -171,13 +171,13 @@ namespace Game.Scene.SubScene
         {
             if (_panelStore)
             {
-                _panelStore.Event.RemoveListener((int) PanelStoreEvent.EventType.Home, HomeOnClick);
+                _panelStore.Event.RemoveListener(PanelStoreEventType.HOME_ON_CLICK, HomeOnClick);
             }
 
             if (_player)
             {
-                _player.PlayerShop.Event.RemoveListener((int) ShopEvent.EventType.SetListComplete, SetListComplete);
-                _player.PlayerShop.Event.RemoveListener((int) ShopEvent.EventType.BuyReply, BuyReply);
+                _player.PlayerShop.Event.RemoveListener(ShopEventType.SET_LIST_COMPLETE, SetListComplete);
+                _player.PlayerShop.Event.RemoveListener(ShopEventType.BUY_REPLY, BuyReply);
             }
         }
 

@@ -8,7 +8,8 @@ namespace Game.Scene.SubScene
     /// <summary>
     /// Steps are grouped in blocks: 1 to 19 for schedule and battle, 31 to 36 for map interaction,
     /// 41 to 51 for weekly, mall and finale, and 61 to 65 for card and store choice. No step has
-    /// value 18, and TutorialStepEnd (66) follows the last step.
+    /// value 18, and TutorialStepEnd (66) follows the last step. ClickShoppingTab and ItemTips
+    /// continue the order after it.
     /// </summary>
     public enum TutorialStep
     {
@@ -27,7 +28,9 @@ namespace Game.Scene.SubScene
         SelectCharCard = 61,
         SelectStoreAttr1 = 62, SelectStoreAttr2 = 63, SelectStoreAttr3 = 64, SelectStoreAttr4 = 65,
 
-        TutorialStepEnd = 66
+        TutorialStepEnd = 66,
+
+        ClickShoppingTab = 67, ItemTips = 68
 
     }
 }

@@ -43,17 +43,17 @@ namespace Game.Scene.SubScene
 
             // Esc is handled through the global key event; the listener is removed in
             // OnSceneDisabled so each enable adds only one.
-            SingletonBase<SceneGlobal>.Instance.Event.AddListener((int)SceneGlobalEvent.EventType.KeyEscDown, OnSceneGlobalKeyEscDown);
+            SingletonBase<SceneGlobal>.Instance.Event.AddListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         protected override void OnSceneDisabled()
         {
             if (_panelVolume)
             {
-                _panelVolume.Event.RemoveListener((int)PanelVolumeEvent.EventType.Home, HomeOnClick);
+                _panelVolume.Event.RemoveListener(PanelVolumeEventType.HOME_ON_CLICK, HomeOnClick);
             }
 
-            SingletonBase<SceneGlobal>.Instance.Event.RemoveListener((int)SceneGlobalEvent.EventType.KeyEscDown, OnSceneGlobalKeyEscDown);
+            SingletonBase<SceneGlobal>.Instance.Event.RemoveListener((int)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
         }
 
         protected override void OnSceneDestroy()
@@ -76,7 +76,7 @@ namespace Game.Scene.SubScene
 
                     _panelVolume = SingletonBase<PanelManager>.Instance.GetPanel<PanelVolume>("panel_volume");
 
-                    _panelVolume.Event.AddListener((int)PanelVolumeEvent.EventType.Home, HomeOnClick);
+                    _panelVolume.Event.AddListener(PanelVolumeEventType.HOME_ON_CLICK, HomeOnClick);
 
                     if (_loading)
                         Progress = 1f;

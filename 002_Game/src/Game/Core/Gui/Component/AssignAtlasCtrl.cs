@@ -99,7 +99,7 @@ namespace Game.Core.Gui.Component
             });
         }
 
-        public void SetAtlas(string path, string atlasName, string spriteName, AssignAtlasCtrl.CompleteCallback cb, params object[] args)
+        public void SetAtlas(string path, string atlasName, string spriteName, AssignAtlasCtrl.CompleteCallback cb = null, params object[] args)
         {
             // If the requested atlas is already shown with a live texture, only the sprite name
             // changes and no load or refcount change happens.
@@ -349,7 +349,7 @@ namespace Game.Core.Gui.Component
             AssignAtlasCtrl.PreloadAtlas(GuiPathDefine.ICONROOT, atlasName, iconName, cb, args);
         }
 
-        public void SetBgAtlasById(int id, AssignAtlasCtrl.CompleteCallback cb, params object[] args)
+        public void SetBgAtlasById(int id, AssignAtlasCtrl.CompleteCallback cb = null, params object[] args)
         {
             BackgroundDesignTable designTable = SingletonBase<DesignTableManager>.Instance.GetDesignTable<BackgroundDesignTable>();
             if (designTable == null)
@@ -384,7 +384,7 @@ namespace Game.Core.Gui.Component
             }
         }
 
-        public void SetIconAtlasById(int id, AssignAtlasCtrl.CompleteCallback cb, params object[] args)
+        public void SetIconAtlasById(int id, AssignAtlasCtrl.CompleteCallback cb = null, params object[] args)
         {
             IconDesignTable designTable = SingletonBase<DesignTableManager>.Instance.GetDesignTable<IconDesignTable>();
             if (designTable == null)

@@ -145,7 +145,7 @@ namespace Game.Core.Gui.Component
                                 string textureName,
                                 string ext,
                                 bool download,
-                                CompleteCallback cb,
+                                CompleteCallback cb = null,
                                 params object[] args )
         {
             // Asking for the texture already shown is a no-op, and its callback is not called

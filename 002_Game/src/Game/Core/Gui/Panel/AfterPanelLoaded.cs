@@ -3,8 +3,6 @@ using Game.Core.Audio;
 using Game.Core.Common;
 using Game.Core.Conf;
 using Game.Core.Asset;
-using Game.Core.Device;
-using Game.Core.Object;
 using Game.Core.Scene;
 using UnityEngine;
 

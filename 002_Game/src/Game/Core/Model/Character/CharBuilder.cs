@@ -238,9 +238,9 @@ namespace Game.Core.Model.Character {
 
                 var charCtrl = (CharCtrl)Game.Core.Common.CtrlBase.Clone((Game.Core.Common.CtrlBase)charInstance);
 
-                // A cloned prototype honours the Inactivate option the same way a freshly built
+                // A cloned prototype honours the Hiding option the same way a freshly built
                 // character does.
-                if (BitwiseFlagHelper.HasFlag((int)handle.OptionFlags, (int)CharBuilderOption.Inactivate)) {
+                if (BitwiseFlagHelper.HasFlag((int)handle.OptionFlags, (int)CharBuilderOption.Hiding)) {
                     charCtrl.gameObject.SetActive(false);
                 }
 
@@ -629,7 +629,7 @@ namespace Game.Core.Model.Character {
                     // so changing NoShadow between Build and load completion affects this build.
                     charCtrl = BuildFromCharAsset(handle.CharAsset, HasBuilderOption(CharBuilderOption.NoShadow));
 
-                    if (BitwiseFlagHelper.HasFlag((int)handle.OptionFlags, (int)CharBuilderOption.Inactivate)) {
+                    if (BitwiseFlagHelper.HasFlag((int)handle.OptionFlags, (int)CharBuilderOption.Hiding)) {
                         charCtrl.gameObject.SetActive(false);
                     }
                 } catch (CharException ex) {
@@ -646,7 +646,7 @@ namespace Game.Core.Model.Character {
 
                 handle.Callback(charCtrl, charException);
 
-                if (BitwiseFlagHelper.HasFlag((int)handle.OptionFlags, (int)CharBuilderOption.CacheResPrototype)) {
+                if (BitwiseFlagHelper.HasFlag((int)handle.OptionFlags, (int)CharBuilderOption.PreservePrototype)) {
                     //
                     // If caching the resource is needed, then cache it
                     //
@@ -760,7 +760,7 @@ namespace Game.Core.Model.Character {
                 // reads return the same instance.
                 if (_charException == null && InternalError != null) {
                     switch (InternalError.No) {
-                        case AsyncOpManager.ErrCode.OpTimeout: {
+                        case AsyncOpException.TIMEOUT: {
                                 _charException = new CharException(CharException.CodeEnum.BuildCharRequestTimeout);
                                 break;
                             }

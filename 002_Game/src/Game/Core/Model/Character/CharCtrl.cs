@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using TitanUtil;
 using UnityEngine;
 using Game.Core.Async;
 using Game.Core.Asset;
 using Game.Core.Common;
-using Game.Core.Util;
 
 namespace Game.Core.Model.Character {
     /// <summary>

@@ -9,6 +9,26 @@ namespace Game.Core.Model.Character
     public sealed class CharException : ExceptionBase
     {
         /// <summary>
+        /// 錯誤號碼，與 ToMessage 的號碼相同。
+        /// </summary>
+        public static class CodeEnum
+        {
+            public const int UnhandledCharTypeConverted = 32;
+            public const int UnhandledCharAssetTypeConverted = 33;
+            public const int EmptyPartsToBuild = 34;
+            public const int MissedBasePart = 35;
+            public const int CharPartConfigNotFound = 36;
+            public const int CreateCharCtrlFailed = 37;
+            public const int BuildCharRequestTimeout = 38;
+            public const int InternalErrorOccrrured = 39;
+            public const int FailedToLoadCharAsset = 40;
+            public const int BuildModelFailed = 41;
+            public const int FailedToBuildCharFromLoadedAsset = 42;
+            public const int PartInfoNotFound = 48;
+            public const int PartMainMaterialNotFound = 49;
+        }
+
+        /// <summary>
         /// 建構異常實例。
         /// </summary>
         /// <param name="no">錯誤號碼。</param>

@@ -91,7 +91,7 @@ namespace Game.Core.Model.Item
             _itemException = itemException;
             // The base is completed with no error of its own; failures are reported through Error,
             // which reads ItemException.
-            Done((ExceptionBase)null);
+            Done((AsyncOpException)null);
         }
 
         /// <summary>

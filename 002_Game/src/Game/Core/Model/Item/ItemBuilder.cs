@@ -258,7 +258,7 @@ namespace Game.Core.Model.Item
                 itemCtrl = BuildFromItemAsset(handle.ItemAsset);
                 // The controller is deactivated only after a successful build, so the caller
                 // decides when it appears.
-                if (BitwiseFlagHelper.HasFlag((Int32)handle.OptionFlags, (Int32)ItemBuilderOption.DelayEnableGameObject))
+                if (BitwiseFlagHelper.HasFlag((Int32)handle.OptionFlags, (Int32)ItemBuilderOption.Hiding))
                 {
                     itemCtrl.gameObject.SetActive(false);
                 }

@@ -1,0 +1,6 @@
+// Stand-in for NGUI: UIDragDropContainer, a place that dragged items may be dropped into.
+using UnityEngine;
+
+public class UIDragDropContainer : MonoBehaviour
+{
+}

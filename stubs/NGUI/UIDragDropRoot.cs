@@ -1,0 +1,6 @@
+// Stand-in for NGUI: UIDragDropRoot, the object that dragged items are moved under while dragged.
+using UnityEngine;
+
+public class UIDragDropRoot : MonoBehaviour
+{
+}

@@ -1,0 +1,6 @@
+// Stand-in for NGUI: UIDraggableCamera, a camera moved by dragging.
+using UnityEngine;
+
+public class UIDraggableCamera : MonoBehaviour
+{
+}

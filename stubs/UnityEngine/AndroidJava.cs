@@ -1,0 +1,52 @@
+// Stand-in for the Unity engine (UnityEngine): AndroidJavaObject and AndroidJavaClass; there is no Java here, every call answers the default.
+using System;
+
+namespace UnityEngine
+{
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args)
+        {
+        }
+
+        public void Call(string methodName, params object[] args)
+        {
+        }
+
+        public ReturnType Call<ReturnType>(string methodName, params object[] args)
+        {
+            return default(ReturnType);
+        }
+
+        public void CallStatic(string methodName, params object[] args)
+        {
+        }
+
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+        {
+            return default(ReturnType);
+        }
+
+        public FieldType Get<FieldType>(string fieldName)
+        {
+            return default(FieldType);
+        }
+
+        public FieldType GetStatic<FieldType>(string fieldName)
+        {
+            return default(FieldType);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className)
+            : base(className)
+        {
+        }
+    }
+}

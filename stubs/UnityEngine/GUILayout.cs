@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine (UnityEngine): GUILayout and GUILayoutOption; nothing is drawn and no button is ever clicked.
+namespace UnityEngine
+{
+    public sealed class GUILayoutOption
+    {
+        internal GUILayoutOption(string kind, float value)
+        {
+            Kind = kind;
+            Value = value;
+        }
+
+        internal string Kind { get; }
+
+        internal float Value { get; }
+    }
+
+    public static class GUILayout
+    {
+        public static bool Button(string text, params GUILayoutOption[] options)
+        {
+            return false;
+        }
+
+        public static GUILayoutOption Width(float width)
+        {
+            return new GUILayoutOption("Width", width);
+        }
+
+        public static GUILayoutOption Height(float height)
+        {
+            return new GUILayoutOption("Height", height);
+        }
+    }
+}
