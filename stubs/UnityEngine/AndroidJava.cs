@@ -1,9 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine): AndroidJavaObject and AndroidJavaClass; there is no Java here, every call answers the default.
-using System;
-
+// Stand-in for the Unity engine (UnityEngine): AndroidJavaObject and AndroidJavaClass; there is no Java here, every call
+// answers the default, but for the device's network query: the device is online, the servers are on this machine.
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         public AndroidJavaObject(string className, params object[] args)
         {
@@ -24,21 +23,16 @@ namespace UnityEngine
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
+            if (methodName == "isNetworkAvailable" && typeof(ReturnType) == typeof(bool))
+            {
+                return (ReturnType)(object)true;
+            }
             return default(ReturnType);
-        }
-
-        public FieldType Get<FieldType>(string fieldName)
-        {
-            return default(FieldType);
         }
 
         public FieldType GetStatic<FieldType>(string fieldName)
         {
             return default(FieldType);
-        }
-
-        public void Dispose()
-        {
         }
     }
 

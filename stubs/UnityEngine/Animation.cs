@@ -7,39 +7,25 @@ namespace UnityEngine
 {
     public class AnimationClip : Object
     {
-        public float length { get; set; }
-
-        public bool legacy { get; set; }
     }
 
+    /// <summary>A clip's playing state; the clips have no frames here, so its length is zero.</summary>
     public class AnimationState
     {
-        public string name { get; set; }
-
-        public AnimationClip clip { get; set; }
-
         public float length
         {
-            get { return clip != null ? clip.length : 0f; }
+            get { return 0f; }
         }
 
         public float speed { get; set; } = 1f;
 
         public float time { get; set; }
-
-        public bool enabled { get; set; }
-
-        public float weight { get; set; }
     }
 
     /// <summary>The legacy animation player. Its clips have no frames here, so a clip ends as soon as it starts.</summary>
     public class Animation : Behaviour, IEnumerable
     {
         private readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
-
-        public AnimationClip clip { get; set; }
-
-        public bool playAutomatically { get; set; } = true;
 
         public bool isPlaying
         {
@@ -53,16 +39,17 @@ namespace UnityEngine
             {
                 if (!_states.TryGetValue(name, out AnimationState state))
                 {
-                    state = new AnimationState { name = name };
+                    state = new AnimationState();
                     _states[name] = state;
                 }
                 return state;
             }
         }
 
+        /// <summary>There is no default clip to play.</summary>
         public bool Play()
         {
-            return clip != null;
+            return false;
         }
 
         public bool Play(string animation)
@@ -71,32 +58,13 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string animation)
-        {
-            Play(animation);
-        }
-
         public void Stop()
-        {
-        }
-
-        public void Stop(string name)
         {
         }
 
         public bool IsPlaying(string name)
         {
             return false;
-        }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            this[newName].clip = clip;
-        }
-
-        public AnimationClip GetClip(string name)
-        {
-            return _states.TryGetValue(name, out AnimationState state) ? state.clip : null;
         }
 
         public IEnumerator GetEnumerator()
@@ -108,10 +76,10 @@ namespace UnityEngine
     [Serializable]
     public struct Keyframe
     {
-        public float time;
-        public float value;
-        public float inTangent;
-        public float outTangent;
+        [SerializeField] internal float time;
+        [SerializeField] internal float value;
+        [SerializeField] internal float inTangent;
+        [SerializeField] internal float outTangent;
 
         public Keyframe(float time, float value)
         {
@@ -121,7 +89,7 @@ namespace UnityEngine
             outTangent = 0f;
         }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
+        internal Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time;
             this.value = value;
@@ -134,32 +102,17 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        public Keyframe[] keys;
+        [SerializeField] private Keyframe[] keys;
 
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys ?? new Keyframe[0];
         }
 
-        public AnimationCurve()
-            : this(new Keyframe[0])
-        {
-        }
-
-        public int length
-        {
-            get { return keys.Length; }
-        }
-
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
         public float Evaluate(float time)
@@ -199,13 +152,13 @@ namespace UnityEngine
 
     public class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+        internal AnimationClip[] animationClips = new AnimationClip[0];
     }
 
     public class AnimationClipPair
     {
         public AnimationClip originalClip;
-        public AnimationClip overrideClip;
+        internal AnimationClip overrideClip;
     }
 
     /// <summary>Wraps a controller and swaps its clips by the original clip's name.</summary>
@@ -263,8 +216,6 @@ namespace UnityEngine
 
         public float normalizedTime { get; internal set; }
 
-        public float length { get; internal set; }
-
         public bool IsName(string name)
         {
             return StateName != null && (StateName == name || StateName.EndsWith("." + name));
@@ -274,8 +225,6 @@ namespace UnityEngine
     public struct AnimationInfo
     {
         public AnimationClip clip { get; internal set; }
-
-        public float weight { get; internal set; }
     }
 
     /// <summary>The Mecanim player: keeps its parameters and the state last asked for; no clip advances.</summary>
@@ -291,16 +240,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
 
         public void Play(string stateName)
-        {
-            _state = stateName;
-        }
-
-        public void Play(string stateName, int layer)
-        {
-            _state = stateName;
-        }
-
-        public void Play(string stateName, int layer, float normalizedTime)
         {
             _state = stateName;
         }
@@ -345,19 +284,9 @@ namespace UnityEngine
             _parameters[name] = value;
         }
 
-        public int GetInteger(string name)
-        {
-            return _parameters.TryGetValue(name, out object value) && value is int i ? i : 0;
-        }
-
         public void SetTrigger(string name)
         {
             _parameters[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            _parameters.Remove(name);
         }
     }
 }

@@ -1,26 +1,11 @@
-// Stand-in for the Unity engine (UnityEngine): Application (level loading, paths, log callbacks, quit), RuntimePlatform and UserAuthorization.
-using System;
-using System.IO;
+// Stand-in for the Unity engine (UnityEngine): Application (level loading, data path, log callbacks, quit) and UserAuthorization.
 using System.Threading;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
-    }
-
-    [Flags]
     public enum UserAuthorization
     {
-        WebCam = 1,
-        Microphone = 2
+        WebCam
     }
 
     public static class Application
@@ -48,26 +33,11 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.LinuxPlayer; }
-        }
-
         public static int targetFrameRate { get; set; } = -1;
 
         public static string dataPath
         {
             get { return EngineHost.DataPath; }
-        }
-
-        public static string persistentDataPath
-        {
-            get { return Directory.CreateDirectory(Path.Combine(EngineHost.DataPath, "persistent")).FullName; }
-        }
-
-        public static string temporaryCachePath
-        {
-            get { return Directory.CreateDirectory(Path.Combine(EngineHost.DataPath, "cache")).FullName; }
         }
 
         public static void LoadLevel(string name)
@@ -151,6 +121,11 @@ namespace UnityEngine
         internal static void ResetState()
         {
             _loadedLevelName = string.Empty;
+            lock (_logLock)
+            {
+                _mainThreadLog = null;
+                _threadedLog = null;
+            }
         }
     }
 }

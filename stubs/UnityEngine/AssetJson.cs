@@ -132,7 +132,7 @@ namespace UnityEngine
             }
             else if (typeof(Texture).IsAssignableFrom(type))
             {
-                asset = new Texture2D((int?)fields["width"] ?? 8, (int?)fields["height"] ?? 8);
+                asset = new Texture2D((int?)fields["width"] ?? 8, (int?)fields["height"] ?? 8, TextureFormat.RGB24, false);
             }
             else if (type == typeof(Material))
             {

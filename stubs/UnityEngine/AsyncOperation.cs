@@ -16,10 +16,6 @@ namespace UnityEngine
             get { return _isDone ? 1f : _progress; }
         }
 
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
-
         internal void Complete()
         {
             _progress = 1f;

@@ -15,11 +15,7 @@ namespace UnityEngine
 
         public bool playOnAwake { get; set; } = true;
 
-        public bool mute { get; set; }
-
         public float volume { get; set; } = 1f;
-
-        public float pitch { get; set; } = 1f;
 
         public float time { get; set; }
 
@@ -33,22 +29,9 @@ namespace UnityEngine
             time = 0f;
         }
 
-        public void Play(ulong delay)
-        {
-            time = 0f;
-        }
-
         public void Stop()
         {
             time = 0f;
-        }
-
-        public void Pause()
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
@@ -59,7 +42,5 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-
-        public static bool pause { get; set; }
     }
 }

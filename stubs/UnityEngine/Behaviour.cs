@@ -24,7 +24,7 @@ namespace UnityEngine
             _enabled = value;
         }
 
-        public bool isActiveAndEnabled
+        internal bool isActiveAndEnabled
         {
             get { return _enabled && gameObject != null && gameObject.activeInHierarchy; }
         }

@@ -1,28 +1,18 @@
-// Stand-in for the Unity engine (UnityEngine): Camera (kept values, simple screen/world mapping; renders nothing) and CameraClearFlags.
+// Stand-in for the Unity engine (UnityEngine): Camera (kept values and a plain screen/world mapping; renders nothing).
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
+    /// <summary>
+    /// Maps points as a camera looking down its forward axis: orthographic views (the game sets orthographicSize) span
+    /// 2 * orthographicSize in height; the pixel size is the target texture's, else the screen's.
+    /// </summary>
     public class Camera : Behaviour
     {
+        private const float NearClipPlane = 0.3f;
+        private const float FarClipPlane = 1000f;
+
         private float _aspect = -1f;
 
         public float orthographicSize = 5f;
-        public bool orthographic;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
-        public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = Color.black;
-        public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture;
 
         /// <summary>The first enabled camera tagged MainCamera on an active object.</summary>
@@ -33,7 +23,7 @@ namespace UnityEngine
                 foreach (Object found in EngineHost.FindActive(typeof(Camera)))
                 {
                     Camera camera = (Camera)found;
-                    if (camera.enabled && camera.CompareTag("MainCamera"))
+                    if (camera.enabled && camera.gameObject.CompareTag("MainCamera"))
                     {
                         return camera;
                     }
@@ -44,18 +34,17 @@ namespace UnityEngine
 
         public int pixelWidth
         {
-            get { return targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width); }
+            get { return targetTexture != null ? targetTexture.width : Screen.width; }
         }
 
         public int pixelHeight
         {
-            get { return targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height); }
+            get { return targetTexture != null ? targetTexture.height : Screen.height; }
         }
 
-        public float aspect
+        private float Aspect
         {
             get { return _aspect > 0f ? _aspect : pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; }
-            set { _aspect = value; }
         }
 
         public void ResetAspect()
@@ -74,43 +63,26 @@ namespace UnityEngine
         public void CopyFrom(Camera other)
         {
             orthographicSize = other.orthographicSize;
-            orthographic = other.orthographic;
-            fieldOfView = other.fieldOfView;
-            nearClipPlane = other.nearClipPlane;
-            farClipPlane = other.farClipPlane;
-            depth = other.depth;
-            cullingMask = other.cullingMask;
-            clearFlags = other.clearFlags;
-            backgroundColor = other.backgroundColor;
-            rect = other.rect;
             targetTexture = other.targetTexture;
             _aspect = other._aspect;
             transform.position = other.transform.position;
             transform.rotation = other.transform.rotation;
         }
 
-        /// <summary>Half the view's height at the given distance in front of the camera.</summary>
-        private float HalfHeight(float distance)
+        private Vector3 ViewportToWorldPoint(Vector3 position)
         {
-            return orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            float half = HalfHeight(position.z);
-            Vector3 local = new Vector3((position.x * 2f - 1f) * half * aspect, (position.y * 2f - 1f) * half, position.z);
-            return transform.TransformPoint(Vector3.Scale(local, Inverse(transform.lossyScale)));
+            Vector3 local = new Vector3((position.x * 2f - 1f) * orthographicSize * Aspect, (position.y * 2f - 1f) * orthographicSize, position.z);
+            return transform.position + transform.rotation * local;
         }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
-            Vector3 local = Vector3.Scale(transform.InverseTransformPoint(position), transform.lossyScale);
-            float half = HalfHeight(local.z);
-            if (half == 0f)
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            if (orthographicSize == 0f)
             {
                 return new Vector3(0.5f, 0.5f, local.z);
             }
-            return new Vector3(local.x / (half * aspect) * 0.5f + 0.5f, local.y / half * 0.5f + 0.5f, local.z);
+            return new Vector3(local.x / (orthographicSize * Aspect) * 0.5f + 0.5f, local.y / orthographicSize * 0.5f + 0.5f, local.z);
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 position)
@@ -124,7 +96,7 @@ namespace UnityEngine
             return new Vector3(viewport.x * pixelWidth, viewport.y * pixelHeight, viewport.z);
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 position)
+        private Vector3 ScreenToViewportPoint(Vector3 position)
         {
             return new Vector3(pixelWidth == 0 ? 0f : position.x / pixelWidth, pixelHeight == 0 ? 0f : position.y / pixelHeight, position.z);
         }
@@ -132,14 +104,9 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position)
         {
             Vector3 viewport = ScreenToViewportPoint(position);
-            Vector3 near = ViewportToWorldPoint(new Vector3(viewport.x, viewport.y, nearClipPlane));
-            Vector3 far = ViewportToWorldPoint(new Vector3(viewport.x, viewport.y, farClipPlane));
+            Vector3 near = ViewportToWorldPoint(new Vector3(viewport.x, viewport.y, NearClipPlane));
+            Vector3 far = ViewportToWorldPoint(new Vector3(viewport.x, viewport.y, FarClipPlane));
             return new Ray(near, far - near);
-        }
-
-        private static Vector3 Inverse(Vector3 scale)
-        {
-            return new Vector3(scale.x == 0f ? 0f : 1f / scale.x, scale.y == 0f ? 0f : 1f / scale.y, scale.z == 0f ? 0f : 1f / scale.z);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace UnityEngine
             public int GetHashCode(Object o) => RuntimeHelpers.GetHashCode(o);
         }
 
-        public static Object Clone(Object original, Action<Transform> place)
+        public static Object Clone(Object original)
         {
             GameObject sourceObject = original as GameObject ?? (original as Component)?.gameObject;
             if (sourceObject == null)
@@ -38,7 +38,6 @@ namespace UnityEngine
                     CopyFields(pair.Key, pair.Value, map);
                 }
             }
-            place?.Invoke(clone.transform);
             clone.SetActiveRaw(sourceObject.activeSelf);
             if (clone.activeInHierarchy)
             {

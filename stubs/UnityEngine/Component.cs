@@ -17,25 +17,9 @@ namespace UnityEngine
             get { return _gameObject != null ? _gameObject.transform : null; }
         }
 
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
         public Renderer renderer
         {
             get { return _gameObject.renderer; }
-        }
-
-        public Camera camera
-        {
-            get { return _gameObject.camera; }
-        }
-
-        public Collider collider
-        {
-            get { return _gameObject.collider; }
         }
 
         public Animation animation
@@ -43,14 +27,9 @@ namespace UnityEngine
             get { return _gameObject.animation; }
         }
 
-        public ParticleSystem particleSystem
-        {
-            get { return _gameObject.particleSystem; }
-        }
-
         public AudioSource audio
         {
-            get { return _gameObject.audio; }
+            get { return _gameObject.GetComponent<AudioSource>(); }
         }
 
         internal override string GetName()
@@ -75,16 +54,6 @@ namespace UnityEngine
             _gameObject = go;
         }
 
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.CompareTag(tag);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
@@ -93,11 +62,6 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             return _gameObject.GetComponents<T>();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return _gameObject.GetComponents(type);
         }
 
         public T GetComponentInChildren<T>()
@@ -110,11 +74,6 @@ namespace UnityEngine
             return _gameObject.GetComponentInChildren<T>(includeInactive);
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return _gameObject.GetComponentInChildren(type);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return _gameObject.GetComponentsInChildren<T>();
@@ -123,31 +82,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return _gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return _gameObject.GetComponentsInChildren(type, includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return _gameObject.GetComponentInParent<T>();
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return _gameObject.GetComponentInParent(type);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return _gameObject.GetComponentsInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentsInParent<T>(includeInactive);
         }
     }
 }

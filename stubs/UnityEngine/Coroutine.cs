@@ -27,18 +27,16 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour Owner;
         internal readonly IEnumerator Routine;
-        internal readonly string MethodName;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal bool Done;
         internal object Waiting;
         internal int ResumeFrame;
         internal float ResumeTime;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Owner = owner;
             Routine = routine;
-            MethodName = methodName;
             Stack.Push(routine);
         }
 
@@ -123,7 +121,7 @@ namespace UnityEngine
     {
         private static readonly List<Coroutine> _running = new List<Coroutine>();
 
-        public static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        public static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -134,7 +132,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine coroutine = new Coroutine(owner, routine, methodName);
+            Coroutine coroutine = new Coroutine(owner, routine);
             _running.Add(coroutine);
             coroutine.Advance();
             return coroutine;

@@ -21,11 +21,6 @@ namespace UnityEngine
             Write(LogType.Log, message, null);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, message, null);
-        }
-
         public static void LogWarning(object message)
         {
             Write(LogType.Warning, message, null);
@@ -41,19 +36,9 @@ namespace UnityEngine
             Write(LogType.Error, message, null);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            Write(LogType.Error, message, null);
-        }
-
         public static void LogException(Exception exception)
         {
             Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
         }
 
         private static void Write(LogType type, object message, string stackTrace)

@@ -39,10 +39,7 @@ namespace UnityEngine
 
     public enum FullScreenMovieControlMode
     {
-        Full,
-        Minimal,
-        CancelOnInput,
-        Hidden
+        CancelOnInput
     }
 
     public static class Handheld
@@ -58,8 +55,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         private static readonly string[] _names = new string[32];
-
-        public int value { get; set; }
 
         /// <summary>The layers are the engine's built-in ones, then any other name takes the next free slot from 8 on.</summary>
         public static int NameToLayer(string layerName)
@@ -88,69 +83,18 @@ namespace UnityEngine
                 return -1;
             }
         }
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
     }
 
     public struct WebCamDevice
     {
-        public string name { get; internal set; }
-
-        public bool isFrontFacing { get; internal set; }
     }
 
-    /// <summary>There is no camera here: no devices, and a texture that never plays.</summary>
+    /// <summary>There is no camera here: no devices.</summary>
     public class WebCamTexture : Texture
     {
-        public WebCamTexture()
-        {
-        }
-
-        public WebCamTexture(string deviceName)
-        {
-            this.deviceName = deviceName;
-        }
-
-        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight)
-        {
-            this.deviceName = deviceName;
-            width = requestedWidth;
-            height = requestedHeight;
-        }
-
         public static WebCamDevice[] devices
         {
             get { return new WebCamDevice[0]; }
-        }
-
-        public string deviceName { get; set; }
-
-        public bool isPlaying
-        {
-            get { return false; }
-        }
-
-        public int videoRotationAngle
-        {
-            get { return 0; }
-        }
-
-        public bool videoVerticallyMirrored
-        {
-            get { return false; }
-        }
-
-        public void Play()
-        {
-        }
-
-        public void Stop()
-        {
-        }
-
-        public void Pause()
-        {
         }
     }
 }

@@ -8,16 +8,10 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        private sealed class PendingDestroy
-        {
-            public Object Target;
-            public float Time;
-        }
-
         private static readonly List<GameObject> _objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly HashSet<GameObject> _kept = new HashSet<GameObject>();
-        private static readonly List<PendingDestroy> _destroys = new List<PendingDestroy>();
+        private static readonly List<Object> _destroys = new List<Object>();
         private static readonly List<KeyValuePair<string, AsyncOperation>> _pendingLoads =
             new List<KeyValuePair<string, AsyncOperation>>();
         private static string _dataPath;
@@ -93,7 +87,7 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Destroys every object, forgets DontDestroyOnLoad, resets time, the level name and the quit flag.</summary>
+        /// <summary>Destroys every object, forgets DontDestroyOnLoad, resets time, the level name, the log callbacks and the quit flag.</summary>
         public static void Reset()
         {
             foreach (GameObject go in _objects.ToArray())
@@ -281,22 +275,20 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object target, float delay)
+        internal static void ScheduleDestroy(Object target)
         {
-            _destroys.Add(new PendingDestroy { Target = target, Time = Time.time + delay });
+            _destroys.Add(target);
         }
 
         private static void RunDestroys()
         {
-            foreach (PendingDestroy pending in _destroys.ToArray())
+            Object[] pending = _destroys.ToArray();
+            _destroys.Clear();
+            foreach (Object target in pending)
             {
-                if (pending.Time <= Time.time)
+                if (!target.IsDestroyed)
                 {
-                    _destroys.Remove(pending);
-                    if (!pending.Target.IsDestroyed)
-                    {
-                        DestroyNow(pending.Target);
-                    }
+                    DestroyNow(target);
                 }
             }
         }

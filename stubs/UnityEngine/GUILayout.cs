@@ -3,15 +3,6 @@ namespace UnityEngine
 {
     public sealed class GUILayoutOption
     {
-        internal GUILayoutOption(string kind, float value)
-        {
-            Kind = kind;
-            Value = value;
-        }
-
-        internal string Kind { get; }
-
-        internal float Value { get; }
     }
 
     public static class GUILayout
@@ -23,12 +14,12 @@ namespace UnityEngine
 
         public static GUILayoutOption Width(float width)
         {
-            return new GUILayoutOption("Width", width);
+            return new GUILayoutOption();
         }
 
         public static GUILayoutOption Height(float height)
         {
-            return new GUILayoutOption("Height", height);
+            return new GUILayoutOption();
         }
     }
 }

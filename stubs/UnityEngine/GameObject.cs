@@ -29,15 +29,6 @@ namespace UnityEngine
             EngineHost.Register(this);
         }
 
-        public GameObject(string name, params Type[] components)
-            : this(name)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
-        }
-
         private GameObject(string name, bool isPrefab)
         {
             this.name = name;
@@ -131,12 +122,7 @@ namespace UnityEngine
             get { return GetComponent<ParticleSystem>(); }
         }
 
-        public AudioSource audio
-        {
-            get { return GetComponent<AudioSource>(); }
-        }
-
-        public bool CompareTag(string tag)
+        internal bool CompareTag(string tag)
         {
             return _tag == tag;
         }
@@ -180,12 +166,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                if (GetComponent(require.RequiredType) == null)
                 {
-                    if (needed != null && GetComponent(needed) == null)
-                    {
-                        AddComponent(needed);
-                    }
+                    AddComponent(require.RequiredType);
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
@@ -195,7 +178,7 @@ namespace UnityEngine
             return component;
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component component in Components)
             {
@@ -219,28 +202,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component component in Components)
-            {
-                if (component.GetType().Name == type || component.GetType().FullName == type)
-                {
-                    return component;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> found = new List<T>();
             CollectOwn(found);
             return found.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return GetComponentsInChildren(type, true, false);
         }
 
         public T GetComponentInChildren<T>()
@@ -252,12 +218,6 @@ namespace UnityEngine
         {
             T[] found = GetComponentsInChildren<T>(includeInactive);
             return found.Length > 0 ? found[0] : default(T);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            Component[] found = GetComponentsInChildren(type, false);
-            return found.Length > 0 ? found[0] : null;
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -272,50 +232,10 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return GetComponentsInChildren(type, includeInactive, true);
-        }
-
-        private Component[] GetComponentsInChildren(Type type, bool includeInactive, bool descend)
-        {
-            List<Component> found = new List<Component>();
-            List<Component> all = new List<Component>();
-            if (descend)
-            {
-                CollectInChildren(all, includeInactive);
-            }
-            else
-            {
-                CollectOwn(all);
-            }
-            foreach (Component component in all)
-            {
-                if (type.IsInstanceOfType(component))
-                {
-                    found.Add(component);
-                }
-            }
-            return found.ToArray();
-        }
-
         public T GetComponentInParent<T>()
         {
             T[] found = GetComponentsInParent<T>(false);
             return found.Length > 0 ? found[0] : default(T);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = _transform; t != null; t = t.parent)
-            {
-                Component found = t.gameObject.activeInHierarchy ? t.gameObject.GetComponent(type) : null;
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
         }
 
         public T[] GetComponentsInParent<T>()
@@ -323,7 +243,7 @@ namespace UnityEngine
             return GetComponentsInParent<T>(false);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive)
+        private T[] GetComponentsInParent<T>(bool includeInactive)
         {
             List<T> found = new List<T>();
             for (Transform t = _transform; t != null; t = t.parent)

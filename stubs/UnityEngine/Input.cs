@@ -3,28 +3,22 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
-        Escape = 27,
-        Space = 32,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276
+        Escape,
+        Space,
+        UpArrow,
+        DownArrow
     }
 
     public enum TouchPhase
     {
         Began,
         Moved,
-        Stationary,
         Ended,
         Canceled
     }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-
         public Vector2 position { get; set; }
 
         public Vector2 deltaPosition { get; set; }
@@ -66,17 +60,13 @@ namespace UnityEngine
             get { return _gyro; }
         }
 
-        public static bool multiTouchEnabled { get; set; } = true;
-
         /// <summary>There are no touches: any index is out of range, as with the engine.</summary>
         public static Touch GetTouch(int index)
         {
             throw new System.ArgumentException("Index out of bounds.");
         }
 
-        public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;

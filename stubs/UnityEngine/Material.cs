@@ -43,13 +43,7 @@ namespace UnityEngine
         public Texture mainTexture
         {
             get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
+            set { _properties["_MainTex"] = value; }
         }
 
         public void CopyPropertiesFromMaterial(Material source)
@@ -64,19 +58,9 @@ namespace UnityEngine
             return defaultValue;
         }
 
-        public bool HasProperty(string propertyName)
-        {
-            return _properties.ContainsKey(propertyName);
-        }
-
         public void SetColor(string propertyName, Color value)
         {
             _properties[propertyName] = value;
-        }
-
-        public Color GetColor(string propertyName)
-        {
-            return _properties.TryGetValue(propertyName, out object value) && value is Color c ? c : Color.white;
         }
 
         public void SetFloat(string propertyName, float value)
@@ -84,17 +68,7 @@ namespace UnityEngine
             _properties[propertyName] = value;
         }
 
-        public float GetFloat(string propertyName)
-        {
-            return _properties.TryGetValue(propertyName, out object value) && value is float f ? f : 0f;
-        }
-
         public void SetVector(string propertyName, Vector4 value)
-        {
-            _properties[propertyName] = value;
-        }
-
-        public void SetTexture(string propertyName, Texture value)
         {
             _properties[propertyName] = value;
         }

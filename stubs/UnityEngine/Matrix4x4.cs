@@ -6,12 +6,12 @@ namespace UnityEngine
     [Serializable]
     public struct Matrix4x4
     {
-        public float m00, m01, m02, m03;
-        public float m10, m11, m12, m13;
-        public float m20, m21, m22, m23;
-        public float m30, m31, m32, m33;
+        private float m00, m01, m02, m03;
+        private float m10, m11, m12, m13;
+        private float m20, m21, m22, m23;
+        private float m30, m31, m32, m33;
 
-        public static Matrix4x4 identity
+        internal static Matrix4x4 identity
         {
             get
             {
@@ -21,14 +21,14 @@ namespace UnityEngine
             }
         }
 
-        public float this[int row, int column]
+        private float this[int row, int column]
         {
             get { return this[row + column * 4]; }
             set { this[row + column * 4] = value; }
         }
 
         /// <summary>Elements in column-major order.</summary>
-        public float this[int index]
+        private float this[int index]
         {
             get
             {
@@ -55,7 +55,7 @@ namespace UnityEngine
         }
 
         /// <summary>Translation, then rotation, then scale, as a point is carried from local to parent space.</summary>
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        internal static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Matrix4x4 m = identity;
             Vector3 right = q * new Vector3(s.x, 0f, 0f);
@@ -96,20 +96,8 @@ namespace UnityEngine
             return new Vector3(x * w, y * w, z * w);
         }
 
-        public Vector3 MultiplyPoint3x4(Vector3 v)
-        {
-            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13,
-                m20 * v.x + m21 * v.y + m22 * v.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
         /// <summary>The inverse by Gauss-Jordan elimination; a singular matrix gives the zero matrix.</summary>
-        public Matrix4x4 inverse
+        internal Matrix4x4 inverse
         {
             get
             {

@@ -17,24 +17,18 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return CoroutineRunner.Start(this, routine, null);
+            return CoroutineRunner.Start(this, routine);
         }
 
         public Coroutine StartCoroutine(string methodName)
         {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo method = Messages.Find(GetType(), methodName, value == null ? 0 : 1);
+            MethodInfo method = Messages.Find(GetType(), methodName, 0);
             if (method == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no such method on " + GetType().Name);
                 return null;
             }
-            IEnumerator routine = method.Invoke(this, value == null ? null : new[] { value }) as IEnumerator;
-            return CoroutineRunner.Start(this, routine, methodName);
+            return CoroutineRunner.Start(this, method.Invoke(this, null) as IEnumerator);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -45,11 +39,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine)
         {
             CoroutineRunner.Stop(this, c => c.Routine == routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            CoroutineRunner.Stop(this, c => c.MethodName == methodName);
         }
 
         public void StopAllCoroutines()
@@ -77,19 +66,9 @@ namespace UnityEngine
             Invoker.Cancel(this, methodName);
         }
 
-        public bool IsInvoking()
-        {
-            return Invoker.IsInvoking(this, null);
-        }
-
         public bool IsInvoking(string methodName)
         {
             return Invoker.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Object, the base of every engine object.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -87,20 +86,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            return Cloner.Clone(original, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            if (IsNull(original))
-            {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
-            return Cloner.Clone(original, t =>
-            {
-                t.position = position;
-                t.rotation = rotation;
-            });
+            return Cloner.Clone(original);
         }
 
         /// <summary>Destroys the object at the end of the current frame.</summary>
@@ -108,23 +94,7 @@ namespace UnityEngine
         {
             if (!IsNull(obj))
             {
-                EngineHost.ScheduleDestroy(obj, 0f);
-            }
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            if (!IsNull(obj))
-            {
-                EngineHost.ScheduleDestroy(obj, t);
-            }
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj))
-            {
-                EngineHost.DestroyNow(obj);
+                EngineHost.ScheduleDestroy(obj);
             }
         }
 
@@ -157,7 +127,7 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            return new List<Object>(EngineHost.FindActive(type)).ToArray();
+            return new System.Collections.Generic.List<Object>(EngineHost.FindActive(type)).ToArray();
         }
 
         /// <summary>A shallow copy with a fresh identity; the cloner fills in the rest.</summary>

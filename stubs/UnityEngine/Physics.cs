@@ -1,67 +1,21 @@
-// Stand-in for the Unity engine (UnityEngine): Ray, RaycastHit, Physics, Collider, BoxCollider, Rigidbody (no physics: rays hit nothing).
+// Stand-in for the Unity engine (UnityEngine): Ray, RaycastHit, Collider, BoxCollider, Rigidbody (no physics: rays hit nothing).
 namespace UnityEngine
 {
     public struct Ray
     {
-        private Vector3 _direction;
-
         public Ray(Vector3 origin, Vector3 direction)
         {
             this.origin = origin;
-            _direction = direction.normalized;
+            this.direction = direction.normalized;
         }
 
-        public Vector3 origin { get; set; }
+        public Vector3 origin { get; }
 
-        public Vector3 direction
-        {
-            get { return _direction; }
-            set { _direction = value.normalized; }
-        }
-
-        public Vector3 GetPoint(float distance)
-        {
-            return origin + _direction * distance;
-        }
+        public Vector3 direction { get; }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public Collider collider { get; set; }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
-    }
-
-    public static class Physics
-    {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
-        {
-            hitInfo = default(RaycastHit);
-            return false;
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-        {
-            hitInfo = default(RaycastHit);
-            return false;
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            hitInfo = default(RaycastHit);
-            return false;
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
-        {
-            return new RaycastHit[0];
-        }
     }
 
     public class Collider : Component
@@ -84,7 +38,5 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic;
-        public bool useGravity = true;
     }
 }

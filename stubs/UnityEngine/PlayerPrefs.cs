@@ -79,48 +79,14 @@ namespace UnityEngine
             return Get(key, 0);
         }
 
-        public static int GetInt(string key, int defaultValue)
-        {
-            return Get(key, defaultValue);
-        }
-
         public static void SetFloat(string key, float value)
         {
             Set(key, value);
         }
 
-        public static float GetFloat(string key)
-        {
-            return Get(key, 0f);
-        }
-
         public static float GetFloat(string key, float defaultValue)
         {
             return Get(key, defaultValue);
-        }
-
-        public static bool HasKey(string key)
-        {
-            lock (_lock)
-            {
-                return Values[key] != null;
-            }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (_lock)
-            {
-                Values.Remove(key);
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (_lock)
-            {
-                Values.RemoveAll();
-            }
         }
 
         public static void Save()

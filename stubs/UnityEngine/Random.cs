@@ -16,11 +16,6 @@ namespace UnityEngine
             }
         }
 
-        public static float value
-        {
-            get { return (float)_random.NextDouble(); }
-        }
-
         /// <summary>A float in [min, max], both ends included.</summary>
         public static float Range(float min, float max)
         {

@@ -3,9 +3,9 @@ namespace UnityEngine
 {
     public enum FogMode
     {
-        Linear = 1,
-        Exponential = 2,
-        ExponentialSquared = 3
+        Linear,
+        Exponential,
+        ExponentialSquared
     }
 
     public static class RenderSettings

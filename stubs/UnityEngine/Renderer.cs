@@ -14,12 +14,6 @@ namespace UnityEngine
             set { _materials = new[] { value }; }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])_materials.Clone(); }
-            set { _materials = value ?? new Material[0]; }
-        }
-
         /// <summary>The first material, copied for this renderer on first use, as the engine does.</summary>
         public Material material
         {
@@ -55,8 +49,6 @@ namespace UnityEngine
                 _materialsInstanced = true;
             }
         }
-
-        public int sortingOrder { get; set; }
     }
 
     public class MeshRenderer : Renderer
@@ -68,13 +60,6 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
 
         public Transform[] bones { get; set; } = new Transform[0];
-    }
-
-    public class MeshFilter : Component
-    {
-        public Mesh sharedMesh { get; set; }
-
-        public Mesh mesh { get; set; }
     }
 
     public class Mesh : Object
@@ -91,16 +76,6 @@ namespace UnityEngine
         {
             subMeshCount = mergeSubMeshes ? 1 : combine.Length;
         }
-
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes)
-        {
-            CombineMeshes(combine, mergeSubMeshes, true);
-        }
-
-        public void CombineMeshes(CombineInstance[] combine)
-        {
-            CombineMeshes(combine, true, true);
-        }
     }
 
     public struct CombineInstance
@@ -108,7 +83,5 @@ namespace UnityEngine
         public Mesh mesh { get; set; }
 
         public int subMeshIndex { get; set; }
-
-        public Matrix4x4 transform { get; set; }
     }
 }

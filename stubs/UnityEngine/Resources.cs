@@ -28,16 +28,6 @@ namespace UnityEngine
             }
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path, typeof(T)) as T;
-        }
-
         /// <summary>Looks up the asset path (with its extension) by the same rule: Resources/&lt;path&gt;.json.</summary>
         public static Object LoadAssetAtPath(string assetPath, Type type)
         {

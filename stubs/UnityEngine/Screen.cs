@@ -3,13 +3,11 @@ namespace UnityEngine
 {
     public enum ScreenOrientation
     {
-        Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
-        Landscape = 3
+        Portrait,
+        PortraitUpsideDown,
+        LandscapeLeft,
+        LandscapeRight,
+        AutoRotation
     }
 
     public static class Screen
@@ -24,11 +22,6 @@ namespace UnityEngine
             get { return 720; }
         }
 
-        public static float dpi
-        {
-            get { return 160f; }
-        }
-
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
         public static bool autorotateToPortrait { get; set; } = true;
@@ -38,7 +31,5 @@ namespace UnityEngine
         public static bool autorotateToLandscapeLeft { get; set; } = true;
 
         public static bool autorotateToLandscapeRight { get; set; } = true;
-
-        public static int sleepTimeout { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
 
         public static float timeScale
         {

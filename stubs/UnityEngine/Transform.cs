@@ -45,7 +45,7 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root
+        internal Transform root
         {
             get
             {
@@ -99,18 +99,12 @@ namespace UnityEngine
             set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
 
-        public Matrix4x4 localToWorldMatrix
+        internal Matrix4x4 localToWorldMatrix
         {
             get
             {
@@ -206,26 +200,6 @@ namespace UnityEngine
             return Find(name);
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in Children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
         public Vector3 TransformPoint(Vector3 point)
         {
             return localToWorldMatrix.MultiplyPoint(point);
@@ -234,16 +208,6 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             return worldToLocalMatrix.MultiplyPoint(point);
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
         }
 
         public void Rotate(Vector3 eulerAngles)
@@ -269,14 +233,9 @@ namespace UnityEngine
             Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
         }
 
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
         public void Translate(Vector3 translation, Space relativeTo)
         {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+            position += relativeTo == Space.Self ? rotation * translation : translation;
         }
 
         public IEnumerator GetEnumerator()

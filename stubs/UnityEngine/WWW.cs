@@ -28,14 +28,9 @@ namespace UnityEngine
         }
 
         /// <summary>The fields, URL-encoded.</summary>
-        public byte[] data
+        internal byte[] data
         {
             get { return Encoding.UTF8.GetBytes(_body.ToString()); }
-        }
-
-        public Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
         }
     }
 
@@ -58,37 +53,16 @@ namespace UnityEngine
             Start(() => new HttpRequestMessage(HttpMethod.Get, url), null);
         }
 
+        /// <summary>POSTs the form's fields, URL-encoded.</summary>
         public WWW(string url, WWWForm form)
-            : this(url, form.data, form.headers)
-        {
-        }
-
-        public WWW(string url, byte[] postData)
-            : this(url, postData, new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } })
-        {
-        }
-
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
+            byte[] body = form.data;
             Start(() =>
             {
-                HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
-                if (postData != null)
-                {
-                    request.Content = new ByteArrayContent(postData);
-                }
-                foreach (KeyValuePair<string, string> header in headers ?? new Dictionary<string, string>())
-                {
-                    if (request.Content != null && header.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
-                    {
-                        request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                    }
-                    else
-                    {
-                        request.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                    }
-                }
+                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
+                request.Content = new ByteArrayContent(body);
+                request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
                 return request;
             }, null);
         }
@@ -157,7 +131,7 @@ namespace UnityEngine
             {
                 if (_texture == null && _isDone)
                 {
-                    _texture = new Texture2D(8, 8);
+                    _texture = new Texture2D(8, 8, TextureFormat.RGB24, false);
                     _texture.name = Path.GetFileNameWithoutExtension(url);
                 }
                 return _texture;

@@ -75,7 +75,7 @@ namespace SolbeNix
             byte chk = calc_chksum(msg_type, msg_size);
             if (chksum != chk)
             {
-                TitanUtil.Log.Error("invalid header checksum, 0x{0:x} expected, got 0x{1:x}", chksum, chk);
+                TitanUtil.Log.Error("invalid header checksum, 0x{0:x} expected, got 0x{1:x}", chk, chksum);
                 return false;
             }
 

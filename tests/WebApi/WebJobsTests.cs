@@ -1,0 +1,113 @@
+using System;
+using Game.Conf;
+using Game.Conf.Setup;
+using Game.Core.Common;
+using Game.Core.Conf;
+using Game.Play;
+using Game.Play.Acc;
+using Server;
+using StandInGameServer = Server.GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // Jobs: version check and server list; create an account and log in; issue, check and redeem a
+    // transfer code. Each runs the game's own requests against the stand-in servers on 127.0.0.1.
+    public class WebJobsTests : IDisposable
+    {
+        private readonly WebServer _web = new WebServer();
+        private readonly StandInGameServer _game = new StandInGameServer();
+        private readonly int _gamePort = GameConfigs.FreePort();
+
+        public WebJobsTests()
+        {
+            GameConfigs.ResetEngine();
+            _web.GameServerPort = _gamePort;
+            _web.Start(GameConfigs.FreePort());
+            GameConfigs.Install(_web.Root + "version", _web.Root);
+        }
+
+        public void Dispose()
+        {
+            _web.Stop();
+            _game.Stop();
+            GameConfigs.Uninstall();
+            EngineHost.Reset();
+        }
+
+        private static void Wait(Func<bool> done)
+        {
+            Assert.True(EngineHost.RunUntil(done, 10f), "timed out");
+        }
+
+        [Fact]
+        public void VersionCheckPointsTheClientAtThisMachineAndListsTheGameServer()
+        {
+            var req = ConfigSetupAgent.Instance.RequestInfo();
+            Wait(() => req.IsDone);
+
+            Assert.Null(req.Error);
+            var setup = ConfigManager.Instance.GetConfig<ConfigSetup>();
+            Assert.False(setup.Runtime.InMaintenanceMode);
+            Assert.False(setup.Runtime.NeedUpdateApp);
+            Assert.Equal(_web.Root, ConfigManager.Instance.GetConfig<ConfigWebApis>().WebApiRoot);
+            Assert.True(setup.Runtime.HasGameServer(setup.Runtime.ServerDefault));
+            ServerAddress address = setup.Runtime.GetGameServer(setup.Runtime.ServerDefault).Addresses[0];
+            Assert.Equal("127.0.0.1", address.Host);
+            Assert.Equal(_gamePort, address.Port);
+        }
+
+        [Fact]
+        public void NewAccountGetsATokenThatLogsIntoTheGameServer()
+        {
+            _game.Start(_gamePort);
+            PlayerAcc acc = Player.Instance.PlayerAcc;
+            var accReq = acc.AskLoginAcc(1, acc.Duid);
+            Wait(() => accReq.IsDone);
+            Assert.Null(accReq.Error);
+            acc.Auid = accReq.Auid;
+
+            var tokenReq = acc.AskLoginToken(1, ClientPrefs.LoginAuid, acc.Duid);
+            Wait(() => tokenReq.IsDone);
+            Assert.Null(tokenReq.Error);
+            Assert.NotEmpty(tokenReq.Acc);
+
+            var login = Player.Instance.PlayerSession.Establish("127.0.0.1", _gamePort, tokenReq.Token, string.Empty, 30f);
+            Wait(() => login.IsDone);
+            Assert.Null(login.Error);
+            Assert.True(login.IsLoggedIn);
+        }
+
+        [Fact]
+        public void TransferCodeIssuedOnOneDeviceHandsTheAccountToAnother()
+        {
+            PlayerAcc acc = Player.Instance.PlayerAcc;
+            var accReq = acc.AskLoginAcc(1, acc.Duid);
+            Wait(() => accReq.IsDone);
+            var tokenReq = acc.AskLoginToken(1, accReq.Auid, acc.Duid);
+            Wait(() => tokenReq.IsDone);
+
+            var codeReq = acc.AskRedeemCode(accReq.Auid, acc.Duid);
+            Wait(() => codeReq.IsDone);
+            Assert.Null(codeReq.Error);
+            Assert.NotEmpty(codeReq.Code);
+            Assert.True(codeReq.Lifetime > 0);
+
+            var statusReq = acc.AskRedeemCodeStatus(accReq.Auid, acc.Duid);
+            Wait(() => statusReq.IsDone);
+            Assert.Null(statusReq.Error);
+            Assert.Equal(codeReq.Code, statusReq.Code);
+            Assert.True(statusReq.Cooldown > 0);
+
+            var submitReq = acc.SubmitRedeemCode(tokenReq.Acc, codeReq.Code, "other-device");
+            Wait(() => submitReq.IsDone);
+            Assert.Null(submitReq.Error);
+            Assert.Equal(accReq.Auid, submitReq.Auid);
+
+            var again = acc.SubmitRedeemCode(tokenReq.Acc, codeReq.Code, "third-device");
+            Wait(() => again.IsDone);
+            Assert.Equal(AccExceptionNo.WEB_API_ACC_OR_CODE_NOT_FOUND, again.Error.No);
+        }
+    }
+}
