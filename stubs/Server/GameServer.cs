@@ -31,6 +31,9 @@ namespace Server
         /// <summary>Raised on a connection's thread with each RPC request, before it is answered.</summary>
         public event Action<rpc.Rpc> RequestReceived;
 
+        /// <summary>The one account this stand-in holds; it outlives connections.</summary>
+        public readonly PlayerState Player = new PlayerState();
+
         private readonly List<Connection> _connections = new List<Connection>();
         private TcpListener _listener;
         private Thread _thread;
@@ -87,6 +90,18 @@ namespace Server
             }
         }
 
+        /// <summary>Sends an unsolicited RPC to every open connection.</summary>
+        public void Push(rpc.Rpc r)
+        {
+            lock (_connections)
+            {
+                foreach (Connection connection in _connections)
+                {
+                    connection.SendRpc(r);
+                }
+            }
+        }
+
         private static byte Checksum(byte type, int size)
         {
             return (byte)((type * 3 + size) % 30 ^ 0x5C);
@@ -99,13 +114,14 @@ namespace Server
             private readonly NetworkStream _stream;
             private readonly Rc4 _c2s = new Rc4(KeyC2S);
             private readonly Rc4 _s2c = new Rc4(KeyS2C);
-            private readonly PlayerState _player = new PlayerState();
+            private readonly PlayerState _player;
 
             public Connection(GameServer server, TcpClient client)
             {
                 _server = server;
                 _client = client;
                 _stream = client.GetStream();
+                _player = server.Player;
             }
 
             public void Run()
@@ -181,6 +197,10 @@ namespace Server
                             {
                                 SendRpc(reply);
                             }
+                            foreach (rpc.Rpc push in _player.TakePushes())
+                            {
+                                SendRpc(push);
+                            }
                         }
                         break;
                     default:
@@ -189,7 +209,7 @@ namespace Server
                 }
             }
 
-            private void SendRpc(rpc.Rpc r)
+            public void SendRpc(rpc.Rpc r)
             {
                 titan.Client msg = new titan.Client { cmd = CmdTypeRPC };
                 msg.rpc_pack.Add(r);
@@ -197,6 +217,14 @@ namespace Server
             }
 
             private void Send(byte type, titan.Client msg)
+            {
+                lock (this)
+                {
+                    SendLocked(type, msg);
+                }
+            }
+
+            private void SendLocked(byte type, titan.Client msg)
             {
                 MemoryStream ms = new MemoryStream();
                 ms.Write(new byte[4], 0, 4);

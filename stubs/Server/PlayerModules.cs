@@ -6,7 +6,7 @@ using System.Text;
 namespace Server
 {
     /// <summary>The plain data of a new player, kept per connection.</summary>
-    public sealed class PlayerState
+    public sealed partial class PlayerState
     {
         public string Name = string.Empty;
         public uint Level = 1;
@@ -25,6 +25,27 @@ namespace Server
         /// <summary>ProgressPhase: 1 is Home.</summary>
         public uint Phase = 1;
         public uint Day = 1;
+
+        private readonly List<rpc.Rpc> _pushes = new List<rpc.Rpc>();
+
+        /// <summary>Queues an unsolicited RPC, sent right after the reply being made.</summary>
+        public void Push(rpc.Rpc r)
+        {
+            lock (_pushes)
+            {
+                _pushes.Add(r);
+            }
+        }
+
+        public List<rpc.Rpc> TakePushes()
+        {
+            lock (_pushes)
+            {
+                List<rpc.Rpc> pushes = new List<rpc.Rpc>(_pushes);
+                _pushes.Clear();
+                return pushes;
+            }
+        }
     }
 
     /// <summary>
@@ -32,7 +53,7 @@ namespace Server
     /// id, uint32[1] = the ints and string[0] = the strings; the reply goes to index + 1 with the
     /// cmd the client's handler switches on, the id echoed and the errno first in the ints.
     /// </summary>
-    public static class PlayerModules
+    public static partial class PlayerModules
     {
         private const uint Success = 0;
         /// <summary>What a new character wears; the design tables are the client's.</summary>
