@@ -66,6 +66,8 @@ namespace Server
             public ulong Id;
             public List<uint> Ints;
             public List<byte[]> Strings;
+            /// <summary>The request as it came, for the modules whose slots differ.</summary>
+            public rpc.Rpc Rpc;
         }
 
         private delegate rpc.Rpc Handler(PlayerState player, Request req);
@@ -73,15 +75,38 @@ namespace Server
         private static readonly Dictionary<uint, Handler> Handlers = new Dictionary<uint, Handler>
         {
             { 1, Attribute },
+            { 3, Avg },
             { 5, Backpack },
+            { 7, Battle },
+            { 9, Channel },
+            { 11, Chat },
+            { 13, Clothes },
+            { 15, CharCards },
             { 17, CommonInfo },
+            { 19, Competition },
             { 21, Currency },
+            { 23, Edu },
+            { 25, Energy },
+            { 27, Finale },
             { 29, Friend },
+            { 31, Gm },
+            { 33, Interaction },
+            { 35, LoginBonus },
+            { 37, Mail },
+            { 39, Map },
+            { 41, Mission },
             { 43, Naming },
+            { 45, Ownership },
             { 47, Progress },
             { 49, Session },
             { 51, Schedule },
+            { 53, ShareInfo },
+            { 55, Event },
+            { 57, Achievement },
+            { 59, Shop },
             { 61, Statistic },
+            { 62, TokenSystem },
+            { 64, Vip },
         };
 
         /// <summary>The reply, or null when the request gets none.</summary>
@@ -100,6 +125,7 @@ namespace Server
                 Id = r.uint64.Count > 0 ? r.uint64[0].args[0] : 0,
                 Ints = r.uint32.Count > 1 ? r.uint32[1].args : new List<uint>(),
                 Strings = r.@string.Count > 0 ? r.@string[0].args : new List<byte[]>(),
+                Rpc = r,
             };
             rpc.Rpc reply = handler(player, req);
             if (reply == null && handler != Statistic)
@@ -126,59 +152,6 @@ namespace Server
             return req.Cmd == 0x10 ? Reply(req, 0x11).U32() : null;
         }
 
-        // Naming: RetrieveRequest 0x01 -> 0x02 [errno] [UTF-8 name]; SubmitRequest 0x10 [name] -> 0x11 [errno].
-        private static rpc.Rpc Naming(PlayerState p, Request req)
-        {
-            switch (req.Cmd)
-            {
-                case 0x01:
-                    return Reply(req, 0x02).U32(Success).Bytes(Encoding.UTF8.GetBytes(p.Name));
-                case 0x10:
-                    p.Name = Encoding.UTF8.GetString(req.Strings[0]);
-                    return Reply(req, 0x11).U32(Success).Bytes();
-                default:
-                    return null;
-            }
-        }
-
-        // CommonInfo: CommonInfoReq 0x01 -> 0x02 [errno, level, exp, rank, charId, clothesId, firstTime, tutorialFinish];
-        // SetNewCharacterReq 0x03 [charId] -> 0x04 [errno, charId, clothesId].
-        private static rpc.Rpc CommonInfo(PlayerState p, Request req)
-        {
-            switch (req.Cmd)
-            {
-                case 0x01:
-                    return Reply(req, 0x02).U32(Success, p.Level, p.Exp, p.Rank, p.CharId, p.ClothesId,
-                        p.FirstTime ? 1u : 0u, p.TutorialFinish ? 1u : 0u).Str();
-                case 0x03:
-                    p.CharId = req.Ints[0];
-                    p.ClothesId = DefaultClothesId;
-                    p.FirstTime = false;
-                    return Reply(req, 0x04).U32(Success, p.CharId, p.ClothesId).Str();
-                default:
-                    return null;
-            }
-        }
-
-        // Currency: BalanceRequest 0x01 [types] -> 0x02 [errno, type, balance, ...];
-        // PrepaidRequest 0x03 [types] -> 0x04 [errno, type, prepaid, ...] (never prepaid).
-        private static rpc.Rpc Currency(PlayerState p, Request req)
-        {
-            if (req.Cmd != 0x01 && req.Cmd != 0x03)
-            {
-                return null;
-            }
-            List<long> args = new List<long> { Success };
-            foreach (uint type in req.Ints)
-            {
-                long balance;
-                p.Balances.TryGetValue(type, out balance);
-                args.Add(type);
-                args.Add(req.Cmd == 0x01 ? balance : 0);
-            }
-            return Reply(req, req.Cmd + 1).S64(args.ToArray());
-        }
-
         // Attribute: AttrRequire 0x01 -> AttrReply 0x02 [errno, 13 basic attributes].
         private static rpc.Rpc Attribute(PlayerState p, Request req)
         {
@@ -191,54 +164,12 @@ namespace Server
             return Reply(req, 0x02).U32(args.ToArray()).Str();
         }
 
-        // Backpack: BackpackReq 0x51 -> BackpackRply 0x52 [errno, isEnd] [JSON list by BackpackType:
-        // {"1": capacity, "3": item rows, "4": carries}].
-        private static rpc.Rpc Backpack(PlayerState p, Request req)
-        {
-            if (req.Cmd != 0x51)
-            {
-                return null;
-            }
-            List<string> stashes = new List<string>();
-            foreach (int capacity in p.BackpackCapacities)
-            {
-                stashes.Add(string.Format("{{\"1\":{0},\"3\":[],\"4\":{{}}}}", capacity));
-            }
-            return Reply(req, 0x52).U32(Success, 1).Str("[" + string.Join(",", stashes) + "]");
-        }
-
         // Progress: ProgressReq 0x01 -> ProgressRply 0x02 [errno, phase].
         private static rpc.Rpc Progress(PlayerState p, Request req)
         {
             return req.Cmd == 0x01 ? Reply(req, 0x02).U32(Success, p.Phase).Str() : null;
         }
 
-        // Schedule: DayReq 0x01 -> DayReply 0x02 [errno, day];
-        // ScheduleReq 0x05 -> ScheduleRply 0x06 [errno, forcedId, scheduledDay, useItemId] ["[day, scheduleId, ...]"].
-        private static rpc.Rpc Schedule(PlayerState p, Request req)
-        {
-            switch (req.Cmd)
-            {
-                case 0x01:
-                    return Reply(req, 0x02).U32(Success, p.Day).Str();
-                case 0x05:
-                    return Reply(req, 0x06).U32(Success, 0, 0, 0).Str("[]");
-                default:
-                    return null;
-            }
-        }
-
-        // Friend: LoginSetAssistReq 0x15 -> LoginSetAssistRply 0x16 [errno] [assist friend JSON, "[]" for none].
-        private static rpc.Rpc Friend(PlayerState p, Request req)
-        {
-            return req.Cmd == 0x15 ? Reply(req, 0x16).U32(Success).Bytes(Encoding.UTF8.GetBytes("[]")) : null;
-        }
-
-        // Statistic: AdLogReq 0x01 gets no reply.
-        private static rpc.Rpc Statistic(PlayerState p, Request req)
-        {
-            return null;
-        }
     }
 
     /// <summary>

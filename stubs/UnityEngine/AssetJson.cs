@@ -113,14 +113,13 @@ namespace UnityEngine
             Object asset;
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
-                asset = ScriptableObject.CreateInstance(type);
-                if (asset != null)
+                asset = ScriptableObject.CreateLoaded(type, loaded =>
                 {
                     using (JsonReader reader = fields.CreateReader())
                     {
-                        _unitySerializer.Populate(reader, asset);
+                        _unitySerializer.Populate(reader, loaded);
                     }
-                }
+                });
             }
             else if (type == typeof(GameObject))
             {

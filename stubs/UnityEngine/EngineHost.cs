@@ -87,14 +87,19 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Destroys every object, forgets DontDestroyOnLoad, resets time, the level name, the log callbacks and the quit flag.</summary>
+        /// <summary>Destroys every object, forgets DontDestroyOnLoad, resets time, the level name, the log callbacks and the quit flag;
+        /// PlayerPrefs are read from their file again.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in _objects.ToArray())
+            // An OnDestroy may make a new object (a singleton it touches): those go in the next pass.
+            for (int pass = 0; pass < 10 && _objects.Count > 0; pass++)
             {
-                if (!go.IsDestroyed && go.transform.parent == null)
+                foreach (GameObject go in _objects.ToArray())
                 {
-                    DestroyNow(go);
+                    if (!go.IsDestroyed && go.transform.parent == null)
+                    {
+                        DestroyNow(go);
+                    }
                 }
             }
             _objects.Clear();
@@ -106,6 +111,7 @@ namespace UnityEngine
             Invoker.Clear();
             Time.Reset();
             Application.ResetState();
+            PlayerPrefs.Forget();
             QuitRequested = false;
         }
 
@@ -115,10 +121,11 @@ namespace UnityEngine
             Broadcast("OnApplicationPause", paused);
         }
 
-        /// <summary>Sends OnApplicationQuit to every script, as the engine does before it closes.</summary>
+        /// <summary>Sends OnApplicationQuit to every script and writes PlayerPrefs to disk, as the engine does before it closes.</summary>
         public static void SendApplicationQuit()
         {
             Broadcast("OnApplicationQuit");
+            PlayerPrefs.Save();
         }
 
         private static void Broadcast(string message, params object[] args)

@@ -89,6 +89,15 @@ namespace UnityEngine
             return Get(key, defaultValue);
         }
 
+        /// <summary>Drops the values read or set so far: the next read comes from the file, as in a new run.</summary>
+        internal static void Forget()
+        {
+            lock (_lock)
+            {
+                _values = null;
+            }
+        }
+
         public static void Save()
         {
             lock (_lock)

@@ -7,6 +7,12 @@ namespace UnityEngine
     {
         public static ScriptableObject CreateInstance(Type type)
         {
+            return CreateLoaded(type, null);
+        }
+
+        /// <summary>An asset read from data: its fields are filled before Awake and OnEnable, as the engine loads one.</summary>
+        internal static ScriptableObject CreateLoaded(Type type, Action<ScriptableObject> fill)
+        {
             if (type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 Debug.LogError("ScriptableObject.CreateInstance: " + type.FullName + " is not a concrete ScriptableObject");
@@ -14,6 +20,7 @@ namespace UnityEngine
             }
             ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
             instance.name = string.Empty;
+            fill?.Invoke(instance);
             Messages.Send(instance, "Awake");
             Messages.Send(instance, "OnEnable");
             return instance;

@@ -152,8 +152,8 @@ namespace Game.Play.Ownership
 		}
 
 		/// <summary>
-		/// The first call fetches all CGs; once they are loaded, at most one poll is started and
-		/// later calls return null.
+		/// The first call fetches all CGs; once they are loaded, each call polls for new ones, or
+		/// returns null while a poll is still running.
 		/// </summary>
 		public OwnershipRpcRequest GetOrPollCgsReq()
 		{
@@ -356,9 +356,10 @@ namespace Game.Play.Ownership
 						SetCgs(deserializedObject.cgs);
 					}
 
-					// Completes the poll on its last batch; _cgPolling is not cleared here.
+					// Completes the poll on its last batch, so the next opening polls again.
 					if ((deserializedObject != null && deserializedObject.finish) || deserializedObject == null)
 					{
+						_cgPolling = false;
 						if (SingletonBase<AsyncOpManager>.Instance.HasManagedAsyncOp(id))
 						{
 							var req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<PollCgsRpcRequest>(id);

@@ -154,6 +154,7 @@ namespace Game.Play.TokenSystem
                         if (!SentRpcToGetData)
                         {
                             _sentRpcToGetData = true;
+                            StartCheckCoroutine();
                         }
                     }
                 }

@@ -1,0 +1,38 @@
+// Stand-in for the game's server: the Clothes module (index 13), the owned outfits and the one worn (PlayerState.ClothesId).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Server
+{
+    public sealed partial class PlayerState
+    {
+        /// <summary>Level by outfit item id.</summary>
+        public Dictionary<uint, uint> OwnedClothes = new Dictionary<uint, uint>();
+    }
+
+    public static partial class PlayerModules
+    {
+        private const uint ClothesDoesntOwnClothes = 0x11;
+
+        // Clothes: ClothesReq 0x01 -> 0x02 [errno, worn item, level-up item, max-level item, gift item, gift amount,
+        // isEnd] ["{item: level}"]; ChangeClohesReq 0x11 [item] -> 0x12 [errno, worn item], an owned outfit only.
+        private static rpc.Rpc Clothes(PlayerState p, Request req)
+        {
+            switch (req.Cmd)
+            {
+                case 0x01:
+                    return Reply(req, 0x02).U32(Success, p.ClothesId, 0, 0, 0, 0, 1)
+                        .Str("{" + string.Join(",", p.OwnedClothes.Select(c => string.Format("\"{0}\":{1}", c.Key, c.Value))) + "}");
+                case 0x11:
+                    if (!p.OwnedClothes.ContainsKey(req.Ints[0]))
+                    {
+                        return Reply(req, 0x12).U32(ClothesDoesntOwnClothes, p.ClothesId).Str();
+                    }
+                    p.ClothesId = req.Ints[0];
+                    return Reply(req, 0x12).U32(Success, p.ClothesId).Str();
+                default:
+                    return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.Linq;
+using Game.Form;
+using Game.Form.Row;
+using Game.Form.Table;
+using Game.Play;
+using Game.Play.Attrs;
+using Game.Play.CharacterCards;
+using Game.Play.Currency;
+using Xunit;
+
+namespace Tests
+{
+    // Job: review the character cards. SubSceneCharCardsReview shows PlayerCharacterCards' data, stages deletes
+    // and bought slots while the panel is open and sends them all when it closes.
+    public class CharCardsReviewTests : CardsGame
+    {
+        static global::Server.CharCard Card(string uid, uint addition)
+        {
+            var card = new global::Server.CharCard
+            {
+                Uid = uid, Addition = addition, CgFace = 7, Clothes = 3, CharId = 1, Knight = new uint[] { 21, 80 },
+            };
+            card.Attrs[0] = 55;
+            card.Equipments.Add(501);
+            return card;
+        }
+
+        [Fact]
+        public void ReviewShowsTheSavedCardsAndSendsStagedDeletesAndSlotsOnClose()
+        {
+            Server.Player.Cards.Add(Card("1", 120));
+            Server.Player.Cards.Add(Card("2", 0));
+            Server.Player.ExtraCardSlots = 1;
+            Server.Player.Balances[(uint)CurrencyType.Gold] = 100;
+            DesignTables.Write(DesignFileName.DESIGN_SYSTEM_COST, typeof(SystemCostDesignTable),
+                new[] { new SystemCostDesignData { id = 2, type = (int)CurrencyType.Gold, amount = 50 } });
+            DesignTables.Load(DesignFileName.DESIGN_SYSTEM_COST);
+            Done(Player.Instance.PlayerCurrency.SendBalanceRpcRequest(CurrencyType.Gold));
+            PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
+            var events = new List<int>();
+            foreach (int type in new[] { CharCardsEventType.GET_PANEL_NEED_DATA, CharCardsEventType.DELETE_CARD, CharCardsEventType.EXPAND_SLOT })
+            {
+                cards.Event.AddListener(type, e => { Assert.Null(e.Exception); events.Add(e.EventType); });
+            }
+
+            Assert.Null(Done(cards.RequestInitData()).Error);
+            Assert.True(cards.IsReady);
+            Assert.Equal(new[] { "1", "2" }, cards.GetAllUids().OrderBy(u => u));
+            Assert.Equal(6, cards.CardSlots);
+            CharacterCard card = cards["1"];
+            Assert.Equal(1, card.CharID);
+            Assert.Equal(7, card.CgFace);
+            Assert.Equal(3, card.Clothes);
+            Assert.Equal(new List<int> { 501 }, card.Equipments);
+            Assert.Equal(55, card.BasicAttrs[BasicAttrType.Strength]);
+            Assert.Equal(21, card.CharCardFuture.KnightFuture.ID);
+            Assert.Equal(4, cards.GetRank("1"));
+            Assert.Equal(1, cards.GetRank("2"));
+
+            cards.DeleteCard("2");
+            Assert.True(cards.CanExpandSlot());
+            cards.ExpandSlot();
+            Assert.Equal(7, cards.CardSlots);
+            Assert.True(cards.CanExpandSlot());
+            Assert.Equal(100, cards.GetExpandSlotPrice());
+            cards.ClosePanelAndSendReq();
+
+            Until(() => events.Count == 3, "the delete and expand replies");
+            Assert.Equal(new[] { "1" }, Server.Player.Cards.Select(c => c.Uid));
+            Assert.Equal(2, Server.Player.ExtraCardSlots);
+            Assert.Equal(50, Server.Player.Balances[(uint)CurrencyType.Gold]);
+            Assert.Equal(7, cards.CardSlots);
+            Assert.Equal(new[] { "1" }, cards.GetAllUids());
+
+            int asked = 0;
+            Server.RequestReceived += r => { if (r.index == 15) asked++; };
+            Assert.True(cards.RequestInitData().IsDone);
+            Assert.Equal(0, asked);
+        }
+
+        [Theory]
+        [InlineData(0, 0, CharCardsExcptionNo.GOLD_NOT_ENOUGH)]
+        [InlineData(1000, 45, CharCardsExcptionNo.MAX_SLOTS)]
+        public void AStagedSlotTheServerRefusesIsDropped(long gold, int extraSlots, int expectedNo)
+        {
+            Server.Player.Balances[(uint)CurrencyType.Gold] = gold;
+            Server.Player.ExtraCardSlots = extraSlots;
+            PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
+            Done(cards.RequestInitData());
+            CharCardsException error = null;
+            cards.Event.AddListener(CharCardsEventType.EXPAND_SLOT, e => error = e.Exception);
+
+            cards.ExpandSlot();
+            cards.ClosePanelAndSendReq();
+
+            Until(() => error != null, "the refused expansion");
+            Assert.Equal(expectedNo, error.No);
+            Assert.Equal(5 + extraSlots, cards.CardSlots);
+            Assert.Equal(extraSlots, Server.Player.ExtraCardSlots);
+        }
+
+        [Fact]
+        public void DeletingACardTheServerNoLongerHasFailsAndTheCardStaysOffTheList()
+        {
+            Server.Player.Cards.Add(Card("1", 120));
+            PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
+            Done(cards.RequestInitData());
+            Server.Player.Cards.Clear();
+            CharCardsException error = null;
+            cards.Event.AddListener(CharCardsEventType.DELETE_CARD, e => error = e.Exception);
+
+            cards.DeleteCard("1");
+            cards.DeleteCard("unknown");
+            cards.ClosePanelAndSendReq();
+
+            Until(() => error != null, "the refused delete");
+            Assert.Equal(CharCardsExcptionNo.UID_NOT_FIND, error.No);
+            Assert.Empty(cards.GetAllUids());
+        }
+    }
+}

@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using System.Linq;
+using Game.Play;
+using Game.Play.Friend;
+using Xunit;
+
+namespace Tests
+{
+    // Job 25 (friends): PlayerFriend's requests, as the friend panel sends them, to the stand-in's Friend module:
+    // search and invite another player, take an invite from one, accept, reject, remove, and the lists.
+    public class FriendTests : LoggedInGame
+    {
+        const string Two = "A0000002";
+        const string Three = "A0000003";
+
+        readonly PlayerFriend _friend;
+        readonly List<KeyValuePair<int, FriendEvent>> _events = new List<KeyValuePair<int, FriendEvent>>();
+
+        public FriendTests()
+        {
+            _friend = Player.Instance.PlayerFriend;
+            for (int type = FriendEventType.GET_FRIEND_LIST; type <= FriendEventType.SYSTEM_MENU_NOTICE; type++)
+            {
+                int eventType = type;
+                _friend.Event.AddListener(eventType, e => _events.Add(new KeyValuePair<int, FriendEvent>(eventType, e)));
+            }
+        }
+
+        FriendEvent Answer(FriendRpcReq req, int eventType)
+        {
+            Until(() => _events.Any(e => e.Key == eventType), "friend event " + eventType);
+            Until(() => req.IsDone, "the friend request");
+            Assert.Null(req.Error);
+            FriendEvent answer = _events.Last(e => e.Key == eventType).Value;
+            _events.Clear();
+            return answer;
+        }
+
+        [Fact]
+        public void FriendInviteAndAccept()
+        {
+            FriendEvent found = Answer(_friend.SendSearchReq(Two), FriendEventType.SEARCH_DONE);
+            Assert.Equal(FriendErrno.Success, found._errno);
+            Assert.Equal("Player 2", found._friendStruct.name);
+            Assert.Equal(FriendErrno.Success, Answer(_friend.SendInivteReq(found._friendStruct.acc), FriendEventType.INVITE_DONE)._errno);
+            Assert.Equal(new[] { Two }, Server.Player.InvitesSent);
+
+            Server.Push(global::Server.PlayerModules.InviteFrom(Server.Player, Three));
+            Until(() => _friend.HasInviteFl, "the invite notice");
+            Answer(_friend.SendGetInviteListReq(), FriendEventType.GET_INVITE_LIST);
+            Assert.Equal(new[] { Three }, _friend.InviteListIds);
+
+            FriendEvent accepted = Answer(_friend.SendInviteAcceptReq(Three), FriendEventType.ACCEPT_DONE);
+            Assert.Equal(FriendErrno.Success, accepted._errno);
+            Assert.Equal(Three, accepted._friendID);
+            Assert.Empty(_friend.InviteList);
+            Assert.Equal(1, _friend.TotalFriends);
+
+            Answer(_friend.SendGetFriendListReq(), FriendEventType.GET_FRIEND_LIST);
+            Assert.Equal(new[] { Three }, _friend.FriendListIds);
+            Assert.Equal("Player 3", _friend.FriendList[Three].name);
+        }
+
+        [Fact]
+        public void ARejectedInviteAndARemovedFriendLeaveTheirLists()
+        {
+            Server.Player.Invites.Add(Two);
+            Server.Player.Friends.Add(Three);
+            Answer(_friend.SendGetInviteListReq(), FriendEventType.GET_INVITE_LIST);
+            Answer(_friend.SendGetFriendListReq(), FriendEventType.GET_FRIEND_LIST);
+
+            FriendEvent rejected = Answer(_friend.SendInviteRejectReq(Two), FriendEventType.REJECT_DONE);
+            Assert.Equal(FriendErrno.Success, rejected._errno);
+            Assert.Empty(_friend.InviteListIds);
+            FriendEvent removed = Answer(_friend.SendRemoveFriendReq(Three), FriendEventType.REMOVE_DONE);
+            Assert.Equal(Three, removed._friendID);
+            Assert.Empty(_friend.FriendList);
+            Assert.Empty(Server.Player.Invites);
+            Assert.Empty(Server.Player.Friends);
+
+            FriendEvent again = Answer(_friend.SendRemoveFriendReq(Three), FriendEventType.REMOVE_DONE);
+            Assert.Equal(FriendErrno.FriendNotExist, again._errno);
+            Assert.Null(again._friendID);
+            FriendEvent unknown = Answer(_friend.SendInviteRejectReq(Two), FriendEventType.REJECT_DONE);
+            Assert.Equal(FriendErrno.FriendNotExist, unknown._errno);
+            Assert.Equal(Two, unknown._friendID);
+        }
+
+        [Fact]
+        public void SelfStrangersFriendsAndAFullListAreRefusedWithTheirErrno()
+        {
+            Assert.Equal(FriendErrno.FindTargetNotExist, Answer(_friend.SendSearchReq("A9999999"), FriendEventType.SEARCH_DONE)._errno);
+            Assert.Equal(FriendErrno.InviteSelf, Answer(_friend.SendInivteReq(Server.Player.Acc), FriendEventType.INVITE_DONE)._errno);
+            Assert.Equal(FriendErrno.FindTargetNotExist, Answer(_friend.SendInivteReq("A9999999"), FriendEventType.INVITE_DONE)._errno);
+            Server.Player.Friends.Add(Two);
+            Assert.Equal(FriendErrno.AlreadyIsFriend, Answer(_friend.SendInivteReq(Two), FriendEventType.INVITE_DONE)._errno);
+
+            for (int i = Server.Player.Friends.Count; i < FriendDefine.MaxFriend; i++)
+            {
+                string acc = string.Format("B{0:D7}", i);
+                Server.Player.OtherPlayers[acc] = new global::Server.OtherPlayer { Acc = acc, Name = acc };
+                Server.Player.Friends.Add(acc);
+            }
+            Server.Player.Invites.Add(Three);
+            Assert.Equal(FriendErrno.SelfOverflow, Answer(_friend.SendInivteReq(Three), FriendEventType.INVITE_DONE)._errno);
+            Assert.Equal(FriendErrno.SelfOverflow, Answer(_friend.SendInviteAcceptReq(Three), FriendEventType.ACCEPT_DONE)._errno);
+            Assert.Empty(Server.Player.InvitesSent);
+            Assert.Equal(new[] { Three }, Server.Player.Invites);
+        }
+
+        [Fact]
+        public void TheAssistListPutsFriendsFirstAndTheChosenHelperComesBackAtLogin()
+        {
+            Server.Player.Friends.Add(Three);
+            Answer(_friend.SendGetAssistListReq(), FriendEventType.GET_ASSIST_LIST);
+            Assert.Equal(new[] { Three, Two }, _friend.AssistListIds);
+            Assert.Equal(FriendshipPoint.Friend, _friend.AssistList[Three].friendship_point);
+            Assert.Equal(FriendshipPoint.Stranger, _friend.AssistList[Two].friendship_point);
+
+            _friend.NowAssist = _friend.AssistList[Two];
+            FriendEvent set = Answer(_friend.SendSetAssistReq(Two), FriendEventType.SET_ASSIST);
+            Assert.Equal(FriendErrno.Success, set._errno);
+            Assert.Equal(Two, Server.Player.AssistAcc);
+
+            _friend.NowAssist = null;
+            FriendRpcReq login = _friend.SendLoginGetAssistReq();
+            Until(() => login.IsDone, "the helper at login");
+            Assert.Equal(Two, _friend.NowAssist.acc);
+            Assert.Equal(Server.Player.OtherPlayers[Two].Character, (uint)_friend.GetAssistChar());
+        }
+
+        [Fact]
+        public void AnEmptyListClearsAHeldListAndIsSilentWhenNoneIsHeld()
+        {
+            FriendRpcReq first = _friend.SendGetFriendListReq();
+            Until(() => first.IsDone, "the empty friend list");
+            Assert.Empty(_events);
+
+            Server.Player.Friends.Add(Two);
+            Answer(_friend.SendGetFriendListReq(), FriendEventType.GET_FRIEND_LIST);
+            Assert.Equal(1, _friend.TotalFriends);
+            Server.Player.Friends.Clear();
+            Answer(_friend.SendGetFriendListReq(), FriendEventType.GET_FRIEND_LIST);
+            Assert.Empty(_friend.FriendListIds);
+            Assert.Equal(0, _friend.TotalFriends);
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System.Linq;
+using Game.Backpack;
+using Game.Form;
+using Game.Form.Row;
+using Game.Form.Table;
+using Game.Play;
+using Game.Play.Interaction;
+using Xunit;
+
+namespace Tests
+{
+    // Job 15: the touch mini-game. PlayerInteraction gets the game's data, uses an item, starts, and sends the score,
+    // which brings the result: the next story and the bonuses.
+    public class InteractionTests : RoutineGame
+    {
+        public InteractionTests()
+        {
+            DesignTables.UseFreshDataPath();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            DesignTables.Forget();
+        }
+
+        [Fact]
+        public void InfoItemStartAndScoreBringTheResult()
+        {
+            Server.Player.Interaction = new Server.InteractionGame
+            {
+                CharId = 3, TargetScore = 10, Relationship = 2, SuccessAvg = 140, FailAvg = 141, BonusAttr = 5,
+            };
+            DesignTables.Write(DesignFileName.DESIGN_ITEM, typeof(ItemDesignTable),
+                new[] { new ItemDesignData { id = 9001, type = (int)ItemType.Interaction, maxLevel = 1 } });
+            DesignTables.Write(DesignFileName.DESIGN_REFINEOTHER, typeof(RefineOtherDesignTable), new RefineOtherDesignData[0]);
+            DesignTables.Write(DesignFileName.DESIGN_REFINE_ABILITY, typeof(RefineAbilityDesignTable), new RefineAbilityDesignData[0]);
+            DesignTables.Load(DesignFileName.DESIGN_ITEM, DesignFileName.DESIGN_REFINEOTHER, DesignFileName.DESIGN_REFINE_ABILITY);
+            Server.Player.GiveItem(3, new Server.BackpackItem { Iid = 9001 });
+            Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
+            Assert.Equal(1, Player.Instance.PlayerBackpack.GetItemCount(9001));
+            PlayerInteraction ia = Player.Instance.PlayerInteraction;
+            var events = Record(ia.Event, InteractionEvent.DATA_READY, InteractionEvent.RECEIVE_RESULT);
+
+            Assert.Null(Done(ia.SendInfoReq()).Error);
+            Assert.Equal(3, ia.CharId);
+            Assert.Equal(10, ia.TargetScore);
+            Assert.Equal(2, ia.Relationship);
+            Assert.Null(Done(ia.SendItemReq(9001)).Error);
+            Until(() => Player.Instance.PlayerBackpack.GetItemCount(9001) == 0, "the item used up");
+            Assert.Null(Done(ia.SendStartReq()).Error);
+
+            ia.CurScore = 12;
+            Assert.Null(Done(ia.SendScore(ia.CurScore, 20)).Error);
+            Assert.Equal(140, ia.NextAvg);
+            Assert.Equal(new[] { 5, 12 }, ia.AttrsBonus.SelectMany(b => new[] { b.id, b.amount }));
+            Assert.Empty(ia.ItemsBonus);
+            Assert.Equal(12u, Server.Player.BasicAttrs[4]);
+            Assert.Equal(new[] { InteractionEvent.DATA_READY, InteractionEvent.RECEIVE_RESULT }, events.Select(e => e.Key));
+        }
+
+        [Fact]
+        public void RefusedRequestsRaiseNoPermissionOrFailOrAreTakenAsDone()
+        {
+            PlayerInteraction ia = Player.Instance.PlayerInteraction;
+            var events = Record(ia.Event, InteractionEvent.DATA_READY, InteractionEvent.RECEIVE_RESULT, InteractionEvent.NO_PERMISSION);
+
+            // No game on offer: NoPermission raises its event and completes the request.
+            Assert.Null(Done(ia.SendInfoReq()).Error);
+            Assert.Equal(new[] { InteractionEvent.NO_PERMISSION }, events.Select(e => e.Key));
+
+            Server.Player.Interaction = new Server.InteractionGame { CharId = 3, TargetScore = 10, SuccessAvg = 140, FailAvg = 141 };
+            InteractionException noItem = (InteractionException)Done(ia.SendItemReq(9001)).Error;
+            Assert.Equal(InteractionExceptionNo.RPC_UNKNOWN_ERROR, noItem.No);
+            Assert.Contains("(0x0053)", noItem.Message);
+
+            Assert.Null(Done(ia.SendScore(3, 31)).Error);
+            Assert.Equal(141, ia.NextAvg);
+            // The score is taken once; later requests find the game over, which still names its character.
+            Assert.Null(Done(ia.SendScore(12, 31)).Error);
+            Assert.Null(Done(ia.SendInfoReq()).Error);
+            Assert.Equal(141, ia.NextAvg);
+            Assert.Equal(3, ia.CharId);
+            Assert.Equal(new[] { InteractionEvent.NO_PERMISSION, InteractionEvent.RECEIVE_RESULT }, events.Select(e => e.Key));
+        }
+    }
+}

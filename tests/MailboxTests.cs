@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game.Play;
+using Game.Play.Mail;
+using Server;
+using Xunit;
+
+namespace Tests
+{
+    // Job: mailbox. SubSceneMailbox counts, lists and receives the mails through PlayerMail (idx 37/38); the
+    // stand-in server puts the attachments into the backpack and removes the mails.
+    public class MailboxTests : SocialGame
+    {
+        private const int ElseItem = 3;
+
+        private static ServerMail Mail(string uid, uint item, uint amount, double daysOld = 0)
+        {
+            return new ServerMail
+            {
+                Uid = uid, ItemId = item, Amount = amount,
+                Timestamp = DateTimeOffset.UtcNow.AddDays(-daysOld).ToUnixTimeSeconds(),
+            };
+        }
+
+        private static MailRpcReq Wait(MailRpcReq req)
+        {
+            Until(() => req.IsDone, "mail reply");
+            return req;
+        }
+
+        private void ListMails()
+        {
+            Assert.Null(Wait(Player.Instance.PlayerMail.SendMailListReq()).Error);
+        }
+
+        [Fact]
+        public void MailsAreCountedListedAndAllAttachmentsReceived()
+        {
+            Server.Player.Mails.Add(Mail("m1", ItemPotion, 2));
+            Server.Player.Mails.Add(Mail("m2", ItemTicket, 1));
+            var _ = Global;
+            PlayerMail mail = Player.Instance.PlayerMail;
+
+            Assert.Null(Wait(mail.SendMailCountReq()).Error);
+            Assert.Equal(2, mail.MailCount);
+
+            ListMails();
+            Assert.Equal(new[] { "m1", "m2" }, mail.MailList.Select(m => m.uid));
+            Assert.Equal("Potion", mail.MailList[0].itemData.name);
+            Assert.Equal(2, mail.MailList[0].amount);
+            Assert.Equal(2, mail.UnreadMailCount);
+
+            List<int> received = null;
+            mail.Event.AddListener(MailEventType.RECEIVE_ALL_ATTACHMENTS, e => received = (List<int>)e.Value);
+            Assert.Null(Wait(mail.SendReceiveAllReq()).Error);
+            Assert.Equal(new[] { 0, 1 }, received);
+            Assert.Equal(0, mail.UnreadMailCount);
+            Assert.Equal("MailReceiveSuccess", ShownMessage);
+            Assert.Empty(Server.Player.Mails);
+            Assert.Equal(new[] { (uint)ItemPotion, (uint)ItemTicket },
+                Server.Player.BackpackItems[ElseItem - 1].Values.Select(i => i.Iid));
+
+            mail.RemoveReadMail();
+            Assert.Equal(0, mail.MailCount);
+        }
+
+        [Fact]
+        public void ReceiveAllWithAFullBackpackReceivesWhatFitsAndSaysTheRestCannot()
+        {
+            Server.Player.BackpackCapacities[ElseItem - 1] = 1;
+            Server.Player.Mails.Add(Mail("m1", ItemPotion, 1));
+            Server.Player.Mails.Add(Mail("m2", ItemTicket, 1));
+            var _ = Global;
+            PlayerMail mail = Player.Instance.PlayerMail;
+            ListMails();
+
+            MailRpcReq req = Wait(mail.SendReceiveAllReq());
+            Assert.Equal(MailExceptionNo.RPC_UNKNOWN_ERROR, req.Error.No);
+            Assert.Equal(new[] { true, false }, mail.MailList.Select(m => m.read));
+            Assert.Equal("MailCanNotReceiveAll", ShownMessage);
+            GlobalScene.Confirm(Global);
+            Assert.Equal("MailReceiveSuccess", ShownMessage);
+            Assert.Equal(new[] { "m2" }, Server.Player.Mails.Select(m => m.Uid));
+        }
+
+        [Fact]
+        public void ReceivingAnExpiredMailSaysSoAndListsAgainAndAMissingOneFailsWithItsNumber()
+        {
+            SysMsgTexts[Game.Common.SysMsgID.MailReceiveFail] = "failed ({0})";
+            Server.Player.Mails.Add(Mail("m1", ItemPotion, 1));
+            Server.Player.Mails.Add(Mail("m2", ItemTicket, 1));
+            var _ = Global;
+            PlayerMail mail = Player.Instance.PlayerMail;
+            ListMails();
+            Server.Player.Mails[0].Timestamp -= 15 * 24 * 3600;
+            int lists = 0;
+            mail.Event.AddListener(MailEventType.RECEIVE_MAIL_LIST, e => lists++);
+
+            MailRpcReq expired = Wait(mail.SendReceiveReq("m1"));
+            Assert.Equal(MailExceptionNo.RPC_UNKNOWN_ERROR, expired.Error.No);
+            Assert.Equal("MailExpiredMsg", ShownMessage);
+            Until(() => lists == 1, "the list again");
+            Assert.Equal(new[] { "m2" }, mail.MailList.Select(m => m.uid));
+            GlobalScene.Confirm(Global);
+
+            Wait(mail.SendReceiveReq("gone"));
+            Assert.Equal("failed (19)", ShownMessage);
+            Assert.False(mail.MailList[0].read);
+        }
+    }
+}

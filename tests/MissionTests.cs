@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using Game.Play;
+using Game.Play.Mission;
+using Xunit;
+using MissionEntry = Server.MissionEntry;
+
+namespace Tests
+{
+    // Jobs 26 and 27 through PlayerMission (Mission 41/42): the poke round that a rewarded assist mission opens
+    // (SubScenePoke), and the part-time jobs of SubSceneJob (JobOperate: 0 poll, 1 take or collect, 2 refresh, 3 abort).
+    public class MissionTests : HomeGame
+    {
+        const int HomeJob = 3;
+
+        [Fact]
+        public void RewardedAssistOpensAPokeRoundThatEndsOnSlotZero()
+        {
+            Server.Player.AssistMission = new MissionEntry { Id = 301, Type = 1, Status = 1 };
+            PlayerMission mission = Player.Instance.PlayerMission;
+            var poked = new List<int>();
+            bool rewarded = false;
+            mission.Event.AddListener(MissionEventType.ASSIST_REWARD, e => rewarded = true);
+            mission.Event.AddListener(MissionEventType.POKE_SLOT_SELECT, e => poked.Add((int)e.Value1));
+
+            Assert.Null(Done(mission.SendAssistRewardReq(), "assist reward").Error);
+            Assert.True(rewarded);
+            Assert.Null(Done(mission.SendAssistPokeInfoReq(), "poke info").Error);
+            Assert.Equal(3, mission.PokeInfo.count);
+            Assert.Empty(mission.PokeInfo.slot);
+            Assert.Null(Done(mission.SendAssistPokeReq(4), "poke").Error);
+            Assert.Null(Done(mission.SendAssistPokeReq(0), "finish").Error);
+
+            Assert.Equal(new[] { 4, 0 }, poked);
+            Assert.Equal(new[] { 4, 0 }, mission.PokeInfo.slot);
+            Assert.Equal(4u, Server.Player.AssistMission.Status);
+        }
+
+        [Fact]
+        public void PokeOfAPokedSlotOrBeyondTheCountIsRefused()
+        {
+            Server.Player.AssistMission = new MissionEntry { Id = 301, Type = 1, Status = 3 };
+            Server.Player.AssistPokes = 2;
+            PlayerMission mission = Player.Instance.PlayerMission;
+            Done(mission.SendAssistPokeInfoReq(), "poke info");
+            Done(mission.SendAssistPokeReq(1), "poke");
+
+            MissionRpcReq again = Done(mission.SendAssistPokeReq(1), "poke again");
+            Done(mission.SendAssistPokeReq(2), "poke");
+            MissionRpcReq beyond = Done(mission.SendAssistPokeReq(3), "poke beyond");
+
+            foreach (MissionRpcReq refused in new[] { again, beyond })
+            {
+                Assert.Equal(MissionExceptionNo.RPC_UNKNOWN_ERROR, refused.MissionException.No);
+                Assert.EndsWith("(0x0012)", refused.MissionException.Message);
+            }
+            Assert.Equal(new[] { 1, 2 }, mission.PokeInfo.slot);
+        }
+
+        [Fact]
+        public void PartTimeJobIsOfferedTakenAndCollected()
+        {
+            Server.Player.Day = 1;
+            Server.Player.JobPool.AddRange(new uint[] { 2001, 2002 });
+            PlayerMission mission = Player.Instance.PlayerMission;
+
+            Assert.Null(Done(mission.SendJobOperateReq(0, HomeJob), "poll").Error);
+            Assert.Equal(2001, mission.JobInfo.id);
+            Assert.True(mission.JobInfo.refreshable);
+            Assert.False(mission.JobInfo.abortable);
+            Assert.Null(Done(mission.SendJobOperateReq(1, HomeJob), "take").Error);
+            Assert.Equal(1, mission.JobInfo.start);
+            Assert.True(mission.JobInfo.abortable);
+            Assert.False(mission.JobInfo.refreshable);
+
+            Server.Player.Jobs[HomeJob].Complete = true;
+            Done(mission.SendJobOperateReq(0, HomeJob), "poll");
+            Assert.True(mission.JobInfo.complete);
+            Assert.Null(Done(mission.SendJobOperateReq(1, HomeJob), "collect").Error);
+
+            Assert.Equal(2002, mission.JobInfo.id);
+            Assert.Equal(0, mission.JobInfo.start);
+            Assert.False(mission.JobInfo.complete);
+        }
+
+        [Fact]
+        public void OfferedJobIsRefreshedForGemsAndOnlyATakenJobAbortedForGold()
+        {
+            Server.Player.Balances[1] = 15;
+            Server.Player.Balances[2] = 10000;
+            Server.Player.JobPool.AddRange(new uint[] { 2001, 2002 });
+            PlayerMission mission = Player.Instance.PlayerMission;
+            Done(mission.SendJobOperateReq(0, HomeJob), "poll");
+
+            Assert.Null(Done(mission.SendJobOperateReq(2, HomeJob), "refresh").Error);
+            Assert.Equal(2002, mission.JobInfo.id);
+            MissionRpcReq abortOffered = Done(mission.SendJobOperateReq(3, HomeJob), "abort an offered job");
+            Done(mission.SendJobOperateReq(1, HomeJob), "take");
+            MissionRpcReq refreshTaken = Done(mission.SendJobOperateReq(2, HomeJob), "refresh a taken job");
+            Assert.Null(Done(mission.SendJobOperateReq(3, HomeJob), "abort").Error);
+
+            Assert.EndsWith("(0x0035)", abortOffered.MissionException.Message);
+            Assert.EndsWith("(0x0034)", refreshTaken.MissionException.Message);
+            Assert.Equal(2001, mission.JobInfo.id);
+            Assert.Equal(0, mission.JobInfo.start);
+            Assert.Equal(0, Server.Player.Balances[1]);
+            Assert.Equal(0, Server.Player.Balances[2]);
+        }
+    }
+}

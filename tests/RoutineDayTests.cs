@@ -1,0 +1,185 @@
+using System.Linq;
+using Game.Education;
+using Game.Play;
+using Game.Play.Edu;
+using Game.Play.Event;
+using Game.Play.Map;
+using Game.Scene.SubScene;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // Job 12: the scheduled days of the routine. A lesson day runs through PlayerEdu, an outdoor day through PlayerMap,
+    // and between them SubSceneAvg polls, triggers and finishes the story events of PlayerEvent.
+    public class RoutineDayTests : RoutineGame
+    {
+        const uint Outdoor = 0x16;
+
+        [Fact]
+        public void LessonDayReportsTodaysResultAndEndsItsShow()
+        {
+            Server.Player.EduScheduleUses[1] = 2;
+            Server.Player.EduDays[1] = new Server.EduDay
+            {
+                Schedule = 1, BeforeFatigue = 10, Attrs = { new uint[] { 1, 5 }, new uint[] { 2, 3 } }, FriendBonds = new uint[] { 4, 7 },
+            };
+            PlayerEdu edu = Player.Instance.PlayerEdu;
+            var events = Record(edu.Event, EduEventType.GET_EDU_DATA, EduEventType.TODAY_OVER, EduEventType.LESSON_RESULTS);
+
+            Assert.Null(Done(edu.SendGetDataRpcRequest()).Error);
+            Assert.Equal(2, edu.GetScheduleUseTimes(1));
+            Assert.Null(Done(edu.SendGetResultsRpcRequest()).Error);
+            EduPlayInfo today = edu.GetTodayEduPlayInfo();
+            Assert.Equal(1, today.scheduleID);
+            Assert.Equal(ResultState.Success, today.state);
+            Assert.Equal(10, today.brforeFatigue);
+            Assert.Equal(new[] { 1, 5, 2, 3 }, today.values.SelectMany(v => new[] { v.id, v.val }));
+            Assert.Equal(new[] { 4, 7 }, new[] { today.friendBounds.id, today.friendBounds.val });
+            Assert.False(edu.TodayIsShowOver());
+
+            Assert.Null(Done(edu.SendClientShowOver(Player.Instance.PlayerSchedule.Day)).Error);
+            Assert.True(edu.TodayIsShowOver());
+            Assert.True(Server.Player.EduDays[1].ShowOver);
+            Assert.Equal(new[] { EduEventType.GET_EDU_DATA, EduEventType.LESSON_RESULTS, EduEventType.TODAY_OVER }, events.Select(e => e.Key));
+            Assert.All(events, e => Assert.Null(e.Value.Exception));
+        }
+
+        [Fact]
+        public void OutdoorDayVerifiesTheDaySelectsAMapAndEntersIt()
+        {
+            Server.Player.Plan[1] = Outdoor;
+            Server.Player.MapLocks[5] = 1;
+            Server.Player.MapLocks[6] = 0;
+            PlayerMap map = Player.Instance.PlayerMap;
+            var verified = Record(map.Event, MapEventType.ENTRY_VERIFIED);
+
+            Assert.Null(Done(map.SendGetEntryInfoReq()).Error);
+            Assert.True(map.IsMapEntryUnlock(5));
+            Assert.False(map.IsMapEntryUnlock(6));
+            Assert.Null(Done(map.SendLoginVerifyReq()).Error);
+            Assert.False(map.IsEntered);
+
+            Assert.Null(Done(map.SendMapIdSelectedReq(5)).Error);
+            Assert.True(map.IsEntered);
+            Assert.Equal(5, map.GetMapId(1));
+            Assert.Null(Done(map.SendEntryVerifyReq()).Error);
+            Assert.Single(verified);
+            Assert.Equal(5, map.GetMapId(Player.Instance.PlayerSchedule.Day));
+        }
+
+        [Fact]
+        public void StoryEventsBetweenDaysArePolledRecordedTriggeredAndFinished()
+        {
+            Server.Player.EventResults[7] = "{\"avg\":130,\"acts\":[],\"stop\":false}";
+            Server.Player.EventResults[8] = "{\"avg\":131,\"acts\":[],\"stop\":true}";
+            Server.Player.DueEvents.Enqueue(7);
+            var go = new GameObject("avg");
+            go.SetActive(false);
+            SubSceneAvg avg = go.AddComponent<SubSceneAvg>();
+            PlayerEvent events = Player.Instance.PlayerEvent;
+
+            SubSceneAvgRequest poll = Done(avg.PollNextTriggeringEvent());
+            Assert.True(poll.HasEvent);
+            Assert.Equal(7, poll.EventID);
+            Assert.True(events.IsTriggering);
+            Until(() => Server.Player.AvgRecords.Count == 1, "the event's story recorded");
+            Assert.Equal(new uint[] { 1, 130, 0 }, Server.Player.AvgRecords[0]);
+
+            // The story played, its event is finished; the next poll finds none.
+            events.FinishCurrentTriggeringEvent();
+            Until(() => Server.Player.TriggeringEventId == 0, "the event finished");
+            SubSceneAvgRequest empty = Done(avg.PollNextTriggeringEvent());
+            Assert.False(empty.HasEvent);
+            Assert.False(events.IsTriggering);
+
+            // A story that ends in another event triggers it.
+            bool called = false;
+            var trigger = avg.RequestTriggerEvent(8, () => called = true);
+            Until(() => !trigger.MoveNext(), "the triggered event");
+            Assert.True(called);
+            Assert.True(events.IsTriggering);
+            Assert.Equal(8u, Server.Player.TriggeringEventId);
+        }
+
+        [Fact]
+        public void LessonErrnoRepliesReachTheRequestAndTheEvent()
+        {
+            PlayerEdu edu = Player.Instance.PlayerEdu;
+            var events = Record(edu.Event, EduEventType.TODAY_OVER, EduEventType.LESSON_RESULTS);
+
+            // No lesson result today: the code SceneRoutine reroutes the day on.
+            EduResultsRpcRequest results = Done(edu.SendGetResultsRpcRequest());
+            Assert.Equal(EduExcptionNo.GET_WRONG_SCHEDULE_ID, results.Error.No);
+            Assert.Null(edu.GetTodayEduPlayInfo());
+
+            // Ending the show of another day than today is refused on the event.
+            Server.Player.EduDays[1] = new Server.EduDay { Schedule = 1 };
+            edu.SendClientShowOver(2);
+            Until(() => events.Count == 2, "the show-over reply");
+            Assert.Equal(new[] { EduEventType.LESSON_RESULTS, EduEventType.TODAY_OVER }, events.Select(e => e.Key));
+            Assert.Equal(new[] { EduExcptionNo.GET_WRONG_SCHEDULE_ID, EduExcptionNo.CLIENT_DAY_NOT_MATCH }, events.Select(e => e.Value.Exception.No));
+            Assert.False(Server.Player.EduDays[1].ShowOver);
+        }
+
+        [Fact]
+        public void LessonDataAndMapEntriesAreAskedOnceThenServedFromTheModel()
+        {
+            Server.Player.MapLocks[5] = 1;
+            int asked = 0;
+            Server.RequestReceived += r => { if (r.index == 23 || r.index == 39) asked++; };
+            Assert.Null(Done(Player.Instance.PlayerEdu.SendGetDataRpcRequest()).Error);
+            Assert.Null(Done(Player.Instance.PlayerMap.SendGetEntryInfoReq()).Error);
+
+            Assert.Null(Done(Player.Instance.PlayerEdu.SendGetDataRpcRequest()).Error);
+            Assert.Null(Done(Player.Instance.PlayerMap.SendGetEntryInfoReq()).Error);
+            Assert.Equal(2, asked);
+            Assert.True(Player.Instance.PlayerMap.IsMapEntryUnlock(5));
+        }
+
+        [Fact]
+        public void ScheduleVerifyOpensTheNextOutdoorDayAndTheShopEntryMarksTheStore()
+        {
+            Server.Player.Plan[2] = Outdoor;
+            Server.Player.MapLocks[21] = 1;
+            PlayerMap map = Player.Instance.PlayerMap;
+
+            Assert.Null(Done(map.SendScheduleVerifyReq()).Error);
+            Assert.False(map.IsEntered);
+            Assert.Null(Done(map.SendMapIdSelectedReq(21)).Error);
+            Assert.Equal(21, map.GetMapId(2));
+            Assert.True(map.IsEnteredShop);
+        }
+
+        [Fact]
+        public void MapErrnoRepliesBecomeMapExceptionsWithTheirDayOrMap()
+        {
+            PlayerMap map = Player.Instance.PlayerMap;
+            var events = Record(map.Event, MapEventType.GET_RPC_ERROR, MapEventType.SET_IS_DONE);
+
+            // Today and tomorrow are not outdoor: both verifies end the map.
+            MapException login = (MapException)Done(map.SendLoginVerifyReq()).Error;
+            Assert.Equal(MapExceptionNo.RPC_PROGRESS_ERROR, login.No);
+            Assert.Contains("day 1", login.Message);
+            MapException schedule = (MapException)Done(map.SendScheduleVerifyReq()).Error;
+            Assert.Equal(MapExceptionNo.RPC_SCHEDULE_ERROR, schedule.No);
+            Assert.Contains("day 2", schedule.Message);
+            Assert.Equal(new[] { MapEventType.GET_RPC_ERROR, MapEventType.SET_IS_DONE, MapEventType.GET_RPC_ERROR, MapEventType.SET_IS_DONE },
+                events.Select(e => e.Key));
+            Assert.Equal(new[] { 1, 2 }, events.Where(e => e.Key == MapEventType.GET_RPC_ERROR).Select(e => e.Value.errno));
+
+            Server.Player.Plan[1] = Outdoor;
+            Server.Player.MapLocks[5] = 1;
+            Server.Player.MapLocks[6] = 0;
+            MapException unknown = (MapException)Done(map.SendMapIdSelectedReq(99)).Error;
+            Assert.Equal(MapExceptionNo.RPC_ENTRYEXIST_ERROR, unknown.No);
+            Assert.Contains("ID 99", unknown.Message);
+            MapException locked = (MapException)Done(map.SendMapIdSelectedReq(6)).Error;
+            Assert.Equal(MapExceptionNo.RPC_LOCKSTATUS_ERROR, locked.No);
+            Assert.Contains("ID 6", locked.Message);
+            Assert.Null(Done(map.SendMapIdSelectedReq(5)).Error);
+            Assert.Equal(MapExceptionNo.RPC_REENTRANCE_ERROR, Done(map.SendMapIdSelectedReq(5)).Error.No);
+            Assert.Equal(5, map.GetMapId(1));
+        }
+    }
+}

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Game.Core.Asset;
+using Game.Core.Form;
+using Game.Form.Table;
+using Game.Play;
+using Game.Play.Currency;
+using Game.Play.Shop;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // Job 22 (mall: open a shop, buy, gacha) and the routine's store day, which opens the same shop model:
+    // PlayerShop's requests to the stand-in's Shop module, the list, buy and gacha replies, and the balance
+    // pushes that follow. The mall's panel starts at PlayerShop, which it calls.
+    public class ShopTests : LoggedInGame
+    {
+        const int Mall = (int)ShopId.Global;
+        const int Store = (int)ShopId.Map;
+
+        readonly PlayerShop _shop;
+        readonly PlayerCurrency _currency;
+
+        public ShopTests()
+        {
+            _shop = Player.Instance.PlayerShop;
+            _currency = Player.Instance.PlayerCurrency;
+            Server.Player.Balances[(uint)CurrencyType.Gem] = 500;
+            Server.Player.Balances[(uint)CurrencyType.Gold] = 300;
+            ShopDesignTables.Install<ShopDesignTable>("shop",
+                ShopDesignTables.Row(101, ("shop_id", "1"), ("item", "1001"), ("type", "1"), ("value", "100")),
+                ShopDesignTables.Row(201, ("shop_id", "2"), ("item", "2001"), ("type", "2"), ("value", "50")));
+            BalanceRpcRequest sync = _currency.SendBalanceRpcRequest(CurrencyType.Gem, CurrencyType.Gold);
+            Until(() => sync.IsDone, "the balances");
+        }
+
+        ShopEvent Open(int shopId, out ShopRpcReq req)
+        {
+            ShopEvent listed = null;
+            _shop.Event.AddListener(ShopEventType.SET_LIST_COMPLETE, e => listed = e);
+            req = _shop.SendOpenShopReq(shopId);
+            ShopRpcReq open = req;
+            Until(() => open.IsDone, "the list of shop " + shopId);
+            return listed;
+        }
+
+        ShopEvent Buy(int shopId, int productId, int currencyType, int price)
+        {
+            ShopEvent reply = null;
+            Action<ShopEvent> listener = e => reply = e;
+            _shop.Event.AddListener(ShopEventType.BUY_REPLY, listener);
+            ShopRpcReq req = _shop.SendBuyReq(shopId, productId, currencyType, price, 1);
+            Until(() => req.IsDone, "the buy reply");
+            _shop.Event.RemoveListener(ShopEventType.BUY_REPLY, listener);
+            Assert.Null(req.Error);
+            return reply;
+        }
+
+        [Fact]
+        public void MallListsItsProductsAndABuyTakesThePriceAndLowersTheStock()
+        {
+            ShopRpcReq open;
+            Assert.Equal(Mall, Open(Mall, out open).shopID);
+            Assert.Null(open.Error);
+            ProductInfo product = _shop.ShopList[Mall][101];
+            Assert.Equal(1001, product.itemID);
+            Assert.Equal(100, product.price);
+            Assert.Equal(99, product.nowItemAmount);
+
+            // What follows a good buy on screen (the item notice) needs the home level's global scene; the
+            // reply has set the stock the server reports by then, and the balance push follows it.
+            _shop.SendBuyReq(Mall, 101, product.currencyType, product.price, 1);
+            Until(() => _currency.Balance(CurrencyType.Gem) == 400, "the gem push");
+            Assert.Equal(98, product.nowItemAmount);
+            Assert.Equal(400, Server.Player.Balance((uint)CurrencyType.Gem));
+            Assert.Equal(98u, Server.Player.Shops[Mall][0].Stock);
+            Assert.Contains(Server.Player.BackpackItems[0].Values, item => item.Iid == 1001);
+        }
+
+        [Fact]
+        public void StoreDayListsTheStoreForGoldAndASoldOutProductIsRefused()
+        {
+            Server.Player.Shops[Store][0].Stock = 0;
+            ShopRpcReq open;
+            Assert.Equal(Store, Open(Store, out open).shopID);
+            ProductInfo product = _shop.ShopList[Store][201];
+            Assert.Equal((int)CurrencyType.Gold, product.currencyType);
+            Assert.Equal(0, product.nowItemAmount);
+
+            ShopEvent reply = Buy(Store, 201, product.currencyType, product.price);
+            Assert.Equal(ShopBuyErrno.NotEnoughAmount, reply.buyErrno);
+            Assert.Equal(-1, reply.rpAmount);
+            Assert.Equal(300, _currency.Balance(CurrencyType.Gold));
+            Assert.Equal(300, Server.Player.Balance((uint)CurrencyType.Gold));
+        }
+
+        [Fact]
+        public void ARefusedBuyComesBackWithItsErrnoAndTakesNothing()
+        {
+            ShopRpcReq open;
+            Open(Mall, out open);
+            Assert.Equal(ShopBuyErrno.WrongPrice, Buy(Mall, 101, (int)CurrencyType.Gem, 90).buyErrno);
+            Assert.Equal(ShopBuyErrno.WrongCurrencyType, Buy(Mall, 101, (int)CurrencyType.Gold, 100).buyErrno);
+            Assert.Equal(ShopBuyErrno.NotInShopList, Buy(Mall, 999, (int)CurrencyType.Gem, 100).buyErrno);
+            Server.Player.Balances[(uint)CurrencyType.Gem] = 99;
+            Assert.Equal(ShopBuyErrno.NotEnoughMoney, Buy(Mall, 101, (int)CurrencyType.Gem, 100).buyErrno);
+
+            Assert.Equal(99u, Server.Player.Shops[Mall][0].Stock);
+            Assert.Equal(99, _shop.ShopList[Mall][101].nowItemAmount);
+            Assert.Equal(500, _currency.Balance(CurrencyType.Gem));
+            Assert.Empty(Server.Player.BackpackItems[0]);
+        }
+
+        [Fact]
+        public void AnUnknownShopAnswersTheListEventWithShopZeroAndAnRpcError()
+        {
+            ShopRpcReq open;
+            Assert.Equal(0, Open(9, out open).shopID);
+            Assert.Equal(ShopExceptionNo.RPC_UNKNOWN_ERROR, open.Error.No);
+            Assert.False(_shop.ShopList.ContainsKey(9));
+        }
+
+        [Fact]
+        public void TheListTakesTheSalePriceAndLeavesOutProductsTheDesignTableLacks()
+        {
+            ShopDesignTables.Install<ShopDesignTable>("shop",
+                ShopDesignTables.Row(103, ("shop_id", "1"), ("item", "1003"), ("type", "1"), ("value", "100"), ("sale", "80")));
+            Server.Player.Shops[Mall].Add(new global::Server.ShopProduct { Id = 103, ItemId = 1003, CurrencyType = 1, Price = 80, Stock = 5 });
+
+            ShopRpcReq open;
+            Open(Mall, out open);
+            Assert.Equal(new[] { 103 }, _shop.ShopList[Mall].Keys.ToArray());
+            Assert.Equal(80, _shop.ShopList[Mall][103].price);
+            Assert.Equal(100, _shop.ShopList[Mall][103].value);
+        }
+
+        [Fact]
+        public void TenDrawsTakeTheTenPriceAndAShortBalanceIsRefused()
+        {
+            var replies = new List<ShopEvent>();
+            _shop.Event.AddListener(ShopEventType.GACHA_REPLY, e => replies.Add(e));
+
+            ShopRpcReq draw = _shop.SendGachaReq(1, PickupType.Ten);
+            Until(() => draw.IsDone && _currency.Balance(CurrencyType.Gem) == 230, "ten draws and the gem push");
+            Assert.Null(draw.Error);
+            Assert.Equal(ShopGachaErrno.Success, replies[0].gachaErrno);
+            Assert.All(replies[0].pickupItems.Take(10), item => Assert.Contains((uint)item, Server.Player.Gachas[1].Items));
+            Assert.Equal(0, replies[0].pickupItems[10]);
+            Assert.Equal(10, Server.Player.BackpackItems[0].Count);
+
+            ShopRpcReq again = _shop.SendGachaReq(1, PickupType.Ten);
+            Until(() => again.IsDone, "the refused draws");
+            Assert.Equal(ShopGachaErrno.NotEnoughMoney, replies[1].gachaErrno);
+            Assert.All(replies[1].pickupItems, item => Assert.Equal(0, item));
+            Assert.Equal(230, Server.Player.Balance((uint)CurrencyType.Gem));
+            Assert.Equal(230, _currency.Balance(CurrencyType.Gem));
+        }
+    }
+
+    /// <summary>
+    /// Puts a design table into DesignTableManager as if its asset had loaded: the rows go through the table's
+    /// own parser (PackDesignData) and its own conversion into the lookup. Installing again replaces the table.
+    /// </summary>
+    static class ShopDesignTables
+    {
+        public static Dictionary<string, string> Row(int id, params (string column, string value)[] cells)
+        {
+            var row = new Dictionary<string, string> { { "id", id.ToString() } };
+            foreach (var cell in cells) row[cell.column] = cell.value;
+            return row;
+        }
+
+        public static T Install<T>(string fileName, params Dictionary<string, string>[] rows) where T : ScriptableObject
+        {
+            T table = ScriptableObject.CreateInstance<T>();
+            var json = new Dictionary<string, Dictionary<string, string>>();
+            foreach (var row in rows) json[row["id"]] = row;
+            ((IPackDesignTable)table).PackDesignData(json);
+            typeof(T).GetMethod("ConvertDesign", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(table, null);
+            DesignTableManager tables = DesignTableManager.Instance;
+            ((Dictionary<string, AssetData>)Field(tables, "_tables"))[fileName] = new AssetData(table, fileName);
+            ((Dictionary<Type, string>)Field(tables, "_type2TableNameMap"))[typeof(T)] = fileName;
+            return table;
+        }
+
+        static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+    }
+}

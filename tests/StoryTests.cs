@@ -1,0 +1,28 @@
+using Game.Play;
+using Game.Play.Avg;
+using Xunit;
+
+namespace Tests
+{
+    // Job 13: the story (AVG) dialogue. PlayerAvg asks the server which story waits to be played, and records each one
+    // played, which clears it.
+    public class StoryTests : RoutineGame
+    {
+        [Fact]
+        public void WaitingStoryIsNamedAndItsRecordClearsIt()
+        {
+            Server.Player.AvgPending = 120;
+            PlayerAvg avg = Player.Instance.PlayerAvg;
+
+            AvgRpcReq data = Done(avg.SendDataReq());
+            Assert.Null(data.Error);
+            Assert.Equal(120, data.AvgData.id);
+            Assert.False(data.AvgData.is_event);
+
+            avg.SendRecordReq(false, 120, true);
+            Until(() => Server.Player.AvgRecords.Count == 1, "the record");
+            Assert.Equal(new uint[] { 0, 120, 1 }, Server.Player.AvgRecords[0]);
+            Assert.Equal(0, Done(avg.SendDataReq()).AvgData.id);
+        }
+    }
+}

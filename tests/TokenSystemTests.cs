@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using Game.Play;
+using Game.Play.TokenSystem;
+using Xunit;
+
+namespace Tests
+{
+    // Job 22, the mall's token exchange and its rewards: PlayerTokenSystem's requests to the stand-in's
+    // TokenSystem module, the exchange data, a reward for reaching a token count, and the module's pushes.
+    public class TokenSystemTests : LoggedInGame
+    {
+        const int Exchange = 1;
+        const int Token = 5;
+
+        readonly PlayerTokenSystem _tokens;
+        readonly List<KeyValuePair<int, TokenSystemEvent>> _events = new List<KeyValuePair<int, TokenSystemEvent>>();
+
+        public TokenSystemTests()
+        {
+            _tokens = Player.Instance.PlayerTokenSystem;
+            for (int type = TokenSystemEventType.GET_EXCHANGE_DATA; type <= TokenSystemEventType.ADD_TOKEN_COUNT; type++)
+            {
+                int eventType = type;
+                _tokens.Event.AddListener(eventType, e => _events.Add(new KeyValuePair<int, TokenSystemEvent>(eventType, e)));
+            }
+            Server.Player.TokenRewards[11] = new global::Server.TokenReward { TokenId = Token, NeedCount = 10, ItemId = 3001 };
+            Server.Player.TokenRewards[12] = new global::Server.TokenReward { TokenId = Token, NeedCount = 20, ItemId = 3002 };
+            Server.Player.Tokens[Token] = 12;
+        }
+
+        GetTokenExchangeDataRpcRequest GetData()
+        {
+            GetTokenExchangeDataRpcRequest req = _tokens.SendTokenExchangeDataData();
+            Until(() => req.IsDone, "the exchange data");
+            return req;
+        }
+
+        GetTokenRewardRpcRequest Claim(int rewardId)
+        {
+            GetTokenRewardRpcRequest req = _tokens.GetRewardRpcRequest(rewardId);
+            Until(() => req.IsDone, "the reward reply");
+            return req;
+        }
+
+        [Fact]
+        public void AnOpenExchangeShowsTheTokenCountAndAReachedRewardIsGiven()
+        {
+            Server.Player.TokenExchanges[Exchange] = 3600;
+            Assert.Null(GetData().Error);
+            Assert.True(_tokens.IsEnable);
+            Assert.Equal(new List<int> { Exchange }, _tokens.GetEnableExchangeIDs());
+            Assert.Equal(12, _tokens.GetTokenCount(Token));
+            Assert.Equal(TokenSystemEventType.GET_EXCHANGE_DATA, _events[0].Key);
+            Assert.Null(_events[0].Value.Exception);
+
+            Assert.Null(Claim(11).Error);
+            Assert.True(_tokens.IsReceivedTokenAchievementData(11));
+            Assert.Equal(TokenSystemEventType.BUY_FINISH, _events[1].Key);
+            Assert.Equal(11, _events[1].Value.Value);
+            Assert.Contains(11u, Server.Player.TokenRewardsTaken);
+            Assert.Contains(Server.Player.BackpackItems[2].Values, item => item.Iid == 3001);
+        }
+
+        [Fact]
+        public void ARewardTakenShortOrUnknownIsRefusedWithItsErrno()
+        {
+            Server.Player.TokenRewardsTaken.Add(11);
+            Assert.Equal(TokenSystemException.ERROR_RPC_GAVE_REWARD, Claim(11).Error.No);
+            Assert.Equal(TokenSystemException.ERROR_RPC_TOKEN_COUNT_NOT_NOT_ENOUGH, Claim(12).Error.No);
+            Assert.Equal(TokenSystemException.ERROR_RPC_DONT_HAVE_DESIGN_DATA, Claim(99).Error.No);
+
+            Assert.False(_tokens.IsReceivedTokenAchievementData(12));
+            Assert.Equal(12, _events[1].Value.Value);
+            Assert.Equal(TokenSystemException.ERROR_RPC_TOKEN_COUNT_NOT_NOT_ENOUGH, _events[1].Value.Exception.No);
+            Assert.Equal(new List<uint> { 11 }, Server.Player.TokenRewardsTaken);
+        }
+
+        [Fact]
+        public void AnExchangeWhoseTimeRunsOutIsAskedForAgain()
+        {
+            int asked = 0;
+            Server.RequestReceived += r => { if (r.index == 62 && r.uint32[0].args[0] == (uint)TokenSystemRpc.GetTokenExchangeReq) asked++; };
+            Server.Player.TokenExchanges[Exchange] = 1;
+            GetData();
+
+            Server.Player.Tokens[Token] = 30;
+            Until(() => _tokens.GetTokenCount(Token) == 30, "the data to be asked for again");
+            Assert.Equal(2, asked);
+        }
+
+        [Fact]
+        public void NoOpenExchangeIsAnEmptyReplyNotAnError()
+        {
+            Assert.Null(GetData().Error);
+            Assert.False(_tokens.IsEnable);
+            Assert.Equal(0, _tokens.GetTokenCount(Token));
+        }
+
+        [Fact]
+        public void PushesAddTokensAndCloseAnExchange()
+        {
+            Server.Player.TokenExchanges[Exchange] = 3600;
+            GetData();
+
+            Server.Push(global::Server.PlayerModules.AddTokens(Server.Player, Token, 9));
+            Until(() => _tokens.GetTokenCount(Token) == 21, "the token push");
+
+            Server.Push(global::Server.PlayerModules.CloseTokenExchange(Server.Player, Exchange));
+            Until(() => !_tokens.IsEnable, "the exchange to close");
+            Assert.Equal(new[] { TokenSystemEventType.GET_EXCHANGE_DATA, TokenSystemEventType.ADD_TOKEN_COUNT, TokenSystemEventType.REMOVE_EXCHANGE_DATA },
+                _events.ConvertAll(e => e.Key));
+        }
+    }
+}
