@@ -23,7 +23,7 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
 
         /// <summary>Real milliseconds RunUntil sleeps each frame, so that background threads can work.</summary>
-        public static int FrameSleepMilliseconds = 2;
+        public static int FrameSleepMilliseconds = 10;
 
         /// <summary>The folder for PlayerPrefs, Resources and the device id: UNITY_DATA_PATH, else ./unity-data; created on use.</summary>
         public static string DataPath
