@@ -73,7 +73,8 @@ namespace Host
             }
         }
 
-        private static GameObject Global()
+        /// <summary>Init's SceneGlobal root with its cameras, built inactive as Build builds it.</summary>
+        public static GameObject Global()
         {
             GameObject root = Root("SceneGlobal");
             MarkMain(root.AddComponent<SceneGlobal>());

@@ -48,12 +48,6 @@ namespace Tests
             Until(() => Player.Instance.PlayerAchievement.IsReady && polls > 0, "achievements");
         }
 
-        private static AchievementRpcReq Wait(AchievementRpcReq req)
-        {
-            Until(() => req.IsDone, "achievement reply");
-            return req;
-        }
-
         [Fact]
         public void AchievementsLoadTheGainedOneIsHintedAndItsRewardClaimed()
         {
@@ -77,7 +71,7 @@ namespace Tests
 
             bool rewarded = false;
             Global.Event.AddListener(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD, e => rewarded = true);
-            Assert.Null(Wait(achievements.ReceiveRewardItem(1)).Error);
+            Assert.Null(Done(achievements.ReceiveRewardItem(1)).Error);
             Assert.True(rewarded);
             AchievementReward reward = achievements.GetReward();
             Assert.Equal(1, reward.ID);
@@ -99,13 +93,13 @@ namespace Tests
             bool all = false;
             Global.Event.AddListener(SceneGlobalEventType.ON_RECEIVE_ACHV_REWARD_ALL, e => all = true);
 
-            Assert.Null(Wait(achievements.ReceiveRewardItemAll((int)GroupTypes.Story)).Error);
+            Assert.Null(Done(achievements.ReceiveRewardItemAll((int)GroupTypes.Story)).Error);
             Assert.True(all);
             Assert.All(achievements.GetTopLevelListByTypeAndCharacter(GroupTypes.Story), a => Assert.False(a.IsUnrewarded));
             Assert.True(achievements.HasUnrewarded());
 
-            Assert.Equal(AchievementExceptionNo.RPC_REWARD_ERROR, Wait(achievements.ReceiveRewardItem(1)).Error.No);
-            Assert.Equal(AchievementExceptionNo.RPC_REWARD_ALL_ERROR, Wait(achievements.ReceiveRewardItemAll((int)GroupTypes.Great)).Error.No);
+            Assert.Equal(AchievementExceptionNo.RPC_REWARD_ERROR, Done(achievements.ReceiveRewardItem(1)).Error.No);
+            Assert.Equal(AchievementExceptionNo.RPC_REWARD_ALL_ERROR, Done(achievements.ReceiveRewardItemAll((int)GroupTypes.Great)).Error.No);
             Assert.True(achievements.GetTopLevelListByTypeAndCharacter(GroupTypes.Battle).Single().IsUnrewarded);
         }
 

@@ -9,11 +9,11 @@ namespace Tests
 {
     // Job 31, the CG album: SubSceneAlbum (and SceneFinale) ask PlayerOwnership.GetOrPollCgsReq each time they open:
     // the first time for every CG unlocked (Ownership GetCgs), then for those unlocked since (PollCgs).
-    public class AlbumTests : HomeGame
+    public class AlbumTests : LoggedInGame
     {
         void AlbumTable()
         {
-            Table("album", typeof(AlbumDesignTable), new[]
+            DesignTables.Install("album", typeof(AlbumDesignTable), new[]
             {
                 new AlbumDesignData { id = 11, charId = 2, cgId = 11 },
                 new AlbumDesignData { id = 12, charId = 2, cgId = 12 },
@@ -51,7 +51,7 @@ namespace Tests
         public void WithSomeThingsDisabledTheBlacklistedCgsAreHidden()
         {
             AlbumTable();
-            Table("blacklist", typeof(BlacklistDesignTable), new[] { new BlacklistDesignData { id = 1, bgId = 12 } });
+            DesignTables.Install("blacklist", typeof(BlacklistDesignTable), new[] { new BlacklistDesignData { id = 1, bgId = 12 } });
             Server.Player.UnlockCg(11);
             Server.Player.UnlockCg(12);
             PlayerOwnership ownership = Player.Instance.PlayerOwnership;

@@ -11,7 +11,7 @@ namespace Tests
 {
     // A rule every model's request rests on: AsyncOpManager finishes a request that gets no reply in time with
     // the model's timeout error and sweeps it, so that a late reply is dropped.
-    public class AsyncOpTimeoutTests : CardsGame
+    public class AsyncOpTimeoutTests : LoggedInGame
     {
         [Fact]
         public void ARequestWithNoReplyTimesOutAfterItsTimeoutIsSweptAndItsLateReplyIsDropped()

@@ -14,13 +14,14 @@ using Game.Form.Table;
 using Game.Scene.Global;
 using UnityEngine;
 using Xunit;
+using static Tests.DesignTables;
 
 namespace Tests
 {
     // Job: the backpack. SubSceneBackpack buffers lock, carry and trash changes in PlayerBackpack's stashes and
     // pushes them in one batch, carries battle aids, extends the equipment backpack (as SceneGlobalBackpack's
     // EnsureSpace offers), refines and rolls back, and clears the new marks when it closes.
-    public class BackpackTests : CardsGame
+    public class BackpackTests : LoggedInGame
     {
         static PlayerBackpack _backpack { get { return Player.Instance.PlayerBackpack; } }
 
@@ -100,10 +101,9 @@ namespace Tests
             Give(501);
             Give(502);
             Assert.Equal(0, Give(503));
-            DesignTables.Write(DesignFileName.DESIGN_SYSTEM_COST, typeof(SystemCostDesignTable),
+            DesignTables.Install(DesignFileName.DESIGN_SYSTEM_COST, typeof(SystemCostDesignTable),
                 new[] { new SystemCostDesignData { id = 1, type = (int)CurrencyType.Gem, amount = 10 } });
-            DesignTables.Load(DesignFileName.DESIGN_SYSTEM_COST);
-            SceneGlobal global = Global();
+            SceneGlobal global = GlobalScene.Build();
             LoadBackpack();
             Done(Player.Instance.PlayerCurrency.SendBalanceRpcRequest(CurrencyType.Gem));
             Assert.True(_backpack.EquipmentIsFull());
@@ -111,7 +111,7 @@ namespace Tests
             SceneGlobalBackpack.EnsureSpaceResult? result = null;
             global.Backpack.EnsureSpace((r, args) => result = r);
             Assert.Equal("BackpackAskExtendNew", GlobalScene.ShownMessage(global));
-            Press(global, "left");
+            GlobalScene.Press(global, "left");
             Until(() => GlobalScene.ShownMessage(global) == "BackpackExtendSuccess", "the extension");
             Until(() => _backpack.EquipmentCapacity == 12, "the extended capacity");
             Assert.Null(result);
@@ -129,7 +129,7 @@ namespace Tests
             {
                 Give(501);
             }
-            SceneGlobal global = Global();
+            SceneGlobal global = GlobalScene.Build();
             LoadBackpack();
             int switched = 0;
             global.Backpack.Event.AddListener(SceneGlobalBackpackEvent.SWITCH_BACKPACK, e => switched++);
@@ -137,7 +137,7 @@ namespace Tests
             SceneGlobalBackpack.EnsureSpaceResult? result = null;
             global.Backpack.EnsureSpace((r, args) => result = r);
             Assert.Equal("BackpackIsFull", GlobalScene.ShownMessage(global));
-            Press(global, "left");
+            GlobalScene.Press(global, "left");
 
             Assert.Equal(SceneGlobalBackpack.EnsureSpaceResult.GoBackpack, result);
             Assert.Equal(1, switched);

@@ -7,7 +7,7 @@ namespace Tests
 {
     // Job 14: a battle. PlayerBattle verifies the battle's status, then plays a strategy each round until the result
     // and its rewards come.
-    public class BattleTests : RoutineGame
+    public class BattleTests : LoggedInGame
     {
         // The enemy plays Attack, Precision, Dodge; Dodge beats Attack, Attack Precision, Precision Dodge.
         static readonly int[] Winning = { (int)BattleStrategy.Dodge, (int)BattleStrategy.Attack, (int)BattleStrategy.Precision };

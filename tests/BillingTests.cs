@@ -17,7 +17,7 @@ namespace Tests
     // Job 23 (buy gems): the billing sub-scene's chain, from the class its panel calls on: PlayerBilling's web
     // requests to the stand-in web server (product list, order, verify, trade update) and BillingPlatform over
     // the Google billing stand-in, which answers unpaid. No purchase is credited unless the server verifies it.
-    public class BillingTests : IDisposable
+    public class BillingTests : FreshEngine
     {
         const string Rsa = "test-rsa-key";
 
@@ -28,7 +28,6 @@ namespace Tests
 
         public BillingTests()
         {
-            GameConfigs.ResetEngine();
             _web.Start(GameConfigs.FreePort());
             GameConfigs.Install(_web.Root + "version", _web.Root);
             var billingConfig = ScriptableObject.CreateInstance<ConfigBilling>();
@@ -44,29 +43,23 @@ namespace Tests
             _isFreeApp = ConfigManager.Instance.GetConfig<ConfigSetup>().Runtime.IsFreeApp;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             GoogleIAB.TestPurchasesSucceed = false;
             _platform.Dispose();
             _web.Stop();
             GameConfigs.Uninstall();
-            EngineHost.Reset();
-        }
-
-        static void Wait(Func<bool> done, string what)
-        {
-            Assert.True(EngineHost.RunUntil(done, 10f), "timed out waiting for " + what);
+            base.Dispose();
         }
 
         /// <summary>The product list from the web server, then the store's own list for its product ids.</summary>
         BillingGetListRequest.ProductItem ListProducts()
         {
-            BillingGetListRequest list = _billing.SendWebProductList((int)_platform.Platform, _isFreeApp);
-            Wait(() => list.IsDone, "the product list");
+            BillingGetListRequest list = Done(_billing.SendWebProductList((int)_platform.Platform, _isFreeApp), "the product list");
             Assert.Null(list.Error);
             _platform.ProductIDs = Array.ConvertAll(list.ProductList, item => item.productID);
             Player.Instance.StartCoroutine(_platform.RequestProductList(ConfigManager.Instance.GetConfig<ConfigBilling>().GoogleIABRsa, _platform.ProductIDs));
-            Wait(() => _platform.Skus != null, "the store's products");
+            Until(() => _platform.Skus != null, "the store's products");
             Assert.True(_platform.IsSupport);
             Assert.Equal(list.ProductList[0].productID, _platform.Skus[0].productId);
             return list.ProductList[0];
@@ -74,9 +67,7 @@ namespace Tests
 
         BillingPurchaseRequest Order(int key)
         {
-            BillingPurchaseRequest order = _billing.SendWebPurchase(Player.Instance.PlayerAcc.Acc, (int)_platform.Platform, key, _isFreeApp);
-            Wait(() => order.IsDone, "the order");
-            return order;
+            return Done(_billing.SendWebPurchase(Player.Instance.PlayerAcc.Acc, (int)_platform.Platform, key, _isFreeApp), "the order");
         }
 
         [Fact]
@@ -87,15 +78,14 @@ namespace Tests
             Assert.Null(order.Error);
             Assert.Equal(product.productID, order.productID);
 
-            BillingPlatformPurchaseRequest paid = _platform.Purchase(order.productID, order.tradeNo);
-            Wait(() => paid.IsDone, "the store");
+            BillingPlatformPurchaseRequest paid = Done(_platform.Purchase(order.productID, order.tradeNo), "the store");
             Assert.Equal(1, paid.Error.No);
             Assert.Null(paid.purchase);
             Assert.Null(_platform.PurchaseData);
             Assert.Equal(order.tradeNo, _platform.TradeNo);
 
-            BillingPurchaseUpdateRequest update = _billing.SendWebPurchaseUpdate(Player.Instance.PlayerAcc.Acc, (int)_platform.Platform, order.tradeNo, paid.Error.ToString());
-            Wait(() => update.IsDone, "the trade update");
+            BillingPurchaseUpdateRequest update = Done(_billing.SendWebPurchaseUpdate(Player.Instance.PlayerAcc.Acc, (int)_platform.Platform,
+                order.tradeNo, paid.Error.ToString()), "the trade update");
             Assert.Null(update.Error);
         }
 
@@ -104,14 +94,13 @@ namespace Tests
         {
             BillingPurchaseRequest order = Order(ListProducts().key);
             GoogleIAB.TestPurchasesSucceed = true;
-            BillingPlatformPurchaseRequest paid = _platform.Purchase(order.productID, order.tradeNo);
-            Wait(() => paid.IsDone, "the store");
+            BillingPlatformPurchaseRequest paid = Done(_platform.Purchase(order.productID, order.tradeNo), "the store");
             Assert.Null(paid.Error);
             Assert.Contains(order.tradeNo, paid.purchase.originalJson);
 
             BillingPurchaseVerifyRequest verify = _billing.SendWebPurchaseVerify(_web.GameServerId, Player.Instance.PlayerAcc.Acc,
                 (int)_platform.Platform, _isFreeApp, paid.purchase.signature, paid.purchase.originalJson);
-            Wait(() => verify.IsDone, "the verify");
+            Done(verify, "the verify");
             Assert.Equal(WebApiExceptionNo.WEB_API_ERRNO, verify.Error.No);
             Assert.EndsWith("number " + WebServer.ERRNO_NOT_PAID, verify.Error.Message);
             Assert.Null(verify.tradeNo);
@@ -125,8 +114,8 @@ namespace Tests
             Assert.EndsWith("number " + WebServer.ERRNO_PRODUCT_NOT_FOUND, order.Error.Message);
             Assert.Null(order.tradeNo);
 
-            BillingPurchaseUpdateRequest update = _billing.SendWebPurchaseUpdate(Player.Instance.PlayerAcc.Acc, (int)_platform.Platform, "no-such-trade", "failed");
-            Wait(() => update.IsDone, "the trade update");
+            BillingPurchaseUpdateRequest update = Done(_billing.SendWebPurchaseUpdate(Player.Instance.PlayerAcc.Acc, (int)_platform.Platform,
+                "no-such-trade", "failed"), "the trade update");
             Assert.EndsWith("number " + WebServer.ERRNO_TRADE_NOT_FOUND, update.Error.Message);
         }
     }

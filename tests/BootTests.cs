@@ -16,7 +16,7 @@ namespace Tests
     // Jobs: boot and load config; version check and asset download; pick a server. The levels are built by the host's
     // own level builder, the configs and the catalogue are the ones the host ships, and the stand-in web server serves
     // the host's patch folder, as `host/run.sh` joins them.
-    public class BootTests : IDisposable
+    public class BootTests : FreshEngine
     {
         private readonly Server.WebServer _web =
             new Server.WebServer { PatchDirectory = Path.Combine(AppContext.BaseDirectory, "patch") };
@@ -24,19 +24,18 @@ namespace Tests
 
         public BootTests()
         {
-            GameConfigs.ResetEngine();
             _web.Start(GameConfigs.FreePort());
             EngineHost.LevelLoading += OnLevelLoading;
             EngineHost.LevelLoading += Levels.Build;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             EngineHost.LevelLoading -= OnLevelLoading;
             EngineHost.LevelLoading -= Levels.Build;
             _web.Stop();
             GameConfigs.Uninstall();
-            EngineHost.Reset();
+            base.Dispose();
         }
 
         /// <summary>The shipped setup asks the stand-in on its default port; here it asks the one this test started.</summary>
@@ -55,17 +54,12 @@ namespace Tests
             Application.LoadLevel(SceneNameDefine.MAIN_SCENE_INIT);
         }
 
-        private static void Until(Func<bool> done, string what)
-        {
-            Assert.True(EngineHost.RunUntil(done, 20f), "timed out waiting for " + what);
-        }
-
         [Fact]
         public void InitGoesThroughPreloginWhichLoadsTheShippedConfigsToLogin()
         {
             Boot();
             // Found, not asked through its singleton: the prelogin scene destroys the singletons before it goes on.
-            Until(() => UnityEngine.Object.FindObjectOfType<SceneLogin>() != null, "the login scene");
+            Until(() => UnityEngine.Object.FindObjectOfType<SceneLogin>() != null, "the login scene", 20f);
 
             Assert.Equal(new[] { "init", "prelogin", "login" }, _levels);
             Assert.Null(ConfigManager.Instance.Error);
@@ -77,7 +71,7 @@ namespace Tests
         public void LoginFetchesTheCatalogueFromThePatchHostAndDownloadsItsBundles()
         {
             Boot();
-            Until(() => ClientPrefs.DownLoadData != null, "the download record");
+            Until(() => ClientPrefs.DownLoadData != null, "the download record", 20f);
 
             Assert.Equal(_web.Root + "patch/taiwan.android/", AssetBundlePath.Host);
             // The catalogue leads the configs to the bundle it lists.
@@ -100,12 +94,12 @@ namespace Tests
             setup.Default.ServerName = null;
             ConfigSetupAgent agent = ConfigSetupAgent.Instance;
             ConfigSetupAgentRequest info = agent.RequestInfo();
-            Until(() => info.IsDone, "the server list");
+            Until(() => info.IsDone, "the server list", 20f);
 
             Game.Conf.GameServer picked = agent.GetRuntimeServers()[0];
             agent.SetDefaultServerName(picked.Name);
             info = agent.RequestInfo();
-            Until(() => info.IsDone, "the version check of the start button");
+            Until(() => info.IsDone, "the version check of the start button", 20f);
 
             Assert.Null(info.Error);
             Assert.Equal(picked.Name, setup.Runtime.ServerDefault);

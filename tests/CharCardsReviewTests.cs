@@ -13,7 +13,7 @@ namespace Tests
 {
     // Job: review the character cards. SubSceneCharCardsReview shows PlayerCharacterCards' data, stages deletes
     // and bought slots while the panel is open and sends them all when it closes.
-    public class CharCardsReviewTests : CardsGame
+    public class CharCardsReviewTests : LoggedInGame
     {
         static global::Server.CharCard Card(string uid, uint addition)
         {
@@ -33,9 +33,8 @@ namespace Tests
             Server.Player.Cards.Add(Card("2", 0));
             Server.Player.ExtraCardSlots = 1;
             Server.Player.Balances[(uint)CurrencyType.Gold] = 100;
-            DesignTables.Write(DesignFileName.DESIGN_SYSTEM_COST, typeof(SystemCostDesignTable),
+            DesignTables.Install(DesignFileName.DESIGN_SYSTEM_COST, typeof(SystemCostDesignTable),
                 new[] { new SystemCostDesignData { id = 2, type = (int)CurrencyType.Gold, amount = 50 } });
-            DesignTables.Load(DesignFileName.DESIGN_SYSTEM_COST);
             Done(Player.Instance.PlayerCurrency.SendBalanceRpcRequest(CurrencyType.Gold));
             PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
             var events = new List<int>();

@@ -3,12 +3,13 @@ using Game.Backpack.Stash;
 using Game.Play;
 using Game.Play.Attrs;
 using Xunit;
+using static Tests.DesignTables;
 
 namespace Tests
 {
     // Job: the character profile. SubSceneCharInfo shows PlayerAttrs' basic and battle attributes (the server's
     // values with the carried equipment's bonus) and PlayerCommonInfo's level, rank and achievement counts.
-    public class CharInfoTests : CardsGame
+    public class CharInfoTests : LoggedInGame
     {
         [Fact]
         public void ProfileShowsTheServersAttributesWithTheCarriedEquipmentsBonus()

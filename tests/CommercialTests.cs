@@ -1,39 +1,24 @@
-using System;
 using System.Linq;
 using Game.Core.Form;
 using Game.Form;
 using Game.Form.Row;
 using Game.Form.Table;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     // Job: commercial gallery. SubSceneCommercial takes the commercial table from DesignTableManager and hands
     // all its ids and rows to the gallery panel.
-    public class CommercialTests : IDisposable
+    public class CommercialTests : FreshEngine
     {
-        public CommercialTests()
-        {
-            EngineHost.Reset();
-            DesignTables.UseFreshDataPath();
-        }
-
-        public void Dispose()
-        {
-            EngineHost.Reset();
-            DesignTables.Forget();
-        }
-
         [Fact]
         public void TheCommercialTableGivesEveryPageItsRowById()
         {
-            DesignTables.Write(DesignFileName.DESIGN_COMMERCIAL, typeof(CommercialDesignTable), new[]
+            DesignTables.Install(DesignFileName.DESIGN_COMMERCIAL, typeof(CommercialDesignTable), new[]
             {
                 new CommercialDesignData { id = 1, type = 1, type_title = "Update", order = 2, start_year = 2015, start_month = 3, start_day = 1, end_year = 2015, end_month = 3, end_day = 31 },
                 new CommercialDesignData { id = 2, type = 2, type_title = "Event", type_pic = "ad_event", order = 1 },
             });
-            DesignTables.Load(DesignFileName.DESIGN_COMMERCIAL);
 
             CommercialDesignTable table = DesignTableManager.Instance.GetDesignTable<CommercialDesignTable>();
             Assert.Equal(new[] { 1, 2 }, table.GetAllID().OrderBy(id => id));

@@ -8,7 +8,7 @@ namespace Tests
 {
     // Job 16: the martial competition. PlayerCompetition enters it the day before, gets the competitors, and after the
     // battles against them (PlayerBattle) checks the phase and ends it.
-    public class CompetitionTests : RoutineGame
+    public class CompetitionTests : LoggedInGame
     {
         const uint Competition = 0x18;
 

@@ -16,8 +16,7 @@ namespace Tests
             var deltas = new List<long>();
             currency.Event.AddListener(CurrencyEventType.BALANCE_CHANGED, e => deltas.Add(((BalanceChangedEventArgs)e.EventArgs).Delta));
             Server.Player.Balances[(uint)CurrencyType.Gold] = 500;
-            BalanceRpcRequest sync = currency.SendBalanceRpcRequest(CurrencyType.Gold);
-            Until(() => sync.IsDone, "the gold balance");
+            Done(currency.SendBalanceRpcRequest(CurrencyType.Gold), "the gold balance");
 
             Server.Push(global::Server.PlayerModules.BalanceChanged((uint)CurrencyType.Gold, -120));
             Until(() => currency.Balance(CurrencyType.Gold) == 380, "the first push");

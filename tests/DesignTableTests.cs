@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Reflection;
 using Game.Core.Common;
@@ -13,20 +12,8 @@ namespace Tests
 {
     // The rules the design tables rest on: DesignUtil finds each table by its [GameDesignTable] file name, and
     // DesignTableManager loads them into rows by id, dropping what it can't load.
-    public class DesignTableTests : IDisposable
+    public class DesignTableTests : FreshEngine
     {
-        public DesignTableTests()
-        {
-            EngineHost.Reset();
-            DesignTables.UseFreshDataPath();
-        }
-
-        public void Dispose()
-        {
-            EngineHost.Reset();
-            DesignTables.Forget();
-        }
-
         [Fact]
         public void EveryTaggedFileNameMapsToItsTableType()
         {

@@ -1,8 +1,14 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Game.Common;
 using Game.Core.Common;
 using Game.Core.Form;
+using Game.Form;
+using Game.Form.Row;
+using Game.Form.Table;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -16,17 +22,6 @@ namespace Tests
     /// </summary>
     public static class DesignTables
     {
-        /// <summary>A fresh data folder for PlayerPrefs and Resources; Forget gives the default back.</summary>
-        public static void UseFreshDataPath()
-        {
-            EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "titan-tests", Guid.NewGuid().ToString("N"));
-        }
-
-        public static void Forget()
-        {
-            EngineHost.DataPath = null;
-        }
-
         /// <summary>Writes the table asset: its type and its serialized rows.</summary>
         public static void Write(string fileName, Type tableType, IEnumerable rows)
         {
@@ -49,6 +44,36 @@ namespace Tests
                 manager.AddPreloadDesignTable(fileName);
             }
             Assert.True(EngineHost.RunUntil(() => manager.Ready, 10f), "design tables not loaded");
+        }
+
+        /// <summary>Writes one table and loads it.</summary>
+        public static void Install(string fileName, Type tableType, IEnumerable rows)
+        {
+            Write(fileName, tableType, rows);
+            Load(fileName);
+        }
+
+        /// <summary>The item table with these rows and the refine tables an item reads, without rows.</summary>
+        public static void Items(params ItemDesignData[] rows)
+        {
+            Write(DesignFileName.DESIGN_ITEM, typeof(ItemDesignTable), rows);
+            Write(DesignFileName.DESIGN_REFINEOTHER, typeof(RefineOtherDesignTable), new RefineOtherDesignData[0]);
+            Write(DesignFileName.DESIGN_REFINE_ABILITY, typeof(RefineAbilityDesignTable), new RefineAbilityDesignData[0]);
+            Load(DesignFileName.DESIGN_ITEM, DesignFileName.DESIGN_REFINEOTHER, DesignFileName.DESIGN_REFINE_ABILITY);
+        }
+
+        public static ItemDesignData Item(int id, Game.Backpack.ItemType type, int attack = 0)
+        {
+            return new ItemDesignData { id = id, type = (int)type, attack = attack, maxLevel = 10 };
+        }
+
+        /// <summary>A row for every system message, reading as the name of its SysMsgID unless texts gives it other text.</summary>
+        public static IEnumerable<SysMsgDesignData> SysMsgs(IDictionary<SysMsgID, string> texts = null)
+        {
+            return Enum.GetValues(typeof(SysMsgID)).Cast<SysMsgID>().Distinct().Select(id => new SysMsgDesignData
+            {
+                id = (int)id, text = texts != null && texts.ContainsKey(id) ? texts[id] : id.ToString(),
+            });
         }
     }
 }

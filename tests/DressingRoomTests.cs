@@ -10,13 +10,14 @@ using Game.Play.Clothes;
 using Game.Scene.SubScene;
 using UnityEngine;
 using Xunit;
+using static Tests.DesignTables;
 
 namespace Tests
 {
     // Job: the dressing room. SubSceneDressingRoom lists PlayerClothes' owned outfits and changes the worn one;
     // the outfit list's reply looks at the current scene for level-up notices, so the test makes the dressing
     // room (not woken: it has no prefab here) the current scene.
-    public class DressingRoomTests : CardsGame
+    public class DressingRoomTests : LoggedInGame
     {
         public DressingRoomTests()
         {
@@ -26,9 +27,8 @@ namespace Tests
             Server.Player.OwnedClothes[7] = 2;
             Items(new ItemDesignData { id = 1, type = (int)ItemType.Clothes, foreignId = 11, maxLevel = 3 },
                 new ItemDesignData { id = 7, type = (int)ItemType.Clothes, foreignId = 17, maxLevel = 3 });
-            DesignTables.Write(DesignFileName.DESIGN_CLOTH, typeof(ClothDesignTable),
+            DesignTables.Install(DesignFileName.DESIGN_CLOTH, typeof(ClothDesignTable),
                 new[] { new ClothDesignData { id = 11, charID = 1 }, new ClothDesignData { id = 17, charID = 1 } });
-            DesignTables.Load(DesignFileName.DESIGN_CLOTH);
             var room = new GameObject("dressing_room");
             room.SetActive(false);
             SceneManager.Instance.RegisterCurScene(room.AddComponent<SubSceneDressingRoom>());
@@ -62,7 +62,7 @@ namespace Tests
         [Fact]
         public void AnOutfitNotOwnedIsRefusedWithAMessageAndTheWornOneStays()
         {
-            SceneGlobal global = Global();
+            SceneGlobal global = GlobalScene.Build();
             PlayerClothes clothes = Player.Instance.PlayerClothes;
             Done(clothes.SendClothesReq());
             object shown = null;

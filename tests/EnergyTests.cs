@@ -7,7 +7,7 @@ namespace Tests
 {
     // The player's energy: PlayerEnergy takes it from the server, refills a point every 180 s up to the cap, and
     // applies the server's change pushes within the cap.
-    public class EnergyTests : RoutineGame
+    public class EnergyTests : LoggedInGame
     {
         [Fact]
         public void EnergyRefillsOverTimeAndAChangeIsHeldAtTheCap()

@@ -9,7 +9,7 @@ namespace Tests
     // Job: the ending and saving the character card. SceneFinale asks PlayerFinale for the ending's data,
     // saves the play as a card through PlayerCharacterCards (buying a slot when none is free) and settles
     // the ending with Over; the panels only show what these models hold.
-    public class FinaleTests : CardsGame
+    public class FinaleTests : LoggedInGame
     {
         void InFinale()
         {

@@ -11,7 +11,7 @@ namespace Tests
     // given the story's character (CommonInfo SetNewCharacter 2); a player with no character picks one in the prologue
     // sub-scene, which reads the characters owned (Ownership GetOwnership, PollOwnership), buys a locked one
     // (BuyCharacter) and sets it (SetNewCharacter). The tutorial's panel_tutorial is a prefab the engine can't have.
-    public class FirstPlayTests : HomeGame
+    public class FirstPlayTests : LoggedInGame
     {
         [Fact]
         public void PlayerWithNoCharacterBuysOneInThePrologueAndSetsIt()

@@ -14,22 +14,19 @@ namespace Tests
         const string Three = "A0000003";
 
         readonly PlayerFriend _friend;
-        readonly List<KeyValuePair<int, FriendEvent>> _events = new List<KeyValuePair<int, FriendEvent>>();
+        readonly List<KeyValuePair<int, FriendEvent>> _events;
 
         public FriendTests()
         {
             _friend = Player.Instance.PlayerFriend;
-            for (int type = FriendEventType.GET_FRIEND_LIST; type <= FriendEventType.SYSTEM_MENU_NOTICE; type++)
-            {
-                int eventType = type;
-                _friend.Event.AddListener(eventType, e => _events.Add(new KeyValuePair<int, FriendEvent>(eventType, e)));
-            }
+            _events = Record(_friend.Event, Enumerable.Range(FriendEventType.GET_FRIEND_LIST,
+                FriendEventType.SYSTEM_MENU_NOTICE - FriendEventType.GET_FRIEND_LIST + 1).ToArray());
         }
 
         FriendEvent Answer(FriendRpcReq req, int eventType)
         {
             Until(() => _events.Any(e => e.Key == eventType), "friend event " + eventType);
-            Until(() => req.IsDone, "the friend request");
+            Done(req, "the friend request");
             Assert.Null(req.Error);
             FriendEvent answer = _events.Last(e => e.Key == eventType).Value;
             _events.Clear();
@@ -123,8 +120,7 @@ namespace Tests
             Assert.Equal(Two, Server.Player.AssistAcc);
 
             _friend.NowAssist = null;
-            FriendRpcReq login = _friend.SendLoginGetAssistReq();
-            Until(() => login.IsDone, "the helper at login");
+            Done(_friend.SendLoginGetAssistReq(), "the helper at login");
             Assert.Equal(Two, _friend.NowAssist.acc);
             Assert.Equal(Server.Player.OtherPlayers[Two].Character, (uint)_friend.GetAssistChar());
         }
@@ -132,8 +128,7 @@ namespace Tests
         [Fact]
         public void AnEmptyListClearsAHeldListAndIsSilentWhenNoneIsHeld()
         {
-            FriendRpcReq first = _friend.SendGetFriendListReq();
-            Until(() => first.IsDone, "the empty friend list");
+            Done(_friend.SendGetFriendListReq(), "the empty friend list");
             Assert.Empty(_events);
 
             Server.Player.Friends.Add(Two);

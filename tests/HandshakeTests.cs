@@ -14,7 +14,7 @@ namespace Tests
 {
     // Job 9, load the player's data and enter the game: the requests of SceneLogin.FirstHandshake, then the phase
     // scene it switches to (PlayerProgress.GetPhaseSceneName).
-    public class HandshakeTests : HomeGame
+    public class HandshakeTests : LoggedInGame
     {
         static void AllDone(List<AsyncOpBase> reqs, string what)
         {
@@ -35,7 +35,7 @@ namespace Tests
             p.BasicAttrs[0] = 30;
             p.Phase = 5;
             p.Day = 7;
-            Table("date", typeof(DateDesignTable), new[] { new DateDesignData { id = 7, week = 7 } });
+            DesignTables.Install("date", typeof(DateDesignTable), new[] { new DateDesignData { id = 7, week = 7 } });
             Player player = Player.Instance;
             bool levelUp = false, sunday = false;
             player.PlayerCommonInfo.Event.AddListener(CommonInfoEvent.LEVEL_UP, e => levelUp = true);

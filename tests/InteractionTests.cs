@@ -1,8 +1,6 @@
 using System.Linq;
 using Game.Backpack;
-using Game.Form;
 using Game.Form.Row;
-using Game.Form.Table;
 using Game.Play;
 using Game.Play.Interaction;
 using Xunit;
@@ -11,19 +9,8 @@ namespace Tests
 {
     // Job 15: the touch mini-game. PlayerInteraction gets the game's data, uses an item, starts, and sends the score,
     // which brings the result: the next story and the bonuses.
-    public class InteractionTests : RoutineGame
+    public class InteractionTests : LoggedInGame
     {
-        public InteractionTests()
-        {
-            DesignTables.UseFreshDataPath();
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            DesignTables.Forget();
-        }
-
         [Fact]
         public void InfoItemStartAndScoreBringTheResult()
         {
@@ -31,11 +18,7 @@ namespace Tests
             {
                 CharId = 3, TargetScore = 10, Relationship = 2, SuccessAvg = 140, FailAvg = 141, BonusAttr = 5,
             };
-            DesignTables.Write(DesignFileName.DESIGN_ITEM, typeof(ItemDesignTable),
-                new[] { new ItemDesignData { id = 9001, type = (int)ItemType.Interaction, maxLevel = 1 } });
-            DesignTables.Write(DesignFileName.DESIGN_REFINEOTHER, typeof(RefineOtherDesignTable), new RefineOtherDesignData[0]);
-            DesignTables.Write(DesignFileName.DESIGN_REFINE_ABILITY, typeof(RefineAbilityDesignTable), new RefineAbilityDesignData[0]);
-            DesignTables.Load(DesignFileName.DESIGN_ITEM, DesignFileName.DESIGN_REFINEOTHER, DesignFileName.DESIGN_REFINE_ABILITY);
+            DesignTables.Items(new ItemDesignData { id = 9001, type = (int)ItemType.Interaction, maxLevel = 1 });
             Server.Player.GiveItem(3, new Server.BackpackItem { Iid = 9001 });
             Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
             Assert.Equal(1, Player.Instance.PlayerBackpack.GetItemCount(9001));

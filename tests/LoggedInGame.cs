@@ -1,4 +1,5 @@
-using System;
+using System.Collections.Generic;
+using Game.Core.Event;
 using Game.Play;
 using Game.Play.Session;
 using UnityEngine;
@@ -10,13 +11,12 @@ namespace Tests
     /// A fresh engine and a player logged in over TCP to the stand-in game server, as SceneLogin leaves
     /// it; a test then drives Player.Instance's models and steps the player loop.
     /// </summary>
-    public abstract class LoggedInGame : IDisposable
+    public abstract class LoggedInGame : FreshEngine
     {
         protected readonly Server.GameServer Server = new Server.GameServer();
 
         protected LoggedInGame()
         {
-            EngineHost.Reset();
             int port = Server.Start(0);
             bool loggedIn = false;
             PlayerSession session = Player.Instance.PlayerSession;
@@ -25,16 +25,21 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => loggedIn, 10f), "not logged in");
         }
 
-        public virtual void Dispose()
+        public override void Dispose()
         {
-            EngineHost.Reset();
+            base.Dispose();
             Server.Stop();
         }
 
-        /// <summary>Steps frames until done() holds; fails after ten simulated seconds.</summary>
-        protected static void Until(Func<bool> done, string what)
+        /// <summary>Records each event of the given types, in order.</summary>
+        protected static List<KeyValuePair<int, T>> Record<T>(EventDispatcher<T> dispatcher, params int[] types) where T : EventBase
         {
-            Assert.True(EngineHost.RunUntil(done, 10f), "timed out waiting for " + what);
+            var events = new List<KeyValuePair<int, T>>();
+            foreach (int type in types)
+            {
+                dispatcher.AddListener(type, e => events.Add(new KeyValuePair<int, T>(type, e)));
+            }
+            return events;
         }
     }
 }

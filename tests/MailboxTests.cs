@@ -9,7 +9,8 @@ using Xunit;
 namespace Tests
 {
     // Job: mailbox. SubSceneMailbox counts, lists and receives the mails through PlayerMail (idx 37/38); the
-    // stand-in server puts the attachments into the backpack and removes the mails.
+    // stand-in server puts the attachments into the backpack and removes the mails. A single good receive ends in
+    // PlayerClothes.PlayLevelUpNotice, which reads the current scene: the home level, whose start needs its prefabs.
     public class MailboxTests : SocialGame
     {
         private const int ElseItem = 3;
@@ -23,15 +24,9 @@ namespace Tests
             };
         }
 
-        private static MailRpcReq Wait(MailRpcReq req)
-        {
-            Until(() => req.IsDone, "mail reply");
-            return req;
-        }
-
         private void ListMails()
         {
-            Assert.Null(Wait(Player.Instance.PlayerMail.SendMailListReq()).Error);
+            Assert.Null(Done(Player.Instance.PlayerMail.SendMailListReq()).Error);
         }
 
         [Fact]
@@ -42,7 +37,7 @@ namespace Tests
             var _ = Global;
             PlayerMail mail = Player.Instance.PlayerMail;
 
-            Assert.Null(Wait(mail.SendMailCountReq()).Error);
+            Assert.Null(Done(mail.SendMailCountReq()).Error);
             Assert.Equal(2, mail.MailCount);
 
             ListMails();
@@ -53,7 +48,7 @@ namespace Tests
 
             List<int> received = null;
             mail.Event.AddListener(MailEventType.RECEIVE_ALL_ATTACHMENTS, e => received = (List<int>)e.Value);
-            Assert.Null(Wait(mail.SendReceiveAllReq()).Error);
+            Assert.Null(Done(mail.SendReceiveAllReq()).Error);
             Assert.Equal(new[] { 0, 1 }, received);
             Assert.Equal(0, mail.UnreadMailCount);
             Assert.Equal("MailReceiveSuccess", ShownMessage);
@@ -75,7 +70,7 @@ namespace Tests
             PlayerMail mail = Player.Instance.PlayerMail;
             ListMails();
 
-            MailRpcReq req = Wait(mail.SendReceiveAllReq());
+            MailRpcReq req = Done(mail.SendReceiveAllReq());
             Assert.Equal(MailExceptionNo.RPC_UNKNOWN_ERROR, req.Error.No);
             Assert.Equal(new[] { true, false }, mail.MailList.Select(m => m.read));
             Assert.Equal("MailCanNotReceiveAll", ShownMessage);
@@ -97,14 +92,14 @@ namespace Tests
             int lists = 0;
             mail.Event.AddListener(MailEventType.RECEIVE_MAIL_LIST, e => lists++);
 
-            MailRpcReq expired = Wait(mail.SendReceiveReq("m1"));
+            MailRpcReq expired = Done(mail.SendReceiveReq("m1"));
             Assert.Equal(MailExceptionNo.RPC_UNKNOWN_ERROR, expired.Error.No);
             Assert.Equal("MailExpiredMsg", ShownMessage);
             Until(() => lists == 1, "the list again");
             Assert.Equal(new[] { "m2" }, mail.MailList.Select(m => m.uid));
             GlobalScene.Confirm(Global);
 
-            Wait(mail.SendReceiveReq("gone"));
+            Done(mail.SendReceiveReq("gone"));
             Assert.Equal("failed (19)", ShownMessage);
             Assert.False(mail.MailList[0].read);
         }

@@ -8,7 +8,7 @@ namespace Tests
 {
     // Jobs 26 and 27 through PlayerMission (Mission 41/42): the poke round that a rewarded assist mission opens
     // (SubScenePoke), and the part-time jobs of SubSceneJob (JobOperate: 0 poll, 1 take or collect, 2 refresh, 3 abort).
-    public class MissionTests : HomeGame
+    public class MissionTests : LoggedInGame
     {
         const int HomeJob = 3;
 

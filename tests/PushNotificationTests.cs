@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Game.Core.Common;
-using Game.Core.Scene;
 using Game.Form;
 using Game.Form.Row;
 using Game.Form.Table;
@@ -16,24 +15,12 @@ namespace Tests
     // Job: local push notifications. When the game goes to the background, SceneGlobal schedules the reminders
     // of the push_notification table through PushNotification and the notifications plug-in; when it comes
     // back, it cancels them.
-    public class PushNotificationTests : IDisposable
+    public class PushNotificationTests : FreshEngine
     {
         private static readonly Regex Scheduled = new Regex(@"^EtceteraAndroid\.scheduleNotification #(\d+) in (\d+) s: (.*?) / (.*?) / ");
         private static readonly Regex Cancelled = new Regex(@"^EtceteraAndroid\.cancelNotification #(\d+)$");
 
         private readonly List<string> _log = new List<string>();
-
-        public PushNotificationTests()
-        {
-            EngineHost.Reset();
-            DesignTables.UseFreshDataPath();
-        }
-
-        public void Dispose()
-        {
-            EngineHost.Reset();
-            DesignTables.Forget();
-        }
 
         /// <summary>Starts the game with the table: the design tables and SceneGlobal, the log read.</summary>
         private void Start()
@@ -41,8 +28,7 @@ namespace Tests
             _log.Clear();
             Application.RegisterLogCallback((text, stack, type) => _log.Add(text));
             DesignTables.Load(DesignFileName.DESIGN_PUSH_NOTIFICATION);
-            SceneGlobal global = GlobalScene.Build();
-            Assert.True(EngineHost.RunUntil(() => global.IsReady, 5f));
+            GlobalScene.Build();
         }
 
         private static PushNotificationDesignData Row(int id, int type, string title, int year = 0, int month = 0, int day = 0, int hour = 0, int minute = 0, int v1 = 0)

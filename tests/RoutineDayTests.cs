@@ -12,7 +12,7 @@ namespace Tests
 {
     // Job 12: the scheduled days of the routine. A lesson day runs through PlayerEdu, an outdoor day through PlayerMap,
     // and between them SubSceneAvg polls, triggers and finishes the story events of PlayerEvent.
-    public class RoutineDayTests : RoutineGame
+    public class RoutineDayTests : LoggedInGame
     {
         const uint Outdoor = 0x16;
 

@@ -8,7 +8,7 @@ namespace Tests
 {
     // A request the server never answers ends at its 7 s deadline as each routine model's timeout error (16), which
     // the sub-scenes answer with the connection-lost message.
-    public class RoutineTimeoutTests : RoutineGame
+    public class RoutineTimeoutTests : LoggedInGame
     {
         [Fact]
         public void UnansweredRequestsOfEachRoutineModelTimeOut()

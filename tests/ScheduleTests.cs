@@ -1,5 +1,4 @@
 using Game.Form.Row;
-using Game.Form.Table;
 using Game.Play;
 using Game.Play.Currency;
 using Game.Play.Friend;
@@ -10,7 +9,7 @@ namespace Tests
 {
     // Job 11, plan the week: SubSceneSchedule buys a schedule ticket and hands the plan on, SubSceneAssist picks the
     // friend to assist and sends the plan (Schedule 51/52, Friend 29/30); the plan set starts the routine.
-    public class ScheduleTests : HomeGame
+    public class ScheduleTests : LoggedInGame
     {
         const int AdvancedTicket = 10101;
 
@@ -18,9 +17,7 @@ namespace Tests
         public void WeekIsPlannedWithATicketAndAFriendToAssistAndTheRoutineStarts()
         {
             Server.Player.Balances[1] = 100;
-            Table("item", typeof(ItemDesignTable), new[] { new ItemDesignData { id = AdvancedTicket, type = 101 } });
-            Table("refineother", typeof(RefineOtherDesignTable), new RefineOtherDesignData[0]);
-            Table("refine_ability", typeof(RefineAbilityDesignTable), new RefineAbilityDesignData[0]);
+            DesignTables.Items(new ItemDesignData { id = AdvancedTicket, type = 101 });
             Player player = Player.Instance;
             PlayerSchedule schedule = player.PlayerSchedule;
             PlayerFriend friend = player.PlayerFriend;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Game.Play;
 using Game.Play.Session;
@@ -9,20 +8,19 @@ namespace Tests
 {
     // Job: log in over TCP. Player's PlayerSession connects through StackCore/NetCore to the
     // stand-in game server, logs in, gets the "established" push and raises LoggedIn; heartbeats follow.
-    public class SessionLoginTests : IDisposable
+    public class SessionLoginTests : FreshEngine
     {
         readonly Server.GameServer _server = new Server.GameServer();
         readonly int _port;
 
         public SessionLoginTests()
         {
-            EngineHost.Reset();
             _port = _server.Start(0);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            EngineHost.Reset();
+            base.Dispose();
             _server.Stop();
         }
 

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using Game.Core.Asset;
-using Game.Core.Form;
+using Game.Form;
+using Game.Form.Row;
 using Game.Form.Table;
 using Game.Play;
 using Game.Play.Currency;
 using Game.Play.Shop;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -30,20 +28,23 @@ namespace Tests
             _currency = Player.Instance.PlayerCurrency;
             Server.Player.Balances[(uint)CurrencyType.Gem] = 500;
             Server.Player.Balances[(uint)CurrencyType.Gold] = 300;
-            ShopDesignTables.Install<ShopDesignTable>("shop",
-                ShopDesignTables.Row(101, ("shop_id", "1"), ("item", "1001"), ("type", "1"), ("value", "100")),
-                ShopDesignTables.Row(201, ("shop_id", "2"), ("item", "2001"), ("type", "2"), ("value", "50")));
-            BalanceRpcRequest sync = _currency.SendBalanceRpcRequest(CurrencyType.Gem, CurrencyType.Gold);
-            Until(() => sync.IsDone, "the balances");
+            Shop(new ShopDesignData { id = 101, shopID = 1, itemID = 1001, currentyType = 1, value = 100 },
+                new ShopDesignData { id = 201, shopID = 2, itemID = 2001, currentyType = 2, value = 50 });
+            Done(_currency.SendBalanceRpcRequest(CurrencyType.Gem, CurrencyType.Gold), "the balances");
+        }
+
+        /// <summary>Writes the shop table; the first Open loads it, so a test may write its own before.</summary>
+        static void Shop(params ShopDesignData[] rows)
+        {
+            DesignTables.Write(DesignFileName.DESIGN_SHOP, typeof(ShopDesignTable), rows);
         }
 
         ShopEvent Open(int shopId, out ShopRpcReq req)
         {
+            DesignTables.Load(DesignFileName.DESIGN_SHOP);
             ShopEvent listed = null;
             _shop.Event.AddListener(ShopEventType.SET_LIST_COMPLETE, e => listed = e);
-            req = _shop.SendOpenShopReq(shopId);
-            ShopRpcReq open = req;
-            Until(() => open.IsDone, "the list of shop " + shopId);
+            req = Done(_shop.SendOpenShopReq(shopId), "the list of shop " + shopId);
             return listed;
         }
 
@@ -52,8 +53,7 @@ namespace Tests
             ShopEvent reply = null;
             Action<ShopEvent> listener = e => reply = e;
             _shop.Event.AddListener(ShopEventType.BUY_REPLY, listener);
-            ShopRpcReq req = _shop.SendBuyReq(shopId, productId, currencyType, price, 1);
-            Until(() => req.IsDone, "the buy reply");
+            ShopRpcReq req = Done(_shop.SendBuyReq(shopId, productId, currencyType, price, 1), "the buy reply");
             _shop.Event.RemoveListener(ShopEventType.BUY_REPLY, listener);
             Assert.Null(req.Error);
             return reply;
@@ -70,9 +70,9 @@ namespace Tests
             Assert.Equal(100, product.price);
             Assert.Equal(99, product.nowItemAmount);
 
-            // What follows a good buy on screen (the item notice) needs the home level's global scene; the
-            // reply has set the stock the server reports by then, and the balance push follows it.
-            _shop.SendBuyReq(Mall, 101, product.currencyType, product.price, 1);
+            // A good buy shows its reward on SceneGlobal's change notice, then raises the reply; the balance push follows.
+            GlobalScene.Build();
+            Assert.Equal(ShopBuyErrno.Success, Buy(Mall, 101, product.currencyType, product.price).buyErrno);
             Until(() => _currency.Balance(CurrencyType.Gem) == 400, "the gem push");
             Assert.Equal(98, product.nowItemAmount);
             Assert.Equal(400, Server.Player.Balance((uint)CurrencyType.Gem));
@@ -126,8 +126,7 @@ namespace Tests
         [Fact]
         public void TheListTakesTheSalePriceAndLeavesOutProductsTheDesignTableLacks()
         {
-            ShopDesignTables.Install<ShopDesignTable>("shop",
-                ShopDesignTables.Row(103, ("shop_id", "1"), ("item", "1003"), ("type", "1"), ("value", "100"), ("sale", "80")));
+            Shop(new ShopDesignData { id = 103, shopID = 1, itemID = 1003, currentyType = 1, value = 100, sale = 80 });
             Server.Player.Shops[Mall].Add(new global::Server.ShopProduct { Id = 103, ItemId = 1003, CurrencyType = 1, Price = 80, Stock = 5 });
 
             ShopRpcReq open;
@@ -151,44 +150,11 @@ namespace Tests
             Assert.Equal(0, replies[0].pickupItems[10]);
             Assert.Equal(10, Server.Player.BackpackItems[0].Count);
 
-            ShopRpcReq again = _shop.SendGachaReq(1, PickupType.Ten);
-            Until(() => again.IsDone, "the refused draws");
+            Done(_shop.SendGachaReq(1, PickupType.Ten), "the refused draws");
             Assert.Equal(ShopGachaErrno.NotEnoughMoney, replies[1].gachaErrno);
             Assert.All(replies[1].pickupItems, item => Assert.Equal(0, item));
             Assert.Equal(230, Server.Player.Balance((uint)CurrencyType.Gem));
             Assert.Equal(230, _currency.Balance(CurrencyType.Gem));
-        }
-    }
-
-    /// <summary>
-    /// Puts a design table into DesignTableManager as if its asset had loaded: the rows go through the table's
-    /// own parser (PackDesignData) and its own conversion into the lookup. Installing again replaces the table.
-    /// </summary>
-    static class ShopDesignTables
-    {
-        public static Dictionary<string, string> Row(int id, params (string column, string value)[] cells)
-        {
-            var row = new Dictionary<string, string> { { "id", id.ToString() } };
-            foreach (var cell in cells) row[cell.column] = cell.value;
-            return row;
-        }
-
-        public static T Install<T>(string fileName, params Dictionary<string, string>[] rows) where T : ScriptableObject
-        {
-            T table = ScriptableObject.CreateInstance<T>();
-            var json = new Dictionary<string, Dictionary<string, string>>();
-            foreach (var row in rows) json[row["id"]] = row;
-            ((IPackDesignTable)table).PackDesignData(json);
-            typeof(T).GetMethod("ConvertDesign", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(table, null);
-            DesignTableManager tables = DesignTableManager.Instance;
-            ((Dictionary<string, AssetData>)Field(tables, "_tables"))[fileName] = new AssetData(table, fileName);
-            ((Dictionary<Type, string>)Field(tables, "_type2TableNameMap"))[typeof(T)] = fileName;
-            return table;
-        }
-
-        static object Field(object target, string name)
-        {
-            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Tests
 {
     // Job 13: the story (AVG) dialogue. PlayerAvg asks the server which story waits to be played, and records each one
     // played, which clears it.
-    public class StoryTests : RoutineGame
+    public class StoryTests : LoggedInGame
     {
         [Fact]
         public void WaitingStoryIsNamedAndItsRecordClearsIt()

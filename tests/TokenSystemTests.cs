@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Game.Play;
 using Game.Play.TokenSystem;
 using Xunit;
@@ -13,16 +14,13 @@ namespace Tests
         const int Token = 5;
 
         readonly PlayerTokenSystem _tokens;
-        readonly List<KeyValuePair<int, TokenSystemEvent>> _events = new List<KeyValuePair<int, TokenSystemEvent>>();
+        readonly List<KeyValuePair<int, TokenSystemEvent>> _events;
 
         public TokenSystemTests()
         {
             _tokens = Player.Instance.PlayerTokenSystem;
-            for (int type = TokenSystemEventType.GET_EXCHANGE_DATA; type <= TokenSystemEventType.ADD_TOKEN_COUNT; type++)
-            {
-                int eventType = type;
-                _tokens.Event.AddListener(eventType, e => _events.Add(new KeyValuePair<int, TokenSystemEvent>(eventType, e)));
-            }
+            _events = Record(_tokens.Event, Enumerable.Range(TokenSystemEventType.GET_EXCHANGE_DATA,
+                TokenSystemEventType.ADD_TOKEN_COUNT - TokenSystemEventType.GET_EXCHANGE_DATA + 1).ToArray());
             Server.Player.TokenRewards[11] = new global::Server.TokenReward { TokenId = Token, NeedCount = 10, ItemId = 3001 };
             Server.Player.TokenRewards[12] = new global::Server.TokenReward { TokenId = Token, NeedCount = 20, ItemId = 3002 };
             Server.Player.Tokens[Token] = 12;
@@ -30,16 +28,12 @@ namespace Tests
 
         GetTokenExchangeDataRpcRequest GetData()
         {
-            GetTokenExchangeDataRpcRequest req = _tokens.SendTokenExchangeDataData();
-            Until(() => req.IsDone, "the exchange data");
-            return req;
+            return Done(_tokens.SendTokenExchangeDataData(), "the exchange data");
         }
 
         GetTokenRewardRpcRequest Claim(int rewardId)
         {
-            GetTokenRewardRpcRequest req = _tokens.GetRewardRpcRequest(rewardId);
-            Until(() => req.IsDone, "the reward reply");
-            return req;
+            return Done(_tokens.GetRewardRpcRequest(rewardId), "the reward reply");
         }
 
         [Fact]

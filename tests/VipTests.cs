@@ -20,23 +20,19 @@ namespace Tests
             _vip = Player.Instance.PlayerVip;
             _currency = Player.Instance.PlayerCurrency;
             Server.Player.Balances[(uint)CurrencyType.Gem] = 1000;
-            BalanceRpcRequest sync = _currency.SendBalanceRpcRequest(CurrencyType.Gem);
-            Until(() => sync.IsDone, "the gem balance");
+            Done(_currency.SendBalanceRpcRequest(CurrencyType.Gem), "the gem balance");
         }
 
         VipStatusReq Status()
         {
-            VipStatusReq req = _vip.SendStatusReq();
-            Until(() => req.IsDone, "the VIP status");
+            VipStatusReq req = Done(_vip.SendStatusReq(), "the VIP status");
             Assert.Null(req.Error);
             return req;
         }
 
         VipBuyReq Buy(int level)
         {
-            VipBuyReq req = _vip.SendBuyReq(level);
-            Until(() => req.IsDone, "the VIP buy");
-            return req;
+            return Done(_vip.SendBuyReq(level), "the VIP buy");
         }
 
         [Fact]

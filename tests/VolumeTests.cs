@@ -1,26 +1,12 @@
-using System;
 using Game.Core.Audio;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     // Job: volume settings. PanelVolume sets the volumes through AudioSetting, which keeps them in ClientPrefs;
     // SceneInit applies them again at the next start.
-    public class VolumeTests : IDisposable
+    public class VolumeTests : FreshEngine
     {
-        public VolumeTests()
-        {
-            EngineHost.Reset();
-            DesignTables.UseFreshDataPath();
-        }
-
-        public void Dispose()
-        {
-            EngineHost.Reset();
-            DesignTables.Forget();
-        }
-
         [Fact]
         public void VolumesSetAreAppliedAgainAfterTheGameIsClosedAndStarted()
         {

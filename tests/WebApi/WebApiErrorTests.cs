@@ -7,13 +7,12 @@ using Game.Conf.Setup;
 using Game.Core.Conf;
 using Game.Core.WebApi;
 using Game.Play.Acc;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     // The error paths the web requests check, against a server that gives one canned reply.
-    public class WebApiErrorTests : IDisposable
+    public class WebApiErrorTests : FreshEngine
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _root = string.Format("http://127.0.0.1:{0}/", GameConfigs.FreePort());
@@ -22,18 +21,17 @@ namespace Tests
 
         public WebApiErrorTests()
         {
-            GameConfigs.ResetEngine();
             _listener.Prefixes.Add(_root);
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
             GameConfigs.Install(_root + "version", _root);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             _listener.Close();
             GameConfigs.Uninstall();
-            EngineHost.Reset();
+            base.Dispose();
         }
 
         private void Serve()
@@ -54,11 +52,6 @@ namespace Tests
             }
         }
 
-        private static void Wait(Func<bool> done)
-        {
-            Assert.True(EngineHost.RunUntil(done, 10f), "timed out");
-        }
-
         [Theory]
         // A success reply without auid is error 19; any server errno is 16 with the errno kept.
         [InlineData("{\"errno\":0,\"data\":{}}", WebApiExceptionNo.WEB_API_MISSING_KEY)]
@@ -66,8 +59,7 @@ namespace Tests
         public void AccountCreateReply(string reply, int expected)
         {
             _body = reply;
-            var req = new PlayerAcc().AskLoginAcc(1, "device");
-            Wait(() => req.IsDone);
+            var req = Done(new PlayerAcc().AskLoginAcc(1, "device"));
 
             Assert.IsType<AccException>(req.Error);
             Assert.Equal(expected, req.Error.No);
@@ -81,8 +73,7 @@ namespace Tests
         public void TokenCreateReply(string reply, int expected)
         {
             _body = reply;
-            var req = new PlayerAcc().AskLoginToken(1, "auid", "device");
-            Wait(() => req.IsDone);
+            var req = Done(new PlayerAcc().AskLoginToken(1, "auid", "device"));
 
             Assert.Equal(expected, req.Error.No);
             Assert.Equal(string.Empty, req.Token);
@@ -93,8 +84,7 @@ namespace Tests
         {
             _status = 503;
             _body = string.Empty;
-            var req = ConfigSetupAgent.Instance.RequestInfo();
-            Wait(() => req.IsDone);
+            var req = Done(ConfigSetupAgent.Instance.RequestInfo());
 
             Assert.Null(req.Error);
             Assert.True(ConfigManager.Instance.GetConfig<ConfigSetup>().Runtime.InMaintenanceMode);

@@ -10,22 +10,11 @@ using UnityEngine;
 namespace Tests
 {
     /// <summary>
-    /// A fresh engine with the configs the host ships (host/patch/Resources), loaded through ConfigManager as the
-    /// prelogin scene loads them, their web addresses pointed at a local root.
+    /// The configs the host ships (host/patch/Resources), loaded through ConfigManager as the prelogin scene loads
+    /// them, their web addresses pointed at a local root.
     /// </summary>
     public static class GameConfigs
     {
-        private static int _frameSleep;
-
-        public static void ResetEngine()
-        {
-            EngineHost.Reset();
-            EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "titan-tests", Guid.NewGuid().ToString("N"));
-            // Real HTTP needs real time: each simulated frame waits a little longer than usual.
-            _frameSleep = EngineHost.FrameSleepMilliseconds;
-            EngineHost.FrameSleepMilliseconds = 10;
-        }
-
         /// <summary>Puts the app's Resources, as the host ships them, into the engine's data folder.</summary>
         public static void Ship()
         {
@@ -50,13 +39,10 @@ namespace Tests
             SetField(apis, "_webBillingRoot", webRoot);
         }
 
-        /// <summary>Takes the configs out again, so that destroying ConfigManager releases nothing, and
-        /// gives the engine its frame wait and data folder back.</summary>
+        /// <summary>Takes the configs out again, so that destroying ConfigManager releases nothing.</summary>
         public static void Uninstall()
         {
             SetField(ConfigManager.Instance, "_configAssets", null);
-            EngineHost.FrameSleepMilliseconds = _frameSleep;
-            EngineHost.DataPath = null;
         }
 
         public static int FreePort()

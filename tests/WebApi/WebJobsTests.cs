@@ -1,4 +1,3 @@
-using System;
 using Game.Conf;
 using Game.Conf.Setup;
 using Game.Core.Common;
@@ -7,14 +6,13 @@ using Game.Play;
 using Game.Play.Acc;
 using Server;
 using StandInGameServer = Server.GameServer;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     // Jobs: version check and server list; create an account and log in; issue, check and redeem a
     // transfer code. Each runs the game's own requests against the stand-in servers on 127.0.0.1.
-    public class WebJobsTests : IDisposable
+    public class WebJobsTests : FreshEngine
     {
         private readonly WebServer _web = new WebServer();
         private readonly StandInGameServer _game = new StandInGameServer();
@@ -22,30 +20,23 @@ namespace Tests
 
         public WebJobsTests()
         {
-            GameConfigs.ResetEngine();
             _web.GameServerPort = _gamePort;
             _web.Start(GameConfigs.FreePort());
             GameConfigs.Install(_web.Root + "version", _web.Root);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             _web.Stop();
             _game.Stop();
             GameConfigs.Uninstall();
-            EngineHost.Reset();
-        }
-
-        private static void Wait(Func<bool> done)
-        {
-            Assert.True(EngineHost.RunUntil(done, 10f), "timed out");
+            base.Dispose();
         }
 
         [Fact]
         public void VersionCheckPointsTheClientAtThisMachineAndListsTheGameServer()
         {
-            var req = ConfigSetupAgent.Instance.RequestInfo();
-            Wait(() => req.IsDone);
+            var req = Done(ConfigSetupAgent.Instance.RequestInfo());
 
             Assert.Null(req.Error);
             var setup = ConfigManager.Instance.GetConfig<ConfigSetup>();
@@ -63,18 +54,15 @@ namespace Tests
         {
             _game.Start(_gamePort);
             PlayerAcc acc = Player.Instance.PlayerAcc;
-            var accReq = acc.AskLoginAcc(1, acc.Duid);
-            Wait(() => accReq.IsDone);
+            var accReq = Done(acc.AskLoginAcc(1, acc.Duid));
             Assert.Null(accReq.Error);
             acc.Auid = accReq.Auid;
 
-            var tokenReq = acc.AskLoginToken(1, ClientPrefs.LoginAuid, acc.Duid);
-            Wait(() => tokenReq.IsDone);
+            var tokenReq = Done(acc.AskLoginToken(1, ClientPrefs.LoginAuid, acc.Duid));
             Assert.Null(tokenReq.Error);
             Assert.NotEmpty(tokenReq.Acc);
 
-            var login = Player.Instance.PlayerSession.Establish("127.0.0.1", _gamePort, tokenReq.Token, string.Empty, 30f);
-            Wait(() => login.IsDone);
+            var login = Done(Player.Instance.PlayerSession.Establish("127.0.0.1", _gamePort, tokenReq.Token, string.Empty, 30f));
             Assert.Null(login.Error);
             Assert.True(login.IsLoggedIn);
         }
@@ -83,30 +71,24 @@ namespace Tests
         public void TransferCodeIssuedOnOneDeviceHandsTheAccountToAnother()
         {
             PlayerAcc acc = Player.Instance.PlayerAcc;
-            var accReq = acc.AskLoginAcc(1, acc.Duid);
-            Wait(() => accReq.IsDone);
-            var tokenReq = acc.AskLoginToken(1, accReq.Auid, acc.Duid);
-            Wait(() => tokenReq.IsDone);
+            var accReq = Done(acc.AskLoginAcc(1, acc.Duid));
+            var tokenReq = Done(acc.AskLoginToken(1, accReq.Auid, acc.Duid));
 
-            var codeReq = acc.AskRedeemCode(accReq.Auid, acc.Duid);
-            Wait(() => codeReq.IsDone);
+            var codeReq = Done(acc.AskRedeemCode(accReq.Auid, acc.Duid));
             Assert.Null(codeReq.Error);
             Assert.NotEmpty(codeReq.Code);
             Assert.True(codeReq.Lifetime > 0);
 
-            var statusReq = acc.AskRedeemCodeStatus(accReq.Auid, acc.Duid);
-            Wait(() => statusReq.IsDone);
+            var statusReq = Done(acc.AskRedeemCodeStatus(accReq.Auid, acc.Duid));
             Assert.Null(statusReq.Error);
             Assert.Equal(codeReq.Code, statusReq.Code);
             Assert.True(statusReq.Cooldown > 0);
 
-            var submitReq = acc.SubmitRedeemCode(tokenReq.Acc, codeReq.Code, "other-device");
-            Wait(() => submitReq.IsDone);
+            var submitReq = Done(acc.SubmitRedeemCode(tokenReq.Acc, codeReq.Code, "other-device"));
             Assert.Null(submitReq.Error);
             Assert.Equal(accReq.Auid, submitReq.Auid);
 
-            var again = acc.SubmitRedeemCode(tokenReq.Acc, codeReq.Code, "third-device");
-            Wait(() => again.IsDone);
+            var again = Done(acc.SubmitRedeemCode(tokenReq.Acc, codeReq.Code, "third-device"));
             Assert.Equal(AccExceptionNo.WEB_API_ACC_OR_CODE_NOT_FOUND, again.Error.No);
         }
     }
