@@ -127,12 +127,7 @@ namespace Server
                 Strings = r.@string.Count > 0 ? r.@string[0].args : new List<byte[]>(),
                 Rpc = r,
             };
-            rpc.Rpc reply = handler(player, req);
-            if (reply == null && handler != Statistic)
-            {
-                Console.Error.WriteLine("GameServer: rpc index {0} cmd 0x{1:x} not answered", r.index, req.Cmd);
-            }
-            return reply;
+            return handler(player, req);
         }
 
         /// <summary>Session NotifySessionEstablished, pushed after a good login.</summary>
