@@ -35,8 +35,8 @@ namespace Tests
 
         private void Seed(uint id, uint group, uint item, uint count)
         {
-            Server.Player.AchievementsAchieved.Add(id);
-            Server.Player.AchievementsUnrewarded[id] = new UnrewardedAchievement { Group = group, ItemId = item, ItemCount = count };
+            ServerPlayer.AchievementsAchieved.Add(id);
+            ServerPlayer.AchievementsUnrewarded[id] = new UnrewardedAchievement { Group = group, ItemId = item, ItemCount = count };
         }
 
         /// <summary>What SceneGlobal does first: registers, loads the init data and polls until no result is left.</summary>
@@ -52,10 +52,10 @@ namespace Tests
         public void AchievementsLoadTheGainedOneIsHintedAndItsRewardClaimed()
         {
             Seed(1, 1, ItemPotion, 2);
-            Server.Player.AchievementsOpened.Add(2);
-            Server.Player.AchievementPoint = 40;
-            Server.Player.AchievementResults.Add("{\"type\":2,\"data\":{\"id\":3}}");
-            Server.Player.AchievementsUnrewarded[3] = new UnrewardedAchievement { Group = 3, ItemId = ItemPotion, ItemCount = 1 };
+            ServerPlayer.AchievementsOpened.Add(2);
+            ServerPlayer.AchievementPoint = 40;
+            ServerPlayer.AchievementResults.Add("{\"type\":2,\"data\":{\"id\":3}}");
+            ServerPlayer.AchievementsUnrewarded[3] = new UnrewardedAchievement { Group = 3, ItemId = ItemPotion, ItemCount = 1 };
             int polls = 0;
             Server.RequestReceived += r => { if (r.index == 57 && r.uint32[0].args[0] == 18) polls++; };
 
@@ -79,7 +79,7 @@ namespace Tests
             Assert.Equal(2, reward.Items.Single().Amount);
             Assert.False(first.IsUnrewarded);
             Assert.True(achievements.HasUnrewarded());
-            Assert.Equal(new uint[] { ItemPotion }, Server.Player.BackpackItems[ElseItem - 1].Values.Select(i => i.Iid));
+            Assert.Equal(new uint[] { ItemPotion }, ServerPlayer.BackpackItems[ElseItem - 1].Values.Select(i => i.Iid));
         }
 
         [Fact]

@@ -15,17 +15,8 @@ namespace Tests
 
         public AdTrackingTests()
         {
-            GameConfigs.Install("http://127.0.0.1/version", "http://127.0.0.1/");
             PartytrackDefine.IsStarted = false;
             Application.RegisterLogCallback((text, stack, type) => _log.Add(text));
-        }
-
-        public override void Dispose()
-        {
-            int frameSleep = EngineHost.FrameSleepMilliseconds;
-            GameConfigs.Uninstall();
-            EngineHost.FrameSleepMilliseconds = frameSleep;
-            base.Dispose();
         }
 
         [Fact]
@@ -41,8 +32,8 @@ namespace Tests
             Assert.True(req.IsDone);
             Assert.Null(req.Error);
             Player.Instance.PlayerStatistic.SendAdLogReq(AdLogCode.PV);
-            Until(() => Server.Player.AdLogs.Count == 2, "the ad logs");
-            Assert.Equal(new uint[] { 4, 5 }, Server.Player.AdLogs);
+            Until(() => ServerPlayer.AdLogs.Count == 2, "the ad logs");
+            Assert.Equal(new uint[] { 4, 5 }, ServerPlayer.AdLogs);
         }
 
         [Fact]

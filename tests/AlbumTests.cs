@@ -25,8 +25,8 @@ namespace Tests
         public void AlbumGetsTheCgsThenPollsForNewOnesEachTimeItOpens()
         {
             AlbumTable();
-            Server.Player.UnlockCg(11);
-            Server.Player.UnlockCg(21);
+            ServerPlayer.UnlockCg(11);
+            ServerPlayer.UnlockCg(21);
             PlayerOwnership ownership = Player.Instance.PlayerOwnership;
             bool got = false;
             ownership.Event.AddListener(OwnershipEventType.GET_CGS, e => got = true);
@@ -37,7 +37,7 @@ namespace Tests
             Assert.Equal(new[] { 11 }, ownership.GetCGs(2));
             Assert.Equal(new[] { 21 }, ownership.GetCGs(5));
 
-            Server.Player.UnlockCg(12);
+            ServerPlayer.UnlockCg(12);
             Assert.Null(Done(ownership.GetOrPollCgsReq(), "new CGs").Error);
             Assert.Equal(new[] { 11, 12 }, ownership.GetCGs(2));
             OwnershipRpcRequest again = ownership.GetOrPollCgsReq();
@@ -52,8 +52,8 @@ namespace Tests
         {
             AlbumTable();
             DesignTables.Install("blacklist", typeof(BlacklistDesignTable), new[] { new BlacklistDesignData { id = 1, bgId = 12 } });
-            Server.Player.UnlockCg(11);
-            Server.Player.UnlockCg(12);
+            ServerPlayer.UnlockCg(11);
+            ServerPlayer.UnlockCg(12);
             PlayerOwnership ownership = Player.Instance.PlayerOwnership;
             Done(ownership.GetOrPollCgsReq(), "all CGs");
             GameRuntime.DisableSomeThing = true;

@@ -16,7 +16,7 @@ namespace Tests
         [Fact]
         public void ARequestWithNoReplyTimesOutAfterItsTimeoutIsSweptAndItsLateReplyIsDropped()
         {
-            Server.Player.Cards.Add(new global::Server.CharCard { Uid = "1" });
+            ServerPlayer.Cards.Add(new global::Server.CharCard { Uid = "1" });
             var gate = new ManualResetEventSlim(false);
             Server.RequestReceived += r => { if (r.index == 15) gate.Wait(); };
             try

@@ -36,7 +36,7 @@ namespace Tests
 
         int Give(int iid, int bpType = 1, bool locked = false, uint maxLv = 1)
         {
-            return Server.Player.GiveItem(bpType, new global::Server.BackpackItem { Iid = (uint)iid, Locked = locked, MaxLv = maxLv });
+            return ServerPlayer.GiveItem(bpType, new global::Server.BackpackItem { Iid = (uint)iid, Locked = locked, MaxLv = maxLv });
         }
 
         void LoadBackpack()
@@ -78,10 +78,10 @@ namespace Tests
             _backpack.ChagneBattleAidCarry(aid, 1, true);
             AllDone(new[] { _backpack.SendBattleAidCarryReq() });
 
-            Assert.True(Server.Player.BackpackItems[0][1].Locked);
-            Assert.Equal(2, Server.Player.BackpackCarries[0][(int)ItemType.Weapon]);
-            Assert.False(Server.Player.BackpackItems[0].ContainsKey(armor));
-            Assert.Equal(1, Server.Player.BackpackCarries[1][1]);
+            Assert.True(ServerPlayer.BackpackItems[0][1].Locked);
+            Assert.Equal(2, ServerPlayer.BackpackCarries[0][(int)ItemType.Weapon]);
+            Assert.False(ServerPlayer.BackpackItems[0].ContainsKey(armor));
+            Assert.Equal(1, ServerPlayer.BackpackCarries[1][1]);
             Assert.True(sword.locked);
             Assert.Same(spear, _backpack.GetEquipmentCarries()[(int)ItemType.Weapon]);
             Assert.Equal(3, _backpack.EquipmentCost);
@@ -90,14 +90,14 @@ namespace Tests
 
             Assert.Null(Done(_backpack.SendClearNewReq()).Error);
             Assert.False(sword.newest || aid.newest);
-            Assert.DoesNotContain(Server.Player.BackpackItems.SelectMany(b => b.Values), i => i.Newest);
+            Assert.DoesNotContain(ServerPlayer.BackpackItems.SelectMany(b => b.Values), i => i.Newest);
         }
 
         [Fact]
         public void EnsureSpaceExtendsAFullEquipmentBackpackForGemsAndThenSaysOk()
         {
-            Server.Player.BackpackCapacities[0] = 2;
-            Server.Player.Balances[(uint)CurrencyType.Gem] = 10;
+            ServerPlayer.BackpackCapacities[0] = 2;
+            ServerPlayer.Balances[(uint)CurrencyType.Gem] = 10;
             Give(501);
             Give(502);
             Assert.Equal(0, Give(503));
@@ -118,13 +118,13 @@ namespace Tests
             GlobalScene.Confirm(global);
 
             Assert.Equal(SceneGlobalBackpack.EnsureSpaceResult.Ok, result);
-            Assert.Equal(0, Server.Player.Balances[(uint)CurrencyType.Gem]);
+            Assert.Equal(0, ServerPlayer.Balances[(uint)CurrencyType.Gem]);
         }
 
         [Fact]
         public void EnsureSpaceSendsThePlayerToAFullBackpackThatCannotGrow()
         {
-            Server.Player.BackpackCapacities[0] = 200;
+            ServerPlayer.BackpackCapacities[0] = 200;
             for (int i = 0; i < 200; i++)
             {
                 Give(501);
@@ -148,8 +148,8 @@ namespace Tests
         [InlineData(20, 0, "(0x00C8)")]
         public void TheExtensionStopsAtTheCapAndNeedsGems(int capacity, long gems, string errno)
         {
-            Server.Player.BackpackCapacities[0] = capacity;
-            Server.Player.Balances[(uint)CurrencyType.Gem] = gems;
+            ServerPlayer.BackpackCapacities[0] = capacity;
+            ServerPlayer.Balances[(uint)CurrencyType.Gem] = gems;
             LoadBackpack();
 
             var error = Done(_backpack.SendBackpackExtendReq()).Error;
@@ -180,7 +180,7 @@ namespace Tests
             Assert.Null(rollback.Error);
             Assert.Equal(1, rollback.oldItem.lv);
             Assert.Equal(3, _backpack.EquipmentCount);
-            Assert.Equal(new uint[] { 1, 1, 1 }, Server.Player.BackpackItems[0].Values.Select(i => i.Lv));
+            Assert.Equal(new uint[] { 1, 1, 1 }, ServerPlayer.BackpackItems[0].Values.Select(i => i.Lv));
 
             Assert.Equal(BackpackRpcExceptionNo.RPC_REFINE_INVALIDE_FEEDS, Done(_backpack.SendRefineRollbackReq(rollback.oldItem)).Error.No);
         }
@@ -191,7 +191,7 @@ namespace Tests
             Give(501, maxLv: 5);
             int locked = Give(502, locked: true);
             Give(503);
-            Server.Player.BackpackCarries[0][(int)ItemType.Armor] = 3;
+            ServerPlayer.BackpackCarries[0][(int)ItemType.Armor] = 3;
             LoadBackpack();
             BPItemInfos equipment = _backpack.GetEquipmentList();
             VrItem target = Find(equipment, 501), lockedItem = Find(equipment, 502), carried = Find(equipment, 503);
@@ -204,8 +204,8 @@ namespace Tests
             _backpack.ThrowTrashEquipment(lockedItem);
             var error = Done(_backpack.SendEquipmentTrashReq().Single()).Error;
             Assert.Equal(BackpackRpcExceptionNo.RPC_UNKNOWN_ERROR, error.No);
-            Assert.True(Server.Player.BackpackItems[0].ContainsKey(locked));
-            Assert.Equal(3, Server.Player.BackpackItems[0].Count);
+            Assert.True(ServerPlayer.BackpackItems[0].ContainsKey(locked));
+            Assert.Equal(3, ServerPlayer.BackpackItems[0].Count);
         }
 
         [Fact]
@@ -226,7 +226,7 @@ namespace Tests
 
             AllDone(_backpack.SendEquipmentLockReq());
             Assert.Equal(2, requests);
-            Assert.All(Server.Player.BackpackItems[0].Values, i => Assert.True(i.Locked));
+            Assert.All(ServerPlayer.BackpackItems[0].Values, i => Assert.True(i.Locked));
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace Tests
         [Fact]
         public void StatusVerifyStartsTheBattleAndThreeRoundsEndItWithRewards()
         {
-            Server.Player.Battle = new Server.BattleState { Enemy = 201 };
+            ServerPlayer.Battle = new Server.BattleState { Enemy = 201 };
             Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
             PlayerBattle battle = Player.Instance.PlayerBattle;
             var events = Record(battle.Event, BattleEventType.SET_INFO_COMPLETE, BattleEventType.START_PERFORM, BattleEventType.SET_IS_DONE);
@@ -36,7 +36,7 @@ namespace Tests
             Assert.Equal(300, battle.ResultInfo.score);
             Assert.Equal(300, battle.ResultInfo.money);
             Assert.Empty(battle.ResultInfo.item);
-            Assert.Equal(300, Server.Player.Balances[2]);
+            Assert.Equal(300, ServerPlayer.Balances[2]);
 
             // Once it is over, the status verify reports no battle.
             Assert.Null(Done(battle.SendStatusVerifyReq()).Error);
@@ -57,7 +57,7 @@ namespace Tests
             Assert.Equal(new[] { BattleEventType.GET_RPC_ERROR, BattleEventType.SET_IS_DONE }, events.Select(e => e.Key));
             Assert.Equal(1, events[0].Value.errno);
 
-            Server.Player.Battle = new Server.BattleState { Enemy = 201 };
+            ServerPlayer.Battle = new Server.BattleState { Enemy = 201 };
             BattleException mode = (BattleException)Done(battle.SendAssistSelectedReq(9, 0, 1)).Error;
             Assert.Equal(BattleExceptionNo.RPC_MODE_ERROR, mode.No);
             Assert.Contains("mode: 9", mode.Message);

@@ -29,10 +29,10 @@ namespace Tests
         [Fact]
         public void ReviewShowsTheSavedCardsAndSendsStagedDeletesAndSlotsOnClose()
         {
-            Server.Player.Cards.Add(Card("1", 120));
-            Server.Player.Cards.Add(Card("2", 0));
-            Server.Player.ExtraCardSlots = 1;
-            Server.Player.Balances[(uint)CurrencyType.Gold] = 100;
+            ServerPlayer.Cards.Add(Card("1", 120));
+            ServerPlayer.Cards.Add(Card("2", 0));
+            ServerPlayer.ExtraCardSlots = 1;
+            ServerPlayer.Balances[(uint)CurrencyType.Gold] = 100;
             DesignTables.Install(DesignFileName.DESIGN_SYSTEM_COST, typeof(SystemCostDesignTable),
                 new[] { new SystemCostDesignData { id = 2, type = (int)CurrencyType.Gold, amount = 50 } });
             Done(Player.Instance.PlayerCurrency.SendBalanceRpcRequest(CurrencyType.Gold));
@@ -66,9 +66,9 @@ namespace Tests
             cards.ClosePanelAndSendReq();
 
             Until(() => events.Count == 3, "the delete and expand replies");
-            Assert.Equal(new[] { "1" }, Server.Player.Cards.Select(c => c.Uid));
-            Assert.Equal(2, Server.Player.ExtraCardSlots);
-            Assert.Equal(50, Server.Player.Balances[(uint)CurrencyType.Gold]);
+            Assert.Equal(new[] { "1" }, ServerPlayer.Cards.Select(c => c.Uid));
+            Assert.Equal(2, ServerPlayer.ExtraCardSlots);
+            Assert.Equal(50, ServerPlayer.Balances[(uint)CurrencyType.Gold]);
             Assert.Equal(7, cards.CardSlots);
             Assert.Equal(new[] { "1" }, cards.GetAllUids());
 
@@ -83,8 +83,8 @@ namespace Tests
         [InlineData(1000, 45, CharCardsExcptionNo.MAX_SLOTS)]
         public void AStagedSlotTheServerRefusesIsDropped(long gold, int extraSlots, int expectedNo)
         {
-            Server.Player.Balances[(uint)CurrencyType.Gold] = gold;
-            Server.Player.ExtraCardSlots = extraSlots;
+            ServerPlayer.Balances[(uint)CurrencyType.Gold] = gold;
+            ServerPlayer.ExtraCardSlots = extraSlots;
             PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
             Done(cards.RequestInitData());
             CharCardsException error = null;
@@ -96,16 +96,16 @@ namespace Tests
             Until(() => error != null, "the refused expansion");
             Assert.Equal(expectedNo, error.No);
             Assert.Equal(5 + extraSlots, cards.CardSlots);
-            Assert.Equal(extraSlots, Server.Player.ExtraCardSlots);
+            Assert.Equal(extraSlots, ServerPlayer.ExtraCardSlots);
         }
 
         [Fact]
         public void DeletingACardTheServerNoLongerHasFailsAndTheCardStaysOffTheList()
         {
-            Server.Player.Cards.Add(Card("1", 120));
+            ServerPlayer.Cards.Add(Card("1", 120));
             PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
             Done(cards.RequestInitData());
-            Server.Player.Cards.Clear();
+            ServerPlayer.Cards.Clear();
             CharCardsException error = null;
             cards.Event.AddListener(CharCardsEventType.DELETE_CARD, e => error = e.Exception);
 

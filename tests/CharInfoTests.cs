@@ -15,12 +15,12 @@ namespace Tests
         public void ProfileShowsTheServersAttributesWithTheCarriedEquipmentsBonus()
         {
             uint[] attrs = { 50, 40, 30, 20, 10, 10, 10, 10, 10, 10, 20, 10, 150 };
-            attrs.CopyTo(Server.Player.BasicAttrs, 0);
-            Server.Player.Level = 3;
-            Server.Player.Rank = 2;
-            Server.Player.FinaleCount = 2;
-            Server.Player.GiveItem(1, new global::Server.BackpackItem { Iid = 501 });
-            Server.Player.BackpackCarries[0][(int)ItemType.Weapon] = 1;
+            attrs.CopyTo(ServerPlayer.BasicAttrs, 0);
+            ServerPlayer.Level = 3;
+            ServerPlayer.Rank = 2;
+            ServerPlayer.FinaleCount = 2;
+            ServerPlayer.GiveItem(1, new global::Server.BackpackItem { Iid = 501 });
+            ServerPlayer.BackpackCarries[0][(int)ItemType.Weapon] = 1;
             Items(Item(501, ItemType.Weapon, 12));
             Player player = Player.Instance;
             Done(player.PlayerBackpack.SendBackpackReq());

@@ -25,9 +25,9 @@ namespace Tests
         [Fact]
         public void ChannelsAreCountedAndChangedAndChatSentIsReceived()
         {
-            Server.Player.Name = "Ann";
-            Server.Player.CharId = CharacterId;
-            Server.Player.ChannelOthers[2] = 12;
+            ServerPlayer.Name = "Ann";
+            ServerPlayer.CharId = CharacterId;
+            ServerPlayer.ChannelOthers[2] = 12;
             var _ = Global;
             PlayerChannel channel = Player.Instance.PlayerChannel;
 
@@ -57,7 +57,7 @@ namespace Tests
         [Fact]
         public void RefusedChannelChangesShowTheSwitchFailureWithTheirError()
         {
-            Server.Player.ChannelOthers[3] = 50;
+            ServerPlayer.ChannelOthers[3] = 50;
             var _ = Global;
             PlayerChannel channel = Player.Instance.PlayerChannel;
             int Change(int chno)
@@ -76,7 +76,7 @@ namespace Tests
             var results = new List<int>();
             foreach (int chno in new[] { 1, 9, 3, 2 })
             {
-                Server.Player.ChannelRequestTimes.Clear();
+                ServerPlayer.ChannelRequestTimes.Clear();
                 results.Add(Change(chno));
             }
             results.Add(Change(1));

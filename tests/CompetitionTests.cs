@@ -15,10 +15,10 @@ namespace Tests
         [Fact]
         public void CompetitionOpensListsCompetitorsMovesWithItsBattlesAndEnds()
         {
-            Server.Player.Plan[2] = Competition;
-            Server.Player.Competitors.AddRange(new uint[] { 21, 22, 23 });
-            Server.Player.CompetitionPosition = 2;
-            Server.Player.CompetitionAvgs[(uint)CompetitionPhase.Opening] = 150;
+            ServerPlayer.Plan[2] = Competition;
+            ServerPlayer.Competitors.AddRange(new uint[] { 21, 22, 23 });
+            ServerPlayer.CompetitionPosition = 2;
+            ServerPlayer.CompetitionAvgs[(uint)CompetitionPhase.Opening] = 150;
             Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
             PlayerCompetition competition = Player.Instance.PlayerCompetition;
             PlayerBattle battle = Player.Instance.PlayerBattle;
@@ -55,7 +55,7 @@ namespace Tests
         [Fact]
         public void DayThatIsNotTheCompetitionIsAScheduleErrorThatEndsIt()
         {
-            Server.Player.CompetitionPhase = (uint)CompetitionPhase.Opening;
+            ServerPlayer.CompetitionPhase = (uint)CompetitionPhase.Opening;
             PlayerCompetition competition = Player.Instance.PlayerCompetition;
             var done = Record(competition.Event, CompetitionEventType.SET_IS_DONE);
             Done(competition.SendGetStatusReq());

@@ -56,7 +56,7 @@ namespace Tests
         {
             Type("/ mail 3001 2");
             Until(() => _printed.Any(l => l.StartsWith("[FFFFFF]mail ")), "the GM reply");
-            global::Server.ServerMail mail = Assert.Single(Server.Player.Mails);
+            global::Server.ServerMail mail = Assert.Single(ServerPlayer.Mails);
             Assert.Equal(new uint[] { 3001, 2 }, new[] { mail.ItemId, mail.Amount });
             Assert.Contains("[FFFFFF]mail " + mail.Uid + " sent[-]", _printed);
             Assert.Equal(string.Empty, _input.value);
@@ -89,13 +89,13 @@ namespace Tests
         [Fact]
         public void ProfilesAreDecodedAndAnUnknownPlayerIsNotFound()
         {
-            Server.Player.Name = "Ann";
-            Server.Player.Level = 7;
-            Server.Player.BasicAttrs[0] = 30;
+            ServerPlayer.Name = "Ann";
+            ServerPlayer.Level = 7;
+            ServerPlayer.BasicAttrs[0] = 30;
             PlayerShareInfo shareInfo = Player.Instance.PlayerShareInfo;
 
-            ShareInfoReq byAcc = shareInfo.SendFindByAccReq(Server.Player.Acc);
-            ShareInfoReq byUid = shareInfo.SendFindByUidReq(Server.Player.Uid);
+            ShareInfoReq byAcc = shareInfo.SendFindByAccReq(ServerPlayer.Acc);
+            ShareInfoReq byUid = shareInfo.SendFindByUidReq(ServerPlayer.Uid);
             ShareInfoReq nobody = shareInfo.SendFindByAccReq("A9999999");
             Until(() => byAcc.IsDone && byUid.IsDone && nobody.IsDone, "the profiles");
 

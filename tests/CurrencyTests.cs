@@ -15,7 +15,7 @@ namespace Tests
             PlayerCurrency currency = Player.Instance.PlayerCurrency;
             var deltas = new List<long>();
             currency.Event.AddListener(CurrencyEventType.BALANCE_CHANGED, e => deltas.Add(((BalanceChangedEventArgs)e.EventArgs).Delta));
-            Server.Player.Balances[(uint)CurrencyType.Gold] = 500;
+            ServerPlayer.Balances[(uint)CurrencyType.Gold] = 500;
             Done(currency.SendBalanceRpcRequest(CurrencyType.Gold), "the gold balance");
 
             Server.Push(global::Server.PlayerModules.BalanceChanged((uint)CurrencyType.Gold, -120));

@@ -21,10 +21,10 @@ namespace Tests
     {
         public DressingRoomTests()
         {
-            Server.Player.CharId = 1;
-            Server.Player.ClothesId = 1;
-            Server.Player.OwnedClothes[1] = 1;
-            Server.Player.OwnedClothes[7] = 2;
+            ServerPlayer.CharId = 1;
+            ServerPlayer.ClothesId = 1;
+            ServerPlayer.OwnedClothes[1] = 1;
+            ServerPlayer.OwnedClothes[7] = 2;
             Items(new ItemDesignData { id = 1, type = (int)ItemType.Clothes, foreignId = 11, maxLevel = 3 },
                 new ItemDesignData { id = 7, type = (int)ItemType.Clothes, foreignId = 17, maxLevel = 3 });
             DesignTables.Install(DesignFileName.DESIGN_CLOTH, typeof(ClothDesignTable),
@@ -55,7 +55,7 @@ namespace Tests
             Assert.Null(Done(clothes.SendChangeClothesReq(7)).Error);
             Assert.Equal(7, events[1].Value);
             Assert.Equal(7, clothes.CurClothesItemId);
-            Assert.Equal(7u, Server.Player.ClothesId);
+            Assert.Equal(7u, ServerPlayer.ClothesId);
             Assert.Equal(1, asked);
         }
 
@@ -73,7 +73,7 @@ namespace Tests
             Assert.Equal("DoesntOwnClothes", GlobalScene.ShownMessage(global));
             Assert.Equal(1, shown);
             Assert.Equal(1, clothes.CurClothesItemId);
-            Assert.Equal(1u, Server.Player.ClothesId);
+            Assert.Equal(1u, ServerPlayer.ClothesId);
         }
     }
 }

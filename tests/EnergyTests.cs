@@ -12,9 +12,9 @@ namespace Tests
         [Fact]
         public void EnergyRefillsOverTimeAndAChangeIsHeldAtTheCap()
         {
-            Server.Player.Energy = 40;
-            Server.Player.EnergyCap = 50;
-            Server.Player.EnergyBias = 170;
+            ServerPlayer.Energy = 40;
+            ServerPlayer.EnergyCap = 50;
+            ServerPlayer.EnergyBias = 170;
             PlayerEnergy energy = Player.Instance.PlayerEnergy;
             var changed = Record(energy.Event, EnergyEventType.ENERGY_CHANGED);
 
@@ -25,7 +25,7 @@ namespace Tests
             EngineHost.RunUntil(() => false, 11f, 0.5f);
             Assert.Equal(41, energy.GetEnergy());
 
-            Server.Push(global::Server.PlayerModules.ChangeEnergy(Server.Player, 20));
+            Server.Push(global::Server.PlayerModules.ChangeEnergy(ServerPlayer, 20));
             Until(() => changed.Count == 1, "the energy change");
             Assert.Equal(20, ((EnergyChangedEventArgs)changed[0].Value.EventArgs).Delta);
             Assert.Equal(50, energy.GetEnergy());

@@ -13,20 +13,20 @@ namespace Tests
     {
         void InFinale()
         {
-            Server.Player.Phase = global::Server.PlayerState.FinalePhase;
-            Server.Player.CharId = 1;
-            Server.Player.GratitudeFuture = new uint[] { 11, 70 };
-            Server.Player.KnightFuture = new uint[] { 21, 80 };
-            Server.Player.RelationshipFuture = new uint[] { 31, 90 };
-            Server.Player.FinaleAddition = 120;
+            ServerPlayer.Phase = global::Server.PlayerState.FinalePhase;
+            ServerPlayer.CharId = 1;
+            ServerPlayer.GratitudeFuture = new uint[] { 11, 70 };
+            ServerPlayer.KnightFuture = new uint[] { 21, 80 };
+            ServerPlayer.RelationshipFuture = new uint[] { 31, 90 };
+            ServerPlayer.FinaleAddition = 120;
         }
 
         [Fact]
         public void EndingDataThenTheSavedCardThenOverStartsANewPlay()
         {
             InFinale();
-            Server.Player.FinaleRewards.Add(new uint[] { 3, 1, 100 });
-            Server.Player.FinaleRewards.Add(new uint[] { 1, 2, 25 });
+            ServerPlayer.FinaleRewards.Add(new uint[] { 3, 1, 100 });
+            ServerPlayer.FinaleRewards.Add(new uint[] { 1, 2, 25 });
             PlayerFinale finale = Player.Instance.PlayerFinale;
             var events = new List<FinaleEvent>();
             finale.Event.AddListener(FinaleEventType.GET_DATA_FIN, events.Add);
@@ -51,14 +51,14 @@ namespace Tests
             cards.Event.AddListener(CharCardsEventType.SAVE_CHAR, saved.Add);
             Assert.Null(Done(cards.SendSaveCharToCard(7, (int)SaveCardType.Raw)).Error);
             Assert.Null(Assert.Single(saved).Exception);
-            var card = Assert.Single(Server.Player.Cards);
+            var card = Assert.Single(ServerPlayer.Cards);
             Assert.Equal(7u, card.CgFace);
             Assert.Equal(120u, card.Addition);
             Assert.Equal(new uint[] { 21, 80 }, card.Knight);
 
             Assert.Null(Done(finale.SendRPCToOver()).Error);
-            Assert.Equal(1u, Server.Player.FinaleCount);
-            Assert.Equal(1u, Server.Player.Phase);
+            Assert.Equal(1u, ServerPlayer.FinaleCount);
+            Assert.Equal(1u, ServerPlayer.Phase);
         }
 
         [Fact]
@@ -67,9 +67,9 @@ namespace Tests
             InFinale();
             for (int i = 0; i < 5; i++)
             {
-                Server.Player.Cards.Add(new global::Server.CharCard { Uid = Server.Player.NextCardUid() });
+                ServerPlayer.Cards.Add(new global::Server.CharCard { Uid = ServerPlayer.NextCardUid() });
             }
-            Server.Player.Balances[2] = 50;
+            ServerPlayer.Balances[2] = 50;
             PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
             Done(cards.RequestInitData());
             Assert.False(cards.CanSaveCard());
@@ -81,18 +81,18 @@ namespace Tests
             Assert.Null(Done(cards.SendCharCardsExpandSlot(1)).Error);
             Assert.Null(Assert.Single(expanded).Exception);
             Assert.Equal(6, cards.CardSlots);
-            Assert.Equal(0, Server.Player.Balances[2]);
+            Assert.Equal(0, ServerPlayer.Balances[2]);
 
             Assert.Null(Done(cards.SendSaveCharToCard(7, (int)SaveCardType.Raw)).Error);
             Assert.Equal(CharCardsExcptionNo.SAVED, Done(cards.SendSaveCharToCard(8, (int)SaveCardType.Raw)).Error.No);
-            Assert.Equal(6, Server.Player.Cards.Count);
+            Assert.Equal(6, ServerPlayer.Cards.Count);
         }
 
         [Fact]
         public void OutsideTheFinalePhaseTheEndingFailsWithTheDayAndIsNotSettled()
         {
             InFinale();
-            Server.Player.Phase = 1;
+            ServerPlayer.Phase = 1;
             PlayerFinale finale = Player.Instance.PlayerFinale;
             var events = new List<FinaleEvent>();
             finale.Event.AddListener(FinaleEventType.GET_DATA_FIN, events.Add);
@@ -102,7 +102,7 @@ namespace Tests
             Assert.Same(get.Error, Assert.Single(events).Exception);
             Assert.Null(finale.KnightFuture);
             Assert.Equal(FinaleException.TODAY_NOT_FINAL_DAY, Done(finale.SendRPCToOver()).Error.No);
-            Assert.Equal(0u, Server.Player.FinaleCount);
+            Assert.Equal(0u, ServerPlayer.FinaleCount);
         }
     }
 }

@@ -16,9 +16,9 @@ namespace Tests
         [Fact]
         public void PlayerWithNoCharacterBuysOneInThePrologueAndSetsIt()
         {
-            Server.Player.FirstTime = false;
-            Server.Player.Balances[1] = 500;
-            Server.Player.CharacterPrices[5] = 300;
+            ServerPlayer.FirstTime = false;
+            ServerPlayer.Balances[1] = 500;
+            ServerPlayer.CharacterPrices[5] = 300;
             PlayerCommonInfo info = Player.Instance.PlayerCommonInfo;
             PlayerOwnership ownership = Player.Instance.PlayerOwnership;
             PlayerCurrency currency = Player.Instance.PlayerCurrency;
@@ -45,7 +45,7 @@ namespace Tests
             Assert.True(set);
             Assert.Equal(5, info.CharId);
             Assert.True(info.HasCharacter());
-            Assert.Equal(5u, Server.Player.CharId);
+            Assert.Equal(5u, ServerPlayer.CharId);
         }
 
         [Fact]
@@ -61,7 +61,7 @@ namespace Tests
             Assert.Equal(2, info.CharId);
             Assert.Equal((int)global::Server.PlayerModules.DefaultClothesId, info.ClothesId);
             Assert.True(info.FirsTime);
-            Assert.False(Server.Player.FirstTime);
+            Assert.False(ServerPlayer.FirstTime);
         }
 
         [Theory]
@@ -69,8 +69,8 @@ namespace Tests
         [InlineData(5, 299L, OwnershipExcptionNo.GEM_NOT_ENOUGH)]
         public void BuyingAnOwnedOrUnaffordableCharacterFails(int charId, long gems, int expectedNo)
         {
-            Server.Player.Balances[1] = gems;
-            Server.Player.CharacterPrices[5] = 300;
+            ServerPlayer.Balances[1] = gems;
+            ServerPlayer.CharacterPrices[5] = 300;
             PlayerOwnership ownership = Player.Instance.PlayerOwnership;
             Done(ownership.SendGetOwnershipData(), "characters owned");
             OwnershipEvent failed = null;
@@ -81,14 +81,14 @@ namespace Tests
             Assert.Equal(expectedNo, ((OwnershipException)buy.Error).No);
             Assert.Equal(expectedNo, failed.Exception.No);
             Assert.Equal(new[] { 2 }, ownership.GetCharacters());
-            Assert.Equal(new List<uint> { 2 }, Server.Player.Characters);
-            Assert.Equal(gems, Server.Player.Balances[1]);
+            Assert.Equal(new List<uint> { 2 }, ServerPlayer.Characters);
+            Assert.Equal(gems, ServerPlayer.Balances[1]);
         }
 
         [Fact]
         public void SettingACharacterNotOwnedIsRefused()
         {
-            Server.Player.FirstTime = false;
+            ServerPlayer.FirstTime = false;
             PlayerCommonInfo info = Player.Instance.PlayerCommonInfo;
             bool set = false;
             info.Event.AddListener(CommonInfoEvent.SET_CHAR_ID_COMPLETE, e => set = true);
@@ -99,13 +99,13 @@ namespace Tests
             Assert.EndsWith("(0x0001)", req.CommonInfoException.Message);
             Assert.False(set);
             Assert.Equal(0, info.CharId);
-            Assert.Equal(0u, Server.Player.CharId);
+            Assert.Equal(0u, ServerPlayer.CharId);
         }
 
         [Fact]
         public void PrologueGetsTheCharactersUnlockedAgainstTheRules()
         {
-            Server.Player.CharactersQueue.AddRange(new uint[] { 7, 9 });
+            ServerPlayer.CharactersQueue.AddRange(new uint[] { 7, 9 });
 
             Assert.Null(Done(Player.Instance.PlayerOwnership.PollOwnershipRequest(), "unlock status").Error);
 

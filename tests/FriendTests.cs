@@ -40,9 +40,9 @@ namespace Tests
             Assert.Equal(FriendErrno.Success, found._errno);
             Assert.Equal("Player 2", found._friendStruct.name);
             Assert.Equal(FriendErrno.Success, Answer(_friend.SendInivteReq(found._friendStruct.acc), FriendEventType.INVITE_DONE)._errno);
-            Assert.Equal(new[] { Two }, Server.Player.InvitesSent);
+            Assert.Equal(new[] { Two }, ServerPlayer.InvitesSent);
 
-            Server.Push(global::Server.PlayerModules.InviteFrom(Server.Player, Three));
+            Server.Push(global::Server.PlayerModules.InviteFrom(ServerPlayer, Three));
             Until(() => _friend.HasInviteFl, "the invite notice");
             Answer(_friend.SendGetInviteListReq(), FriendEventType.GET_INVITE_LIST);
             Assert.Equal(new[] { Three }, _friend.InviteListIds);
@@ -61,8 +61,8 @@ namespace Tests
         [Fact]
         public void ARejectedInviteAndARemovedFriendLeaveTheirLists()
         {
-            Server.Player.Invites.Add(Two);
-            Server.Player.Friends.Add(Three);
+            ServerPlayer.Invites.Add(Two);
+            ServerPlayer.Friends.Add(Three);
             Answer(_friend.SendGetInviteListReq(), FriendEventType.GET_INVITE_LIST);
             Answer(_friend.SendGetFriendListReq(), FriendEventType.GET_FRIEND_LIST);
 
@@ -72,8 +72,8 @@ namespace Tests
             FriendEvent removed = Answer(_friend.SendRemoveFriendReq(Three), FriendEventType.REMOVE_DONE);
             Assert.Equal(Three, removed._friendID);
             Assert.Empty(_friend.FriendList);
-            Assert.Empty(Server.Player.Invites);
-            Assert.Empty(Server.Player.Friends);
+            Assert.Empty(ServerPlayer.Invites);
+            Assert.Empty(ServerPlayer.Friends);
 
             FriendEvent again = Answer(_friend.SendRemoveFriendReq(Three), FriendEventType.REMOVE_DONE);
             Assert.Equal(FriendErrno.FriendNotExist, again._errno);
@@ -87,28 +87,28 @@ namespace Tests
         public void SelfStrangersFriendsAndAFullListAreRefusedWithTheirErrno()
         {
             Assert.Equal(FriendErrno.FindTargetNotExist, Answer(_friend.SendSearchReq("A9999999"), FriendEventType.SEARCH_DONE)._errno);
-            Assert.Equal(FriendErrno.InviteSelf, Answer(_friend.SendInivteReq(Server.Player.Acc), FriendEventType.INVITE_DONE)._errno);
+            Assert.Equal(FriendErrno.InviteSelf, Answer(_friend.SendInivteReq(ServerPlayer.Acc), FriendEventType.INVITE_DONE)._errno);
             Assert.Equal(FriendErrno.FindTargetNotExist, Answer(_friend.SendInivteReq("A9999999"), FriendEventType.INVITE_DONE)._errno);
-            Server.Player.Friends.Add(Two);
+            ServerPlayer.Friends.Add(Two);
             Assert.Equal(FriendErrno.AlreadyIsFriend, Answer(_friend.SendInivteReq(Two), FriendEventType.INVITE_DONE)._errno);
 
-            for (int i = Server.Player.Friends.Count; i < FriendDefine.MaxFriend; i++)
+            for (int i = ServerPlayer.Friends.Count; i < FriendDefine.MaxFriend; i++)
             {
                 string acc = string.Format("B{0:D7}", i);
-                Server.Player.OtherPlayers[acc] = new global::Server.OtherPlayer { Acc = acc, Name = acc };
-                Server.Player.Friends.Add(acc);
+                ServerPlayer.OtherPlayers[acc] = new global::Server.OtherPlayer { Acc = acc, Name = acc };
+                ServerPlayer.Friends.Add(acc);
             }
-            Server.Player.Invites.Add(Three);
+            ServerPlayer.Invites.Add(Three);
             Assert.Equal(FriendErrno.SelfOverflow, Answer(_friend.SendInivteReq(Three), FriendEventType.INVITE_DONE)._errno);
             Assert.Equal(FriendErrno.SelfOverflow, Answer(_friend.SendInviteAcceptReq(Three), FriendEventType.ACCEPT_DONE)._errno);
-            Assert.Empty(Server.Player.InvitesSent);
-            Assert.Equal(new[] { Three }, Server.Player.Invites);
+            Assert.Empty(ServerPlayer.InvitesSent);
+            Assert.Equal(new[] { Three }, ServerPlayer.Invites);
         }
 
         [Fact]
         public void TheAssistListPutsFriendsFirstAndTheChosenHelperComesBackAtLogin()
         {
-            Server.Player.Friends.Add(Three);
+            ServerPlayer.Friends.Add(Three);
             Answer(_friend.SendGetAssistListReq(), FriendEventType.GET_ASSIST_LIST);
             Assert.Equal(new[] { Three, Two }, _friend.AssistListIds);
             Assert.Equal(FriendshipPoint.Friend, _friend.AssistList[Three].friendship_point);
@@ -117,12 +117,12 @@ namespace Tests
             _friend.NowAssist = _friend.AssistList[Two];
             FriendEvent set = Answer(_friend.SendSetAssistReq(Two), FriendEventType.SET_ASSIST);
             Assert.Equal(FriendErrno.Success, set._errno);
-            Assert.Equal(Two, Server.Player.AssistAcc);
+            Assert.Equal(Two, ServerPlayer.AssistAcc);
 
             _friend.NowAssist = null;
             Done(_friend.SendLoginGetAssistReq(), "the helper at login");
             Assert.Equal(Two, _friend.NowAssist.acc);
-            Assert.Equal(Server.Player.OtherPlayers[Two].Character, (uint)_friend.GetAssistChar());
+            Assert.Equal(ServerPlayer.OtherPlayers[Two].Character, (uint)_friend.GetAssistChar());
         }
 
         [Fact]
@@ -131,10 +131,10 @@ namespace Tests
             Done(_friend.SendGetFriendListReq(), "the empty friend list");
             Assert.Empty(_events);
 
-            Server.Player.Friends.Add(Two);
+            ServerPlayer.Friends.Add(Two);
             Answer(_friend.SendGetFriendListReq(), FriendEventType.GET_FRIEND_LIST);
             Assert.Equal(1, _friend.TotalFriends);
-            Server.Player.Friends.Clear();
+            ServerPlayer.Friends.Clear();
             Answer(_friend.SendGetFriendListReq(), FriendEventType.GET_FRIEND_LIST);
             Assert.Empty(_friend.FriendListIds);
             Assert.Equal(0, _friend.TotalFriends);

@@ -25,7 +25,7 @@ namespace Tests
         [Fact]
         public void FirstHandshakeLoadsThePlayerAndPicksThePhaseScene()
         {
-            var p = Server.Player;
+            var p = ServerPlayer;
             p.FirstTime = false;
             p.TutorialFinish = true;
             p.CharId = 2;
@@ -75,7 +75,7 @@ namespace Tests
         {
             PlayerProgress progress = Player.Instance.PlayerProgress;
             Done(progress.SendProgressReq(), "progress");
-            Server.Player.Phase = 0x0A;
+            ServerPlayer.Phase = 0x0A;
 
             ProgressReqRpc req = Done(progress.SendProgressReq(), "progress");
 

@@ -20,7 +20,7 @@ namespace Tests
         [Fact]
         public void StartMenuGetsBonusMissionsAndWeeklyReportAndRevertsTheWeek()
         {
-            var p = Server.Player;
+            var p = ServerPlayer;
             p.AssistMission = new MissionEntry { Id = 301, Type = 1, Goal = 5 };
             p.DailyMissions.Add(new MissionEntry { Id = 101, Type = 2, Status = 1 });
             p.RevertPermit = true;
@@ -90,7 +90,7 @@ namespace Tests
         [Fact]
         public void DailyMissionsListClaimableFirstAndRewardedLast()
         {
-            Server.Player.DailyMissions.AddRange(new[]
+            ServerPlayer.DailyMissions.AddRange(new[]
             {
                 new MissionEntry { Id = 101, Type = 2, Status = 3 },
                 new MissionEntry { Id = 102, Type = 2, Status = 0 },
@@ -108,8 +108,8 @@ namespace Tests
         [InlineData(false, "(0x0020)")]
         public void RewardOfAMissionNotAchievedIsRefused(bool assist, string errno)
         {
-            Server.Player.AssistMission = new MissionEntry { Id = 301, Type = 1 };
-            Server.Player.DailyMissions.Add(new MissionEntry { Id = 101, Type = 2 });
+            ServerPlayer.AssistMission = new MissionEntry { Id = 301, Type = 1 };
+            ServerPlayer.DailyMissions.Add(new MissionEntry { Id = 101, Type = 2 });
             PlayerMission mission = Player.Instance.PlayerMission;
             bool rewarded = false;
             mission.Event.AddListener(assist ? MissionEventType.ASSIST_REWARD : MissionEventType.DAILY_REWARD, e => rewarded = true);
@@ -119,20 +119,20 @@ namespace Tests
             Assert.Equal(MissionExceptionNo.RPC_UNKNOWN_ERROR, req.MissionException.No);
             Assert.EndsWith(errno, req.MissionException.Message);
             Assert.False(rewarded);
-            Assert.Equal(0u, assist ? Server.Player.AssistMission.Status : Server.Player.DailyMissions[0].Status);
+            Assert.Equal(0u, assist ? ServerPlayer.AssistMission.Status : ServerPlayer.DailyMissions[0].Status);
         }
 
         [Fact]
         public void EventHintNoticeIsRaisedForANewOrChangedValueOnly()
         {
-            Server.Player.EventHints[1] = 2;
-            Server.Player.EventHints[2] = 5;
+            ServerPlayer.EventHints[1] = 2;
+            ServerPlayer.EventHints[2] = 5;
             PlayerCommonInfo info = Player.Instance.PlayerCommonInfo;
             Done(info.SendEventHintReq(), "event hints");
             Assert.True(info.GetEventHintNotice(1));
             info.SetEventHintNotice(1, false);
             info.SetEventHintNotice(2, false);
-            Server.Player.EventHints[2] = 6;
+            ServerPlayer.EventHints[2] = 6;
 
             Done(info.SendEventHintReq(), "event hints");
 

@@ -14,12 +14,12 @@ namespace Tests
         [Fact]
         public void InfoItemStartAndScoreBringTheResult()
         {
-            Server.Player.Interaction = new Server.InteractionGame
+            ServerPlayer.Interaction = new Server.InteractionGame
             {
                 CharId = 3, TargetScore = 10, Relationship = 2, SuccessAvg = 140, FailAvg = 141, BonusAttr = 5,
             };
             DesignTables.Items(new ItemDesignData { id = 9001, type = (int)ItemType.Interaction, maxLevel = 1 });
-            Server.Player.GiveItem(3, new Server.BackpackItem { Iid = 9001 });
+            ServerPlayer.GiveItem(3, new Server.BackpackItem { Iid = 9001 });
             Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
             Assert.Equal(1, Player.Instance.PlayerBackpack.GetItemCount(9001));
             PlayerInteraction ia = Player.Instance.PlayerInteraction;
@@ -38,7 +38,7 @@ namespace Tests
             Assert.Equal(140, ia.NextAvg);
             Assert.Equal(new[] { 5, 12 }, ia.AttrsBonus.SelectMany(b => new[] { b.id, b.amount }));
             Assert.Empty(ia.ItemsBonus);
-            Assert.Equal(12u, Server.Player.BasicAttrs[4]);
+            Assert.Equal(12u, ServerPlayer.BasicAttrs[4]);
             Assert.Equal(new[] { InteractionEvent.DATA_READY, InteractionEvent.RECEIVE_RESULT }, events.Select(e => e.Key));
         }
 
@@ -52,7 +52,7 @@ namespace Tests
             Assert.Null(Done(ia.SendInfoReq()).Error);
             Assert.Equal(new[] { InteractionEvent.NO_PERMISSION }, events.Select(e => e.Key));
 
-            Server.Player.Interaction = new Server.InteractionGame { CharId = 3, TargetScore = 10, SuccessAvg = 140, FailAvg = 141 };
+            ServerPlayer.Interaction = new Server.InteractionGame { CharId = 3, TargetScore = 10, SuccessAvg = 140, FailAvg = 141 };
             InteractionException noItem = (InteractionException)Done(ia.SendItemReq(9001)).Error;
             Assert.Equal(InteractionExceptionNo.RPC_UNKNOWN_ERROR, noItem.No);
             Assert.Contains("(0x0053)", noItem.Message);

@@ -32,8 +32,8 @@ namespace Tests
         [Fact]
         public void MailsAreCountedListedAndAllAttachmentsReceived()
         {
-            Server.Player.Mails.Add(Mail("m1", ItemPotion, 2));
-            Server.Player.Mails.Add(Mail("m2", ItemTicket, 1));
+            ServerPlayer.Mails.Add(Mail("m1", ItemPotion, 2));
+            ServerPlayer.Mails.Add(Mail("m2", ItemTicket, 1));
             var _ = Global;
             PlayerMail mail = Player.Instance.PlayerMail;
 
@@ -52,9 +52,9 @@ namespace Tests
             Assert.Equal(new[] { 0, 1 }, received);
             Assert.Equal(0, mail.UnreadMailCount);
             Assert.Equal("MailReceiveSuccess", ShownMessage);
-            Assert.Empty(Server.Player.Mails);
+            Assert.Empty(ServerPlayer.Mails);
             Assert.Equal(new[] { (uint)ItemPotion, (uint)ItemTicket },
-                Server.Player.BackpackItems[ElseItem - 1].Values.Select(i => i.Iid));
+                ServerPlayer.BackpackItems[ElseItem - 1].Values.Select(i => i.Iid));
 
             mail.RemoveReadMail();
             Assert.Equal(0, mail.MailCount);
@@ -63,9 +63,9 @@ namespace Tests
         [Fact]
         public void ReceiveAllWithAFullBackpackReceivesWhatFitsAndSaysTheRestCannot()
         {
-            Server.Player.BackpackCapacities[ElseItem - 1] = 1;
-            Server.Player.Mails.Add(Mail("m1", ItemPotion, 1));
-            Server.Player.Mails.Add(Mail("m2", ItemTicket, 1));
+            ServerPlayer.BackpackCapacities[ElseItem - 1] = 1;
+            ServerPlayer.Mails.Add(Mail("m1", ItemPotion, 1));
+            ServerPlayer.Mails.Add(Mail("m2", ItemTicket, 1));
             var _ = Global;
             PlayerMail mail = Player.Instance.PlayerMail;
             ListMails();
@@ -76,19 +76,19 @@ namespace Tests
             Assert.Equal("MailCanNotReceiveAll", ShownMessage);
             GlobalScene.Confirm(Global);
             Assert.Equal("MailReceiveSuccess", ShownMessage);
-            Assert.Equal(new[] { "m2" }, Server.Player.Mails.Select(m => m.Uid));
+            Assert.Equal(new[] { "m2" }, ServerPlayer.Mails.Select(m => m.Uid));
         }
 
         [Fact]
         public void ReceivingAnExpiredMailSaysSoAndListsAgainAndAMissingOneFailsWithItsNumber()
         {
             SysMsgTexts[Game.Common.SysMsgID.MailReceiveFail] = "failed ({0})";
-            Server.Player.Mails.Add(Mail("m1", ItemPotion, 1));
-            Server.Player.Mails.Add(Mail("m2", ItemTicket, 1));
+            ServerPlayer.Mails.Add(Mail("m1", ItemPotion, 1));
+            ServerPlayer.Mails.Add(Mail("m2", ItemTicket, 1));
             var _ = Global;
             PlayerMail mail = Player.Instance.PlayerMail;
             ListMails();
-            Server.Player.Mails[0].Timestamp -= 15 * 24 * 3600;
+            ServerPlayer.Mails[0].Timestamp -= 15 * 24 * 3600;
             int lists = 0;
             mail.Event.AddListener(MailEventType.RECEIVE_MAIL_LIST, e => lists++);
 

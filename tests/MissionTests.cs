@@ -15,7 +15,7 @@ namespace Tests
         [Fact]
         public void RewardedAssistOpensAPokeRoundThatEndsOnSlotZero()
         {
-            Server.Player.AssistMission = new MissionEntry { Id = 301, Type = 1, Status = 1 };
+            ServerPlayer.AssistMission = new MissionEntry { Id = 301, Type = 1, Status = 1 };
             PlayerMission mission = Player.Instance.PlayerMission;
             var poked = new List<int>();
             bool rewarded = false;
@@ -32,14 +32,14 @@ namespace Tests
 
             Assert.Equal(new[] { 4, 0 }, poked);
             Assert.Equal(new[] { 4, 0 }, mission.PokeInfo.slot);
-            Assert.Equal(4u, Server.Player.AssistMission.Status);
+            Assert.Equal(4u, ServerPlayer.AssistMission.Status);
         }
 
         [Fact]
         public void PokeOfAPokedSlotOrBeyondTheCountIsRefused()
         {
-            Server.Player.AssistMission = new MissionEntry { Id = 301, Type = 1, Status = 3 };
-            Server.Player.AssistPokes = 2;
+            ServerPlayer.AssistMission = new MissionEntry { Id = 301, Type = 1, Status = 3 };
+            ServerPlayer.AssistPokes = 2;
             PlayerMission mission = Player.Instance.PlayerMission;
             Done(mission.SendAssistPokeInfoReq(), "poke info");
             Done(mission.SendAssistPokeReq(1), "poke");
@@ -59,8 +59,8 @@ namespace Tests
         [Fact]
         public void PartTimeJobIsOfferedTakenAndCollected()
         {
-            Server.Player.Day = 1;
-            Server.Player.JobPool.AddRange(new uint[] { 2001, 2002 });
+            ServerPlayer.Day = 1;
+            ServerPlayer.JobPool.AddRange(new uint[] { 2001, 2002 });
             PlayerMission mission = Player.Instance.PlayerMission;
 
             Assert.Null(Done(mission.SendJobOperateReq(0, HomeJob), "poll").Error);
@@ -72,7 +72,7 @@ namespace Tests
             Assert.True(mission.JobInfo.abortable);
             Assert.False(mission.JobInfo.refreshable);
 
-            Server.Player.Jobs[HomeJob].Complete = true;
+            ServerPlayer.Jobs[HomeJob].Complete = true;
             Done(mission.SendJobOperateReq(0, HomeJob), "poll");
             Assert.True(mission.JobInfo.complete);
             Assert.Null(Done(mission.SendJobOperateReq(1, HomeJob), "collect").Error);
@@ -85,9 +85,9 @@ namespace Tests
         [Fact]
         public void OfferedJobIsRefreshedForGemsAndOnlyATakenJobAbortedForGold()
         {
-            Server.Player.Balances[1] = 15;
-            Server.Player.Balances[2] = 10000;
-            Server.Player.JobPool.AddRange(new uint[] { 2001, 2002 });
+            ServerPlayer.Balances[1] = 15;
+            ServerPlayer.Balances[2] = 10000;
+            ServerPlayer.JobPool.AddRange(new uint[] { 2001, 2002 });
             PlayerMission mission = Player.Instance.PlayerMission;
             Done(mission.SendJobOperateReq(0, HomeJob), "poll");
 
@@ -102,8 +102,8 @@ namespace Tests
             Assert.EndsWith("(0x0034)", refreshTaken.MissionException.Message);
             Assert.Equal(2001, mission.JobInfo.id);
             Assert.Equal(0, mission.JobInfo.start);
-            Assert.Equal(0, Server.Player.Balances[1]);
-            Assert.Equal(0, Server.Player.Balances[2]);
+            Assert.Equal(0, ServerPlayer.Balances[1]);
+            Assert.Equal(0, ServerPlayer.Balances[2]);
         }
     }
 }

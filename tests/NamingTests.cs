@@ -19,7 +19,7 @@ namespace Tests
             Assert.Null(submit.NamingException);
             Assert.True(naming.IsNamed);
             Assert.Equal("Knight01", naming.GetName());
-            Assert.Equal("Knight01", Server.Player.Name);
+            Assert.Equal("Knight01", ServerPlayer.Name);
         }
 
         [Theory]
@@ -49,7 +49,7 @@ namespace Tests
         [Fact]
         public void ServerRefusalKeepsTheNameTheServerHolds()
         {
-            Server.Player.Name = "Knight01";
+            ServerPlayer.Name = "Knight01";
             PlayerNaming naming = Player.Instance.PlayerNaming;
             Done(naming.SendRetrieveRpcRequest(), "retrieve");
 
@@ -58,7 +58,7 @@ namespace Tests
             Assert.Equal(NamingExceptionNo.RPC_UNKNOWN_ERROR, submit.NamingException.No);
             Assert.EndsWith("RPC unknown error: (0x0011)", submit.NamingException.Message);
             Assert.Equal("Knight01", naming.GetName());
-            Assert.Equal("Knight01", Server.Player.Name);
+            Assert.Equal("Knight01", ServerPlayer.Name);
         }
     }
 }

@@ -19,8 +19,8 @@ namespace Tests
         [Fact]
         public void LessonDayReportsTodaysResultAndEndsItsShow()
         {
-            Server.Player.EduScheduleUses[1] = 2;
-            Server.Player.EduDays[1] = new Server.EduDay
+            ServerPlayer.EduScheduleUses[1] = 2;
+            ServerPlayer.EduDays[1] = new Server.EduDay
             {
                 Schedule = 1, BeforeFatigue = 10, Attrs = { new uint[] { 1, 5 }, new uint[] { 2, 3 } }, FriendBonds = new uint[] { 4, 7 },
             };
@@ -40,7 +40,7 @@ namespace Tests
 
             Assert.Null(Done(edu.SendClientShowOver(Player.Instance.PlayerSchedule.Day)).Error);
             Assert.True(edu.TodayIsShowOver());
-            Assert.True(Server.Player.EduDays[1].ShowOver);
+            Assert.True(ServerPlayer.EduDays[1].ShowOver);
             Assert.Equal(new[] { EduEventType.GET_EDU_DATA, EduEventType.LESSON_RESULTS, EduEventType.TODAY_OVER }, events.Select(e => e.Key));
             Assert.All(events, e => Assert.Null(e.Value.Exception));
         }
@@ -48,9 +48,9 @@ namespace Tests
         [Fact]
         public void OutdoorDayVerifiesTheDaySelectsAMapAndEntersIt()
         {
-            Server.Player.Plan[1] = Outdoor;
-            Server.Player.MapLocks[5] = 1;
-            Server.Player.MapLocks[6] = 0;
+            ServerPlayer.Plan[1] = Outdoor;
+            ServerPlayer.MapLocks[5] = 1;
+            ServerPlayer.MapLocks[6] = 0;
             PlayerMap map = Player.Instance.PlayerMap;
             var verified = Record(map.Event, MapEventType.ENTRY_VERIFIED);
 
@@ -71,9 +71,9 @@ namespace Tests
         [Fact]
         public void StoryEventsBetweenDaysArePolledRecordedTriggeredAndFinished()
         {
-            Server.Player.EventResults[7] = "{\"avg\":130,\"acts\":[],\"stop\":false}";
-            Server.Player.EventResults[8] = "{\"avg\":131,\"acts\":[],\"stop\":true}";
-            Server.Player.DueEvents.Enqueue(7);
+            ServerPlayer.EventResults[7] = "{\"avg\":130,\"acts\":[],\"stop\":false}";
+            ServerPlayer.EventResults[8] = "{\"avg\":131,\"acts\":[],\"stop\":true}";
+            ServerPlayer.DueEvents.Enqueue(7);
             var go = new GameObject("avg");
             go.SetActive(false);
             SubSceneAvg avg = go.AddComponent<SubSceneAvg>();
@@ -83,12 +83,12 @@ namespace Tests
             Assert.True(poll.HasEvent);
             Assert.Equal(7, poll.EventID);
             Assert.True(events.IsTriggering);
-            Until(() => Server.Player.AvgRecords.Count == 1, "the event's story recorded");
-            Assert.Equal(new uint[] { 1, 130, 0 }, Server.Player.AvgRecords[0]);
+            Until(() => ServerPlayer.AvgRecords.Count == 1, "the event's story recorded");
+            Assert.Equal(new uint[] { 1, 130, 0 }, ServerPlayer.AvgRecords[0]);
 
             // The story played, its event is finished; the next poll finds none.
             events.FinishCurrentTriggeringEvent();
-            Until(() => Server.Player.TriggeringEventId == 0, "the event finished");
+            Until(() => ServerPlayer.TriggeringEventId == 0, "the event finished");
             SubSceneAvgRequest empty = Done(avg.PollNextTriggeringEvent());
             Assert.False(empty.HasEvent);
             Assert.False(events.IsTriggering);
@@ -99,7 +99,7 @@ namespace Tests
             Until(() => !trigger.MoveNext(), "the triggered event");
             Assert.True(called);
             Assert.True(events.IsTriggering);
-            Assert.Equal(8u, Server.Player.TriggeringEventId);
+            Assert.Equal(8u, ServerPlayer.TriggeringEventId);
         }
 
         [Fact]
@@ -114,18 +114,18 @@ namespace Tests
             Assert.Null(edu.GetTodayEduPlayInfo());
 
             // Ending the show of another day than today is refused on the event.
-            Server.Player.EduDays[1] = new Server.EduDay { Schedule = 1 };
+            ServerPlayer.EduDays[1] = new Server.EduDay { Schedule = 1 };
             edu.SendClientShowOver(2);
             Until(() => events.Count == 2, "the show-over reply");
             Assert.Equal(new[] { EduEventType.LESSON_RESULTS, EduEventType.TODAY_OVER }, events.Select(e => e.Key));
             Assert.Equal(new[] { EduExcptionNo.GET_WRONG_SCHEDULE_ID, EduExcptionNo.CLIENT_DAY_NOT_MATCH }, events.Select(e => e.Value.Exception.No));
-            Assert.False(Server.Player.EduDays[1].ShowOver);
+            Assert.False(ServerPlayer.EduDays[1].ShowOver);
         }
 
         [Fact]
         public void LessonDataAndMapEntriesAreAskedOnceThenServedFromTheModel()
         {
-            Server.Player.MapLocks[5] = 1;
+            ServerPlayer.MapLocks[5] = 1;
             int asked = 0;
             Server.RequestReceived += r => { if (r.index == 23 || r.index == 39) asked++; };
             Assert.Null(Done(Player.Instance.PlayerEdu.SendGetDataRpcRequest()).Error);
@@ -140,8 +140,8 @@ namespace Tests
         [Fact]
         public void ScheduleVerifyOpensTheNextOutdoorDayAndTheShopEntryMarksTheStore()
         {
-            Server.Player.Plan[2] = Outdoor;
-            Server.Player.MapLocks[21] = 1;
+            ServerPlayer.Plan[2] = Outdoor;
+            ServerPlayer.MapLocks[21] = 1;
             PlayerMap map = Player.Instance.PlayerMap;
 
             Assert.Null(Done(map.SendScheduleVerifyReq()).Error);
@@ -168,9 +168,9 @@ namespace Tests
                 events.Select(e => e.Key));
             Assert.Equal(new[] { 1, 2 }, events.Where(e => e.Key == MapEventType.GET_RPC_ERROR).Select(e => e.Value.errno));
 
-            Server.Player.Plan[1] = Outdoor;
-            Server.Player.MapLocks[5] = 1;
-            Server.Player.MapLocks[6] = 0;
+            ServerPlayer.Plan[1] = Outdoor;
+            ServerPlayer.MapLocks[5] = 1;
+            ServerPlayer.MapLocks[6] = 0;
             MapException unknown = (MapException)Done(map.SendMapIdSelectedReq(99)).Error;
             Assert.Equal(MapExceptionNo.RPC_ENTRYEXIST_ERROR, unknown.No);
             Assert.Contains("ID 99", unknown.Message);

@@ -16,7 +16,7 @@ namespace Tests
         [Fact]
         public void WeekIsPlannedWithATicketAndAFriendToAssistAndTheRoutineStarts()
         {
-            Server.Player.Balances[1] = 100;
+            ServerPlayer.Balances[1] = 100;
             DesignTables.Items(new ItemDesignData { id = AdvancedTicket, type = 101 });
             Player player = Player.Instance;
             PlayerSchedule schedule = player.PlayerSchedule;
@@ -49,9 +49,9 @@ namespace Tests
             Assert.Null(Done(schedule.SendSetScheduleReq(false, AdvancedTicket), "set schedule").Error);
 
             Assert.True(started);
-            Assert.Equal("A0000002", Server.Player.AssistAcc);
-            Assert.Equal(23u, Server.Player.Plan[7]);
-            Assert.Equal(0u, Server.Player.ScheduleQuota);
+            Assert.Equal("A0000002", ServerPlayer.AssistAcc);
+            Assert.Equal(23u, ServerPlayer.Plan[7]);
+            Assert.Equal(0u, ServerPlayer.ScheduleQuota);
             Until(() => player.PlayerBackpack.GetItemCount(AdvancedTicket) == 0, "the ticket used");
             Done(schedule.SendScheduleReq(), "schedule");
             Assert.Equal(23, schedule[7]);
@@ -61,7 +61,7 @@ namespace Tests
         [Fact]
         public void PlanOverTheQuotaIsRefusedAndTheWeekCleared()
         {
-            Server.Player.ScheduleQuota = 0;
+            ServerPlayer.ScheduleQuota = 0;
             PlayerSchedule schedule = Player.Instance.PlayerSchedule;
             bool started = false;
             schedule.Event.AddListener(ScheduleEvent.SCHEDULE_START, e => started = true);
@@ -74,14 +74,14 @@ namespace Tests
 
             Until(() => schedule[schedule.Day + 6] == 0, "the week cleared");
             Assert.False(started);
-            Assert.Empty(Server.Player.Plan);
+            Assert.Empty(ServerPlayer.Plan);
         }
 
         [Fact]
         public void QuotaIsBoughtWithGemsAtARisingPriceWhileTheGemsLast()
         {
-            Server.Player.ScheduleQuota = 0;
-            Server.Player.Balances[1] = 500;
+            ServerPlayer.ScheduleQuota = 0;
+            ServerPlayer.Balances[1] = 500;
             Player player = Player.Instance;
             PlayerSchedule schedule = player.PlayerSchedule;
             Done(player.PlayerCurrency.SendBalanceRpcRequest(CurrencyType.Gem), "balance");
@@ -102,7 +102,7 @@ namespace Tests
 
             Assert.Equal(2, added);
             Assert.Equal(2, schedule.ScheduleQuota);
-            Assert.Equal(50, Server.Player.Balances[1]);
+            Assert.Equal(50, ServerPlayer.Balances[1]);
         }
     }
 }

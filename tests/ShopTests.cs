@@ -26,8 +26,8 @@ namespace Tests
         {
             _shop = Player.Instance.PlayerShop;
             _currency = Player.Instance.PlayerCurrency;
-            Server.Player.Balances[(uint)CurrencyType.Gem] = 500;
-            Server.Player.Balances[(uint)CurrencyType.Gold] = 300;
+            ServerPlayer.Balances[(uint)CurrencyType.Gem] = 500;
+            ServerPlayer.Balances[(uint)CurrencyType.Gold] = 300;
             Shop(new ShopDesignData { id = 101, shopID = 1, itemID = 1001, currentyType = 1, value = 100 },
                 new ShopDesignData { id = 201, shopID = 2, itemID = 2001, currentyType = 2, value = 50 });
             Done(_currency.SendBalanceRpcRequest(CurrencyType.Gem, CurrencyType.Gold), "the balances");
@@ -75,15 +75,15 @@ namespace Tests
             Assert.Equal(ShopBuyErrno.Success, Buy(Mall, 101, product.currencyType, product.price).buyErrno);
             Until(() => _currency.Balance(CurrencyType.Gem) == 400, "the gem push");
             Assert.Equal(98, product.nowItemAmount);
-            Assert.Equal(400, Server.Player.Balance((uint)CurrencyType.Gem));
-            Assert.Equal(98u, Server.Player.Shops[Mall][0].Stock);
-            Assert.Contains(Server.Player.BackpackItems[0].Values, item => item.Iid == 1001);
+            Assert.Equal(400, ServerPlayer.Balance((uint)CurrencyType.Gem));
+            Assert.Equal(98u, ServerPlayer.Shops[Mall][0].Stock);
+            Assert.Contains(ServerPlayer.BackpackItems[0].Values, item => item.Iid == 1001);
         }
 
         [Fact]
         public void StoreDayListsTheStoreForGoldAndASoldOutProductIsRefused()
         {
-            Server.Player.Shops[Store][0].Stock = 0;
+            ServerPlayer.Shops[Store][0].Stock = 0;
             ShopRpcReq open;
             Assert.Equal(Store, Open(Store, out open).shopID);
             ProductInfo product = _shop.ShopList[Store][201];
@@ -94,7 +94,7 @@ namespace Tests
             Assert.Equal(ShopBuyErrno.NotEnoughAmount, reply.buyErrno);
             Assert.Equal(-1, reply.rpAmount);
             Assert.Equal(300, _currency.Balance(CurrencyType.Gold));
-            Assert.Equal(300, Server.Player.Balance((uint)CurrencyType.Gold));
+            Assert.Equal(300, ServerPlayer.Balance((uint)CurrencyType.Gold));
         }
 
         [Fact]
@@ -105,13 +105,13 @@ namespace Tests
             Assert.Equal(ShopBuyErrno.WrongPrice, Buy(Mall, 101, (int)CurrencyType.Gem, 90).buyErrno);
             Assert.Equal(ShopBuyErrno.WrongCurrencyType, Buy(Mall, 101, (int)CurrencyType.Gold, 100).buyErrno);
             Assert.Equal(ShopBuyErrno.NotInShopList, Buy(Mall, 999, (int)CurrencyType.Gem, 100).buyErrno);
-            Server.Player.Balances[(uint)CurrencyType.Gem] = 99;
+            ServerPlayer.Balances[(uint)CurrencyType.Gem] = 99;
             Assert.Equal(ShopBuyErrno.NotEnoughMoney, Buy(Mall, 101, (int)CurrencyType.Gem, 100).buyErrno);
 
-            Assert.Equal(99u, Server.Player.Shops[Mall][0].Stock);
+            Assert.Equal(99u, ServerPlayer.Shops[Mall][0].Stock);
             Assert.Equal(99, _shop.ShopList[Mall][101].nowItemAmount);
             Assert.Equal(500, _currency.Balance(CurrencyType.Gem));
-            Assert.Empty(Server.Player.BackpackItems[0]);
+            Assert.Empty(ServerPlayer.BackpackItems[0]);
         }
 
         [Fact]
@@ -127,7 +127,7 @@ namespace Tests
         public void TheListTakesTheSalePriceAndLeavesOutProductsTheDesignTableLacks()
         {
             Shop(new ShopDesignData { id = 103, shopID = 1, itemID = 1003, currentyType = 1, value = 100, sale = 80 });
-            Server.Player.Shops[Mall].Add(new global::Server.ShopProduct { Id = 103, ItemId = 1003, CurrencyType = 1, Price = 80, Stock = 5 });
+            ServerPlayer.Shops[Mall].Add(new global::Server.ShopProduct { Id = 103, ItemId = 1003, CurrencyType = 1, Price = 80, Stock = 5 });
 
             ShopRpcReq open;
             Open(Mall, out open);
@@ -146,14 +146,14 @@ namespace Tests
             Until(() => draw.IsDone && _currency.Balance(CurrencyType.Gem) == 230, "ten draws and the gem push");
             Assert.Null(draw.Error);
             Assert.Equal(ShopGachaErrno.Success, replies[0].gachaErrno);
-            Assert.All(replies[0].pickupItems.Take(10), item => Assert.Contains((uint)item, Server.Player.Gachas[1].Items));
+            Assert.All(replies[0].pickupItems.Take(10), item => Assert.Contains((uint)item, ServerPlayer.Gachas[1].Items));
             Assert.Equal(0, replies[0].pickupItems[10]);
-            Assert.Equal(10, Server.Player.BackpackItems[0].Count);
+            Assert.Equal(10, ServerPlayer.BackpackItems[0].Count);
 
             Done(_shop.SendGachaReq(1, PickupType.Ten), "the refused draws");
             Assert.Equal(ShopGachaErrno.NotEnoughMoney, replies[1].gachaErrno);
             Assert.All(replies[1].pickupItems, item => Assert.Equal(0, item));
-            Assert.Equal(230, Server.Player.Balance((uint)CurrencyType.Gem));
+            Assert.Equal(230, ServerPlayer.Balance((uint)CurrencyType.Gem));
             Assert.Equal(230, _currency.Balance(CurrencyType.Gem));
         }
     }

@@ -11,7 +11,7 @@ namespace Tests
         [Fact]
         public void WaitingStoryIsNamedAndItsRecordClearsIt()
         {
-            Server.Player.AvgPending = 120;
+            ServerPlayer.AvgPending = 120;
             PlayerAvg avg = Player.Instance.PlayerAvg;
 
             AvgRpcReq data = Done(avg.SendDataReq());
@@ -20,8 +20,8 @@ namespace Tests
             Assert.False(data.AvgData.is_event);
 
             avg.SendRecordReq(false, 120, true);
-            Until(() => Server.Player.AvgRecords.Count == 1, "the record");
-            Assert.Equal(new uint[] { 0, 120, 1 }, Server.Player.AvgRecords[0]);
+            Until(() => ServerPlayer.AvgRecords.Count == 1, "the record");
+            Assert.Equal(new uint[] { 0, 120, 1 }, ServerPlayer.AvgRecords[0]);
             Assert.Equal(0, Done(avg.SendDataReq()).AvgData.id);
         }
     }

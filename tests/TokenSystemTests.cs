@@ -21,9 +21,9 @@ namespace Tests
             _tokens = Player.Instance.PlayerTokenSystem;
             _events = Record(_tokens.Event, Enumerable.Range(TokenSystemEventType.GET_EXCHANGE_DATA,
                 TokenSystemEventType.ADD_TOKEN_COUNT - TokenSystemEventType.GET_EXCHANGE_DATA + 1).ToArray());
-            Server.Player.TokenRewards[11] = new global::Server.TokenReward { TokenId = Token, NeedCount = 10, ItemId = 3001 };
-            Server.Player.TokenRewards[12] = new global::Server.TokenReward { TokenId = Token, NeedCount = 20, ItemId = 3002 };
-            Server.Player.Tokens[Token] = 12;
+            ServerPlayer.TokenRewards[11] = new global::Server.TokenReward { TokenId = Token, NeedCount = 10, ItemId = 3001 };
+            ServerPlayer.TokenRewards[12] = new global::Server.TokenReward { TokenId = Token, NeedCount = 20, ItemId = 3002 };
+            ServerPlayer.Tokens[Token] = 12;
         }
 
         GetTokenExchangeDataRpcRequest GetData()
@@ -39,7 +39,7 @@ namespace Tests
         [Fact]
         public void AnOpenExchangeShowsTheTokenCountAndAReachedRewardIsGiven()
         {
-            Server.Player.TokenExchanges[Exchange] = 3600;
+            ServerPlayer.TokenExchanges[Exchange] = 3600;
             Assert.Null(GetData().Error);
             Assert.True(_tokens.IsEnable);
             Assert.Equal(new List<int> { Exchange }, _tokens.GetEnableExchangeIDs());
@@ -51,14 +51,14 @@ namespace Tests
             Assert.True(_tokens.IsReceivedTokenAchievementData(11));
             Assert.Equal(TokenSystemEventType.BUY_FINISH, _events[1].Key);
             Assert.Equal(11, _events[1].Value.Value);
-            Assert.Contains(11u, Server.Player.TokenRewardsTaken);
-            Assert.Contains(Server.Player.BackpackItems[2].Values, item => item.Iid == 3001);
+            Assert.Contains(11u, ServerPlayer.TokenRewardsTaken);
+            Assert.Contains(ServerPlayer.BackpackItems[2].Values, item => item.Iid == 3001);
         }
 
         [Fact]
         public void ARewardTakenShortOrUnknownIsRefusedWithItsErrno()
         {
-            Server.Player.TokenRewardsTaken.Add(11);
+            ServerPlayer.TokenRewardsTaken.Add(11);
             Assert.Equal(TokenSystemException.ERROR_RPC_GAVE_REWARD, Claim(11).Error.No);
             Assert.Equal(TokenSystemException.ERROR_RPC_TOKEN_COUNT_NOT_NOT_ENOUGH, Claim(12).Error.No);
             Assert.Equal(TokenSystemException.ERROR_RPC_DONT_HAVE_DESIGN_DATA, Claim(99).Error.No);
@@ -66,7 +66,7 @@ namespace Tests
             Assert.False(_tokens.IsReceivedTokenAchievementData(12));
             Assert.Equal(12, _events[1].Value.Value);
             Assert.Equal(TokenSystemException.ERROR_RPC_TOKEN_COUNT_NOT_NOT_ENOUGH, _events[1].Value.Exception.No);
-            Assert.Equal(new List<uint> { 11 }, Server.Player.TokenRewardsTaken);
+            Assert.Equal(new List<uint> { 11 }, ServerPlayer.TokenRewardsTaken);
         }
 
         [Fact]
@@ -74,10 +74,10 @@ namespace Tests
         {
             int asked = 0;
             Server.RequestReceived += r => { if (r.index == 62 && r.uint32[0].args[0] == (uint)TokenSystemRpc.GetTokenExchangeReq) asked++; };
-            Server.Player.TokenExchanges[Exchange] = 1;
+            ServerPlayer.TokenExchanges[Exchange] = 1;
             GetData();
 
-            Server.Player.Tokens[Token] = 30;
+            ServerPlayer.Tokens[Token] = 30;
             Until(() => _tokens.GetTokenCount(Token) == 30, "the data to be asked for again");
             Assert.Equal(2, asked);
         }
@@ -93,13 +93,13 @@ namespace Tests
         [Fact]
         public void PushesAddTokensAndCloseAnExchange()
         {
-            Server.Player.TokenExchanges[Exchange] = 3600;
+            ServerPlayer.TokenExchanges[Exchange] = 3600;
             GetData();
 
-            Server.Push(global::Server.PlayerModules.AddTokens(Server.Player, Token, 9));
+            Server.Push(global::Server.PlayerModules.AddTokens(ServerPlayer, Token, 9));
             Until(() => _tokens.GetTokenCount(Token) == 21, "the token push");
 
-            Server.Push(global::Server.PlayerModules.CloseTokenExchange(Server.Player, Exchange));
+            Server.Push(global::Server.PlayerModules.CloseTokenExchange(ServerPlayer, Exchange));
             Until(() => !_tokens.IsEnable, "the exchange to close");
             Assert.Equal(new[] { TokenSystemEventType.GET_EXCHANGE_DATA, TokenSystemEventType.ADD_TOKEN_COUNT, TokenSystemEventType.REMOVE_EXCHANGE_DATA },
                 _events.ConvertAll(e => e.Key));

@@ -19,7 +19,7 @@ namespace Tests
         {
             _vip = Player.Instance.PlayerVip;
             _currency = Player.Instance.PlayerCurrency;
-            Server.Player.Balances[(uint)CurrencyType.Gem] = 1000;
+            ServerPlayer.Balances[(uint)CurrencyType.Gem] = 1000;
             Done(_currency.SendBalanceRpcRequest(CurrencyType.Gem), "the gem balance");
         }
 
@@ -58,13 +58,13 @@ namespace Tests
             Assert.Equal(VipRpcException.ERROR_RPC_INVALID_LEVEL, invalid.Error.No);
             Assert.EndsWith("invalid level: 4", invalid.Error.Message);
 
-            Server.Player.Balances[(uint)CurrencyType.Gem] = VipGem.VipGem3 - 1;
+            ServerPlayer.Balances[(uint)CurrencyType.Gem] = VipGem.VipGem3 - 1;
             Assert.Equal(VipRpcException.ERROR_RPC_CURR_NOT_ENOUGH, Buy(3).Error.No);
 
-            Server.Player.VipEnds[1] = DateTime.UtcNow.AddDays(1);
+            ServerPlayer.VipEnds[1] = DateTime.UtcNow.AddDays(1);
             Assert.Equal(VipRpcException.ERROR_RPC_OVER_MAX_DAYS, Buy(1).Error.No);
 
-            Assert.Equal(VipGem.VipGem3 - 1, Server.Player.Balance((uint)CurrencyType.Gem));
+            Assert.Equal(VipGem.VipGem3 - 1, ServerPlayer.Balance((uint)CurrencyType.Gem));
             Assert.Equal(new[] { 1 }, Status().status.Keys);
         }
     }

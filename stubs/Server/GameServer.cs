@@ -9,8 +9,9 @@ using System.Threading;
 namespace Server
 {
     /// <summary>
-    /// Accepts every login unless LoginErrno is set, then pushes "session established". Each
-    /// connection keeps its own PlayerState, and PlayerModules answers its RPCs.
+    /// Accepts a login whose username is a token that the web server's token API issued, then pushes
+    /// "session established"; refuses any other and closes the connection. Each account keeps its own
+    /// PlayerState across connections, and PlayerModules answers its RPCs.
     /// </summary>
     public sealed class GameServer
     {
@@ -20,19 +21,19 @@ namespace Server
         public const byte MessageTypeRPC = 131;
         public const uint CmdTypeLoginReply = 12;
         public const uint CmdTypeRPC = 13;
+        /// <summary>LoginErrno.LoginAuthError of the client: the token is not one the web server issued.</summary>
+        public const uint LoginAuthError = 0x10;
 
         private static readonly byte[] KeyC2S = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
         private static readonly byte[] KeyS2C = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
         private static readonly TitanProto Model = new TitanProto();
 
-        /// <summary>0 accepts every login; any other value refuses it with this errno.</summary>
-        public uint LoginErrno;
-
         /// <summary>Raised on a connection's thread with each RPC request, before it is answered.</summary>
         public event Action<rpc.Rpc> RequestReceived;
 
-        /// <summary>The one account this stand-in holds; it outlives connections.</summary>
-        public readonly PlayerState Player = new PlayerState();
+        /// <summary>The account each issued token logs into, and each account's player; they outlive connections.</summary>
+        private readonly Dictionary<string, string> _tokens = new Dictionary<string, string>();
+        private readonly Dictionary<string, PlayerState> _players = new Dictionary<string, PlayerState>();
 
         private readonly List<Connection> _connections = new List<Connection>();
         private TcpListener _listener;
@@ -90,6 +91,43 @@ namespace Server
             }
         }
 
+        /// <summary>Lets token log into the account acc; the web server's token API calls it.</summary>
+        public void IssueToken(string token, string acc)
+        {
+            lock (_players)
+            {
+                _tokens[token] = acc;
+            }
+        }
+
+        /// <summary>The player of the account acc, new at its first use.</summary>
+        public PlayerState PlayerOf(string acc)
+        {
+            lock (_players)
+            {
+                PlayerState player;
+                if (!_players.TryGetValue(acc, out player))
+                {
+                    player = new PlayerState();
+                    _players[acc] = player;
+                }
+                return player;
+            }
+        }
+
+        private PlayerState LogIn(string token)
+        {
+            string acc;
+            lock (_players)
+            {
+                if (token == null || !_tokens.TryGetValue(token, out acc))
+                {
+                    return null;
+                }
+            }
+            return PlayerOf(acc);
+        }
+
         /// <summary>Sends an unsolicited RPC to every open connection.</summary>
         public void Push(rpc.Rpc r)
         {
@@ -114,14 +152,13 @@ namespace Server
             private readonly NetworkStream _stream;
             private readonly Rc4 _c2s = new Rc4(KeyC2S);
             private readonly Rc4 _s2c = new Rc4(KeyS2C);
-            private readonly PlayerState _player;
+            private PlayerState _player;
 
             public Connection(GameServer server, TcpClient client)
             {
                 _server = server;
                 _client = client;
                 _stream = client.GetStream();
-                _player = server.Player;
             }
 
             public void Run()
@@ -150,7 +187,10 @@ namespace Server
                         }
                         _c2s.Crypt(body, 0, size);
                         titan.Client msg = (titan.Client)Model.Deserialize(new MemoryStream(body), null, typeof(titan.Client));
-                        Handle(type, msg);
+                        if (!Handle(type, msg))
+                        {
+                            break;
+                        }
                     }
                 }
                 catch (Exception e)
@@ -172,23 +212,30 @@ namespace Server
                 _client.Close();
             }
 
-            private void Handle(byte type, titan.Client msg)
+            /// <summary>False when the connection is to be closed: after a refused login.</summary>
+            private bool Handle(byte type, titan.Client msg)
             {
                 switch (type)
                 {
                     case MessageTypeLogin:
-                        uint errno = _server.LoginErrno;
+                        _player = _server.LogIn(msg.login == null ? null : msg.login.username);
+                        uint errno = _player == null ? LoginAuthError : 0;
                         Send(MessageTypeLogin, new titan.Client
                         {
                             cmd = CmdTypeLoginReply,
                             login_reply = new titan.LoginReply { success = errno == 0, errno = errno },
                         });
-                        if (errno == 0)
+                        if (errno != 0)
                         {
-                            SendRpc(PlayerModules.SessionEstablished());
+                            return false;
                         }
+                        SendRpc(PlayerModules.SessionEstablished());
                         break;
                     case MessageTypeRPC:
+                        if (_player == null)
+                        {
+                            return false;
+                        }
                         foreach (rpc.Rpc r in msg.rpc_pack)
                         {
                             _server.RequestReceived?.Invoke(r);
@@ -207,6 +254,7 @@ namespace Server
                         Console.Error.WriteLine("GameServer: unknown message type {0}", type);
                         break;
                 }
+                return true;
             }
 
             public void SendRpc(rpc.Rpc r)

@@ -13,7 +13,7 @@ namespace Server
             int port = args.Length > 0 ? int.Parse(args[0]) : GameServer.DefaultPort;
             GameServer game = new GameServer();
             Console.WriteLine("game server on 127.0.0.1:{0}", game.Start(port));
-            WebServer web = new WebServer { GameServerPort = port, PatchDirectory = args.Length > 2 ? args[2] : null };
+            WebServer web = new WebServer { Game = game, GameServerPort = port, PatchDirectory = args.Length > 2 ? args[2] : null };
             web.Start(args.Length > 1 ? int.Parse(args[1]) : WebServer.DefaultPort);
             Console.WriteLine("web server on {0}", web.Root);
             Thread.Sleep(Timeout.Infinite);

@@ -52,6 +52,9 @@ namespace Server
         public string GameServerHost = "127.0.0.1";
         public int GameServerPort = 7000;
 
+        /// <summary>The game server that the issued login tokens log into.</summary>
+        public GameServer Game;
+
         /// <summary>The version code the version call reports for any client key.</summary>
         public int VersionCode = 0;
 
@@ -228,12 +231,13 @@ namespace Server
             }
         }
 
+        /// <summary>A new account; its name, like a transfer code, has the length that PanelRedeem takes (9 to 16, and 16).</summary>
         private int AccCreate(JsonObject data, out JsonNode reply)
         {
             Account account = new Account
             {
                 Auid = Guid.NewGuid().ToString("N"),
-                Acc = string.Format("acc{0}", _accounts.Count + 1),
+                Acc = string.Format("acc{0:D9}", _accounts.Count + 1),
                 Duid = (string)data["duid"],
             };
             _accounts[account.Auid] = account;
@@ -249,7 +253,12 @@ namespace Server
             {
                 return ERRNO_ACC_NOT_FOUND;
             }
-            reply = new JsonObject { ["acc"] = account.Acc, ["token"] = Guid.NewGuid().ToString("N") };
+            string token = Guid.NewGuid().ToString("N");
+            if (Game != null)
+            {
+                Game.IssueToken(token, account.Acc);
+            }
+            reply = new JsonObject { ["acc"] = account.Acc, ["token"] = token };
             return ERRNO_OK;
         }
 
@@ -263,7 +272,7 @@ namespace Server
             }
             if (account.Code == null || Remaining(account, REDEEM_CODE_COOLDOWN) <= 0)
             {
-                account.Code = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+                account.Code = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant();
                 account.CodeTime = DateTime.UtcNow;
             }
             reply = CodeReply(account);

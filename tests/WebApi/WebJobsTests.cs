@@ -2,9 +2,12 @@ using Game.Conf;
 using Game.Conf.Setup;
 using Game.Core.Common;
 using Game.Core.Conf;
+using Game.Gui.Panel;
 using Game.Play;
 using Game.Play.Acc;
 using Server;
+using System.Reflection;
+using UnityEngine;
 using StandInGameServer = Server.GameServer;
 using Xunit;
 
@@ -20,6 +23,7 @@ namespace Tests
 
         public WebJobsTests()
         {
+            _web.Game = _game;
             _web.GameServerPort = _gamePort;
             _web.Start(GameConfigs.FreePort());
             GameConfigs.Install(_web.Root + "version", _web.Root);
@@ -84,12 +88,25 @@ namespace Tests
             Assert.Equal(codeReq.Code, statusReq.Code);
             Assert.True(statusReq.Cooldown > 0);
 
+            // The player types them into the redeem panel, which sends them only in the form it takes.
+            var panel = new GameObject().AddComponent<PanelRedeem>();
+            SetInput(panel, "_accInput", tokenReq.Acc);
+            SetInput(panel, "_codeInput", codeReq.Code);
+            Assert.True(panel.CheckAccInput());
+            Assert.True(panel.CheckCodeInput());
             var submitReq = Done(acc.SubmitRedeemCode(tokenReq.Acc, codeReq.Code, "other-device"));
             Assert.Null(submitReq.Error);
             Assert.Equal(accReq.Auid, submitReq.Auid);
 
             var again = Done(acc.SubmitRedeemCode(tokenReq.Acc, codeReq.Code, "third-device"));
             Assert.Equal(AccExceptionNo.WEB_API_ACC_OR_CODE_NOT_FOUND, again.Error.No);
+        }
+
+        private static void SetInput(PanelRedeem panel, string field, string value)
+        {
+            var input = new GameObject().AddComponent<UIInput>();
+            input.value = value;
+            typeof(PanelRedeem).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, input);
         }
     }
 }

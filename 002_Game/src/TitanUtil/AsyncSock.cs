@@ -38,14 +38,21 @@ namespace TitanUtil
         }
 
         /// <summary>
-        /// Returns null, after on_connect_error, when the connection cannot even be started.
+        /// Returns null, after on_connect_error, when the connection cannot even be started, or while
+        /// another is open or under way.
         /// </summary>
         public IAsyncResult connect(string host, int port)
         {
             Socket socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
-            _addr = string.Format("{0}:{1}", host, port);
             lock (_lock)
             {
+                if (_socket != null)
+                {
+                    socket.Close();
+                    _handler.on_connect_error((int)SocketError.IsConnected, "a connection is already open");
+                    return null;
+                }
+                _addr = string.Format("{0}:{1}", host, port);
                 _socket = socket;
                 _connecting = true;
             }

@@ -26,7 +26,8 @@ namespace Server
 
         // Finale: GetFinaleReq 0x01 -> 0x02 [errno, gratitude id, avg, knight id, avg, relationship id, avg,
         // addition, finale count with this one, (type, item, count) x rewards]; OverReq 0x03 -> 0x04 [errno]:
-        // the play is settled and a new one starts at home on day 1. Both only in the finale phase.
+        // the play is settled, the first one also ends the tutorial, and a new one starts at home on day 1.
+        // Both only in the finale phase.
         private static rpc.Rpc Finale(PlayerState p, Request req)
         {
             if (req.Cmd != 0x01 && req.Cmd != 0x03)
@@ -40,6 +41,7 @@ namespace Server
             if (req.Cmd == 0x03)
             {
                 p.FinaleCount++;
+                p.TutorialFinish = true;
                 p.CardSaved = false;
                 p.Phase = 1;
                 p.Day = 1;
