@@ -87,14 +87,17 @@ namespace Host
             return root;
         }
 
-        private static GameObject ConsoleRoot()
+        /// <summary>Init's console root, built inactive as Build builds it: the console, and its view with the input field
+        /// and the text list; the input's submit hands the line to the view.</summary>
+        public static GameObject ConsoleRoot()
         {
             GameObject root = Root("Console");
             GameObject ui = Child(root, "ConsoleUI");
-            ui.AddComponent<ConsoleNGUI>();
+            ConsoleNGUI view = ui.AddComponent<ConsoleNGUI>();
             root.AddComponent<TitanConsole.Console>();
             root.AddComponent<ConsoleUIBinding>().consoleGameObject = ui;
             FillAll(root);
+            EventDelegate.Add(view.input.onSubmit, view.OnInput);
             return root;
         }
 

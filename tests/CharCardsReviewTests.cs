@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Game.Form;
 using Game.Form.Row;
 using Game.Form.Table;
@@ -7,12 +9,14 @@ using Game.Play;
 using Game.Play.Attrs;
 using Game.Play.CharacterCards;
 using Game.Play.Currency;
+using Game.Scene.SubScene;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     // Job: review the character cards. SubSceneCharCardsReview shows PlayerCharacterCards' data, stages deletes
-    // and bought slots while the panel is open and sends them all when it closes.
+    // and bought slots while the panel is open and sends them all when it closes, and once a minute while it is open.
     public class CharCardsReviewTests : LoggedInGame
     {
         static global::Server.CharCard Card(string uid, uint addition)
@@ -76,6 +80,34 @@ namespace Tests
             Server.RequestReceived += r => { if (r.index == 15) asked++; };
             Assert.True(cards.RequestInitData().IsDone);
             Assert.Equal(0, asked);
+        }
+
+        [Fact]
+        public void ChangesStagedOverManyFramesAfterAMinuteAreSentOnce()
+        {
+            Server.Player.Balances[(uint)CurrencyType.Gold] = 1000;
+            PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
+            Done(cards.RequestInitData());
+            int asked = 0;
+            Server.RequestReceived += r => { if (r.index == 15) Interlocked.Increment(ref asked); };
+            // The review, not woken (its panels can't load here): each frame runs its update as the engine would.
+            var go = new GameObject("char_cards");
+            go.SetActive(false);
+            var review = go.AddComponent<SubSceneCharCardsReview>();
+            MethodInfo update = typeof(SubSceneCharCardsReview).GetMethod("OnSceneUpdate", BindingFlags.Instance | BindingFlags.NonPublic);
+
+            EngineHost.Step(60f);
+            for (int frame = 0; frame < 10; frame++)
+            {
+                cards.ExpandSlot();
+                update.Invoke(review, null);
+                EngineHost.Step(1f / 30f);
+            }
+
+            EngineHost.RunUntil(() => false, 1f);
+            Assert.Equal(1, asked);
+            Assert.Equal(1, Server.Player.ExtraCardSlots);
+            Assert.Equal(950, Server.Player.Balances[(uint)CurrencyType.Gold]);
         }
 
         [Theory]

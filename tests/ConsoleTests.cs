@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using Game.Play;
 using Game.Play.ShareInfo;
+using Host;
 using TitanConsole;
 using UnityEngine;
 using Xunit;
@@ -20,17 +21,10 @@ namespace Tests
         public ConsoleTests()
         {
             Server.RequestReceived += r => { lock (_requests) _requests.Add(r); };
-            // The console object as the init level holds it: the console, its NGUI view and the input
-            // field, whose submit hands the line to the view.
-            var go = new GameObject("console");
-            go.SetActive(false);
-            go.AddComponent<TitanConsole.Console>();
-            var view = go.AddComponent<ConsoleNGUI>();
-            _input = new GameObject("input").AddComponent<UIInput>();
-            view.input = _input;
-            view.textList = new GameObject("lines").AddComponent<UITextList>();
-            EventDelegate.Add(_input.onSubmit, view.OnInput);
-            go.SetActive(true);
+            // The console object of the init level, as the host builds it.
+            GameObject console = Levels.ConsoleRoot();
+            console.SetActive(true);
+            _input = console.GetComponentInChildren<ConsoleNGUI>(true).input;
             TitanConsole.Console.OnOutput += _printed.Add;
         }
 

@@ -14,8 +14,8 @@ namespace Game.Const
         Achievement_Reward_Item_Stamina = 1312,
         /// <summary>
         /// A system cost row: its type is the item whose reward count is discounted, its amount the
-        /// percentage kept. Row 1, the first one no other code takes.
+        /// percentage kept. The achievement's own row, SystemCostType.AchiementFreeRatio.
         /// </summary>
-        System_Msg_Needed_To_Discount_Type = 1,
+        System_Msg_Needed_To_Discount_Type = SystemCostType.AchiementFreeRatio,
     }
 }

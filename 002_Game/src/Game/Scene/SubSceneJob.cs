@@ -607,7 +607,7 @@ namespace Game.Scene
 		
 		private void SetRefreshCurrency()
 		{
-			int systemCostID = (int)Form.SystemCostID.CurrencyJobFresh;
+			int systemCostID = SystemCostType.JobRefresh;
 			Form.Table.SystemCostDesignTable systemCostDesignTable = SingletonBase<Core.Form.DesignTableManager>.Instance.GetDesignTable<Form.Table.SystemCostDesignTable>();
 			_refreshCurrType = systemCostDesignTable.GetDesignData(systemCostID).type;
 			_refreshCurrAmount = systemCostDesignTable.GetDesignData(systemCostID).amount;
@@ -637,7 +637,7 @@ namespace Game.Scene
 			// then costs the fixed SystemCost entry, which may also change the currency type.
 			if(_abortCurrAmount <= 0)
 			{
-				int systemCostID = (int)Form.SystemCostID.CurrencyJobAbortNoReward;
+				int systemCostID = SystemCostType.JobAbort;
 				Form.Table.SystemCostDesignTable systemCostDesignTable = SingletonBase<Core.Form.DesignTableManager>.Instance.GetDesignTable<Form.Table.SystemCostDesignTable>();
 				_abortCurrType = systemCostDesignTable.GetDesignData(systemCostID).type;
 				_abortCurrAmount = systemCostDesignTable.GetDesignData(systemCostID).amount;

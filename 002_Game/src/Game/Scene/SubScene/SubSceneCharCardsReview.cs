@@ -85,6 +85,7 @@ namespace Game.Scene.SubScene
                 // This sends pending card changes to the server, the same call made when the scene
                 // is disabled.
                 SingletonBase<Player>.Instance.PlayerCharacterCards.ClosePanelAndSendReq();
+                _checkTime = Time.realtimeSinceStartup;
             }
         }
 
