@@ -85,7 +85,7 @@ namespace Tests
         [Fact]
         public void ChangesStagedOverManyFramesAfterAMinuteAreSentOnce()
         {
-            Server.Player.Balances[(uint)CurrencyType.Gold] = 1000;
+            ServerPlayer.Balances[(uint)CurrencyType.Gold] = 1000;
             PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
             Done(cards.RequestInitData());
             int asked = 0;
@@ -106,8 +106,8 @@ namespace Tests
 
             EngineHost.RunUntil(() => false, 1f);
             Assert.Equal(1, asked);
-            Assert.Equal(1, Server.Player.ExtraCardSlots);
-            Assert.Equal(950, Server.Player.Balances[(uint)CurrencyType.Gold]);
+            Assert.Equal(1, ServerPlayer.ExtraCardSlots);
+            Assert.Equal(950, ServerPlayer.Balances[(uint)CurrencyType.Gold]);
         }
 
         [Theory]
