@@ -10,11 +10,9 @@ using Xunit;
 namespace Tests
 {
     // Job: achievements. SceneGlobal registers itself with PlayerAchievement (idx 57/58), loads the init data,
-    // polls the results and hints each gained one; SubSceneAchievement then claims the rewards.
+    // polls the results and hints each gained one (the server records it); SubSceneAchievement then claims the rewards.
     public class AchievementTests : SocialGame
     {
-        private const int ElseItem = 3;
-
         public AchievementTests()
         {
             Achievements.Add(Row(1, GroupTypes.Story, "First steps", 0, true, ItemPotion, 2));
@@ -55,7 +53,8 @@ namespace Tests
             ServerPlayer.AchievementsOpened.Add(2);
             ServerPlayer.AchievementPoint = 40;
             ServerPlayer.AchievementResults.Add("{\"type\":2,\"data\":{\"id\":3}}");
-            ServerPlayer.AchievementsUnrewarded[3] = new UnrewardedAchievement { Group = 3, ItemId = ItemPotion, ItemCount = 1 };
+            ServerPlayer.AchievementRewards[3] = new UnrewardedAchievement { Group = 3, ItemId = ItemPotion, ItemCount = 1 };
+            Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
             int polls = 0;
             Server.RequestReceived += r => { if (r.index == 57 && r.uint32[0].args[0] == 18) polls++; };
 
@@ -79,7 +78,9 @@ namespace Tests
             Assert.Equal(2, reward.Items.Single().Amount);
             Assert.False(first.IsUnrewarded);
             Assert.True(achievements.HasUnrewarded());
-            Assert.Equal(new uint[] { ItemPotion }, ServerPlayer.BackpackItems[ElseItem - 1].Values.Select(i => i.Iid));
+            Assert.Null(Done(achievements.ReceiveRewardItem(3)).Error);
+            Assert.False(achievements.HasUnrewarded());
+            Until(() => Player.Instance.PlayerBackpack.GetItemCount(ItemPotion) == 3, "the rewards in the backpack");
         }
 
         [Fact]

@@ -1,13 +1,17 @@
 using System.Collections.Generic;
 using System.Linq;
+using Game.Backpack;
 using Game.Play;
+using Game.Play.Attrs;
 using Game.Play.Friend;
+using Game.Play.ShareInfo;
 using Xunit;
 
 namespace Tests
 {
     // Job 25 (friends): PlayerFriend's requests, as the friend panel sends them, to the stand-in's Friend module:
-    // search and invite another player, take an invite from one, accept, reject, remove, and the lists.
+    // search and invite another player, take an invite from one, accept, reject, remove, and the lists; a player's
+    // profile opens in ShareInfoCtrl (PlayerShareInfo, idx 53/54).
     public class FriendTests : LoggedInGame
     {
         const string Two = "A0000002";
@@ -123,6 +127,31 @@ namespace Tests
             Done(_friend.SendLoginGetAssistReq(), "the helper at login");
             Assert.Equal(Two, _friend.NowAssist.acc);
             Assert.Equal(ServerPlayer.OtherPlayers[Two].Character, (uint)_friend.GetAssistChar());
+        }
+
+        [Fact]
+        public void TheProfileViewerGetsTheBattleAttributesTheCountsAndTheCarriedEquipment()
+        {
+            uint[] attrs = { 50, 40, 30, 20, 10, 10, 10, 10, 10, 10, 20, 10, 0 };
+            attrs.CopyTo(ServerPlayer.BasicAttrs, 0);
+            ServerPlayer.GiveItem(1, new global::Server.BackpackItem { Iid = 501, Lv = 2, MaxLv = 10 });
+            ServerPlayer.UnlockCg(11);
+            DesignTables.Items(DesignTables.Item(501, ItemType.Weapon));
+            Player player = Player.Instance;
+            Done(player.PlayerBackpack.SendBackpackReq()); // as the login loads it
+            Done(player.PlayerAttrs.SendAttrsReq());
+            player.PlayerBackpack.ChagneEquipmentCarry(player.PlayerBackpack.GetEquipmentList()[0], (int)ItemType.Weapon, true);
+            Assert.Null(Done(player.PlayerBackpack.SendEquipmentCarryReq()).Error);
+
+            // What ShareInfoCtrl reads of a profile opened from the friend panel: the battle attributes, the counts, the equipment.
+            var battle = new[] { BattleAttrType.Attack, BattleAttrType.Precision, BattleAttrType.Dodge, BattleAttrType.Luck };
+            ShareInfoData other = Done(player.PlayerShareInfo.SendFindByAccReq(Two)).data;
+            Assert.Equal(new[] { 0, 0, 0, 0 }, battle.Select(a => other.Attribute[(int)a]));
+            ShareInfoData mine = Done(player.PlayerShareInfo.SendFindByAccReq(ServerPlayer.Acc)).data;
+            Assert.Equal(battle.Select(a => player.PlayerAttrs.GetOriginalBattleAttr(a)), battle.Select(a => mine.Attribute[(int)a]));
+            Assert.Equal(1, mine.Ownership);
+            Assert.Equal(501, mine.Backpack[(int)ItemType.Weapon].id);
+            Assert.Equal(2, mine.Backpack[(int)ItemType.Weapon].level);
         }
 
         [Fact]

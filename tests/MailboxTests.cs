@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Game.Play;
+using Game.Play.Backpack;
 using Game.Play.Mail;
 using Server;
 using Xunit;
@@ -9,7 +10,7 @@ using Xunit;
 namespace Tests
 {
     // Job: mailbox. SubSceneMailbox counts, lists and receives the mails through PlayerMail (idx 37/38); the
-    // stand-in server puts the attachments into the backpack and removes the mails. A single good receive ends in
+    // stand-in server puts the attachments into the backpack, pushing the change, and removes the mails. A single good receive ends in
     // PlayerClothes.PlayLevelUpNotice, which reads the current scene: the home level, whose start needs its prefabs.
     public class MailboxTests : SocialGame
     {
@@ -46,6 +47,8 @@ namespace Tests
             Assert.Equal(2, mail.MailList[0].amount);
             Assert.Equal(2, mail.UnreadMailCount);
 
+            PlayerBackpack backpack = Player.Instance.PlayerBackpack;
+            Done(backpack.SendBackpackReq()); // as the login loads it
             List<int> received = null;
             mail.Event.AddListener(MailEventType.RECEIVE_ALL_ATTACHMENTS, e => received = (List<int>)e.Value);
             Assert.Null(Done(mail.SendReceiveAllReq()).Error);
@@ -53,8 +56,7 @@ namespace Tests
             Assert.Equal(0, mail.UnreadMailCount);
             Assert.Equal("MailReceiveSuccess", ShownMessage);
             Assert.Empty(ServerPlayer.Mails);
-            Assert.Equal(new[] { (uint)ItemPotion, (uint)ItemTicket },
-                ServerPlayer.BackpackItems[ElseItem - 1].Values.Select(i => i.Iid));
+            Until(() => backpack.GetItemCount(ItemPotion) == 2 && backpack.GetItemCount(ItemTicket) == 1, "the attachments in the backpack");
 
             mail.RemoveReadMail();
             Assert.Equal(0, mail.MailCount);

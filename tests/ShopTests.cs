@@ -62,6 +62,8 @@ namespace Tests
         [Fact]
         public void MallListsItsProductsAndABuyTakesThePriceAndLowersTheStock()
         {
+            DesignTables.Items(DesignTables.Item(1001, Game.Backpack.ItemType.Weapon));
+            Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
             ShopRpcReq open;
             Assert.Equal(Mall, Open(Mall, out open).shopID);
             Assert.Null(open.Error);
@@ -77,7 +79,7 @@ namespace Tests
             Assert.Equal(98, product.nowItemAmount);
             Assert.Equal(400, ServerPlayer.Balance((uint)CurrencyType.Gem));
             Assert.Equal(98u, ServerPlayer.Shops[Mall][0].Stock);
-            Assert.Contains(ServerPlayer.BackpackItems[0].Values, item => item.Iid == 1001);
+            Until(() => Player.Instance.PlayerBackpack.GetItemCount(1001) == 1, "the item in the backpack");
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Game.Backpack;
 using Game.Common;
 using Game.Core.Scene;
 using Game.Form;
@@ -35,13 +36,10 @@ namespace Tests
                 {
                     DesignTables.Write(DesignFileName.DESIGN_CHARACTER, typeof(CharacterDesignTable),
                         new[] { new CharacterDesignData { id = CharacterId, fullName = "Knight", icon = CharacterIcon } });
-                    DesignTables.Write(DesignFileName.DESIGN_ITEM, typeof(ItemDesignTable), new[]
-                    {
-                        new ItemDesignData { id = ItemPotion, name = "Potion" },
-                        new ItemDesignData { id = ItemTicket, name = "Ticket" },
-                    });
+                    DesignTables.Items(new ItemDesignData { id = ItemPotion, name = "Potion", type = (int)ItemType.Potion },
+                        new ItemDesignData { id = ItemTicket, name = "Ticket", type = (int)ItemType.Potion });
                     DesignTables.Write(DesignFileName.DESIGN_ACHIEVEMENT, typeof(AchievementDesignTable), Achievements);
-                    DesignTables.Load(DesignFileName.DESIGN_CHARACTER, DesignFileName.DESIGN_ITEM, DesignFileName.DESIGN_ACHIEVEMENT);
+                    DesignTables.Load(DesignFileName.DESIGN_CHARACTER, DesignFileName.DESIGN_ACHIEVEMENT);
                     _global = GlobalScene.Build(SysMsgTexts);
                 }
                 return _global;

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using Game.Backpack;
+using Game.Form.Row;
 using Game.Play;
 using Game.Play.TokenSystem;
 using Xunit;
@@ -40,6 +42,8 @@ namespace Tests
         public void AnOpenExchangeShowsTheTokenCountAndAReachedRewardIsGiven()
         {
             ServerPlayer.TokenExchanges[Exchange] = 3600;
+            DesignTables.Items(new ItemDesignData { id = 3001, type = (int)ItemType.Potion });
+            Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
             Assert.Null(GetData().Error);
             Assert.True(_tokens.IsEnable);
             Assert.Equal(new List<int> { Exchange }, _tokens.GetEnableExchangeIDs());
@@ -52,7 +56,7 @@ namespace Tests
             Assert.Equal(TokenSystemEventType.BUY_FINISH, _events[1].Key);
             Assert.Equal(11, _events[1].Value.Value);
             Assert.Contains(11u, ServerPlayer.TokenRewardsTaken);
-            Assert.Contains(ServerPlayer.BackpackItems[2].Values, item => item.Iid == 3001);
+            Until(() => Player.Instance.PlayerBackpack.GetItemCount(3001) == 1, "the reward in the backpack");
         }
 
         [Fact]

@@ -5,7 +5,7 @@ using System.Text.Json.Nodes;
 
 namespace Server
 {
-    /// <summary>An achievement the player has gained and not yet been rewarded for.</summary>
+    /// <summary>An achievement's group and reward item, as the client's achievement table has them.</summary>
     public sealed class UnrewardedAchievement
     {
         /// <summary>GroupTypes: 1 Story, 2 Great, 3 Battle, 4 Common.</summary>
@@ -21,6 +21,8 @@ namespace Server
         public List<uint> AchievementsOpened = new List<uint>();
         /// <summary>Gained and waiting for the reward, by achievement id.</summary>
         public SortedDictionary<uint, UnrewardedAchievement> AchievementsUnrewarded = new SortedDictionary<uint, UnrewardedAchievement>();
+        /// <summary>The group and reward of each achievement by id; none known by default.</summary>
+        public Dictionary<uint, UnrewardedAchievement> AchievementRewards = new Dictionary<uint, UnrewardedAchievement>();
         /// <summary>Results not yet polled: each a JSON {"type": ResultTypes, "data": {"id", "v1", "v2"}}.</summary>
         public List<string> AchievementResults = new List<string>();
     }
@@ -30,12 +32,15 @@ namespace Server
         private const uint AchievementRewardError = 3;
         private const uint AchievementRewardAllError = 4;
         private const int AchievementHasPoint = 1, AchievementHasAchieved = 2, AchievementHasOpened = 4, AchievementHasReward = 8;
+        /// <summary>ResultTypes.Gained.</summary>
+        private const int AchievementGained = 2;
 
         // Achievement: [cmd] [id] [int] -> [cmd] [id] [errno] [JSON]. InitData 17 -> 33 {"flag", "point", "achieved",
-        // "opened", "reward"} in one block; Poll 18 -> Result 34 [results] or Empty 35 when none are waiting;
+        // "opened", "reward"} in one block; Poll 18 -> Result 34 [results] or Empty 35 when none are waiting, a gained
+        // one recorded as achieved and, when its reward is known, waiting for it;
         // Reward 19 [achievement] -> 36 {"ID", "Attrs": [], "Items": [{"ID", "Amount"}]}, 3 when it has no reward
         // waiting; RewardAll 20 [group] -> 37 "group", 4 when none of the group is rewarded. A reward item goes to
-        // the backpack of other items; while that is full the reward waits.
+        // the backpack of other items, pushed as a backpack change; while that is full the reward waits.
         private static rpc.Rpc Achievement(PlayerState p, Request req)
         {
             uint arg = req.Ints.Count > 0 ? req.Ints[0] : 0;
@@ -57,6 +62,19 @@ namespace Server
                         return AchievementReply(req, 35, Success, string.Empty);
                     }
                     string results = "[" + string.Join(",", p.AchievementResults) + "]";
+                    foreach (JsonNode result in JsonNode.Parse(results).AsArray().Where(r => (int)r["type"] == AchievementGained))
+                    {
+                        uint id = (uint)result["data"]["id"];
+                        UnrewardedAchievement gained;
+                        if (!p.AchievementsAchieved.Contains(id))
+                        {
+                            p.AchievementsAchieved.Add(id);
+                        }
+                        if (p.AchievementRewards.TryGetValue(id, out gained))
+                        {
+                            p.AchievementsUnrewarded[id] = gained;
+                        }
+                    }
                     p.AchievementResults.Clear();
                     return AchievementReply(req, 34, Success, results);
                 case 19:
@@ -87,7 +105,7 @@ namespace Server
         /// <summary>Puts the item in the backpack of other items; false when it is full.</summary>
         private static bool GiveAchievementReward(PlayerState p, uint id, UnrewardedAchievement reward)
         {
-            if (p.GiveItem(3, new BackpackItem { Iid = reward.ItemId, Amount = reward.ItemCount }) == 0)
+            if (GiveItemPushed(p, 3, new BackpackItem { Iid = reward.ItemId, Amount = reward.ItemCount }) == 0)
             {
                 return false;
             }

@@ -6,7 +6,7 @@ namespace Server
 {
     public sealed partial class PlayerState
     {
-        /// <summary>Level by outfit item id.</summary>
+        /// <summary>Level by outfit item id: those bought in the clothes shop, and the default outfit once a character is set.</summary>
         public Dictionary<uint, uint> OwnedClothes = new Dictionary<uint, uint>();
     }
 
@@ -15,16 +15,16 @@ namespace Server
         private const uint ClothesDoesntOwnClothes = 0x11;
 
         // Clothes: ClothesReq 0x01 -> 0x02 [errno, worn item, level-up item, max-level item, gift item, gift amount,
-        // isEnd] ["{item: level}"]; ChangeClohesReq 0x11 [item] -> 0x12 [errno, worn item], an owned outfit only.
+        // isEnd] ["{item: level}"] (also pushed, id 0, when an outfit is bought); ChangeClohesReq 0x11 [item] -> 0x12
+        // [errno, worn item], an owned outfit only.
         private static rpc.Rpc Clothes(PlayerState p, Request req)
         {
             switch (req.Cmd)
             {
                 case 0x01:
-                    return Reply(req, 0x02).U32(Success, p.ClothesId, 0, 0, 0, 0, 1)
-                        .Str("{" + string.Join(",", p.OwnedClothes.Select(c => string.Format("\"{0}\":{1}", c.Key, c.Value))) + "}");
+                    return ClothesList(p, Reply(req, 0x02));
                 case 0x11:
-                    if (!p.OwnedClothes.ContainsKey(req.Ints[0]))
+                    if (!OwnedClothes(p).ContainsKey(req.Ints[0]))
                     {
                         return Reply(req, 0x12).U32(ClothesDoesntOwnClothes, p.ClothesId).Str();
                     }
@@ -33,6 +33,24 @@ namespace Server
                 default:
                     return null;
             }
+        }
+
+        /// <summary>The owned outfits, level by item; a player whose character is set owns the outfit SetNewCharacterReq
+        /// puts on (DefaultClothesId).</summary>
+        private static Dictionary<uint, uint> OwnedClothes(PlayerState p)
+        {
+            if (p.CharId != 0)
+            {
+                p.OwnedClothes.TryAdd(DefaultClothesId, 1);
+            }
+            return p.OwnedClothes;
+        }
+
+        // ClothesRply 0x02 on r: the worn outfit and the owned ones, in one block with no notice.
+        private static rpc.Rpc ClothesList(PlayerState p, rpc.Rpc r)
+        {
+            return r.U32(Success, p.ClothesId, 0, 0, 0, 0, 1)
+                .Str("{" + string.Join(",", OwnedClothes(p).Select(c => string.Format("\"{0}\":{1}", c.Key, c.Value))) + "}");
         }
     }
 }

@@ -88,8 +88,8 @@ namespace Server
             }
         }
 
-        /// <summary>Puts the attachment in the backpack and removes the mail; an expired mail is dropped, and one
-        /// whose backpack is full stays.</summary>
+        /// <summary>Puts the attachment in the backpack (pushed as a backpack change) and removes the mail; an expired
+        /// mail is dropped, and one whose backpack is full stays.</summary>
         private static uint ReceiveMail(PlayerState p, ServerMail mail, long now)
         {
             if (now - mail.Timestamp > MailValidSeconds)
@@ -97,7 +97,7 @@ namespace Server
                 p.Mails.Remove(mail);
                 return MailExpired;
             }
-            if (mail.ItemId != 0 && p.GiveItem(mail.BackpackType, new BackpackItem { Iid = mail.ItemId, Amount = mail.Amount }) == 0)
+            if (mail.ItemId != 0 && GiveItemPushed(p, mail.BackpackType, new BackpackItem { Iid = mail.ItemId, Amount = mail.Amount }) == 0)
             {
                 return MailBackpackIsFull;
             }

@@ -55,6 +55,8 @@ namespace Server
     public static partial class PlayerModules
     {
         private const uint ShopBuyError = 0x01;
+        /// <summary>ShopId.Clothes, the shop the dressing room opens: its products are outfits.</summary>
+        private const uint ShopIdClothes = 4;
 
         private const uint ShopNotInShopList = 1;
         private const uint ShopNotEnoughAmount = 2;
@@ -72,7 +74,8 @@ namespace Server
         // Shop: OpenReq 0x01 [shopId] -> 0x02 [errno, shopId] [{"n": [productId, left], ...}] (an unknown shop: errno BuyError);
         // BuyReq 0x03 [shopId, productId, currencyType, unit price, amount] -> 0x04 [errno, buyErrno, shopId, productId, left]
         // [reward actions]; GachaReq 0x05 [gachaId, pickupType 1 one, 2 ten] -> 0x06 [errno, gachaErrno, item ids...].
-        // Bought and drawn items go into the backpack, and the balance push follows the reply.
+        // Bought and drawn items go into the backpack, each pushed as a backpack change; an outfit of the clothes shop
+        // joins the owned outfits at level 1 instead, pushed as the outfit list. The balance push follows the reply.
         private static rpc.Rpc Shop(PlayerState p, Request req)
         {
             switch (req.Cmd)
@@ -137,7 +140,12 @@ namespace Server
             {
                 return ShopNotEnoughMoney;
             }
-            if (p.GiveItem(product.BackpackType, new BackpackItem { Iid = product.ItemId, Amount = product.ItemAmount * amount }) == 0)
+            if (shopId == ShopIdClothes)
+            {
+                OwnedClothes(p).TryAdd(product.ItemId, 1);
+                p.Push(ClothesList(p, new rpc.Rpc { index = 14 }.U32(0x02).U64(0)));
+            }
+            else if (GiveItemPushed(p, product.BackpackType, new BackpackItem { Iid = product.ItemId, Amount = product.ItemAmount * amount }) == 0)
             {
                 return ShopBackpackOverflow;
             }
@@ -171,7 +179,7 @@ namespace Server
             for (int i = 0; i < count; i++)
             {
                 items.Add(p.Draw(gacha));
-                p.GiveItem(gacha.BackpackType, new BackpackItem { Iid = items[i] });
+                GiveItemPushed(p, gacha.BackpackType, new BackpackItem { Iid = items[i] });
             }
             p.Withdraw(gacha.CurrencyType, price);
             return Success;

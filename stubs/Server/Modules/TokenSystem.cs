@@ -52,7 +52,7 @@ namespace Server
 
         // TokenSystem: replies are [cmd] [id] [errno] [one string]. GetTokenExchangeReq 0x01 -> 0x02 {"exchange": {id: seconds
         // left}, "token": {id: count}, "reward": [ids given], "finish": true} (NoEnableData while no exchange is open);
-        // GetTokenRewardReq 0x03 [reward id] -> 0x04 "reward id".
+        // GetTokenRewardReq 0x03 [reward id] -> 0x04 "reward id", its item pushed as a backpack change.
         private static rpc.Rpc TokenSystem(PlayerState p, Request req)
         {
             switch (req.Cmd)
@@ -90,7 +90,7 @@ namespace Server
             {
                 return TokenCountNotEnough;
             }
-            if (p.GiveItem(reward.BackpackType, new BackpackItem { Iid = reward.ItemId, Amount = reward.ItemAmount }) == 0)
+            if (GiveItemPushed(p, reward.BackpackType, new BackpackItem { Iid = reward.ItemId, Amount = reward.ItemAmount }) == 0)
             {
                 return TokenAddItemFailure;
             }
