@@ -1,6 +1,7 @@
 using System.Linq;
 using Game.Play;
 using Game.Play.Battle;
+using Game.Play.Schedule;
 using Xunit;
 
 namespace Tests
@@ -43,6 +44,27 @@ namespace Tests
             Assert.True(battle.IsBattleFinished);
             Assert.Equal(new[] { BattleEventType.SET_INFO_COMPLETE, BattleEventType.START_PERFORM, BattleEventType.START_PERFORM,
                 BattleEventType.START_PERFORM, BattleEventType.SET_IS_DONE }, events.Select(e => e.Key));
+        }
+
+        [Fact]
+        public void TheChosenAssistLendsItsBattleAidWhichWinsADraw()
+        {
+            ServerPlayer.OtherPlayers["A0000002"].BattleAid = 601; // the aid that player carries
+            ServerPlayer.Competitors.Add(201);
+            Done(Player.Instance.PlayerFriend.SendSetAssistReq("A0000002"), "set assist");
+            PlayerSchedule schedule = Player.Instance.PlayerSchedule;
+            schedule[schedule.Day + 1] = (int)ScheduleIdDefine.MatialCompetition;
+            Done(schedule.SendSetScheduleReq(false, 0), "the plan");
+            Done(Player.Instance.PlayerCompetition.SendCheckNextDayReq(), "the competition day");
+            Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
+            PlayerBattle battle = Player.Instance.PlayerBattle;
+
+            Assert.Null(Done(battle.SendStatusVerifyReq()).Error);
+            Assert.Equal(601, battle.BaseInfo.friendAssist);
+            // The enemy opens with Attack: Attack against it draws, and the friend's aid wins the draw.
+            Assert.Null(Done(battle.SendAssistSelectedReq((int)BattleStrategy.Attack, 601, (int)BattleAssistType.Friend)).Error);
+            Assert.Equal((int)BattleResult.WinRound, battle.PerformInfo.result);
+            Assert.Equal(new[] { 601 }, battle.BaseInfo.usedFriendAssist);
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using Game.Common;
+using Game.Core.Scene;
 using Game.Play;
+using Game.Play.Currency;
 using Game.Play.Friend;
 using Xunit;
 
@@ -106,7 +109,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheAssistListPutsFriendsFirstAndTheChosenHelperComesBackAtLogin()
+        public void TheAssistListPutsFriendsFirstAndTheChosenHelperComesBackAtLoginWithItsPoints()
         {
             ServerPlayer.Friends.Add(Three);
             Answer(_friend.SendGetAssistListReq(), FriendEventType.GET_ASSIST_LIST);
@@ -123,6 +126,10 @@ namespace Tests
             Done(_friend.SendLoginGetAssistReq(), "the helper at login");
             Assert.Equal(Two, _friend.NowAssist.acc);
             Assert.Equal(ServerPlayer.OtherPlayers[Two].Character, (uint)_friend.GetAssistChar());
+            SceneGlobal global = GlobalScene.Build(new Dictionary<SysMsgID, string> { { SysMsgID.LoginGetAssistReward, "+{0}" } });
+            Assert.Null(Done(_friend.SendGetAssistReward(), "the helper's points").Error);
+            Assert.Equal("+5", GlobalScene.ShownMessage(global));
+            Until(() => Player.Instance.PlayerCurrency.Balance(CurrencyType.FPoint) == FriendshipPoint.Stranger, "the points");
         }
 
         [Fact]

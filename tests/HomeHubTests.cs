@@ -1,8 +1,10 @@
 using System.Linq;
 using Game.Core.Common;
 using Game.Core.Scene;
+using Game.Form.Row;
 using Game.Play;
 using Game.Play.Attrs;
+using Game.Play.Backpack;
 using Game.Play.CommonInfo;
 using Game.Play.Currency;
 using Game.Play.LoginBonus;
@@ -20,6 +22,7 @@ namespace Tests
         [Fact]
         public void StartMenuGetsBonusMissionsAndWeeklyReportAndRevertsTheWeek()
         {
+            AtStartMenu();
             var p = ServerPlayer;
             p.AssistMission = new MissionEntry { Id = 301, Type = 1, Goal = 5 };
             p.DailyMissions.Add(new MissionEntry { Id = 101, Type = 2, Status = 1 });
@@ -71,11 +74,15 @@ namespace Tests
         }
 
         [Fact]
-        public void LoginBonusIsGivenOnceADay()
+        public void LoginBonusGivesItsItemOnceADay()
         {
+            DesignTables.Items(new ItemDesignData { id = 10101, type = 101 });
+            PlayerBackpack backpack = Player.Instance.PlayerBackpack;
+            Done(backpack.SendBackpackReq(), "backpack");
             PlayerLoginBonus bonus = Player.Instance.PLayerLoginBonus;
             Done(bonus.SendLoginBonusReq(), "login bonus");
             Assert.True(bonus.hasBonus);
+            Until(() => backpack.GetItemCount(10101) == 1, "the bonus item");
             bonus.hasBonus = false;
             int received = 0;
             bonus.Event.AddListener(LoginBonusEventType.RECEIVE_LOGIN_BONUS, e => received++);
@@ -85,6 +92,12 @@ namespace Tests
             Assert.Equal(1, received);
             Assert.False(bonus.hasBonus);
             Assert.Equal(1, bonus.Streak);
+
+            NextDay();
+            Done(bonus.SendLoginBonusReq(), "the next day's bonus");
+            Assert.True(bonus.hasBonus);
+            Assert.Equal(2, bonus.Streak);
+            Until(() => backpack.GetItemCount(10101) == 2, "the next bonus item");
         }
 
         [Fact]
@@ -108,9 +121,10 @@ namespace Tests
         [InlineData(false, "(0x0020)")]
         public void RewardOfAMissionNotAchievedIsRefused(bool assist, string errno)
         {
-            ServerPlayer.AssistMission = new MissionEntry { Id = 301, Type = 1 };
+            ServerPlayer.AssistPool.Add(301);
             ServerPlayer.DailyMissions.Add(new MissionEntry { Id = 101, Type = 2 });
             PlayerMission mission = Player.Instance.PlayerMission;
+            Done(mission.SendAssistPollReq(), "assist poll");
             bool rewarded = false;
             mission.Event.AddListener(assist ? MissionEventType.ASSIST_REWARD : MissionEventType.DAILY_REWARD, e => rewarded = true);
 

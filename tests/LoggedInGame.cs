@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using Game.Core.Common;
 using Game.Core.Event;
+using Game.Core.Scene;
 using Game.Play;
 using Game.Play.Acc;
+using Game.Play.Schedule;
 using Game.Play.Session;
+using Game.Scene.SubScene;
 using UnityEngine;
 using Xunit;
 
@@ -72,6 +75,27 @@ namespace Tests
                 dispatcher.AddListener(type, e => events.Add(new KeyValuePair<int, T>(type, e)));
             }
             return events;
+        }
+
+        /// <summary>SceneGlobal and the start menu as the current scene, where rewards are claimed; PlayerMission's
+        /// notice of a reward's items asks both.</summary>
+        protected static void AtStartMenu()
+        {
+            GlobalScene.Build();
+            var menu = new GameObject("start_menu");
+            menu.SetActive(false);
+            SceneManager.Instance.RegisterCurScene(menu.AddComponent<SubSceneStartMenu>());
+        }
+
+        /// <summary>Plays into the next day: plans it outdoor for the week (PlayerSchedule) and starts it as SubSceneMap
+        /// does (PlayerMap's schedule verify).</summary>
+        protected static void NextDay()
+        {
+            PlayerSchedule schedule = Player.Instance.PlayerSchedule;
+            Done(schedule.SendDayReq(), "the day");
+            schedule[schedule.Day + 1] = (int)ScheduleIdDefine.Outdoor;
+            Assert.Null(Done(schedule.SendSetScheduleReq(false, 0), "the plan").Error);
+            Assert.Null(Done(Player.Instance.PlayerMap.SendScheduleVerifyReq(), "the next day").Error);
         }
     }
 }

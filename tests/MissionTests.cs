@@ -1,29 +1,45 @@
 using System.Collections.Generic;
+using Game.Form.Row;
 using Game.Play;
+using Game.Play.Currency;
 using Game.Play.Mission;
 using Xunit;
-using MissionEntry = Server.MissionEntry;
 
 namespace Tests
 {
-    // Jobs 26 and 27 through PlayerMission (Mission 41/42): the poke round that a rewarded assist mission opens
-    // (SubScenePoke), and the part-time jobs of SubSceneJob (JobOperate: 0 poll, 1 take or collect, 2 refresh, 3 abort).
+    // Jobs 26 and 27 through PlayerMission (Mission 41/42): the assist mission an assist poll gives, its reward once its
+    // day has passed and the poke round it opens (SubScenePoke), and the part-time jobs of SubSceneJob (JobOperate:
+    // 0 poll, 1 take or collect, 2 refresh, 3 abort), each complete once its day has passed.
     public class MissionTests : LoggedInGame
     {
         const int HomeJob = 3;
+        const int Ticket = 10101;
+
+        /// <summary>An assist poll gives the mission, a day passes and its reward is taken at the start menu.</summary>
+        void RewardAnAssistMission(PlayerMission mission)
+        {
+            AtStartMenu();
+            DesignTables.Items(new ItemDesignData { id = Ticket, type = 101 });
+            Done(Player.Instance.PlayerBackpack.SendBackpackReq(), "backpack");
+            ServerPlayer.AssistPool.AddRange(new uint[] { 301, 302 });
+            Done(mission.SendAssistPollReq(), "assist poll");
+            NextDay();
+            Assert.Null(Done(mission.SendAssistRewardReq(), "assist reward").Error);
+        }
 
         [Fact]
-        public void RewardedAssistOpensAPokeRoundThatEndsOnSlotZero()
+        public void GivenAssistMissionIsRewardedAfterItsDayAndOpensAPokeRoundThatEndsOnSlotZero()
         {
-            ServerPlayer.AssistMission = new MissionEntry { Id = 301, Type = 1, Status = 1 };
             PlayerMission mission = Player.Instance.PlayerMission;
             var poked = new List<int>();
             bool rewarded = false;
             mission.Event.AddListener(MissionEventType.ASSIST_REWARD, e => rewarded = true);
             mission.Event.AddListener(MissionEventType.POKE_SLOT_SELECT, e => poked.Add((int)e.Value1));
 
-            Assert.Null(Done(mission.SendAssistRewardReq(), "assist reward").Error);
+            RewardAnAssistMission(mission);
+            Assert.Equal(301, mission.NewAssist);
             Assert.True(rewarded);
+            Until(() => Player.Instance.PlayerBackpack.GetItemCount(Ticket) == 1, "the reward");
             Assert.Null(Done(mission.SendAssistPokeInfoReq(), "poke info").Error);
             Assert.Equal(3, mission.PokeInfo.count);
             Assert.Empty(mission.PokeInfo.slot);
@@ -32,15 +48,16 @@ namespace Tests
 
             Assert.Equal(new[] { 4, 0 }, poked);
             Assert.Equal(new[] { 4, 0 }, mission.PokeInfo.slot);
-            Assert.Equal(4u, ServerPlayer.AssistMission.Status);
+            Done(mission.SendAssistPollReq(), "the next assist");
+            Assert.Equal(302, mission.NewAssist);
         }
 
         [Fact]
         public void PokeOfAPokedSlotOrBeyondTheCountIsRefused()
         {
-            ServerPlayer.AssistMission = new MissionEntry { Id = 301, Type = 1, Status = 3 };
             ServerPlayer.AssistPokes = 2;
             PlayerMission mission = Player.Instance.PlayerMission;
+            RewardAnAssistMission(mission);
             Done(mission.SendAssistPokeInfoReq(), "poke info");
             Done(mission.SendAssistPokeReq(1), "poke");
 
@@ -57,9 +74,8 @@ namespace Tests
         }
 
         [Fact]
-        public void PartTimeJobIsOfferedTakenAndCollected()
+        public void PartTimeJobIsOfferedTakenCompletedByItsDayAndPaysOnCollect()
         {
-            ServerPlayer.Day = 1;
             ServerPlayer.JobPool.AddRange(new uint[] { 2001, 2002 });
             PlayerMission mission = Player.Instance.PlayerMission;
 
@@ -71,12 +87,15 @@ namespace Tests
             Assert.Equal(1, mission.JobInfo.start);
             Assert.True(mission.JobInfo.abortable);
             Assert.False(mission.JobInfo.refreshable);
+            Assert.False(mission.JobInfo.complete);
 
-            ServerPlayer.Jobs[HomeJob].Complete = true;
+            NextDay();
             Done(mission.SendJobOperateReq(0, HomeJob), "poll");
             Assert.True(mission.JobInfo.complete);
+            Assert.False(mission.JobInfo.abortable);
             Assert.Null(Done(mission.SendJobOperateReq(1, HomeJob), "collect").Error);
 
+            Until(() => Player.Instance.PlayerCurrency.Balance(CurrencyType.Gold) == 20000, "the job's gold");
             Assert.Equal(2002, mission.JobInfo.id);
             Assert.Equal(0, mission.JobInfo.start);
             Assert.False(mission.JobInfo.complete);
@@ -85,8 +104,9 @@ namespace Tests
         [Fact]
         public void OfferedJobIsRefreshedForGemsAndOnlyATakenJobAbortedForGold()
         {
-            ServerPlayer.Balances[1] = 15;
-            ServerPlayer.Balances[2] = 10000;
+            // Just the fees the client names.
+            ServerPlayer.Balances[1] = (long)MissionJobOperateCurrency.Refresh;
+            ServerPlayer.Balances[2] = (long)MissionJobOperateCurrency.Abort;
             ServerPlayer.JobPool.AddRange(new uint[] { 2001, 2002 });
             PlayerMission mission = Player.Instance.PlayerMission;
             Done(mission.SendJobOperateReq(0, HomeJob), "poll");

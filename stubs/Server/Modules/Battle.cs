@@ -52,6 +52,10 @@ namespace Server
                     {
                         StartCompetitionBattle(p);
                     }
+                    if (p.Battle != null)
+                    {
+                        p.Battle.FriendAssist = AssistBattleAid(p);
+                    }
                     return Reply(req, 0x02).U32(Success).Str("{\"1\":" + BattleBase(p.Battle) + "}");
                 case 0x11:
                     BattleState b = p.Battle;

@@ -13,6 +13,8 @@ namespace Server
         public uint Lv = 1;
         public uint Character = 1;
         public uint Clothes = 1;
+        /// <summary>The battle aid it lends to a battle of the player it assists, 0 for none.</summary>
+        public uint BattleAid;
     }
 
     public sealed partial class PlayerState
@@ -33,15 +35,18 @@ namespace Server
         public List<string> Invites = new List<string>();
         /// <summary>Accounts this player invited, waiting on their side.</summary>
         public List<string> InvitesSent = new List<string>();
-        /// <summary>The friend or stranger chosen to assist, null for none.</summary>
+        /// <summary>The friend or stranger chosen to assist, null for none, and whether its points were given.</summary>
         public string AssistAcc;
+        public bool AssistRewarded;
         public bool InviteNotice;
     }
 
     public static partial class PlayerModules
     {
-        private const int FriendPointsFriend = 10;
-        private const int FriendPointsStranger = 5;
+        private const uint FriendPointsFriend = 10;
+        private const uint FriendPointsStranger = 5;
+        /// <summary>CurrencyType of the friendship points.</summary>
+        private const uint CurrencyTypeFPoint = 3;
 
         private const uint FriendNotExist = 0x04;
         private const uint FriendSelfOverflow = 0x05;
@@ -64,7 +69,8 @@ namespace Server
         // AcceptReq 0x05 / RemoveReq 0x07 [acc] -> 0x04 / 0x06 / 0x08 [acc]; AssistListReq 0x09 -> 0x0A [{acc: assist}];
         // FriendListReq 0x0B / InviteListReq 0x0D -> 0x0C / 0x0E [{n: friend}, "[]" for none]; SearchReq 0x0F [acc] ->
         // 0x10 [friend]; SetAssistReq 0x13 [acc] -> 0x14; LoginSetAssistReq 0x15 -> 0x16 [assist, "[]" for none];
-        // DisableInviteNotice 0x18 gets no reply; LoginGetAssistRewardReq 0x19 -> 0x1A [errno, result, points].
+        // DisableInviteNotice 0x18 gets no reply; LoginGetAssistRewardReq 0x19 -> 0x1A [errno, result, points]: the chosen
+        // assist's friendship points, given once for each assist chosen.
         private static rpc.Rpc Friend(PlayerState p, Request req)
         {
             string acc = req.Strings.Count > 0 ? Encoding.UTF8.GetString(req.Strings[0]) : null;
@@ -108,6 +114,7 @@ namespace Server
                         return FriendReply(req, 0x14, FriendFindTargetNotExist);
                     }
                     p.AssistAcc = acc;
+                    p.AssistRewarded = false;
                     return FriendReply(req, 0x14, Success);
                 case 0x15:
                     return Reply(req, 0x16).U32(Success).Bytes(Encoding.UTF8.GetBytes(p.AssistAcc == null ? "[]" : AssistJson(p, p.AssistAcc)));
@@ -115,7 +122,15 @@ namespace Server
                     p.InviteNotice = false;
                     return null;
                 case 0x19:
-                    return Reply(req, 0x1A).U32(Success, Success, 0).Bytes();
+                {
+                    uint points = p.AssistAcc == null || p.AssistRewarded ? 0 : AssistPoints(p, p.AssistAcc);
+                    if (points > 0)
+                    {
+                        p.AssistRewarded = true;
+                        p.Deposit(CurrencyTypeFPoint, points);
+                    }
+                    return Reply(req, 0x1A).U32(Success, Success, points).Bytes();
+                }
                 default:
                     return null;
             }
@@ -160,9 +175,20 @@ namespace Server
         private static string AssistJson(PlayerState p, string acc)
         {
             OtherPlayer o = p.OtherPlayers[acc];
-            return string.Format("{{\"acc\":\"{0}\",\"name\":\"{1}\",\"lv\":{2},\"character\":{3},\"clothes\":{4},\"battle_aid\":0,\"friendship_point\":{5},\"design_id\":0,\"invited\":{6},\"npc\":false}}",
-                o.Acc, o.Name, o.Lv, o.Character, o.Clothes, p.Friends.Contains(acc) ? FriendPointsFriend : FriendPointsStranger,
-                p.InvitesSent.Contains(acc) ? "true" : "false");
+            return string.Format("{{\"acc\":\"{0}\",\"name\":\"{1}\",\"lv\":{2},\"character\":{3},\"clothes\":{4},\"battle_aid\":{5},\"friendship_point\":{6},\"design_id\":0,\"invited\":{7},\"npc\":false}}",
+                o.Acc, o.Name, o.Lv, o.Character, o.Clothes, o.BattleAid, AssistPoints(p, acc), p.InvitesSent.Contains(acc) ? "true" : "false");
+        }
+
+        /// <summary>Friendship points for an assist: more from a friend than from a stranger.</summary>
+        private static uint AssistPoints(PlayerState p, string acc)
+        {
+            return p.Friends.Contains(acc) ? FriendPointsFriend : FriendPointsStranger;
+        }
+
+        /// <summary>The battle aid the chosen assist lends to a battle, 0 for none.</summary>
+        private static uint AssistBattleAid(PlayerState p)
+        {
+            return p.AssistAcc != null ? p.OtherPlayers[p.AssistAcc].BattleAid : 0;
         }
     }
 }

@@ -22,12 +22,11 @@ namespace Server
         }
     }
 
-    /// <summary>A part-time job: offered until Start is set by taking it, then done when Complete.</summary>
+    /// <summary>A part-time job: offered until Start (the day it is taken) is set by taking it, then done once its days pass.</summary>
     public sealed class JobEntry
     {
         public uint Id;
         public uint Start;
-        public bool Complete;
     }
 
     public sealed partial class PlayerState
@@ -35,6 +34,8 @@ namespace Server
         /// <summary>The assist mission (Id 0 for none) and whether an assist poll has reported it.</summary>
         public MissionEntry AssistMission = new MissionEntry { Type = 1 };
         public bool AssistMissionPolled = false;
+        /// <summary>The assist mission ids still to give, in turn.</summary>
+        public List<uint> AssistPool = new List<uint>();
         /// <summary>Pokes a rewarded assist grants, the slots (1 to 9) poked in this round, the item each poke gives in turn
         /// and the grand prize that ends the round: none by default.</summary>
         public uint AssistPokes = 3;
@@ -45,13 +46,27 @@ namespace Server
         /// <summary>The job of each job type (3 home, 4 health center, 5 stables) and the job ids still to offer, in turn.</summary>
         public Dictionary<uint, JobEntry> Jobs = new Dictionary<uint, JobEntry>();
         public List<uint> JobPool = new List<uint>();
-        /// <summary>Gems to refresh an offered job, gold to abort a taken one (MissionJobOperateCurrency).</summary>
-        public long JobRefreshPrice = 15;
-        public long JobAbortPrice = 10000;
     }
 
     public static partial class PlayerModules
     {
+        /// <summary>Days a taken job lasts (the client's schedule table holds them, ScheduleDesignData.deadline): the day
+        /// it is taken, so it is complete from the next day on.</summary>
+        public const uint JobDays = 1;
+        /// <summary>Gold a completed job pays. SubSceneJob charges half of a job's gold to abort it, and the client's one
+        /// named abort fee is MissionJobOperateCurrency.Abort, 10000 gold: so a job pays twice that.</summary>
+        public const long JobRewardGold = 20000;
+        /// <summary>Gems to refresh an offered job: the client's system cost row CurrencyJobFresh, named
+        /// MissionJobOperateCurrency.Refresh in its code.</summary>
+        public const long JobRefreshPrice = 15;
+        /// <summary>Days an assist mission takes from the day it is given; then it has succeeded.</summary>
+        public const uint AssistMissionDays = 1;
+        /// <summary>What a mission's reward gives (the client's mission table holds it): one advanced schedule ticket
+        /// (ItemID.AdvancedSchedule), to the ElseItem backpack.</summary>
+        public const uint MissionRewardItem = 10101;
+
+        private const uint MissionProceeding = 0;
+        private const uint MissionSucceeded = 1;
         private const uint MissionRewarded = 3;
         private const uint MissionPoked = 4;
         private const uint MissionAssistRewardError = 0x11;
@@ -70,28 +85,39 @@ namespace Server
         // DailyInfoReq 0x51 -> 0x52 ["[MissionInfo]"]; DailyRewardReq 0x61 [id] -> 0x62 [missions, attrs, items];
         // JobOperateReq 0x71 [operation (0 poll, 1 take or collect, 2 refresh, 3 abort), type] -> 0x72
         // [errno, id, start, abortable, refreshable, complete]; JobCheckReq 0x81 -> 0x82 [errno, id, complete].
+        // A poll gives the next assist mission of the pool while none is given or the last is poked. The assist mission
+        // succeeds, and a taken job completes, as the player's days pass; a mission's reward is the reward item, a
+        // collected job pays its gold, an aborted one costs half of it.
         private static rpc.Rpc Mission(PlayerState p, Request req)
         {
             switch (req.Cmd)
             {
                 case 0x01:
+                    if ((p.AssistMission.Id == 0 || p.AssistMission.Status == MissionPoked) && p.AssistPool.Count > 0)
+                    {
+                        p.AssistMission = new MissionEntry { Id = p.AssistPool[0], Type = 1, Start = p.Day, Goal = AssistMissionDays };
+                        p.AssistPool.RemoveAt(0);
+                        p.AssistMissionPolled = false;
+                    }
                     uint newAssist = p.AssistMission.Id != 0 && !p.AssistMissionPolled ? p.AssistMission.Id : 0;
                     p.AssistMissionPolled = true;
                     return Reply(req, 0x02).U32(Success, newAssist).Str();
                 case 0x11:
+                    AssistProgress(p);
                     return Reply(req, 0x12).U32(Success).Str(p.AssistMission.Json());
                 case 0x21:
                     return Reply(req, 0x22).U32(Success).Str(PokeInfoJson(p));
                 case 0x31:
                     return AssistPoke(p, req);
                 case 0x41:
-                    if (p.AssistMission.Status != 1)
+                    AssistProgress(p);
+                    if (p.AssistMission.Status != MissionSucceeded)
                     {
                         return Reply(req, 0x42).U32(MissionAssistRewardError).Str();
                     }
                     p.AssistMission.Status = MissionRewarded;
                     p.PokedSlots.Clear();
-                    return Reply(req, 0x42).U32(Success).Str("[]", "[]");
+                    return Reply(req, 0x42).U32(Success).Str("[]", MissionReward(p));
                 case 0x51:
                     return Reply(req, 0x52).U32(Success).Str(DailyJson(p));
                 case 0x61:
@@ -101,12 +127,12 @@ namespace Server
                         return Reply(req, 0x62).U32(MissionDailyRewardError).Str();
                     }
                     daily.Status = MissionRewarded;
-                    return Reply(req, 0x62).U32(Success).Str(DailyJson(p), "[]", "[]");
+                    return Reply(req, 0x62).U32(Success).Str(DailyJson(p), "[]", MissionReward(p));
                 case 0x71:
                     return Reply(req, 0x72).U32(JobOperate(p, req.Ints)).Str();
                 case 0x81:
                     JobEntry taken = p.Jobs.OrderBy(j => j.Key).Select(j => j.Value).FirstOrDefault(j => j.Start != 0);
-                    return Reply(req, 0x82).U32(Success, taken != null ? taken.Id : 0, taken != null && taken.Complete ? 1u : 0u).Str();
+                    return Reply(req, 0x82).U32(Success, taken != null ? taken.Id : 0, taken != null && JobComplete(p, taken) ? 1u : 0u).Str();
                 default:
                     return null;
             }
@@ -161,9 +187,10 @@ namespace Server
                     {
                         job.Start = p.Day;
                     }
-                    else if (job.Complete)
+                    else if (JobComplete(p, job))
                     {
                         p.Jobs.Remove(type);
+                        p.Deposit(CurrencyTypeGold, JobRewardGold);
                     }
                     else
                     {
@@ -171,7 +198,7 @@ namespace Server
                     }
                     break;
                 case 2:
-                    if (job == null || job.Start != 0 || !p.Withdraw(CurrencyTypeGem, p.JobRefreshPrice))
+                    if (job == null || job.Start != 0 || !p.Withdraw(CurrencyTypeGem, JobRefreshPrice))
                     {
                         return new uint[] { MissionJobRefreshError };
                     }
@@ -179,7 +206,7 @@ namespace Server
                     p.Jobs.Remove(type);
                     break;
                 case 3:
-                    if (job == null || job.Start == 0 || job.Complete || !p.Withdraw(CurrencyTypeGold, p.JobAbortPrice))
+                    if (job == null || job.Start == 0 || JobComplete(p, job) || !p.Withdraw(CurrencyTypeGold, JobRewardGold / 2))
                     {
                         return new uint[] { MissionJobAbortError };
                     }
@@ -198,8 +225,31 @@ namespace Server
             {
                 return new uint[] { Success, 0, 0, 0, 0, 0 };
             }
-            bool taken = job.Start != 0;
-            return new uint[] { Success, job.Id, job.Start, taken && !job.Complete ? 1u : 0u, taken ? 0u : 1u, job.Complete ? 1u : 0u };
+            bool taken = job.Start != 0, complete = JobComplete(p, job);
+            return new uint[] { Success, job.Id, job.Start, taken && !complete ? 1u : 0u, taken ? 0u : 1u, complete ? 1u : 0u };
+        }
+
+        private static bool JobComplete(PlayerState p, JobEntry job)
+        {
+            return job.Start != 0 && p.Day >= job.Start + JobDays;
+        }
+
+        /// <summary>The days passed since the assist mission was given are its progress; at its goal it has succeeded.</summary>
+        private static void AssistProgress(PlayerState p)
+        {
+            MissionEntry m = p.AssistMission;
+            if (m.Id != 0 && m.Status == MissionProceeding)
+            {
+                m.Prog = System.Math.Min(p.Day > m.Start ? p.Day - m.Start : 0, m.Goal);
+                m.Status = m.Prog == m.Goal ? MissionSucceeded : MissionProceeding;
+            }
+        }
+
+        /// <summary>Gives the mission reward item and returns it as the reply's items.</summary>
+        private static string MissionReward(PlayerState p)
+        {
+            GiveElseItem(p, MissionRewardItem, 1);
+            return PrizesJson(new[] { new KeyValuePair<uint, uint>(MissionRewardItem, 1) });
         }
 
         private static string PokeInfoJson(PlayerState p)
