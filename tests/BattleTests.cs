@@ -1,13 +1,14 @@
 using System.Linq;
 using Game.Play;
 using Game.Play.Battle;
+using Game.Play.Currency;
 using Xunit;
 
 namespace Tests
 {
-    // Job 14: a battle. PlayerBattle verifies the battle's status, then plays a strategy each round until the result
-    // and its rewards come.
-    public class BattleTests : LoggedInGame
+    // Job 14: a battle, started by a story event's action. PlayerBattle verifies the battle's status, then plays a
+    // strategy each round until the result and its rewards come.
+    public class BattleTests : WeekGame
     {
         // The enemy plays Attack, Precision, Dodge; Dodge beats Attack, Attack Precision, Precision Dodge.
         static readonly int[] Winning = { (int)BattleStrategy.Dodge, (int)BattleStrategy.Attack, (int)BattleStrategy.Precision };
@@ -15,7 +16,7 @@ namespace Tests
         [Fact]
         public void StatusVerifyStartsTheBattleAndThreeRoundsEndItWithRewards()
         {
-            ServerPlayer.Battle = new Server.BattleState { Enemy = 201 };
+            StoryEvent(9, "{\"id\":7,\"args\":[201]}");
             Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
             PlayerBattle battle = Player.Instance.PlayerBattle;
             var events = Record(battle.Event, BattleEventType.SET_INFO_COMPLETE, BattleEventType.START_PERFORM, BattleEventType.SET_IS_DONE);
@@ -36,7 +37,7 @@ namespace Tests
             Assert.Equal(300, battle.ResultInfo.score);
             Assert.Equal(300, battle.ResultInfo.money);
             Assert.Empty(battle.ResultInfo.item);
-            Assert.Equal(300, ServerPlayer.Balances[2]);
+            Until(() => Player.Instance.PlayerCurrency.Balance(CurrencyType.Gold) == 300, "the gold");
 
             // Once it is over, the status verify reports no battle.
             Assert.Null(Done(battle.SendStatusVerifyReq()).Error);
@@ -57,7 +58,7 @@ namespace Tests
             Assert.Equal(new[] { BattleEventType.GET_RPC_ERROR, BattleEventType.SET_IS_DONE }, events.Select(e => e.Key));
             Assert.Equal(1, events[0].Value.errno);
 
-            ServerPlayer.Battle = new Server.BattleState { Enemy = 201 };
+            StoryEvent(9, "{\"id\":7,\"args\":[201]}");
             BattleException mode = (BattleException)Done(battle.SendAssistSelectedReq(9, 0, 1)).Error;
             Assert.Equal(BattleExceptionNo.RPC_MODE_ERROR, mode.No);
             Assert.Contains("mode: 9", mode.Message);

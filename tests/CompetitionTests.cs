@@ -8,14 +8,14 @@ namespace Tests
 {
     // Job 16: the martial competition. PlayerCompetition enters it the day before, gets the competitors, and after the
     // battles against them (PlayerBattle) checks the phase and ends it.
-    public class CompetitionTests : LoggedInGame
+    public class CompetitionTests : WeekGame
     {
-        const uint Competition = 0x18;
+        const int Competition = 0x18;
 
         [Fact]
         public void CompetitionOpensListsCompetitorsMovesWithItsBattlesAndEnds()
         {
-            ServerPlayer.Plan[2] = Competition;
+            Plan(Competition);
             ServerPlayer.Competitors.AddRange(new uint[] { 21, 22, 23 });
             ServerPlayer.CompetitionPosition = 2;
             ServerPlayer.CompetitionAvgs[(uint)CompetitionPhase.Opening] = 150;
@@ -26,6 +26,7 @@ namespace Tests
                 CompetitionEventType.ON_COMPETITION_ENDING, CompetitionEventType.PHASE_VERIFIED);
 
             Assert.Null(Done(competition.SendCheckNextDayReq()).Error);
+            Until(() => Player.Instance.PlayerSchedule.Day == 2, "the competition day");
             Assert.Equal(CompetitionPhase.Opening, competition.Phase);
             Assert.Equal(150, competition.NextAvg);
             Assert.True(competition.ShowOpAvg);

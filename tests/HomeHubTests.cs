@@ -15,7 +15,7 @@ namespace Tests
 {
     // Job 10, the home hub: the start menu's requests (SceneHome.SendRPC, SubSceneStartMenu): the login bonus, the
     // assist and daily missions and a daily reward, the weekly report and the revert to last week.
-    public class HomeHubTests : LoggedInGame
+    public class HomeHubTests : WeekGame
     {
         [Fact]
         public void StartMenuGetsBonusMissionsAndWeeklyReportAndRevertsTheWeek()
@@ -23,10 +23,6 @@ namespace Tests
             var p = ServerPlayer;
             p.AssistMission = new MissionEntry { Id = 301, Type = 1, Goal = 5 };
             p.DailyMissions.Add(new MissionEntry { Id = 101, Type = 2, Status = 1 });
-            p.RevertPermit = true;
-            p.RecordGold = 300;
-            p.RecordLevel = 4;
-            p.RecordAttrs[0] = 20;
             p.Balances[1] = 100;
             p.Balances[2] = 900;
             p.UnlockCg(11);
@@ -53,18 +49,23 @@ namespace Tests
             Assert.True(dailyRewarded);
             Assert.False(mission.HasDailyReward);
 
+            // Home after a week of one lesson day: schedule end recorded the week and permits its revert.
+            Plan(1);
+            RunLessonDay();
+            Done(player.PlayerSchedule.SendScheduleEndReq(), "schedule end");
             Done(player.PlayerCurrency.SendBalanceRpcRequest(CurrencyType.Gem, CurrencyType.Gold), "balance");
             Done(info.SendEventHintReq(), "event hints");
             Done(info.SendAchievementInfoReq(), "achievement info");
             Done(info.SendRecordDataReq(), "weekly report");
             Assert.Equal(1, info.UnlockCG);
             Assert.True(info.RevertPermit);
-            Assert.Equal(4, info.LevelRecord);
-            Assert.Equal(300, info.MoneyRecord);
-            Assert.Equal(20, player.PlayerAttrs.GetTempBasicAttr(BasicAttrType.Strength));
+            Assert.Equal(900, info.MoneyRecord);
+            Assert.Equal(0, player.PlayerAttrs.GetTempBasicAttr(BasicAttrType.Strength));
+            Assert.Equal(10, player.PlayerAttrs.GetOriginalBasicAttr(BasicAttrType.Strength));
 
             info.SendRevertReq(true, false);
-            Until(() => player.PlayerCurrency.Balance(CurrencyType.Gold) == 300, "last week's gold");
+            Until(() => player.PlayerSchedule.Day == 1, "last week's day");
+            Until(() => player.PlayerAttrs.GetOriginalBasicAttr(BasicAttrType.Strength) == 0, "last week's attributes");
             Assert.True(SingletonBase<SceneManager>.Instance.isLoading || Application.loadedLevelName == "home", "home not reloaded");
             Assert.Equal(0, player.PlayerCurrency.Balance(CurrencyType.Gem));
             Assert.False(p.RevertPermit);

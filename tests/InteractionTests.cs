@@ -7,17 +7,14 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 15: the touch mini-game. PlayerInteraction gets the game's data, uses an item, starts, and sends the score,
-    // which brings the result: the next story and the bonuses.
-    public class InteractionTests : LoggedInGame
+    // Job 15: the touch mini-game, offered by a story event's action. PlayerInteraction gets the game's data, uses an
+    // item, starts, and sends the score, which brings the result: the next story and the bonuses.
+    public class InteractionTests : WeekGame
     {
         [Fact]
         public void InfoItemStartAndScoreBringTheResult()
         {
-            ServerPlayer.Interaction = new Server.InteractionGame
-            {
-                CharId = 3, TargetScore = 10, Relationship = 2, SuccessAvg = 140, FailAvg = 141, BonusAttr = 5,
-            };
+            StoryEvent(9, "{\"id\":8,\"args\":[3,10,2,140,141,5]}");
             DesignTables.Items(new ItemDesignData { id = 9001, type = (int)ItemType.Interaction, maxLevel = 1 });
             ServerPlayer.GiveItem(3, new Server.BackpackItem { Iid = 9001 });
             Done(Player.Instance.PlayerBackpack.SendBackpackReq()); // as the login loads it
@@ -52,7 +49,7 @@ namespace Tests
             Assert.Null(Done(ia.SendInfoReq()).Error);
             Assert.Equal(new[] { InteractionEvent.NO_PERMISSION }, events.Select(e => e.Key));
 
-            ServerPlayer.Interaction = new Server.InteractionGame { CharId = 3, TargetScore = 10, SuccessAvg = 140, FailAvg = 141 };
+            StoryEvent(9, "{\"id\":8,\"args\":[3,10,0,140,141,0]}");
             InteractionException noItem = (InteractionException)Done(ia.SendItemReq(9001)).Error;
             Assert.Equal(InteractionExceptionNo.RPC_UNKNOWN_ERROR, noItem.No);
             Assert.Contains("(0x0053)", noItem.Message);

@@ -1,6 +1,7 @@
 using System.Linq;
 using Game.Education;
 using Game.Play;
+using Game.Play.Attrs;
 using Game.Play.Edu;
 using Game.Play.Event;
 using Game.Play.Map;
@@ -12,35 +13,35 @@ namespace Tests
 {
     // Job 12: the scheduled days of the routine. A lesson day runs through PlayerEdu, an outdoor day through PlayerMap,
     // and between them SubSceneAvg polls, triggers and finishes the story events of PlayerEvent.
-    public class RoutineDayTests : LoggedInGame
+    public class RoutineDayTests : WeekGame
     {
-        const uint Outdoor = 0x16;
+        const int Outdoor = 0x16;
 
         [Fact]
         public void LessonDayReportsTodaysResultAndEndsItsShow()
         {
             ServerPlayer.EduScheduleUses[1] = 2;
-            ServerPlayer.EduDays[1] = new Server.EduDay
-            {
-                Schedule = 1, BeforeFatigue = 10, Attrs = { new uint[] { 1, 5 }, new uint[] { 2, 3 } }, FriendBonds = new uint[] { 4, 7 },
-            };
+            ServerPlayer.BasicAttrs[12] = 10;
             PlayerEdu edu = Player.Instance.PlayerEdu;
             var events = Record(edu.Event, EduEventType.GET_EDU_DATA, EduEventType.TODAY_OVER, EduEventType.LESSON_RESULTS);
+            Plan(1);
 
             Assert.Null(Done(edu.SendGetDataRpcRequest()).Error);
             Assert.Equal(2, edu.GetScheduleUseTimes(1));
+            // The planned day starts: the client's day moves to it, and its lesson raises Strength.
             Assert.Null(Done(edu.SendGetResultsRpcRequest()).Error);
+            Assert.Equal(2, Player.Instance.PlayerSchedule.Day);
             EduPlayInfo today = edu.GetTodayEduPlayInfo();
             Assert.Equal(1, today.scheduleID);
             Assert.Equal(ResultState.Success, today.state);
             Assert.Equal(10, today.brforeFatigue);
-            Assert.Equal(new[] { 1, 5, 2, 3 }, today.values.SelectMany(v => new[] { v.id, v.val }));
-            Assert.Equal(new[] { 4, 7 }, new[] { today.friendBounds.id, today.friendBounds.val });
+            Assert.Equal(new[] { 1, 10 }, today.values.SelectMany(v => new[] { v.id, v.val }));
+            Until(() => Player.Instance.PlayerAttrs.GetOriginalBasicAttr(BasicAttrType.Strength) == 10, "the lesson's gain");
             Assert.False(edu.TodayIsShowOver());
 
             Assert.Null(Done(edu.SendClientShowOver(Player.Instance.PlayerSchedule.Day)).Error);
             Assert.True(edu.TodayIsShowOver());
-            Assert.True(ServerPlayer.EduDays[1].ShowOver);
+            Assert.True(ServerPlayer.EduDays[2].ShowOver);
             Assert.Equal(new[] { EduEventType.GET_EDU_DATA, EduEventType.LESSON_RESULTS, EduEventType.TODAY_OVER }, events.Select(e => e.Key));
             Assert.All(events, e => Assert.Null(e.Value.Exception));
         }
@@ -48,7 +49,8 @@ namespace Tests
         [Fact]
         public void OutdoorDayVerifiesTheDaySelectsAMapAndEntersIt()
         {
-            ServerPlayer.Plan[1] = Outdoor;
+            Plan(Outdoor);
+            Assert.Null(Done(Player.Instance.PlayerMap.SendScheduleVerifyReq()).Error);
             ServerPlayer.MapLocks[5] = 1;
             ServerPlayer.MapLocks[6] = 0;
             PlayerMap map = Player.Instance.PlayerMap;
@@ -62,7 +64,7 @@ namespace Tests
 
             Assert.Null(Done(map.SendMapIdSelectedReq(5)).Error);
             Assert.True(map.IsEntered);
-            Assert.Equal(5, map.GetMapId(1));
+            Assert.Equal(5, map.GetMapId(2));
             Assert.Null(Done(map.SendEntryVerifyReq()).Error);
             Assert.Single(verified);
             Assert.Equal(5, map.GetMapId(Player.Instance.PlayerSchedule.Day));
@@ -108,18 +110,20 @@ namespace Tests
             PlayerEdu edu = Player.Instance.PlayerEdu;
             var events = Record(edu.Event, EduEventType.TODAY_OVER, EduEventType.LESSON_RESULTS);
 
-            // No lesson result today: the code SceneRoutine reroutes the day on.
+            // No lesson planned: the code SceneRoutine reroutes the day on.
             EduResultsRpcRequest results = Done(edu.SendGetResultsRpcRequest());
             Assert.Equal(EduExcptionNo.GET_WRONG_SCHEDULE_ID, results.Error.No);
             Assert.Null(edu.GetTodayEduPlayInfo());
 
             // Ending the show of another day than today is refused on the event.
-            ServerPlayer.EduDays[1] = new Server.EduDay { Schedule = 1 };
-            edu.SendClientShowOver(2);
-            Until(() => events.Count == 2, "the show-over reply");
-            Assert.Equal(new[] { EduEventType.LESSON_RESULTS, EduEventType.TODAY_OVER }, events.Select(e => e.Key));
-            Assert.Equal(new[] { EduExcptionNo.GET_WRONG_SCHEDULE_ID, EduExcptionNo.CLIENT_DAY_NOT_MATCH }, events.Select(e => e.Value.Exception.No));
-            Assert.False(ServerPlayer.EduDays[1].ShowOver);
+            Plan(1);
+            Assert.Null(Done(edu.SendGetResultsRpcRequest()).Error);
+            edu.SendClientShowOver(3);
+            Until(() => events.Count == 3, "the show-over reply");
+            Assert.Equal(new[] { EduEventType.LESSON_RESULTS, EduEventType.LESSON_RESULTS, EduEventType.TODAY_OVER }, events.Select(e => e.Key));
+            Assert.Equal(new int?[] { EduExcptionNo.GET_WRONG_SCHEDULE_ID, null, EduExcptionNo.CLIENT_DAY_NOT_MATCH },
+                events.Select(e => e.Value.Exception?.No));
+            Assert.False(ServerPlayer.EduDays[2].ShowOver);
         }
 
         [Fact]
@@ -140,11 +144,12 @@ namespace Tests
         [Fact]
         public void ScheduleVerifyOpensTheNextOutdoorDayAndTheShopEntryMarksTheStore()
         {
-            ServerPlayer.Plan[2] = Outdoor;
+            Plan(Outdoor);
             ServerPlayer.MapLocks[21] = 1;
             PlayerMap map = Player.Instance.PlayerMap;
 
             Assert.Null(Done(map.SendScheduleVerifyReq()).Error);
+            Until(() => Player.Instance.PlayerSchedule.Day == 2, "the outdoor day");
             Assert.False(map.IsEntered);
             Assert.Null(Done(map.SendMapIdSelectedReq(21)).Error);
             Assert.Equal(21, map.GetMapId(2));
@@ -168,7 +173,8 @@ namespace Tests
                 events.Select(e => e.Key));
             Assert.Equal(new[] { 1, 2 }, events.Where(e => e.Key == MapEventType.GET_RPC_ERROR).Select(e => e.Value.errno));
 
-            ServerPlayer.Plan[1] = Outdoor;
+            Plan(Outdoor);
+            Assert.Null(Done(map.SendScheduleVerifyReq()).Error);
             ServerPlayer.MapLocks[5] = 1;
             ServerPlayer.MapLocks[6] = 0;
             MapException unknown = (MapException)Done(map.SendMapIdSelectedReq(99)).Error;
@@ -179,7 +185,7 @@ namespace Tests
             Assert.Contains("ID 6", locked.Message);
             Assert.Null(Done(map.SendMapIdSelectedReq(5)).Error);
             Assert.Equal(MapExceptionNo.RPC_REENTRANCE_ERROR, Done(map.SendMapIdSelectedReq(5)).Error.No);
-            Assert.Equal(5, map.GetMapId(1));
+            Assert.Equal(5, map.GetMapId(2));
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Tests
 {
     // Job 11, plan the week: SubSceneSchedule buys a schedule ticket and hands the plan on, SubSceneAssist picks the
     // friend to assist and sends the plan (Schedule 51/52, Friend 29/30); the plan set starts the routine.
-    public class ScheduleTests : LoggedInGame
+    public class ScheduleTests : WeekGame
     {
         const int AdvancedTicket = 10101;
 
@@ -61,26 +61,25 @@ namespace Tests
         [Fact]
         public void PlanOverTheQuotaIsRefusedAndTheWeekCleared()
         {
-            ServerPlayer.ScheduleQuota = 0;
+            Plan(1); // takes the one quota
             PlayerSchedule schedule = Player.Instance.PlayerSchedule;
             bool started = false;
             schedule.Event.AddListener(ScheduleEvent.SCHEDULE_START, e => started = true);
             for (int i = 1; i <= 6; i++)
             {
-                schedule[schedule.Day + i] = 1;
+                schedule[schedule.Day + i] = 2;
             }
 
             schedule.SendSetScheduleReq(false, 0);
 
             Until(() => schedule[schedule.Day + 6] == 0, "the week cleared");
             Assert.False(started);
-            Assert.Empty(ServerPlayer.Plan);
+            Assert.Equal(1u, Assert.Single(ServerPlayer.Plan).Value);
         }
 
         [Fact]
         public void QuotaIsBoughtWithGemsAtARisingPriceWhileTheGemsLast()
         {
-            ServerPlayer.ScheduleQuota = 0;
             ServerPlayer.Balances[1] = 500;
             Player player = Player.Instance;
             PlayerSchedule schedule = player.PlayerSchedule;
@@ -93,7 +92,7 @@ namespace Tests
             Until(() => added == 1, "the first quota");
             schedule.SendAddQuotaReq(300);
             Until(() => added == 2, "the second quota");
-            Assert.Equal(2, schedule.ScheduleQuota);
+            Assert.Equal(3, schedule.ScheduleQuota);
             Assert.Equal(2, schedule.AddQuotaTimes);
             Until(() => player.PlayerCurrency.Balance(CurrencyType.Gem) == 50, "the prices taken");
 
@@ -101,7 +100,7 @@ namespace Tests
             Done(schedule.SendQuotaReq(), "quota");
 
             Assert.Equal(2, added);
-            Assert.Equal(2, schedule.ScheduleQuota);
+            Assert.Equal(3, schedule.ScheduleQuota);
             Assert.Equal(50, ServerPlayer.Balances[1]);
         }
     }

@@ -100,13 +100,17 @@ namespace Server
                 return json + "}";
             }
             uint gold = BattleGoldPerWin * (uint)b.Wins;
-            long balance;
-            p.Balances.TryGetValue(2, out balance);
-            p.Balances[2] = balance + gold;
+            p.Deposit(CurrencyTypeGold, gold);
             p.Battle = null;
             EndCompetitionBattle(p);
             return json + string.Format(",\"3\":[{0},{1},{2},{{}}]}}", b.Points.Sum(x => x), 1 + b.Wins,
                 gold > 0 ? "{\"2\":" + gold + "}" : "{}");
+        }
+
+        /// <summary>A story's InvokeBattle action starts the battle against its enemy.</summary>
+        private static void StartStoryBattle(PlayerState p, uint enemy)
+        {
+            p.Battle = new BattleState { Enemy = enemy };
         }
 
         private static string BattleBase(BattleState b)

@@ -64,17 +64,14 @@ namespace Server
                 case 0x03:
                 {
                     int count = int.Parse(args[0]);
-                    long gold;
-                    p.Balances.TryGetValue(2, out gold);
                     if (PlayerState.DefaultCardSlots + p.ExtraCardSlots + count > PlayerState.MaxCardSlots)
                     {
                         return Reply(req, 0x04).U32(CardsMaxSlots).Str("0");
                     }
-                    if (gold < PlayerState.CardSlotPrice * count)
+                    if (!p.Withdraw(CurrencyTypeGold, PlayerState.CardSlotPrice * count))
                     {
                         return Reply(req, 0x04).U32(CardsGoldNotEnough).Str("0");
                     }
-                    p.Balances[2] = gold - PlayerState.CardSlotPrice * count;
                     p.ExtraCardSlots += count;
                     return Reply(req, 0x04).U32(Success).Str(count.ToString());
                 }

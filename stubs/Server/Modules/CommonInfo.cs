@@ -7,7 +7,8 @@ namespace Server
     {
         /// <summary>Affinity by character id.</summary>
         public Dictionary<uint, uint> Relations = new Dictionary<uint, uint>();
-        /// <summary>The weekly report's record of last week: gold, level, rank and the 13 basic attributes.</summary>
+        /// <summary>The weekly report's record of last week (as schedule end records it): gold, level, rank and the 13 basic
+        /// attributes at its start.</summary>
         public long RecordGold = 0;
         public uint RecordLevel = 1;
         public uint RecordRank = 1;
@@ -37,6 +38,7 @@ namespace Server
         // RecordDataReq 0x05 -> 0x06 [errno, gold, level, rank, 13 attributes] (last week's record);
         // RelationDataReq 0x07 -> 0x08 [errno, charId, affinity, ...];
         // RevertToLastWeekReq 0x09 [revert, useItem] -> 0x0A [errno, reverted], paid with a regret pill or the fee in gems;
+        // the day, the common info and the attributes it restores are pushed (DayReply, CommonInfoReply, AttrReply);
         // AchievementInfoReq 0x0B -> 0x0C [errno, point, finales, CGs, championships, victories, SR equipment];
         // EventHintReq 0x0D -> 0x0E [errno, revertPermit, type, value, ...].
         private static rpc.Rpc CommonInfo(PlayerState p, Request req)
@@ -44,8 +46,7 @@ namespace Server
             switch (req.Cmd)
             {
                 case 0x01:
-                    return Reply(req, 0x02).U32(Success, p.Level, p.Exp, p.Rank, p.CharId, p.ClothesId,
-                        p.FirstTime ? 1u : 0u, p.TutorialFinish ? 1u : 0u).Str();
+                    return Reply(req, 0x02).U32(CommonInfoArgs(p)).Str();
                 case 0x03:
                     uint charId = req.Ints.Count > 0 ? req.Ints[0] : 0;
                     if (!p.Characters.Contains(charId))
@@ -108,13 +109,28 @@ namespace Server
                 return new uint[] { CommonInfoRevertGemError };
             }
             p.RevertPermit = false;
-            p.Day = p.RevertDay;
+            p.SetDay(p.RevertDay);
             p.Plan.Clear();
             p.Deposit(CurrencyTypeGold, p.RecordGold - p.Balance(CurrencyTypeGold));
             p.Level = p.RecordLevel;
             p.Rank = p.RecordRank;
             p.BasicAttrs = (uint[])p.RecordAttrs.Clone();
+            p.Push(new rpc.Rpc { index = 18 }.U32(0x02).U64(0).U32(CommonInfoArgs(p)).Str());
+            p.Push(AttrsChanged(p));
             return new uint[] { Success, 1 };
+        }
+
+        private static uint[] CommonInfoArgs(PlayerState p)
+        {
+            return new uint[] { Success, p.Level, p.Exp, p.Rank, p.CharId, p.ClothesId, p.FirstTime ? 1u : 0u, p.TutorialFinish ? 1u : 0u };
+        }
+
+        /// <summary>Attribute AttrReply 0x02 [errno, 13 basic attributes], pushed after they change.</summary>
+        private static rpc.Rpc AttrsChanged(PlayerState p)
+        {
+            List<uint> args = new List<uint> { Success };
+            args.AddRange(p.BasicAttrs);
+            return new rpc.Rpc { index = 2 }.U32(0x02).U64(0).U32(args.ToArray()).Str();
         }
     }
 }

@@ -50,7 +50,7 @@ namespace Server
                     {
                         return Reply(req, 0x22).U32(CompetitionScheduleError, p.Day + 1).U32();
                     }
-                    p.Day++;
+                    p.SetDay(p.Day + 1);
                     p.CompetitionPhase = 1;
                     p.CompetitionAvgs.TryGetValue(p.CompetitionPhase, out avg);
                     return Reply(req, 0x22).U32(Success, p.CompetitionPhase, avg).U32();

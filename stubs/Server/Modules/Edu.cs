@@ -39,10 +39,16 @@ namespace Server
         private const uint EduGetWrongScheduleId = 8;
         private const uint EduNotSaveResult = 9;
 
+        /// <summary>The stand-in has no lesson table: each lesson day succeeds and raises Strength (1) by this much.</summary>
+        public const uint EduAttrGain = 10;
+        private const uint EduAttr = 1;
+
         // Education: every reply is one JSON object, "1" the errno.
         // GetEduDataReq 0x01 -> 0x02 {"3": {schedule: uses}, "4": {schedule: lesson}};
         // LessonResultReq 0x07 -> 0x08 {"2": [day, schedule, lesson, state, fatigue before, [[attr, value]], show over,
-        // [friend, bonds], skip]} for today, GetWrongScheduleId when today has no lesson result;
+        // [friend, bonds], skip]} for today until its show is over; after that, when the plan's next day is neither outdoor
+        // nor the competition, that day starts and its lesson is run (EduAttrGain), else GetWrongScheduleId. The reply
+        // goes after the pushes of the day and the attributes: the client reads today's result by its own day;
         // TodayOverReq 0x05 ["day"] -> 0x06 {"5": day, "6": true}, ClientDayNotMatch for another day than today,
         // NotSaveResult when today has no result.
         private static rpc.Rpc Edu(PlayerState p, Request req)
@@ -54,14 +60,20 @@ namespace Server
                     return Reply(req, 0x02).Str(string.Format("{{\"1\":{0},\"3\":{1},\"4\":{2}}}",
                         Success, RoutineJson.Map(p.EduScheduleUses), RoutineJson.Map(p.EduLessons)));
                 case 0x07:
-                    if (!p.EduDays.TryGetValue(p.Day, out today))
+                    if (!p.EduDays.TryGetValue(p.Day, out today) || today.ShowOver)
                     {
-                        return Reply(req, 0x08).Str(string.Format("{{\"1\":{0}}}", EduGetWrongScheduleId));
+                        uint next = p.ScheduleOf(p.Day + 1);
+                        if (next == 0 || next == ScheduleOutdoor || next == ScheduleCompetition)
+                        {
+                            return Reply(req, 0x08).Str(string.Format("{{\"1\":{0}}}", EduGetWrongScheduleId));
+                        }
+                        today = RunLessonDay(p, next);
                     }
-                    return Reply(req, 0x08).Str(string.Format("{{\"1\":{0},\"2\":[{1},{2},{3},{4},{5},[{6}],{7},[{8}],{9}]}}",
+                    p.Push(Reply(req, 0x08).Str(string.Format("{{\"1\":{0},\"2\":[{1},{2},{3},{4},{5},[{6}],{7},[{8}],{9}]}}",
                         Success, p.Day, today.Schedule, today.Lesson, today.State, today.BeforeFatigue,
                         string.Join(",", today.Attrs.Select(RoutineJson.List)),
-                        RoutineJson.Bool(today.ShowOver), string.Join(",", today.FriendBonds), RoutineJson.Bool(today.Skip)));
+                        RoutineJson.Bool(today.ShowOver), string.Join(",", today.FriendBonds), RoutineJson.Bool(today.Skip))));
+                    return null;
                 case 0x05:
                     uint day = uint.Parse(Encoding.ASCII.GetString(req.Strings[0]));
                     uint errno = Success;
@@ -83,6 +95,21 @@ namespace Server
                 default:
                     return null;
             }
+        }
+
+        /// <summary>Moves to the next day and runs its lesson: the lesson set for the schedule, the fatigue before it,
+        /// and the gain applied and pushed.</summary>
+        private static EduDay RunLessonDay(PlayerState p, uint schedule)
+        {
+            uint lesson;
+            p.EduLessons.TryGetValue(schedule, out lesson);
+            EduDay day = new EduDay { Schedule = schedule, Lesson = lesson, BeforeFatigue = p.BasicAttrs[12] };
+            day.Attrs.Add(new uint[] { EduAttr, EduAttrGain });
+            p.BasicAttrs[EduAttr - 1] += EduAttrGain;
+            p.SetDay(p.Day + 1);
+            p.EduDays[p.Day] = day;
+            p.Push(AttrsChanged(p));
+            return day;
         }
     }
 

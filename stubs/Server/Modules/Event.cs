@@ -1,5 +1,7 @@
 // Stand-in for the game's server: the Event module (index 55), story events triggered one at a time until the client finishes them.
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
 
 namespace Server
 {
@@ -23,7 +25,9 @@ namespace Server
     {
         // Event: requests are [cmd] [eventId] ["uid"]; replies [cmd] [eventId] ["uid"] ["result JSON"], Result 33 or Empty 34.
         // Poll 17 -> the event being played, else the next one due; Trigger 49 [eventId] -> that event when it has a result;
-        // Finish 18 ["uid"] ends the event being played, with no reply.
+        // Finish 18 ["uid"] ends the event being played, with no reply. Starting an event takes its actions: InvokeBattle 7
+        // [enemy] starts the battle, InvokeInteraction 8 [character, target, ending, success story, fail story, attribute]
+        // offers the interaction.
         private static rpc.Rpc Event(PlayerState p, Request req)
         {
             switch (req.Cmd)
@@ -54,10 +58,24 @@ namespace Server
 
         private static void StartEvent(PlayerState p, uint eventId)
         {
-            if (p.EventResults.ContainsKey(eventId))
+            string result;
+            if (p.EventResults.TryGetValue(eventId, out result))
             {
                 p.TriggeringEventId = eventId;
                 p.TriggeringEventUid = p.NewEventUid();
+                foreach (JsonNode act in JsonNode.Parse(result)["acts"].AsArray())
+                {
+                    uint[] args = act["args"].AsArray().Select(a => (uint)a).ToArray();
+                    switch ((uint)act["id"])
+                    {
+                        case 7:
+                            StartStoryBattle(p, args[0]);
+                            break;
+                        case 8:
+                            OfferInteraction(p, args);
+                            break;
+                    }
+                }
             }
         }
 

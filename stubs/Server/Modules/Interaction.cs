@@ -84,5 +84,15 @@ namespace Server
                     return null;
             }
         }
+
+        /// <summary>A story's InvokeInteraction action [character, target, ending, success story, fail story, attribute]
+        /// offers its game.</summary>
+        private static void OfferInteraction(PlayerState p, uint[] args)
+        {
+            p.Interaction = new InteractionGame
+            {
+                CharId = args[0], TargetScore = args[1], Relationship = args[2], SuccessAvg = args[3], FailAvg = args[4], BonusAttr = args[5],
+            };
+        }
     }
 }

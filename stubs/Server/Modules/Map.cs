@@ -56,7 +56,7 @@ namespace Server
                     {
                         return Reply(req, 0x12).U32(MapScheduleError, p.Day + 1).Str(string.Empty);
                     }
-                    p.Day++;
+                    p.SetDay(p.Day + 1);
                     return Reply(req, 0x12).U32(Success).Str(string.Empty);
                 case 0x21:
                     uint mapId = req.Ints[0];

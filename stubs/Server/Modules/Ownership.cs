@@ -30,6 +30,8 @@ namespace Server
         private const uint OwnershipAlreadyHaveCharacter = 0x01;
         private const uint OwnershipGemNotEnough = 0x02;
         private const uint OwnershipNotHaveDefaultClothes = 0x04;
+        /// <summary>The album id of the CG an ending unlocks; the stand-in has no album table, so every ending unlocks this one.</summary>
+        public const uint EndingCg = 1;
 
         // Ownership: replies are [cmd] [id] [errno] ["JSON"]. GetOwnershipReq 0x01 -> 0x02 {"chars": [...], "finish": true};
         // BuyCharacterReq 0x03 [id] -> 0x04 {"chars": [...]} for the price in gems; GetCgsReq 0x05 -> 0x06

@@ -21,6 +21,18 @@ namespace Server
         public long[] QuotaPrices = { 150, 300, 600, 1200 };
         /// <summary>Gems for a schedule ticket (ScheduleFee): AdvancedSchedule 10101, PremiumSchedule 10102.</summary>
         public Dictionary<uint, long> ScheduleTicketPrices = new Dictionary<uint, long> { { 10101, 30 }, { 10102, 60 } };
+        /// <summary>Gold, level, rank and the 13 basic attributes when the week's plan was set; its day is ScheduledDay.</summary>
+        public long WeekGold = 0;
+        public uint WeekLevel = 1;
+        public uint WeekRank = 1;
+        public uint[] WeekAttrs = new uint[13];
+
+        /// <summary>Moves the day and pushes the schedule module's day reply, which is how the client's day moves.</summary>
+        public void SetDay(uint day)
+        {
+            Day = day;
+            Push(PlayerModules.DayChanged(day));
+        }
     }
 
     public static partial class PlayerModules
@@ -42,7 +54,8 @@ namespace Server
         // SetScheduleReq 0x11 [18 days after today, useGem, useItemId] -> 0x12 [errno], takes a quota and the ticket;
         // AddQuotaReq 0x21 [gems] -> 0x22 [errno, quota, addQuotaTimes], at the price of the next quota;
         // QuotaReq 0x31 -> 0x32 [errno, quota, addQuotaTimes, enableQuota] ["seconds to reset"];
-        // ScheduleEndReq 0x41 -> 0x42 [errno];
+        // ScheduleEndReq 0x41 -> 0x42 [errno]: records the week (as it was when planned) for the weekly report and the
+        // revert, which it permits; on the final day the round ends in the finale;
         // BuyScheduleItemReq 0x51 [itemId, gems] -> 0x52 [errno, itemId], the ticket goes to the ElseItem backpack.
         private static rpc.Rpc Schedule(PlayerState p, Request req)
         {
@@ -61,6 +74,16 @@ namespace Server
                     return Reply(req, 0x32).U32(Success, p.ScheduleQuota, p.AddQuotaTimes, p.EnableQuota ? 1u : 0u)
                         .Str(p.QuotaResetSeconds.ToString());
                 case 0x41:
+                    p.RecordGold = p.WeekGold;
+                    p.RecordLevel = p.WeekLevel;
+                    p.RecordRank = p.WeekRank;
+                    p.RecordAttrs = p.WeekAttrs;
+                    p.RevertDay = p.ScheduledDay;
+                    p.RevertPermit = true;
+                    if (p.Day >= PlayerState.FinalDay)
+                    {
+                        EnterFinale(p);
+                    }
                     return Reply(req, 0x42).U32(Success).Str();
                 case 0x51:
                     return Reply(req, 0x52).U32(BuyScheduleTicket(p, req.Ints)).Str();
@@ -98,6 +121,10 @@ namespace Server
             p.ForcedScheduleId = 0;
             p.ScheduledDay = p.Day;
             p.UseItemId = useItemId;
+            p.WeekGold = p.Balance(CurrencyTypeGold);
+            p.WeekLevel = p.Level;
+            p.WeekRank = p.Rank;
+            p.WeekAttrs = (uint[])p.BasicAttrs.Clone();
             return Success;
         }
 
@@ -177,6 +204,12 @@ namespace Server
             }
             p.Push(ElseItemChanged(p, stack.Key));
             return true;
+        }
+
+        /// <summary>Schedule DayReply 0x02 [errno, day], pushed when the day moves.</summary>
+        public static rpc.Rpc DayChanged(uint day)
+        {
+            return new rpc.Rpc { index = 52 }.U32(0x02).U64(0).U32(Success, day).Str();
         }
 
         // Backpack BackpackChange 0x91 with the one ElseItem row.
