@@ -24,7 +24,7 @@ namespace Server
                 case 0x01:
                     return ClothesList(p, Reply(req, 0x02));
                 case 0x11:
-                    if (!OwnedClothes(p).ContainsKey(req.Ints[0]))
+                    if (!p.OwnedClothes.ContainsKey(req.Ints[0]))
                     {
                         return Reply(req, 0x12).U32(ClothesDoesntOwnClothes, p.ClothesId).Str();
                     }
@@ -35,22 +35,11 @@ namespace Server
             }
         }
 
-        /// <summary>The owned outfits, level by item; a player whose character is set owns the outfit SetNewCharacterReq
-        /// puts on (DefaultClothesId).</summary>
-        private static Dictionary<uint, uint> OwnedClothes(PlayerState p)
-        {
-            if (p.CharId != 0)
-            {
-                p.OwnedClothes.TryAdd(DefaultClothesId, 1);
-            }
-            return p.OwnedClothes;
-        }
-
         // ClothesRply 0x02 on r: the worn outfit and the owned ones, in one block with no notice.
         private static rpc.Rpc ClothesList(PlayerState p, rpc.Rpc r)
         {
             return r.U32(Success, p.ClothesId, 0, 0, 0, 0, 1)
-                .Str("{" + string.Join(",", OwnedClothes(p).Select(c => string.Format("\"{0}\":{1}", c.Key, c.Value))) + "}");
+                .Str("{" + string.Join(",", p.OwnedClothes.Select(c => string.Format("\"{0}\":{1}", c.Key, c.Value))) + "}");
         }
     }
 }

@@ -34,7 +34,8 @@ namespace Server
         public const uint RegretPill = 10100;
 
         // CommonInfo: CommonInfoReq 0x01 -> 0x02 [errno, level, exp, rank, charId, clothesId, firstTime, tutorialFinish];
-        // SetNewCharacterReq 0x03 [charId] -> 0x04 [errno, charId, clothesId], an owned character only;
+        // SetNewCharacterReq 0x03 [charId] -> 0x04 [errno, charId, clothesId], an owned character only, who wears and owns
+        // the default outfit;
         // RecordDataReq 0x05 -> 0x06 [errno, gold, level, rank, 13 attributes] (last week's record);
         // RelationDataReq 0x07 -> 0x08 [errno, charId, affinity, ...];
         // RevertToLastWeekReq 0x09 [revert, useItem] -> 0x0A [errno, reverted], paid with a regret pill or the fee in gems;
@@ -55,6 +56,7 @@ namespace Server
                     }
                     p.CharId = charId;
                     p.ClothesId = DefaultClothesId;
+                    p.OwnedClothes.TryAdd(DefaultClothesId, 1);
                     p.FirstTime = false;
                     return Reply(req, 0x04).U32(Success, p.CharId, p.ClothesId).Str();
                 case 0x05:

@@ -217,8 +217,7 @@ namespace Server
         {
             BackpackItem item;
             p.BackpackItems[BackpackElseItem - 1].TryGetValue(slot, out item);
-            return new rpc.Rpc { index = 6 }.U32(0x91).U64(0).U32(Success)
-                .Str("[null,null,[" + ItemRow(p, BackpackElseItem, slot, item) + "]]", "[null,null,null]");
+            return BackpackChange(BackpackElseItem, new List<string> { ItemRow(p, BackpackElseItem, slot, item) });
         }
     }
 }

@@ -142,7 +142,7 @@ namespace Server
             }
             if (shopId == ShopIdClothes)
             {
-                OwnedClothes(p).TryAdd(product.ItemId, 1);
+                p.OwnedClothes.TryAdd(product.ItemId, 1);
                 p.Push(ClothesList(p, new rpc.Rpc { index = 14 }.U32(0x02).U64(0)));
             }
             else if (GiveItemPushed(p, product.BackpackType, new BackpackItem { Iid = product.ItemId, Amount = product.ItemAmount * amount }) == 0)
