@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Game.Core.Gui.Panel;
 using Game.Core.Scene;
 using Game.Scene;
 using Game.Scene.SubScene;
@@ -13,8 +14,8 @@ namespace Host
     /// <summary>
     /// What the levels hold, as Unity would load them: each level's main scene with its sub-scenes as children; init
     /// also holds SceneGlobal, the console and the tagged cameras. The serialized references the level would fill get
-    /// blank placeholders: a child object with the component type the field asks for, its own references filled the
-    /// same way; arrays and lists are empty, as the engine leaves them.
+    /// blank placeholders: a child object with the component type the field asks for (a panel with the UIPanel on its
+    /// root), its own references filled the same way; arrays and lists are empty, as the engine leaves them.
     /// </summary>
     public static class Levels
     {
@@ -184,6 +185,11 @@ namespace Host
                     else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
                     {
                         value = Child(owner, field.Name).AddComponent(type);
+                        if (value is PanelBase)
+                        {
+                            // A panel's root holds its UIPanel, as the panel's prefab does.
+                            ((Component)value).gameObject.AddComponent<UIPanel>();
+                        }
                         Fill(value, ((Component)value).gameObject);
                     }
                     else if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsAbstract)

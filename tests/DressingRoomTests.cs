@@ -18,8 +18,9 @@ using static Tests.DesignTables;
 namespace Tests
 {
     // Job: the dressing room. SubSceneDressingRoom lists PlayerClothes' owned outfits, opens the clothes shop
-    // (PlayerShop, ShopId.Clothes) and changes the worn one; the outfit list's reply looks at the current scene for
-    // level-up notices, so the test makes the dressing room (not woken: it has no prefab here) the current scene.
+    // (PlayerShop, ShopId.Clothes; a rebuy levels the outfit up) and changes the worn one; the outfit list's reply looks
+    // at the current scene for level-up notices, so the test makes the dressing room (not woken: it has no prefab here)
+    // the current scene.
     public class DressingRoomTests : LoggedInGame
     {
         public DressingRoomTests()
@@ -35,7 +36,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DressingRoomListsTheCharactersOutfitAndTheOneBoughtOnceAndChangesTheWornOne()
+        public void DressingRoomListsTheCharactersOutfitAndTheOneBoughtTwiceAtLevelTwoAndChangesTheWornOne()
         {
             PlayerClothes clothes = Player.Instance.PlayerClothes;
             var events = new List<ClothesEvent>();
@@ -49,7 +50,7 @@ namespace Tests
             int asked = 0;
             Server.RequestReceived += r => { if (r.index == 13) asked++; };
 
-            ServerPlayer.Balances[(uint)CurrencyType.Gem] = 100;
+            ServerPlayer.Balances[(uint)CurrencyType.Gem] = 200;
             ServerPlayer.Shops[(uint)ShopId.Clothes] =
                 new List<ShopProduct> { new ShopProduct { Id = 401, ItemId = 7, CurrencyType = 1, Price = 100, Stock = 9 } };
             DesignTables.Install(DesignFileName.DESIGN_SHOP, typeof(ShopDesignTable),
@@ -63,6 +64,9 @@ namespace Tests
             Assert.Equal(new[] { 1, 7 }, clothes.ClothesList.Select(c => c.ItemId));
             Assert.Equal(17, clothes.ClothesList[1].ClothesId);
             Assert.Empty(ServerPlayer.BackpackItems[0]);
+            Assert.Null(Done(shop.SendBuyReq((int)ShopId.Clothes, 401, (int)CurrencyType.Gem, 100, 1)).Error);
+            Until(() => clothes.GetClothesLevel(7) == 2, "the outfit bought again, levelled up");
+            Assert.Equal(0, ServerPlayer.Balance((uint)CurrencyType.Gem));
 
             Assert.Null(Done(clothes.SendChangeClothesReq(7)).Error);
             Assert.Equal(7, events.Last().Value);

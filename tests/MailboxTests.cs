@@ -1,10 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Game.Common;
+using Game.Core.Gui.Panel;
+using Game.Gui.Panel;
 using Game.Play;
 using Game.Play.Backpack;
 using Game.Play.Mail;
+using Host;
 using Server;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -23,6 +29,21 @@ namespace Tests
                 Uid = uid, ItemId = item, Amount = amount,
                 Timestamp = DateTimeOffset.UtcNow.AddDays(-daysOld).ToUnixTimeSeconds(),
             };
+        }
+
+        /// <summary>The mailbox panel open through PanelManager, its root holding its UIPanel as the prefab's does; the
+        /// host's level builder fills its references.</summary>
+        private static void OpenMailboxPanel()
+        {
+            var root = new GameObject("panel_mail");
+            root.SetActive(false);
+            root.AddComponent<UIPanel>();
+            PanelMailbox panel = root.AddComponent<PanelMailbox>();
+            typeof(Levels).GetMethod("Fill", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { panel, root });
+            PanelManager.Instance.AddPanel("panel_mail", panel);
+            EngineHost.RunUntil(() => false, 0.1f); // the manager starts, as it has long before a sub-scene opens
+            PanelManager.Instance.SetPanelActive("panel_mail", true);
         }
 
         private void ListMails()
@@ -60,6 +81,19 @@ namespace Tests
 
             mail.RemoveReadMail();
             Assert.Equal(0, mail.MailCount);
+
+            // Receive all again, over the open mailbox: with nothing unread, SubSceneMailbox shows NoMail above the panel.
+            GlobalScene.Confirm(Global);
+            var errors = new List<string>();
+            Application.RegisterLogCallback((text, stack, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception) errors.Add(text);
+            });
+            OpenMailboxPanel();
+            Assert.Equal(0, mail.UnreadMailCount);
+            Global.ShowInfoMsg(SysMsgID.NoMail);
+            Assert.Equal("NoMail", ShownMessage);
+            Assert.Empty(errors);
         }
 
         [Fact]

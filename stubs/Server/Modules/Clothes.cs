@@ -15,8 +15,8 @@ namespace Server
         private const uint ClothesDoesntOwnClothes = 0x11;
 
         // Clothes: ClothesReq 0x01 -> 0x02 [errno, worn item, level-up item, max-level item, gift item, gift amount,
-        // isEnd] ["{item: level}"] (also pushed, id 0, when an outfit is bought); ChangeClohesReq 0x11 [item] -> 0x12
-        // [errno, worn item], an owned outfit only.
+        // isEnd] ["{item: level}"] (also pushed, id 0, when an outfit is bought, a rebuy named as levelled up; no cap,
+        // as the stand-in has no item table); ChangeClohesReq 0x11 [item] -> 0x12 [errno, worn item], an owned outfit only.
         private static rpc.Rpc Clothes(PlayerState p, Request req)
         {
             switch (req.Cmd)
@@ -35,10 +35,10 @@ namespace Server
             }
         }
 
-        // ClothesRply 0x02 on r: the worn outfit and the owned ones, in one block with no notice.
-        private static rpc.Rpc ClothesList(PlayerState p, rpc.Rpc r)
+        // ClothesRply 0x02 on r: the worn outfit and the owned ones, in one block, with the outfit levelled up if any.
+        private static rpc.Rpc ClothesList(PlayerState p, rpc.Rpc r, uint levelUp = 0)
         {
-            return r.U32(Success, p.ClothesId, 0, 0, 0, 0, 1)
+            return r.U32(Success, p.ClothesId, levelUp, 0, 0, 0, 1)
                 .Str("{" + string.Join(",", p.OwnedClothes.Select(c => string.Format("\"{0}\":{1}", c.Key, c.Value))) + "}");
         }
     }

@@ -142,8 +142,11 @@ namespace Server
             }
             if (shopId == ShopIdClothes)
             {
-                p.OwnedClothes.TryAdd(product.ItemId, 1);
-                p.Push(ClothesList(p, new rpc.Rpc { index = 14 }.U32(0x02).U64(0)));
+                // A rebuy levels the owned outfit up, and the reply names it as levelled up.
+                uint level;
+                bool owned = p.OwnedClothes.TryGetValue(product.ItemId, out level);
+                p.OwnedClothes[product.ItemId] = level + 1;
+                p.Push(ClothesList(p, new rpc.Rpc { index = 14 }.U32(0x02).U64(0), owned ? product.ItemId : 0));
             }
             else if (GiveItemPushed(p, product.BackpackType, new BackpackItem { Iid = product.ItemId, Amount = product.ItemAmount * amount }) == 0)
             {
