@@ -23,13 +23,13 @@ namespace Game.Avg
 		}
 		
 		/// <summary>
-		/// Hides the inherited member; the setter is a no-op when the value already matches the
-		/// hierarchy state.
+		/// Hides the inherited member; hiding an already hidden item is a no-op, while showing
+		/// always plays the show, so it cancels a hide that is still animating.
 		/// </summary>
 		public new bool Active {
 			get { return this.gameObject.activeInHierarchy; }
 			set {
-				if (Active == value) {
+				if (Active == value && !value) {
 					return;
 				}
 				
