@@ -68,14 +68,14 @@ namespace Game.Avg.Fx {
 			if (_curRestTime > 0.0f) {
 				_curRestTime -= Time.deltaTime;
 			} else {
-				// The curve is sampled at 0 to 1 of elapsed/shakeTime. Offsets are absolute, not
+				// The curve is sampled at 0 to 1 of elapsed/shakeTime. Offsets are
 				// added to the original position.
 				float offsetX = Random.Range(0.0f, rangeX) * shakeCurve.Evaluate(_curShakeTime / shakeTime);
 				float offsetY = Random.Range(0.0f, rangeY) * shakeCurve.Evaluate(_curShakeTime / shakeTime);
 				
 				_target.localPosition = new Vector3(
-					offsetX, 
-					offsetY, 
+					_originalPos.x + offsetX, 
+					_originalPos.y + offsetY, 
 					_target.localPosition.z);
 				
 				_curRestTime = restTime;
