@@ -154,6 +154,11 @@ namespace Game.Backpack
             {
                 _bgSpr = null;
 
+                if (_commonWhite != null)
+                {
+                    _commonWhite.DetachFrom(_positionWhite);
+                }
+
                 _sourceItem = null;
 
                 _initDone = false;
