@@ -175,6 +175,20 @@ public class EventDelegate
         return false;
     }
 
+    /// <summary>Removes the delegate, or one for the same callback or method.</summary>
+    public static bool Remove(List<EventDelegate> list, EventDelegate ev)
+    {
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (list[i] != null && list[i].Matches(ev))
+            {
+                list.RemoveAt(i);
+                return true;
+            }
+        }
+        return false;
+    }
+
     /// <summary>Replaces the whole list with this one callback.</summary>
     public static EventDelegate Set(List<EventDelegate> list, Callback callback)
     {

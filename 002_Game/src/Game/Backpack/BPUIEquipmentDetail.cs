@@ -349,7 +349,11 @@ namespace Game.Backpack
 
             // One-shot. Forward shows the close button only after the slide-in; backward
             // deactivates the popup and then dispatches CLOSE.
-            EventDelegate.Add(_blockTween.onFinished, () =>
+            if (_animFinishDelegate != null)
+            {
+                EventDelegate.Remove(_blockTween.onFinished, _animFinishDelegate);
+            }
+            _animFinishDelegate = EventDelegate.Add(_blockTween.onFinished, () =>
             {
                 if (forward)
                 {
@@ -453,6 +457,7 @@ namespace Game.Backpack
 
         #region Data
         private TweenPosition _blockTween = null;
+        private EventDelegate _animFinishDelegate = null;
         private UISprite _lockBtnSpr = null;
         private UILabelString _lockBtnLbl = null;
         private bool _lockBtnEnabled = false;
