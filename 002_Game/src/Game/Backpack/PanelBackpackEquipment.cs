@@ -599,7 +599,7 @@ namespace Game.Backpack
             // same rule so the tooltip matches the drawn bar.
             if (equippedTable.ContainsKey(1))
             {
-                equippedTable[1] = equippedTable[1] >= luckValue ? equippedTable[1] - (luckValue * 10) : 0;
+                equippedTable[1] = equippedTable[1] >= luckValue ? Math.Max(0, equippedTable[1] - (luckValue * 10)) : 0;
             }
 
             int totalPoint = 0;
@@ -648,7 +648,7 @@ namespace Game.Backpack
 
             if (equippedTable.ContainsKey(1))
             {
-                equippedTable[1] = equippedTable[1] >= luckValue ? equippedTable[1] - (luckValue * 10) : 0;
+                equippedTable[1] = equippedTable[1] >= luckValue ? Math.Max(0, equippedTable[1] - (luckValue * 10)) : 0;
             }
 
             int totalPoint = 0;
@@ -685,6 +685,11 @@ namespace Game.Backpack
                 // widths 60, 160 and 200.
                 _skillBarSub[i].width = (int)((float)_skillBarBase.width * percent);
                 _skillBarSub[i].color = SkillBarColor[i % SkillBarColor.Length];
+                _skillBarSub[i].gameObject.SetActive(true);
+            }
+            for (int i = sortSkillIDs.Count; i < _skillBarSub.Count; i++)
+            {
+                _skillBarSub[i].gameObject.SetActive(false);
             }
             _skillBar.gameObject.GetAddComponent<UIEventListener>().onPress = SkillOnPress;
         }
