@@ -204,6 +204,7 @@ namespace Game.Backpack.Refine
 			}
 
 			_currResultAni = null;
+			_oldEvolve = 0;
 			_newEvolve = 0;
 		}
 		
