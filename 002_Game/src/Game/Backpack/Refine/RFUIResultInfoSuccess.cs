@@ -63,8 +63,15 @@ namespace Game.Backpack.Refine
 		public void PlayAnimation(System.Action cb)
 		{
 			int finished = 0;
-			// Counts every entry, including null ones, which never call back.
-			int count = _tws.Count;
+			// Counts only live entries; null ones never call back.
+			int count = 0;
+			for (int i = 0; i < _tws.Count; ++i) {
+				if (_tws[i] != null) count++;
+			}
+			if (count == 0) {
+				if (cb != null) cb();
+				return;
+			}
 			System.Action action = delegate() {
 				finished ++;
 				if (finished < count) return;
