@@ -138,7 +138,10 @@ namespace Game.Backpack.Refine
 			// When inactive the tweens would never run, so cb is called at once.
 			if(!this.gameObject.activeInHierarchy || _tweeners == null)
 			{
-				onFinished();
+				if(cb != null)
+				{
+					cb();
+				}
 				return;
 			}
 			for(int i = 0; i < _tweeners.Length; i++)
