@@ -163,6 +163,15 @@ namespace Game.Backpack.Stash
             }
 
             Remove(sid);
+            List<int> keyList = new List<int>(carries.Keys);
+            for (int k = 0; k < keyList.Count; k++)
+            {
+                int key = keyList[k];
+                if (carries[key] == sid)
+                {
+                    carries[key] = 0;
+                }
+            }
             // The dictionary is used as a set, so trashing the same sid twice sends it only once.
             if (!_bufferTrashItemLayerSid.ContainsKey(sid))
             {
