@@ -932,8 +932,7 @@ namespace Game.Battle
 		
 		private void LoadSfx(EffectType type, SfxData[] sfxData, params object[] args)
 		{
-			// The flag is set before the null check, so a null array leaves IsEffectLoading true
-			// for good, because the expected count will never be reached.
+			// The flag is set before the null check; IsAllEffectLoaded counts a null array as none.
 			IsEffectLoading = true;
 			
 			if(sfxData == null)
@@ -1103,7 +1102,7 @@ namespace Game.Battle
 				yield break;
 			}
 			
-			if(sfxDictionary != null && sfxDictionary.ContainsKey(index))
+			if(sfxDictionary != null && sfxDictionary.ContainsKey(index) && sfxDictionary[index] != null)
 			{
 				AudioCtrl sfx = sfxDictionary[index];
 				float delay = sfxData.delay;
@@ -1152,7 +1151,7 @@ namespace Game.Battle
 				}
 			}
 
-			if(fxDictionary != null && fxDictionary.ContainsKey(index))
+			if(fxDictionary != null && fxDictionary.ContainsKey(index) && fxDictionary[index] != null)
 			{
 				FxCtrl fx = fxDictionary[index];
 				float delay = fxData.delay;
@@ -1202,6 +1201,7 @@ namespace Game.Battle
 			{
 				foreach(int skillID in _skillInfo.Keys)
 				{
+					if(_skillInfo[skillID] == null) continue;
 					LoadSfx(EffectType.Skill, _skillInfo[skillID].sfx, skillID);
 					LoadFx(EffectType.Skill, _skillInfo[skillID].fx, skillID);
 				}
@@ -1215,22 +1215,23 @@ namespace Game.Battle
 		private bool IsAllEffectLoaded()
 		{
 			int needSfxCount = 0;
-			// Throws if any of the three effect infos is null. This is only reached from load
-			// callbacks, which LoadEffects starts only for infos that are not null, yet the count
-			// still reads all three.
-			needSfxCount += _fieldEffectInfo.sfx.Length;
-			needSfxCount += _headshotInfo.sfx.Length;
+			// Counts only the effect infos and arrays that are not null, matching the loads that
+			// LoadEffects starts.
+			if(_fieldEffectInfo != null && _fieldEffectInfo.sfx != null) needSfxCount += _fieldEffectInfo.sfx.Length;
+			if(_headshotInfo != null && _headshotInfo.sfx != null) needSfxCount += _headshotInfo.sfx.Length;
+			if(_skillInfo != null)
 			foreach(int skillID in _skillInfo.Keys)
 			{
-				needSfxCount += _skillInfo[skillID].sfx.Length;
+				if(_skillInfo[skillID] != null && _skillInfo[skillID].sfx != null) needSfxCount += _skillInfo[skillID].sfx.Length;
 			}
 			
 			int needFxCount = 0;
-			needFxCount += _fieldEffectInfo.fx.Length;
-			needFxCount += _headshotInfo.fx.Length;
+			if(_fieldEffectInfo != null && _fieldEffectInfo.fx != null) needFxCount += _fieldEffectInfo.fx.Length;
+			if(_headshotInfo != null && _headshotInfo.fx != null) needFxCount += _headshotInfo.fx.Length;
+			if(_skillInfo != null)
 			foreach(int skillID in _skillInfo.Keys)
 			{
-				needFxCount += _skillInfo[skillID].fx.Length;
+				if(_skillInfo[skillID] != null && _skillInfo[skillID].fx != null) needFxCount += _skillInfo[skillID].fx.Length;
 			}
 
 			int currSfxCount = 0;
@@ -1295,17 +1296,17 @@ namespace Game.Battle
 			
 			foreach(int index in _fieldFx.Keys)
 			{
-				_fieldFx[index].gameObject.SetActive(false);
+				if(_fieldFx[index] != null) _fieldFx[index].gameObject.SetActive(false);
 			}
 			foreach(int index in _headshotFx.Keys)
 			{
-				_headshotFx[index].gameObject.SetActive(false);
+				if(_headshotFx[index] != null) _headshotFx[index].gameObject.SetActive(false);
 			}
 			foreach(int skillID in _skillFx.Keys)
 			{
 				foreach(int index in _skillFx[skillID].Keys)
 				{
-					_skillFx[skillID][index].gameObject.SetActive(false);
+					if(_skillFx[skillID][index] != null) _skillFx[skillID][index].gameObject.SetActive(false);
 				}
 			}
 		}
@@ -1318,6 +1319,11 @@ namespace Game.Battle
 			
 			_isCameraPausing = false;
 			_pauseTime = 0.0f;
+			
+			if(Event == null)
+			{
+				Event = new EventDispatcher<BattleScriptEvent>();
+			}
 			
 			// Find returns null if the child is missing, and calling .gameObject on it throws
 			// before this check.
@@ -1346,9 +1352,9 @@ namespace Game.Battle
 			// Stops every coroutine first, so no clip or effect coroutine can touch the objects
 			// destroyed below.
 			StopAllCoroutines();
+			IsPerforming = false;
 			
-			// The dispatcher is created only in Awake, so re-enabling this object leaves Event
-			// null.
+			// Init creates a new dispatcher when this object is enabled again.
 			Event = null;
 			
 			_cameraAni = null;
