@@ -179,11 +179,13 @@ namespace Game.Clothes
 
     private void OnEnable()
     {
+      if(_clothesLvUpUI != null)
+        _clothesLvUpUI.Event.AddListener<PanelBreakThroughEvent>(PanelBreakThroughEvent.EVENT_LEAVE_FINISHED, PlayFinished);
     }
 
     private void OnDisable()
     {
-      // The finish listener is removed when this object is disabled but not added back in
+      // The finish listener is removed when this object is disabled and added back in
       // OnEnable.
       if(_clothesLvUpUI != null)
         _clothesLvUpUI.Event.RemoveListener<PanelBreakThroughEvent>(PanelBreakThroughEvent.EVENT_LEAVE_FINISHED, PlayFinished);
