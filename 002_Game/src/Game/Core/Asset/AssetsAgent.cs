@@ -319,7 +319,8 @@ namespace Game.Core.Asset
                     loadFromRes = true;
                 }
                 // A request matching the address, state, file name and type of one already in
-                // flight or queued returns here, and its callback is not registered.
+                // flight or queued returns here; AssetsManager keeps every caller's callback under
+                // the uri, and the first request's callback answers them all.
                 if (IsFileHandling(abdAdress, fileName, type, state))
                     return;
 
@@ -1091,8 +1092,9 @@ namespace Game.Core.Asset
                         yield return null;
                     yield break;
                 }
+                if (unit.LastProgress != unit.CurFileLoader.Progress)
+                    unit.WaitTime = Time.realtimeSinceStartup;
                 unit.LastProgress = unit.CurFileLoader.Progress;
-                unit.WaitTime = Time.realtimeSinceStartup;
                 yield return null;
             }
 
