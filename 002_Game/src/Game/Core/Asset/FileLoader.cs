@@ -156,15 +156,10 @@ namespace Game.Core.Asset
             {
                 if (_objects[i].name == name)
                 {
-                    // Any object with a matching name is returned when the type appears in that
-                    // object's assembly; the object's own type is not compared.
-                    Type[] allType = _objects[i].GetType().Assembly.GetTypes();
-                    for (int j = 0; j < allType.Length; j++)
+                    // An object with a matching name is returned only when it is an instance of the type.
+                    if (type != null && type.IsInstanceOfType(_objects[i]))
                     {
-                        if (allType[j] == type)
-                        {
-                            return _objects[i];
-                        }
+                        return _objects[i];
                     }
                 }
             }
