@@ -97,9 +97,9 @@ namespace Game.Core.Asset
                     _fileLoader.LoadFromCache(path, version);
                 }
             }
-            // Registration uses the loader's own Path, which LoadFromCache rewrites with a "?v="
-            // suffix, so that key can differ from the lookup key built above.
-            SetStaticDependencyLoaderAndSelf(_fileLoader, version);
+            // Registration uses the lookup key built above, since LoadFromCache rewrites the
+            // loader's own Path with a "?v=" suffix.
+            SetStaticDependencyLoaderAndSelf(_fileLoader, key);
         } 
 
         /// <summary>
@@ -129,9 +129,8 @@ namespace Game.Core.Asset
         /// Records the loader in the shared table once, then counts this unit as one more holder
         /// and remembers the key for ClearFileLoader.
         /// </summary>
-        private void SetStaticDependencyLoaderAndSelf(FileLoader loader, int version)
+        private void SetStaticDependencyLoaderAndSelf(FileLoader loader, string key)
         {
-            string key = string.Format("{0}_{1}", loader.Path, version);
             if (!_dependencyLoaders.ContainsKey(key)) {
                 _dependencyLoaders[key] = loader;
             }
