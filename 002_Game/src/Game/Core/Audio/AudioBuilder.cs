@@ -178,8 +178,8 @@ namespace Game.Core.Audio
         /// </summary>
         private static AssetUri ToClipUri(AudioType audioType, string clipName)
         {
-            // The pattern uses only the clip name, so the root argument does not affect the asset
-            // name.
+            // The pattern gives the type's audio root as the address, and the clip name is the file
+            // name: root "audio/bgm" and clip "bgm029" load "audio/bgm/bgm029.ogg".
             const string DefaultAudioNamePattern = "{0}";
 
             switch (audioType)
