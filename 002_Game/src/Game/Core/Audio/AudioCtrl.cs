@@ -475,10 +475,12 @@ namespace Game.Core.Audio
         /// </summary>
         private IEnumerator ConsumePlaylist()
         {
-            // Runs the list at least once and repeats it while Loop is set; an empty list with
-            // Loop set never yields and locks up the frame.
+            // Runs the list at least once and repeats it while Loop is set; a pass that plays no
+            // clip ends the list.
+            bool played;
             do
             {
+                played = false;
                 for (int i = 0; i < _playlist.Count; ++i)
                 {
                     string clipName = _playlist[i];
@@ -491,6 +493,7 @@ namespace Game.Core.Audio
                     }
                     else
                     {
+                        played = true;
                         AssetData clipData = _audioAsset.GetClipLoaded(clipName);
                         _audioSource.clip = clipData.Asset as AudioClip;
                         _audioSource.loop = false;
@@ -516,7 +519,7 @@ namespace Game.Core.Audio
                     }
                 }
             }
-            while (_loop);
+            while (_loop && played);
 
             // Clears the playlist so IsPlaying turns false after the last clip.
             Stop();
