@@ -259,6 +259,7 @@ namespace Game.Core.Common
             // In play mode only the dictionary is cleared; the serialized lists are kept.
             if (Application.isPlaying)
             {
+                ConvertRealDic();
                 if (_realDic != null)
                 {
                     _realDic.Clear();
