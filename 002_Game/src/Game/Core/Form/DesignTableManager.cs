@@ -140,8 +140,8 @@ public class DesignTableManager : SingletonBase
 			_preloadTableList.Add(fileName);
 		}
 		else {
-			// A requested reload lowers the count; PreLoadAssetFinish does not raise it again for
-			// an existing entry, so Progress can stay below 1 until ready.
+			// A requested reload lowers the count; PreLoadAssetFinish raises it again when the
+			// reloaded table arrives.
 			--_loadedCount;
 		}
 		
@@ -269,7 +269,7 @@ public class DesignTableManager : SingletonBase
 	
 	/// <summary>
 	/// The new asset replaces the stored one only when its Uri differs and the registered handler
-	/// agrees; no reference count is changed here and the check time is not reset.
+	/// agrees; the old reference is then released and the new one counted. The check time is not reset.
 	/// </summary>
 	private void CheckAssetDataFin(AssetData assetData, AssetException assetException, params object[] args)
 	{
@@ -283,7 +283,9 @@ public class DesignTableManager : SingletonBase
 					bool isRenewal = _needUpdateHandler(fileName);
 					// Server to determine whether need to update .
 					if (isRenewal) {
+						AssetsManager.Instance.DecreaseAssetRefCount(_tables[fileName]);
 						_tables[fileName] = assetData;
+						AssetsManager.Instance.IncreaseAssetRefCount(assetData);
 					}
 				}
 			}
@@ -323,6 +325,7 @@ public class DesignTableManager : SingletonBase
                 _tables[fileName] = assetData;
                 AssetsManager.Instance.IncreaseAssetRefCount(assetData);
                 _checkTableDic[fileName] = Time.realtimeSinceStartup;
+                _loadedCount++;
             }
 		}
 		else {			
