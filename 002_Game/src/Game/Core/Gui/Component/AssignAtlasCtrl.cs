@@ -245,15 +245,13 @@ namespace Game.Core.Gui.Component
 
         private void CbLoadAtlasFinish(AssetData assetData, AssetException exception, object[] args)
         {
-            // The uri is recorded as soon as data arrives, even if the result is then rejected as
-            // stale.
+            // The uri is recorded only when the result is applied; a stale reply leaves it as is.
             this._loading = false;
             string text = args[0] as string;
             AssignAtlasCtrl.CompleteCallback completeCallback = args[1] as AssignAtlasCtrl.CompleteCallback;
             object[] arg = args[2] as object[];
             if (assetData != null)
             {
-                this._assetUri = assetData.Uri;
                 GameObject gameObject = assetData.Asset as GameObject;
                 if (gameObject == null)
                 {
@@ -270,8 +268,9 @@ namespace Game.Core.Gui.Component
                 UIAtlas component = gameObject.GetComponent<UIAtlas>();
                 // A load applies only if it still matches the latest request; a stale reply for an
                 // earlier SetAtlas is ignored and its callback is not called.
-                if (component != null && this.Ready && this._curAssignData != null && this._curAssignData.atlasName == component.name && this._curAssignData.spriteName == text)
+                if (this != null && component != null && this.Ready && this._curAssignData != null && this._curAssignData.atlasName == component.name && this._curAssignData.spriteName == text)
                 {
+                    this._assetUri = assetData.Uri;
                     this.Atlas = component;
                     this.SpriteName = text;
                     // One reference per applied atlas, matched by the decrement in RemoveAtlas.
