@@ -414,7 +414,7 @@ namespace Game.Core.Gui.Component
 
         /// <summary>
         /// A result whose name no longer matches the current request is ignored, so a slow older
-        /// load cannot overwrite a newer one. Its uri is still recorded in _assetUri.
+        /// load cannot overwrite a newer one. Its uri is not recorded in _assetUri.
         /// </summary>
         private void CbLoadTextureFinish( AssetData assetData,
                                           AssetException exception,
@@ -424,17 +424,18 @@ namespace Game.Core.Gui.Component
 
             if ( assetData != null )
             {
-                _assetUri = assetData.Uri;
-
                 Texture texture = assetData.Asset as Texture;
 
                 // The name is the last arg because SetTexture appends it after the user args.
                 string textureName = ( string ) args[ args.Length - 1 ];
 
-                if ( texture != null &&
+                if ( this != null &&
+                     texture != null &&
                      Ready &&
+                     _curAssignData != null &&
                      _curAssignData.textureName == textureName )
                 {
+                    _assetUri = assetData.Uri;
                     Texture = texture;
                     // The count is taken only once the texture is shown, and RemoveTexture later
                     // gives it back.
