@@ -159,11 +159,12 @@ namespace Game.Core.Gui.Panel
                 return;
             }
 
-            // A build failure only logs a warning. The request is never marked done, so it stays
-            // in the pending map and its callbacks never fire.
+            // A build failure logs a warning and completes the request with the error, so the
+            // pending entry is removed and its callbacks receive the error.
             if (panelCtrl == null)
             {
                 TitanUtil.Log.Warn(panelException.Message);
+                Done(null, args[0] as UnityEngine.Transform, args[1] as string, panelException);
                 return;
             }
 
