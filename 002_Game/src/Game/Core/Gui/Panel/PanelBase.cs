@@ -173,7 +173,7 @@ namespace Game.Core.Gui.Panel
         /// </summary>
         public void SetActive( bool active )
         {
-            if ( active != gameObject.activeInHierarchy )
+            if ( active != gameObject.activeSelf )
             {
                 gameObject.SetActive( active );
             }
