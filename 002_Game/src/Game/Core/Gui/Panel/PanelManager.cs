@@ -69,8 +69,8 @@ namespace Game.Core.Gui.Panel
 
         /// <summary>
         /// Deactivates every other active panel on the target's layer, except names in
-        /// _specialActivePanels, then activates the target. The layer must already have an entry in
-        /// _layerActivePanels, or the indexer throws.
+        /// _specialActivePanels, then activates the target. A layer with no entry in
+        /// _layerActivePanels has nothing to deactivate.
         /// </summary>
         public void SwitchPanel(string panelName)
         {
@@ -82,15 +82,22 @@ namespace Game.Core.Gui.Panel
 
             PanelBase tempPanel = GetPanel(panelName);
             int layer = tempPanel.gameObject.layer;
-            for (int i = 0; i < _layerActivePanels[layer].Count; i++)
+            int startIndex = _layerActivePanels.ContainsKey(layer) ? _layerActivePanels[layer].Count - 1 : -1;
+            for (int i = startIndex; i >= 0; i--)
             {
+                // Hiding a panel also drops its child panels on this layer, which can leave i
+                // past the end.
+                if (i >= _layerActivePanels[layer].Count)
+                {
+                    continue;
+                }
                 PanelBase p = _layerActivePanels[layer][i];
                 if (p.name != tempPanel.name &&
                     !_specialActivePanels.Contains(p.name))
                 {
                     // A panel whose layer changed since it was recorded is dropped from this list
-                    // instead of being hidden. The index is not stepped back after Remove, so the
-                    // entry that moves into slot i is skipped on this pass.
+                    // instead of being hidden. The list is walked from the end, so a removal does
+                    // not shift entries that are still to be visited.
                     if (p.gameObject.layer != layer)
                     {
                         // 处理层改变之后, 面板还在原始_layerActivePanels中的问题
