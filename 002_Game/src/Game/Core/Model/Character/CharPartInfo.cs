@@ -369,7 +369,7 @@ namespace Game.Core.Model.Character
             get
             {
                 // Built once on first use and never rebuilt, so changing Materials afterwards is
-                // not seen by lookups. A null entry throws on mm.name, and two materials with the
+                // not seen by lookups. Empty slots are skipped, and two materials with the
                 // same name make Add throw.
                 if (_materialLookup == null)
                 {
@@ -378,6 +378,10 @@ namespace Game.Core.Model.Character
                     for (Int32 i = 0; i < arr.Length; i++)
                     {
                         Material mm = arr[i];
+                        if (mm == null)
+                        {
+                            continue;
+                        }
                         _materialLookup.Add(mm.name, mm);
                     }
                 }
