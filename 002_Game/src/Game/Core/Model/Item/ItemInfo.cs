@@ -164,8 +164,8 @@ namespace Game.Core.Model.Item
         {
             get
             {
-                // Built once and cached; later changes to Materials are ignored. A null entry or a
-                // duplicate name throws on the first lookup.
+                // Built once and cached; later changes to Materials are ignored. Empty slots are
+                // left out; a duplicate name throws on the first lookup.
                 if (_materialLookup == null)
                 {
                     _materialLookup = new Dictionary<String, Material>();
@@ -173,6 +173,10 @@ namespace Game.Core.Model.Item
                     for (Int32 i = 0; i < arr.Length; i++)
                     {
                         Material mm = arr[i];
+                        if (mm == null)
+                        {
+                            continue;
+                        }
                         _materialLookup.Add(mm.name, mm);
                     }
                 }
