@@ -728,7 +728,7 @@ namespace Game.Core.Scene
             {
                 return;
             }
-            for (int i = 0; i < _subScenes.Count; ++i)
+            for (int i = _subScenes.Count - 1; i >= 0; --i)
             {
                 DestroySubScene(_subScenes[i]);
             }
@@ -769,8 +769,28 @@ namespace Game.Core.Scene
             // The scene is removed from both maps and the list before its GameObject is destroyed.
             _name2SubSceneIdx.Remove(scene.SceneName);
             _type2SubSceneIdx.Remove(scene.GetType());
+            int removedIdx = _subScenes.IndexOf(scene);
             _subScenes.Remove(scene);
+            if (removedIdx >= 0)
+            {
+                ShiftIndicesAfter(_name2SubSceneIdx, removedIdx);
+                ShiftIndicesAfter(_type2SubSceneIdx, removedIdx);
+            }
             GameObject.Destroy(scene.gameObject);
+        }
+
+        /// <summary>
+        /// 移除列表元素后，调整映射表中位于其后的索引
+        /// </summary>
+        private static void ShiftIndicesAfter<TKey>(Dictionary<TKey, int> map, int removedIdx)
+        {
+            foreach (var key in new List<TKey>(map.Keys))
+            {
+                if (map[key] > removedIdx)
+                {
+                    map[key] = map[key] - 1;
+                }
+            }
         }
 
         #endregion
