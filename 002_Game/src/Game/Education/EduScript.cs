@@ -943,7 +943,7 @@ namespace Game.Education
 		}
 
 		private void DoAction() {
-			if (Ready == false || _isPlaying == true) return ;
+			if (Ready == false || _isPlaying == true || _mainPerson == null) return ;
 			_isPlaying = true;
 			ResultState mainPersonResult = MainPersonResult;
 			ResultState otherPersnResult = OtherPersonResult;
@@ -953,6 +953,7 @@ namespace Game.Education
 			SetupAction(_mainPerson, _eduSceneData.GetMainPersonHoldItems());
 			DoPlayNext();
 			for(int i = 0; i < _otherPersons.Length; i++) {
+				if (_otherPersons[i] == null) continue;
 				_otherPersons[i].Frame = _eduSceneData.GetOtherPersonFrameData(i, otherPersnResult, 1);
 				SetupAction(_otherPersons[i], _eduSceneData.GetOtherPersonHoldItems(i));
 				DoPlayNext(i);
