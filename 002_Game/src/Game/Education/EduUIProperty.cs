@@ -163,7 +163,7 @@ namespace Game.Education
                 }
                 // Depends on tws having been filled in Init, which happens only when friendHelp is
                 // assigned.
-                for (int i = 0; i < tws.Length; i++)
+                for (int i = 0; tws != null && i < tws.Length; i++)
                 {
                     tws[i].Play(true);
                 }
