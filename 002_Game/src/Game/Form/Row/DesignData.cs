@@ -21,7 +21,7 @@ namespace Game.Form.Row
         {
             if(jsonRowData.ContainsKey(checkKey))
             {
-                return (T)Convert.ChangeType(jsonRowData[checkKey], typeof(T));
+                return (T)Convert.ChangeType(jsonRowData[checkKey], typeof(T), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return defaultValue;

@@ -2,6 +2,7 @@ namespace Game.Form.Row
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
 
     /// <summary>
     /// Reads camera framing for one character. The position and size are floats, and a missing key
@@ -18,12 +19,12 @@ namespace Game.Form.Row
         protected override void DetailParseDesignData(Dictionary<string, string> jsonRowData, string fileName)
         {
             this.charId = jsonRowData.ContainsKey("char_id") ? Convert.ToInt32(jsonRowData["char_id"]) : 0;
-            // Convert.ToSingle follows the current culture. On a culture that uses a comma as the
-            // decimal mark, "1.5" can fail to parse or be misread.
-            this.x = jsonRowData.ContainsKey("x") ? Convert.ToSingle(jsonRowData["x"]) : 0f;
-            this.y = jsonRowData.ContainsKey("y") ? Convert.ToSingle(jsonRowData["y"]) : 0f;
+            // Floats are parsed with the invariant culture, so "1.5" reads the same on any
+            // machine locale.
+            this.x = jsonRowData.ContainsKey("x") ? Convert.ToSingle(jsonRowData["x"], CultureInfo.InvariantCulture) : 0f;
+            this.y = jsonRowData.ContainsKey("y") ? Convert.ToSingle(jsonRowData["y"], CultureInfo.InvariantCulture) : 0f;
             // A missing size key gives 0, so a row without it yields a zero-size value.
-            this.size = jsonRowData.ContainsKey("size") ? Convert.ToSingle(jsonRowData["size"]) : 0f;
+            this.size = jsonRowData.ContainsKey("size") ? Convert.ToSingle(jsonRowData["size"], CultureInfo.InvariantCulture) : 0f;
         }
     }
 }
