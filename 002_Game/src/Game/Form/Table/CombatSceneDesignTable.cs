@@ -13,7 +13,7 @@ namespace Game.Form.Table
 
         /// <summary>
         /// Rows of the group are scanned in key order and the last match wins. For example, with
-        /// start 3/10 and end 5/5, the date 4/1 matches through the middle-month test.
+        /// start 3/10 and end 5/5, the date 4/1 matches because it falls inside the range.
         /// </summary>
         public string GetSceneName(int group, int month, int day)
         {
@@ -31,9 +31,11 @@ namespace Game.Form.Table
                 int endM = data.end_m;
                 int endD = data.end_d;
 
-                if (month == startM && day >= startD || 
-                    month == endM && day <= endD || 
-                    month > startM && month < endM)
+                int cur = month * 100 + day;
+                int start = startM * 100 + startD;
+                int end = endM * 100 + endD;
+
+                if (start <= end ? (cur >= start && cur <= end) : (cur >= start || cur <= end))
                 {
                     res = data.scene;
                 }
