@@ -15,14 +15,14 @@ namespace Game.Form.Table
         }
 
         /// <summary>
-        /// The group's cached list is returned and extended in place, so subgroup rows added here
-        /// stay in that group on later calls.
+        /// A copy of the group's cached list is returned and extended, so subgroup rows added here
+        /// do not stay in that group on later calls.
         /// </summary>
         public List<DropItemDesignData> GetDatasByGroup(int group, params int[] args)
         {
             var itemTable = SingletonBase<DesignTableManager>.Instance.GetDesignTable<ItemDesignTable>();
 
-            List<DropItemDesignData> list = _groupToDatas.ContainsKey(group) ? _groupToDatas[group] : new List<DropItemDesignData>();
+            List<DropItemDesignData> list = _groupToDatas.ContainsKey(group) ? new List<DropItemDesignData>(_groupToDatas[group]) : new List<DropItemDesignData>();
 
             for(int n=0; n<args.Length; n++)
             {
