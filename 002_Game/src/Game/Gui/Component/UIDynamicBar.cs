@@ -135,8 +135,10 @@ namespace Game.Gui.Component {
 			// On the last frame the value snaps to the target, so rounding or overshoot never
 			// leaves it short.
 			if(_dirtyDuration >= duration) {
-				InUpdate = false;
 				currValue = _updateToValue;
+				UpdateValue(Mathf.RoundToInt(currValue));
+				InUpdate = false;
+				return;
 			} 
 
 			UpdateValue(Mathf.RoundToInt(currValue));
