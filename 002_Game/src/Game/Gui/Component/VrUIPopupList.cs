@@ -57,6 +57,7 @@ namespace Game.Gui.Component
       {
         if (i < texts.Count)
         {
+          _items[i].SetActive(true);
           _labels[i].text = texts[i];
           _listeners[i].parameter = _labels[i].text;
         }
