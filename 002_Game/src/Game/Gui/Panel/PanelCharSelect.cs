@@ -208,6 +208,7 @@ namespace Game.Gui.Panel
             // Tween group 1 is the opening animation. The profile panel starts hidden each time
             // this panel is shown.
             _playTween.tweenGroup = 1;
+            _playTween.playDirection = AnimationOrTween.Direction.Forward;
             _playTween.Play(true);
             _rightPanel.SetActive(false);
         }
