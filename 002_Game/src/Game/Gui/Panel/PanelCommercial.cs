@@ -160,7 +160,7 @@ namespace Game.Gui.Panel
 
     private void OnClickBackBtn(GameObject go)
     {
-      ClosePanel();
+      SetActive(false);
       SingletonBase<SceneGlobal>.Instance.InputKey.Lock = true;
       Event.Dispatch(PanelCommercialEventType.CLICK_BACK_BTN, new PanelCommercialEvent());
     }
