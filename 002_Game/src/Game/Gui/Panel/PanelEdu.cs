@@ -336,11 +336,11 @@ namespace Game.Gui.Panel
             else if (_isSettle)
                 yield break;
 
-            // Settlement starts SETTLE_TIME seconds before the animation ends, scaled by
-            // PlaySpeed. Example: 10 s animation at speed 2 waits (10-3)/2 = 3.5 s. If the
+            // Settlement starts SETTLE_TIME seconds before the animation ends, scaled by the
+            // speed in use. Example: 10 s animation at speed 2 waits (10-3)/2 = 3.5 s. If the
             // animation is 3 s or shorter, the wait is zero or negative, so settlement starts at
             // once.
-            float waitSecs = (animationSeconds - SETTLE_TIME) / PlaySpeed;
+            float waitSecs = (animationSeconds - SETTLE_TIME) / (isFaster ? PlaySpeed : DEFAULT_SPEED);
             if (waitSecs > 0)
                 yield return new WaitForSeconds(waitSecs);
 
