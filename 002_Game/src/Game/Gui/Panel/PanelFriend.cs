@@ -654,9 +654,9 @@ namespace Game.Gui.Panel
 
         private void SetInviteData(int idx, GameObject go)
         {
-            // An idx equal to Count still passes this check. GridDragChange bounds it by
+            // An idx at or past Count is skipped here. GridDragChange bounds it by
             // InviteList.Count, not by this list.
-            if (idx > _player.PlayerFriend.InviteListIds.Count)
+            if (idx >= _player.PlayerFriend.InviteListIds.Count)
             {
                 return;
             }
