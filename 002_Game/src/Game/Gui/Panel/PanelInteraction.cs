@@ -155,22 +155,11 @@ namespace Game.Gui.Panel
 
         public void SetItemButton(List<int> list)
         {
-            // Index 0 is always shown and counted up front. Icons are switched on at the list
-            // index when the entry is nonzero, until the icon count is reached. Trailing icons
-            // from attachedCount onward are then hidden.
-            int attachedCount = 1;
-            for (int i = 0; i < list.Count; i++)
+            // Icon i stands for list entry i, the slot the counts and buttons use. Index 0 is
+            // always shown; the others show for a nonzero entry and are hidden otherwise.
+            for (int i = 1; i < _itemIcons.Length; i++)
             {
-                if (attachedCount < _itemIcons.Length && list[i] != 0)
-                {
-                    _itemIcons[i].gameObject.SetActive(true);
-                    attachedCount++;
-                }
-            }
-
-            for (int i = attachedCount; i < _itemIcons.Length; i++)
-            {
-                _itemIcons[i].gameObject.SetActive(false);
+                _itemIcons[i].gameObject.SetActive(i < list.Count && list[i] != 0);
             }
         }
 
