@@ -321,6 +321,7 @@ namespace Game.Gui.Panel
             info.gameObject.SetActive(false);
             selection.gameObject.SetActive(false);
             resultInfo.gameObject.SetActive(false);
+            _currentStep = RefineStep.None;
 
             // The first step is set only in the tween's finish callback, so no view is shown until
             // the entry animation ends.
@@ -697,6 +698,11 @@ namespace Game.Gui.Panel
             // This is cleared only by CbRefineDone or CbRefineBreak, which come from the cancel
             // button, the gold check or the refine reply.
             _inRefining = true;
+            if (_sceneGlobal == null)
+            {
+                CbInfoRequestConfirmOK();
+                return;
+            }
             ShowSysMsg(MSG_CONFIRM, CbInfoRequestConfirmOK, CbRefineBreak, _consumeMoney);
         }
 
