@@ -744,12 +744,12 @@ namespace Game.Gui.Panel
                 {
                     int iOwnItem    = _scheduleData.GetOwnItem(_curList[i].itemId);
                     int iScheduled  = GetScheduleCount(_curList[i].scheduleId);
-                    // Example: 10 owned, cost 3, two placed gives 4 left; at 0 or less the row
-                    // cannot be dragged or added.
+                    // Example: 10 owned, cost 3, two placed gives 4 left; at 0 or less, or below
+                    // one lesson's cost, the row cannot be dragged or added.
                     int iResult     = iOwnItem - iScheduled * _curList[i].itemCost;
-                    if (iResult <= 0)
+                    if (iResult <= 0 || iResult < _curList[i].itemCost)
                     {
-                        iResult = 0;
+                        iResult = Mathf.Max(iResult, 0);
                         iMove.enabled = false;
                         _lessonList[i].scheduleButton.isEnabled = false;
                         _lessonList[i].SetIconActive(false);
@@ -1316,24 +1316,19 @@ namespace Game.Gui.Panel
                 int iGameDay = _playerSchedule.Day + index + i;
                 DateDesignData iDateData = _dateTable.GetDesignData(iGameDay);
                 bool iIsAvailable = false;
-                // Zero in a work rule means no restriction; any one matching rule makes the day
-                // available.
+                // Zero in a work rule means no restriction; the day must pass the day rule and,
+                // when any weekday is set, match one of the set weekdays.
                 if (iData.workInDay == 0 || iData.workInDay == iDateData.lesson)
                 {
                     iIsAvailable = true;
                 }
-                if (iData.workInWeekday1 == 0 || iData.workInWeekday1 == iDateData.week)
+                bool iAnyWeekday = iData.workInWeekday1 != 0 || iData.workInWeekday2 != 0 || iData.workInWeekday3 != 0;
+                bool iWeekdayMatch = (iData.workInWeekday1 != 0 && iData.workInWeekday1 == iDateData.week)
+                    || (iData.workInWeekday2 != 0 && iData.workInWeekday2 == iDateData.week)
+                    || (iData.workInWeekday3 != 0 && iData.workInWeekday3 == iDateData.week);
+                if (iAnyWeekday && !iWeekdayMatch)
                 {
-                    iIsAvailable = true;
-                }
-                else if (iData.workInWeekday2 == 0 || iData.workInWeekday2 == iDateData.week)
-                {
-                    iIsAvailable = true;
-                }
-                else if (iData.workInWeekday3 == 0 || iData.workInWeekday3 == iDateData.week)
-                {
-                    
-                    iIsAvailable = true;
+                    iIsAvailable = false;
                 }
                 // 填滿位置
                 if (iIsAvailable)
