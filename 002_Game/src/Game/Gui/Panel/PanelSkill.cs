@@ -792,9 +792,8 @@ namespace Game.Gui.Panel {
 
 			Dictionary<int,int> equippedAssist = _baseInfo.equippedAssist;
 			for( int i = lastIndex; i > 0; i-- ){
-				// The slot does not depend on i, so every pass of this loop checks the same slot,
-				// which is the round number plus one.
-				int assistSlot = lastIndex + 1;
+				// Each pass checks the slot one past i, from the round number plus one downwards.
+				int assistSlot = i + 1;
 				if(equippedAssist.ContainsKey(assistSlot)){
 					// Slot 1 is the non-covered slot and is never picked here.
 					if(assistSlot == _NON_COVERED_SLOT){
