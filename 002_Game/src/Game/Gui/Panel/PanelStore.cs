@@ -1340,6 +1340,12 @@ namespace Game.Gui.Panel
             Dictionary<int, ProductInfo> list = _player.PlayerShop.ShopList.ContainsKey(panelShopID) ? _player.PlayerShop.ShopList[panelShopID] : new Dictionary<int, ProductInfo>();
             if (list.Count < 1)
             {
+                UICustomScrollViewItem[] emptyItems = grid.GetComponentsInChildren<UICustomScrollViewItem>(true);
+                for (int i = 0; i < emptyItems.Length; i++)
+                {
+                    emptyItems[i].gameObject.SetActive(false);
+                }
+                this.IsSetShopComplete = true;
                 return;
             }
 
