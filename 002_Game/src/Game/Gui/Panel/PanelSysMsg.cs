@@ -234,6 +234,7 @@ namespace Game.Gui.Panel
 		private void ClosePanel()
 		{
 			_curQueryData = null;
+			CancelInvoke("DelayToDoAction");
 			SetActive( false );
 			if (_queryQueue.Count > 0)
 				ShowMsg(_queryQueue.Dequeue());
