@@ -313,9 +313,10 @@ namespace Game.Gui.Panel
 
 					// The model is only ever moved left, and only while it has not yet reached the
 					// end point. The end trigger fires once the run is done.
-					if (endPos.x > _charCtrl.transform.position.x)
+					if (_charCtrl.transform.position.x > endPos.x)
 					{
-						_charCtrl.transform.position = endPos;
+						Vector3 startPos = _refPosGo.transform.position + new Vector3(0.35f, 0, 0);
+						_charCtrl.transform.position = Vector3.Lerp(startPos, endPos, _factor);
 						if (RunDone())						
 							_charCtrl.Animator.SetTrigger("Loadingend");
 					}
