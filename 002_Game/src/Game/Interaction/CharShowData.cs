@@ -29,8 +29,8 @@ namespace Game.Interaction
             int[] HIntarActiveIdArray = _homeDesignTable.GetAllID();
 
             _charShowDataList = new List<CharShowDataModel>();
-            // A single model instance is reused for every matching row, so the list holds repeated
-            // references to one object carrying the last row's values.
+            // CharShowDataModel is a struct and each row gets new lists, so every Add stores its
+            // own copy of that row's values.
             _charShowData = new CharShowDataModel();
             foreach (int homeInterActiveId in HIntarActiveIdArray)
             {
