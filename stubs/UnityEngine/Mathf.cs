@@ -58,5 +58,16 @@ namespace UnityEngine
         {
             return t - Floor(t / length) * length;
         }
+
+        /// <summary>The signed shortest turn from current to target, in -180..180 degrees.</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            if (delta > 180f)
+            {
+                delta -= 360f;
+            }
+            return delta;
+        }
     }
 }

@@ -63,21 +63,16 @@ namespace Game.Interaction {
                 _yRotate = transform.localRotation.eulerAngles.y;
                 _zRotate = transform.localRotation.eulerAngles.z;
 
-                // Euler yaw wraps to 0..360. Readings above 180 are shifted to a signed angle
-                // before comparing with rest.
-                if (transform.localRotation.eulerAngles.y > 180f) {
-                    yValue = (transform.localRotation.eulerAngles.y - 360f) - _orgRotate.y;
-                }
-                else {
-                    yValue = transform.localRotation.eulerAngles.y - _orgRotate.y;
-                }
+                // Euler yaw wraps to 0..360. The offset from rest is taken as a signed angle
+                // in -180..180.
+                yValue = Mathf.DeltaAngle(_orgRotate.y, transform.localRotation.eulerAngles.y);
                 _yRotate = transform.localRotation.eulerAngles.y - yValue / 10f;
                 transform.localRotation = Quaternion.Euler(_xRotate, _yRotate, _zRotate);
 
                 // Law of cosines for an isosceles triangle with legs _xA = 1 and base |value|.
-                // Acos becomes NaN once |value| > 2, that is, when the object moves more than 1
-                // unit in a frame.
-                float cos = (2f * _xA * _xA - value * value) / (2f * _xA * _xA);
+                // The cosine is clamped to -1..1 so Acos stays defined when |value| > 2, that is,
+                // when the object moves more than 1 unit in a frame.
+                float cos = Mathf.Clamp((2f * _xA * _xA - value * value) / (2f * _xA * _xA), -1f, 1f);
                 yValue = -(Mathf.Acos(cos) / Mathf.PI * 360) * Spring * 5f;
                 if (value < 0) {
                     yValue *= -1;
