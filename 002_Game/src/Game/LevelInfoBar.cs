@@ -32,7 +32,7 @@ namespace Game
                     // Caches the full bar width and start X, so that later fills scale from the
                     // full size.
                     _expBarWidth = expBar.width;
-                    _expBarX = expBar.gameObject.transform.position.x;
+                    _expBarX = expBar.gameObject.transform.localPosition.x;
 
                     // СИ║уЈГжЌ┤ТЋ░жЄЈТаЄуГЙТи╗тіау╗ЈжфїтЇАу╗Њу«ЌУ»┤ТўјуџёТЈљуц║
                     UJUIEventListener tmpListener = quotaHintLabel.gameObject.AddComponent<UJUIEventListener>();
