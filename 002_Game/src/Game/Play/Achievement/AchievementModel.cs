@@ -386,6 +386,12 @@ namespace Game.Play.Achievement
                 return;
             }
             Achievement child = _achievements[id];
+            // Link children that arrived before this achievement was created
+            foreach (Achievement other in _achievements.Values) {
+                if (other.Design.ParentID == id) {
+                    child.InsertChild(other);
+                }
+            }
             int parentId = child.Design.ParentID;
             if (parentId == 0) {
                 return;
