@@ -214,10 +214,9 @@ namespace Game.Play.Attrs
                 int finalAdd = battleEquipAdd + battleClothesAdd;
                 float finalMul = battleEquipMul + battleClothesMul - 1;
                 _battleAttrs[attrType] = (int)((battleAttrOri + finalAdd)*finalMul);
-                // The equip battle value starts from _battleAttrs, read before this loop changed
-                // it, so it is the value derived from the fully adjusted basics, clothes included,
-                // not the equip-only basics.
-                _equipBattleAttrs[attrType] = (int)((battleAttrOri + battleEquipAdd)*battleEquipMul);
+                // The equip battle value starts from _equipBattleAttrs, derived from the
+                // equip-only basics, so clothes are not included.
+                _equipBattleAttrs[attrType] = (int)((_equipBattleAttrs[attrType] + battleEquipAdd)*battleEquipMul);
             }
         }
 
