@@ -108,9 +108,9 @@ namespace Game.Play.Backpack
         //装备背包是否已满
         public bool EquipmentIsFull()
         {
-            // Unlike the capacity and count getters, this does not guard against a missing
-            // equipment stash.
-            return this[BackpackType.Equipment].IsFull();
+            // Like the capacity and count getters, a missing equipment stash reads as not full.
+            VrStash bp = this[BackpackType.Equipment];
+            return bp != null && bp.IsFull();
         }
 
         //装备背包内物品列表
@@ -369,6 +369,7 @@ namespace Game.Play.Backpack
             foreach (BackpackType bpType in System.Enum.GetValues(typeof(BackpackType)))
             {
                 bp = this[bpType];
+                if (bp == null) continue;
                 foreach (VrItem item in bp.Iterate())
                 {
             
