@@ -91,7 +91,7 @@ namespace Game.Play.Channel {
             _reqTimestamp = currentTime;
             RpcCmd cmd = RpcCmd.CntReq;
             // A count request still waiting for its reply is shared rather than sent again.
-            if(GetAwaitingReq(cmd) != null) {
+            if(GetAwaitingReq(cmd) != null && GetAwaitingReq(cmd).Error == null) {
                 return GetAwaitingReq(cmd);
             }
     		ChannelCntReq req = SingletonBase<AsyncOpManager>.Instance.CreateManagedAsyncOp<ChannelCntReq>(
@@ -111,7 +111,7 @@ namespace Game.Play.Channel {
         /// </summary>
         public ChannelReq SendChangeReq(Int32 chNo) {
             RpcCmd cmd = RpcCmd.ChangeReq;
-            if (GetAwaitingReq(cmd) != null)
+            if (GetAwaitingReq(cmd) != null && GetAwaitingReq(cmd).Error == null)
             {
                 return GetAwaitingReq(cmd);
             }
@@ -162,7 +162,8 @@ namespace Game.Play.Channel {
         }
 
         /// <summary>
-        /// Replies with no pending request, such as after a timeout cleared it, are ignored.
+        /// Replies with no pending request are ignored. A timed-out request stays pending until the
+        /// next send replaces it.
         /// </summary>
         private void HandleCntRply(List<UInt32> intargs, List<String> strargs) {
             ChannelCntReq req = (ChannelCntReq) RemAwaitingReq(RpcCmd.CntReq);
