@@ -22,8 +22,8 @@ namespace Game.Play.CharacterCards
     {
         private Dictionary<string, CharacterCard> _charCards;
         /// <summary>
-        /// Cards removed from _charCards but not yet confirmed deleted by the server; cleared when
-        /// the delete reply arrives.
+        /// Cards removed from _charCards but not yet sent to the server for deletion; cleared when
+        /// the delete request is sent.
         /// </summary>
         private Dictionary<string, CharacterCard> _deleteCards;
         private int _expandSlots;
@@ -209,6 +209,7 @@ namespace Game.Play.CharacterCards
             if (_fakeExpandSlots > 0)
             {
                 SendCharCardsExpandSlot(_fakeExpandSlots);
+                _fakeExpandSlots = 0;
             }
 
             if (_deleteCards.Count > 0)
@@ -219,6 +220,7 @@ namespace Game.Play.CharacterCards
                     toDeleteUids.Add(pair.Key);
                 }
                 SendCharCardsDeleteCard(toDeleteUids);
+                _deleteCards.Clear();
             }
         }
         public void OnClientCmdReceived(CharCardsRpcCmd cmd, ulong id, uint no, List<string> strargs)
@@ -341,20 +343,17 @@ namespace Game.Play.CharacterCards
         private void HadleExpaneSlotReply(CharCardsRpcErrno rpcErrno, List<string> replyData)
         {
             // The reply's first entry is the number of slots granted. It is added to the confirmed
-            // count, and the staged count is reset whatever the errno was.
+            // count; the staged count was reset when the request was sent.
             var slotString = replyData[0];
             var slotCount = Convert.ToInt32(slotString);
             _expandSlots += slotCount;
-
-            _fakeExpandSlots = 0;
 
             Event.Dispatch(CharCardsEventType.EXPAND_SLOT, new CharCardsEvent(CharCardsRpcRequest.ToCharCardsException(rpcErrno)));
         }
         private void HadleDeleteCardReply(CharCardsRpcErrno rpcErrno, List<string> replyData)
         {
-            // Staged deletions are cleared even on error, and the cards are not put back into
-            // _charCards.
-            _deleteCards.Clear();
+            // Staged deletions were cleared when the request was sent; on error the cards are not
+            // put back into _charCards.
             Event.Dispatch(CharCardsEventType.DELETE_CARD, new CharCardsEvent(CharCardsRpcRequest.ToCharCardsException(rpcErrno)));
         }
 
