@@ -340,6 +340,10 @@ namespace Game.Play.Clothes
                 {
                     case ClothesRpcCmd.ClothesRply:
                         SetClothesList(id, intArgs, strArgs);
+                        if (intArgs[6] != 1)
+                        {
+                            return;
+                        }
                         break;
                     case ClothesRpcCmd.ChangeClothesRply:
                         CurClothesItemId = (int)intArgs[1];
