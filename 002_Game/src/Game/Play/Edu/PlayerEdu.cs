@@ -364,12 +364,17 @@ namespace Game.Play.Edu
 			EduRpcErrno errno = (EduRpcErrno)(int)jobj ["1"];
 			int dayID = (int)jobj ["5"];
 
-			// On failure the day is passed into the exception and the pending op is not completed
-			// here, so it ends only by timeout.
+			// On failure the day is passed into the exception and the pending op, if still
+			// present, is completed with that exception.
 			if (errno != EduRpcErrno.Success)
 			{
 				EduException e = EduRpcRequest.ToEduException(errno, dayID);
 				this.Event.Dispatch(5, new EduEvent(e));
+				EduShowOverRpcRequest failedRequest = SingletonBase<AsyncOpManager>.Instance.TryGetManagedAsyncOp<EduShowOverRpcRequest>(id);
+				if (failedRequest != null)
+				{
+					failedRequest.Done(e);
+				}
 				return;
 			}
 			
@@ -377,8 +382,11 @@ namespace Game.Play.Edu
 			this.Event.Dispatch(5, new EduEvent());
 
 			// done
-			EduShowOverRpcRequest request = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<EduShowOverRpcRequest>(id);
-			request.Done(EduRpcRequest.ToEduException(errno));
+			EduShowOverRpcRequest request = SingletonBase<AsyncOpManager>.Instance.TryGetManagedAsyncOp<EduShowOverRpcRequest>(id);
+			if (request != null)
+			{
+				request.Done(EduRpcRequest.ToEduException(errno));
+			}
 		}
 		
 		/// <summary>
