@@ -155,6 +155,7 @@ namespace Game.Play.Energy
 			int delta = intargs[0];
 			int cap = intargs[1];
 			
+			Refresh();
 			_energyRefreshed += delta;
 			_energyCap = cap;
 			
