@@ -180,7 +180,9 @@ namespace Game.Play.Finale
                 case FinaleRpcCmd.GetFinaleReply:
                 {
                     // The id returned here is the one FinaleGetDataRequest sent. The same op is
-                    // completed on both the error path and the success path.
+                    // completed on both the error path and the success path; a reply after the op
+                    // timed out is dropped.
+                    if (!SingletonBase<AsyncOpManager>.Instance.HasManagedAsyncOp(id)) break;
                     var req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<FinaleGetDataRequest>(id);
 
                     if (error != FinaleRpcErrno.Success)
@@ -273,6 +275,7 @@ namespace Game.Play.Finale
                 //3.5.2 結局過後的結算
                 case FinaleRpcCmd.OverReply:
                 {
+                    if (!SingletonBase<AsyncOpManager>.Instance.HasManagedAsyncOp(id)) break;
                     var req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<FinaleOverRequest>(id);
 
                     // OverReply only completes the pending op and dispatches no event.

@@ -311,10 +311,12 @@ namespace Game.Play.Ownership
 						SetOwnership(deserializedObject.chars, OwnershipEventType.BUY_CHARACTER);
 					}
 					
-					// No existence check here, unlike the other replies, so the op is expected to
-					// still be managed.
-					BuyCharacterRpcRequest req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<BuyCharacterRpcRequest>(id);
-					req.Done(OwnershipRpcRequest.ToOwnershipException((OwnershipRpcErrno)no));
+					// Like the other replies, the op is completed only if it is still managed.
+					if (SingletonBase<AsyncOpManager>.Instance.HasManagedAsyncOp(id))
+					{
+						BuyCharacterRpcRequest req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<BuyCharacterRpcRequest>(id);
+						req.Done(OwnershipRpcRequest.ToOwnershipException((OwnershipRpcErrno)no));
+					}
 					if (errno != OwnershipRpcErrno.Success)
 					{
 						this.Event.Dispatch(OwnershipEventType.BUY_CHARACTER_ERROR, new OwnershipEvent(OwnershipRpcRequest.ToOwnershipException((OwnershipRpcErrno)no)));
