@@ -141,6 +141,10 @@ namespace Game.Play.Progress
 			// Expects the phase as the first payload int once the errno has been stripped.
 			ProgressPhase phase = (ProgressPhase)intargs[0];
 			ProgressRpcException exception = ExecutePhase(phase);
+			if (exception == null)
+			{
+				this.PhaseData = (strargs != null && strargs.Count > 0) ? strargs[0] : null;
+			}
 
 			ProgressReqRpc req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<ProgressReqRpc>(id);
 			req.Done(exception);
