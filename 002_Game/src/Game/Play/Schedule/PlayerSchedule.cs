@@ -41,7 +41,8 @@ namespace Game.Play.Schedule
 		{
 			float now = Time.realtimeSinceStartup;
 			float sub = now - RealUpdateTime;
-			NextResetTime -= (ulong)sub;
+			ulong subSeconds = (ulong)sub;
+			NextResetTime = subSeconds >= NextResetTime ? 0 : NextResetTime - subSeconds;
 		}
 
 		public int GetJobScheduleCanDoTimes( int id )
@@ -125,7 +126,7 @@ namespace Game.Play.Schedule
 			// Reading this[dayCount] inserts a zero entry for every day visited, so the scan grows
 			// _schedule.
 			scheduleData = scheduleTable.GetDesignData( this[ dayCount ] );
-			eduSceneData = scheduleData.eduScene == 0 ? null : eduSceneTable.GetDesignData( scheduleData.eduScene );
+			eduSceneData = scheduleData == null || scheduleData.eduScene == 0 ? null : eduSceneTable.GetDesignData( scheduleData.eduScene );
 			while( dateDesignData != null && dateDesignData.week != 7 )
 			{
 				if( eduSceneData != null && eduSceneData.scene == targetScene )
@@ -135,7 +136,7 @@ namespace Game.Play.Schedule
 				
 				dateDesignData = dateDesignTable.GetDesignData( dayCount );
 				scheduleData = scheduleTable.GetDesignData( this[ dayCount ] );
-				eduSceneData = scheduleData.eduScene == 0 ? null : eduSceneTable.GetDesignData( scheduleData.eduScene );
+				eduSceneData = scheduleData == null || scheduleData.eduScene == 0 ? null : eduSceneTable.GetDesignData( scheduleData.eduScene );
 			}
 			
 			return false;
