@@ -37,7 +37,7 @@ namespace Game.Play.Session
             	EstablishRequest req = _sessionEstablishReq;
                 // Counts as establishing until Done even after connecting and logging in finish,
                 // so a second Establish is refused in that window.
-                return req != null && (req.IsConnecting || req.IsLoggingIn || !req.IsDone);
+                return req != null && !req.IsDone;
             }
         }
 
