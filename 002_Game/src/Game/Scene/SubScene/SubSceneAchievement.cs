@@ -29,8 +29,8 @@ namespace Game.Scene.SubScene
         /// </summary>
         private bool _isInited;
         /// <summary>
-        /// Guards against a second reward request while one is in flight; it is cleared only by the
-        /// reward reply handlers, not on timeout or error.
+        /// Guards against a second reward request while one is in flight; it is cleared by the
+        /// reward reply handlers and when the scene is disabled, not on timeout or error.
         /// </summary>
         private bool _isWaitingReply;
 
@@ -154,10 +154,12 @@ namespace Game.Scene.SubScene
 
         private void OnReceiveRewardItem(SceneGlobalEvent evt)
         {
-            // A null reward means nothing to show, and the waiting flag stays set in that case.
+            // A null reward means nothing to show; the panel is still refreshed and claims allowed again.
             AchievementReward awardList = Player.Instance.PlayerAchievement.GetReward();
             if (awardList == null)
             {
+                _panelAchievement.Refresh();
+                _isWaitingReply = false;
                 return;
             }
 
@@ -359,6 +361,8 @@ namespace Game.Scene.SubScene
 
             // Global listeners are removed even if the panel never loaded.
             ActiveSceneGlobalEvent(false);
+
+            _isWaitingReply = false;
         }
 
         private void SetAchievementInfo()
