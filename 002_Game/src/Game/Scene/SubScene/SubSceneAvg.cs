@@ -161,6 +161,9 @@ public sealed class SubSceneAvg : SceneBase, IEventResultHandler {
 	public SubSceneAvgRequest PollNextTriggeringEvent() {
 		RegisterEventResultHandler();
 		// Only one request can be open at a time, so a repeat call gets back the pending one.
+		if (_playerEventRequest != null && _playerEventRequest.IsDone) {
+			_playerEventRequest = null;
+		}
 		if (_playerEventRequest != null) {
 			return _playerEventRequest;
 		}
@@ -188,6 +191,9 @@ public sealed class SubSceneAvg : SceneBase, IEventResultHandler {
 	public IEnumerator RequestTriggerEvent(uint eventID, Action cb) {
 		Player.Instance.PlayerEvent.RegisterEventResultHandler(this);
 		// Calls back at once so the caller's flow goes on, even though no new event is triggered.
+		if (_playerEventRequest != null && _playerEventRequest.IsDone) {
+			_playerEventRequest = null;
+		}
 		if (_playerEventRequest != null) {
 			Log.Warn("already has event request waitting.");
 			cb();
