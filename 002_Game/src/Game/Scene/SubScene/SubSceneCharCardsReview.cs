@@ -128,6 +128,11 @@ namespace Game.Scene.SubScene
             // view, unless SetCardUid is called again.
             _cardDataUids = new string[0];
             _curUid = string.Empty;
+            if (null != _charCtrl)
+            {
+                UnityEngine.Object.Destroy(_charCtrl.gameObject);
+                _charCtrl = null;
+            }
         }
 
         protected override void OnSceneDestroy()
@@ -209,8 +214,11 @@ namespace Game.Scene.SubScene
 
                     var card = SingletonBase<Player>.Instance.PlayerCharacterCards[uid];
                     // 取得頭銜
-                    int titleId = card.CharCardFuture.KnightFuture.ID;
-                    titleName = finaleTitleDesignTable.GetTiitle(titleId);
+                    if (null != card.CharCardFuture)
+                    {
+                        int titleId = card.CharCardFuture.KnightFuture.ID;
+                        titleName = finaleTitleDesignTable.GetTiitle(titleId);
+                    }
                 }
                 else if (cardsSlots > realPanelCharCardsIndex)
                 {
