@@ -128,7 +128,7 @@ namespace Game.Scene.SubScene
         private void ReceiveChatMessage(ChatEvent evt)
         {
             // Message events can arrive before the panel loads, when _panelChatroom is still null.
-            _panelChatroom.RefleshMessage();
+            if (_panelChatroom != null) { _panelChatroom.RefleshMessage(); }
         }
 
         private void ChannelOnChange(PlayerChannelEvent evt)
@@ -136,6 +136,7 @@ namespace Game.Scene.SubScene
             // Messages from the old channel are cleared before the panel is refreshed so they do
             // not show under the new channel number.
             Player.Instance.PlayerChat.ClearMessage();
+            if (_panelChatroom == null) { return; }
             _panelChatroom.SetChatMessage(Player.Instance.PlayerChat.messages);
             _panelChatroom.SetChannelNo(Player.Instance.PlayerChannel.ChannelNo);
         }
