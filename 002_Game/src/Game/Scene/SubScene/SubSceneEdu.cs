@@ -261,7 +261,7 @@ namespace Game.Scene.SubScene
         {
             // On a skip day the panel is never loaded. Later code that touches _panelEdu is
             // reached only when skip is false.
-            if (SingletonBase<Player>.Instance.PlayerEdu.AutoSkip || _curEduPlayInfo.skip)
+            if (SingletonBase<Player>.Instance.PlayerEdu.AutoSkip || (_curEduPlayInfo != null && _curEduPlayInfo.skip))
                 yield break;
 
             var req = SingletonBase<PanelManager>.Instance.LoadPanel(panelName, parent);
@@ -336,11 +336,17 @@ namespace Game.Scene.SubScene
             // The BGM row is looked up by SceneName, which is set in OnSceneAwake.
             SceneBgmDesignData sceneBgmData = sceneBgmTbl[SceneName];
             if(sceneBgmData == null)
+            {
+                Progress += 0.25f;
                 yield break;
+            }
             
             BgmDesignData bgmData = bgmTbl.GetDesignData(sceneBgmData.bgmId);
             if(bgmData == null)
+            {
+                Progress += 0.25f;
                 yield break;
+            }
             
             var builder = new AudioBuilder(Game.Core.Audio.AudioType.Bgm);
             builder.AddClipToBuild(bgmData.bgm);
@@ -369,7 +375,7 @@ namespace Game.Scene.SubScene
         // 请求完学堂游戏信息后，预加载后续要使用的玩家数据
         private IEnumerator LoadAfterRequestPlayInfo()
         {
-            if (SingletonBase<Player>.Instance.PlayerEdu.AutoSkip || _curEduPlayInfo.skip)
+            if (_curEduPlayInfo == null || SingletonBase<Player>.Instance.PlayerEdu.AutoSkip || _curEduPlayInfo.skip)
                 yield break;
             // On the first load, all remaining days are preloaded together. On a return visit
             // (_loadDone is already true), only the current schedule's scene is loaded, and only
@@ -424,6 +430,8 @@ namespace Game.Scene.SubScene
                                     int tmpScheduleId = System.Convert.ToInt32(args[0]);
                                     if (assetException != null)
                                     {
+                                        TitanUtil.Log.Error(assetException.ToString());
+                                        count++;
                                     }
                                     else
                                     {
@@ -437,14 +445,24 @@ namespace Game.Scene.SubScene
                         }
                     }
                 }
-                // The callback increments count only on success. If any scene asset fails to load,
-                // count stays below the number of requested names and this loop never ends.
+                // The callback increments count for every requested scene asset, whether it loads
+                // or fails, so this loop ends once all requests have completed.
                 while (_loadingSceneNames.Count > count)
                     yield return null;
                 _loadingSceneNames.Clear();
             }
             else
             {
+                if (_panelEdu == null)
+                {
+                    var panelLoader = LoadPanel(DEFAULT_PANEL, _panelEduAnchor.transform);
+                    while (panelLoader.MoveNext())
+                        yield return panelLoader.Current;
+                    if (_panelEdu == null)
+                        yield break;
+                    SingletonBase<PanelManager>.Instance.SwitchPanel(DEFAULT_PANEL);
+                    PanelEnabled(true);
+                }
                 LoadEduSceneData(_curEduPlayInfo.scheduleID);
                 // The name is misleading: _eduSceneDataLoading becomes true when the load has
                 // finished, whether it succeeded or failed.
