@@ -69,6 +69,7 @@ namespace Game.Scene.SubScene
         private bool _hasSkirt;
         private bool _touchDown;
         private bool _inGame;
+        private bool _gameStarting;
         private bool _dataReady;
         private bool _iaEnd;
         private bool _onTouch;
@@ -137,6 +138,8 @@ namespace Game.Scene.SubScene
         protected override void OnSceneDisabled()
         {
             var playerIa = SingletonBase<Player>.Instance.PlayerInteraction;
+            // StartTouch, which clears the flag, is stopped with the scene.
+            _gameStarting = false;
             // NoPermission is added on enable but not removed here. The HasListener checks in
             // OnSceneEnabled still stop it being added twice.
             playerIa.Event.RemoveListener(InteractionEvent.SCORE_ON_CHANGE, ScoreOnChange);
@@ -262,8 +265,8 @@ namespace Game.Scene.SubScene
 
         private void UseItem(PanelInteractionEvent e)
         {
-            // Item choices are ignored while a game is running, which blocks a second StartTouch.
-            if (_inGame)
+            // Item choices are ignored while a game is starting or running, which blocks a second StartTouch.
+            if (_inGame || _gameStarting)
             {
                 return;
             }
@@ -295,6 +298,8 @@ namespace Game.Scene.SubScene
                 SingletonBase<SceneGlobal>.Instance.ShowInfoMsg(SysMsgID.ItemNotEnough);
                 return;
             }
+
+            _gameStarting = true;
 
             // Send RPC
             var req = SingletonBase<Player>.Instance.PlayerInteraction.SendItemReq(itemId);
@@ -484,6 +489,7 @@ namespace Game.Scene.SubScene
             // subtracts from. Change both together.
             _gameTime = 30;
             _inGame = true;
+            _gameStarting = false;
 
             if (null != _skirtCtrller)
             {
@@ -632,7 +638,10 @@ namespace Game.Scene.SubScene
                 // minus 0.6 seconds. With the default cooldown of 2, the next switch comes at 1.4
                 // seconds and then every 3 seconds. A cooldown under 0.6 gives a negative start
                 // time.
-                InvokeRepeating("SwitchFocus", _touchCoolDown - 0.6f, 3f);
+                if (_focusData != null && _focusData.Count > 0)
+                {
+                    InvokeRepeating("SwitchFocus", _touchCoolDown - 0.6f, 3f);
+                }
 
                 int threshold = _iaData.GetThreshold(_usingItemId, res, _curTouchType);
                 // The relationship value from DataReady is compared against the threshold for this
