@@ -177,6 +177,7 @@ namespace Game.Scene.SubScene
 			{
 				panelManager.SwitchPanel(panelName);
 				this.SetSelectCharPanelDefaultCharShowData ();
+				Progress += (1.0f / 10.0f)+ (1.0f / 20.0f);
 			}
 			else
 			{
@@ -494,11 +495,11 @@ namespace Game.Scene.SubScene
 			}
 			string modelCode = args [0] as string;
 			PanelCharSelect panelCharSelect = SingletonBase<PanelManager>.Instance.GetPanel ("panel_charselect_new") as PanelCharSelect;
-			if (panelCharSelect != null)
+			if (panelCharSelect != null && charCtrl != null)
 			{
 				panelCharSelect.SetSdModel (charCtrl.gameObject);
 			}
-			SkinnedMeshRenderer skinnedMeshRenderer = charCtrl.gameObject.GetComponentInChildren<SkinnedMeshRenderer> ();
+			SkinnedMeshRenderer skinnedMeshRenderer = charCtrl != null ? charCtrl.gameObject.GetComponentInChildren<SkinnedMeshRenderer> () : null;
 			if (skinnedMeshRenderer != null)
 			{
 				for (int index = 0; index < skinnedMeshRenderer.materials.Length; index++)
@@ -506,7 +507,10 @@ namespace Game.Scene.SubScene
 					skinnedMeshRenderer.materials[index].SetVector ("_Power", new Vector4 (0.1f, 0f, 0f, 0f));
 				}
 			}
-			_cacheSdModels [modelCode] = charCtrl.gameObject;
+			if (charCtrl != null)
+			{
+				_cacheSdModels [modelCode] = charCtrl.gameObject;
+			}
 			preLoadCount ++;
 			int totalCount = GetPreLoadBuildModelCount ();
 			Progress += 0.75f / totalCount;
@@ -524,12 +528,15 @@ namespace Game.Scene.SubScene
 			}
 			string modelCode = args [0] as string;
 			PanelCharSelect panelCharSelect = SingletonBase<PanelManager>.Instance.GetPanel ("panel_charselect_new") as PanelCharSelect;
-			if (panelCharSelect != null)
+			if (panelCharSelect != null && charCtrl != null)
 			{
 				panelCharSelect.SetAvgModel (charCtrl.gameObject);
 			}
 
-			_cacheAvgModels[modelCode]= charCtrl.gameObject;
+			if (charCtrl != null)
+			{
+				_cacheAvgModels[modelCode]= charCtrl.gameObject;
+			}
 			preLoadCount ++;
 			int totalCount = GetPreLoadBuildModelCount ();
 			Progress += 0.75f / totalCount;
@@ -668,7 +675,17 @@ namespace Game.Scene.SubScene
 				SceneGlobal.Instance.ShowConnectingTimeOutMsgAndReturnInit ();
 				yield break;
 			}
-			this.PreLoadAllModel ();
+			if (preLoadCount >= GetPreLoadBuildModelCount ())
+			{
+				// The models are cached from an earlier visit, so their share of the progress is
+				// added at once.
+				Progress += 0.75f;
+				this.LoadSceneBgm ();
+			}
+			else
+			{
+				this.PreLoadAllModel ();
+			}
 		}
 
 		private IEnumerator WaitOwnershipRpcReq(OwnershipRpcRequest req)
