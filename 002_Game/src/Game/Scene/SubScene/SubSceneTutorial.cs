@@ -157,7 +157,7 @@ namespace Game.Scene.SubScene
             var type = (int) _step;
             GameObject cloneCharGo = null;
             
-            if (_step != TutorialStep.EventTipShow || _step != TutorialStep.EventTipShow2)
+            if (_charCtrl != null && _step != TutorialStep.EventTipShow && _step != TutorialStep.EventTipShow2)
                 cloneCharGo = _charCtrl.gameObject;
 
             var panel = SingletonBase<PanelManager>.Instance.GetPanel<PanelTutorail>("panel_tutorial");
