@@ -541,6 +541,12 @@ namespace Game.Scene
 				SingletonBase<SceneGlobal>.Instance.ShowConnectingTimeOutMsgAndReturnInit();
 				yield break;
 			}
+
+			if (battleReq.Error != null)
+			{
+				SingletonBase<SceneGlobal>.Instance.ShowErrorMsgAndReturnInit();
+				yield break;
+			}
 		}
 
 		private IEnumerator SendAssistDecidedReq(int strategy, int assistID, int assistType)
