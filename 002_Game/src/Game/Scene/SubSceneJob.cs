@@ -177,8 +177,13 @@ namespace Game.Scene
 			}
 
 			Progress = aggregator.Progress;
-			// SetJobInfo runs even when the panel failed to load. In that case _panelJob stays
-			// null and the SetJobData call at the end throws.
+			// When the panel failed to load, _panelJob stays null and the scene ends instead of
+			// drawing the job.
+			if(_panelJob == null)
+			{
+				SetSceneIsDone();
+				yield break;
+			}
 			SetJobInfo();
 		}
 		
