@@ -169,8 +169,8 @@ namespace Game.Scene
 			}
 
 			Progress = aggregator.Progress;
-			// Reads _panelMapui, _bgm, _panelSchoolMap and _panelCityMap without null checks. A
-			// panel that failed to load, or music that was skipped, makes this throw.
+			// Skips any of _panelMapui, _bgm, _panelSchoolMap and _panelCityMap that is null, so a
+			// panel that failed to load, or music that was skipped, does not stop the scene.
 			OnMapDataLoaded ();
 		}
 
@@ -200,17 +200,25 @@ namespace Game.Scene
 		private void OnMapDataLoaded()
 		{
 			SingletonBase<PanelManager>.Instance.SwitchPanel (_DEFAULT_PANEL);
-			_panelMapui.SetActive (true);
+			if (null != _panelMapui) {
+				_panelMapui.SetActive (true);
+			}
 
-			_bgm.Play ();
+			if (null != _bgm) {
+				_bgm.Play ();
+			}
 
 			_viewCamera.transform.position = _defaultCameraPos;
 
 			var isTutorial = SingletonBase<SceneGlobal>.Instance.IsInTutorial ();
 			// Map dragging is turned off during the tutorial so the camera stays where the
 			// tutorial step points.
-			_panelSchoolMap.ActiveDraggableCamera ( !isTutorial);
-			_panelCityMap.ActiveDraggableCamera ( !isTutorial);
+			if (null != _panelSchoolMap) {
+				_panelSchoolMap.ActiveDraggableCamera ( !isTutorial);
+			}
+			if (null != _panelCityMap) {
+				_panelCityMap.ActiveDraggableCamera ( !isTutorial);
+			}
 			
 			if (isTutorial) {
                 SingletonBase<SceneGlobal>.Instance.DoSpecificTutorial (SubScene.TutorialStep.ClickMapIcon);
@@ -335,13 +343,17 @@ namespace Game.Scene
 		private void OnSwitchToCity(PanelSchoolMapEvent evt)
 		{
 			SingletonBase<PanelManager>.Instance.SwitchPanel ("panel_citymap");
-			_panelMapui.SetActive (true);
+			if (null != _panelMapui) {
+				_panelMapui.SetActive (true);
+			}
 		}
 
 		private void OnSwitchToSchool(PanelCityMapEvent evt)
 		{
 			SingletonBase<PanelManager>.Instance.SwitchPanel (_DEFAULT_PANEL);
-			_panelMapui.SetActive (true);
+			if (null != _panelMapui) {
+				_panelMapui.SetActive (true);
+			}
 		}
 
 		private void OnSchoolMapIdSelected(PanelSchoolMapEvent evt)
