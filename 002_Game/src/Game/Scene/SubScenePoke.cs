@@ -166,6 +166,10 @@ namespace Game.Scene
 
 		private void OnPokeInfoLoaded()
 		{
+			if (null == _panelPoke) {
+				SetSceneIsDone ();
+				return;
+			}
 			var pokeInfo = SingletonBase<Player>.Instance.PlayerMission.PokeInfo;
 			_panelPoke.SetPokeInfo (pokeInfo);
 		}
