@@ -214,9 +214,8 @@ namespace Game.ShareInfo
             string avgModelName = cData.avgModelName;
             string avgFace = cData.avgFace;
             string avgHair = cData.avgHair;
-            // Models are cached by hair, face and model name. The cloth is not part of the key, so
-            // two players who differ only by clothes reuse the first built avatar.
-            string cacheKey = string.Format("{0}_{1}_{2}", avgHair, avgFace, avgModelName);
+            // Models are cached by hair, face, model name and cloth model.
+            string cacheKey = string.Format("{0}_{1}_{2}_{3}", avgHair, avgFace, avgModelName, clothData.model);
             if (_cacheAvgModels.ContainsKey(cacheKey))
             {
                 var panel = SingletonBase<PanelManager>.Instance.GetPanel("panel_friendinfo") as PanelShareInfo;
