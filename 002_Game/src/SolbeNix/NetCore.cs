@@ -309,8 +309,11 @@ namespace SolbeNix
         {
             if (read_buf.length > 0)
             {
-                TitanUtil.Log.Warn("read-buffer is not empty, miscarriage may occur");
+                TitanUtil.Log.Warn("read-buffer is not empty, discarding leftover bytes");
             }
+            read_buf.clear();
+            read_state = ReadState.Header;
+            key_s2c = new TitanUtil.RC4(KeyS2C);
 
             launch_thread(() => { thread_sending(); });
             event_queue_put(() => { event_cb.on_connected(); });
