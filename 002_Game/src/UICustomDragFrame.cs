@@ -27,6 +27,9 @@ public class UICustomDragFrame : MonoBehaviour
     if (parent != _scrollView)
       return;
 
+    if (_panel == null)
+      _panel = _scrollView.gameObject.GetComponent<UIPanel>();
+
     if (_scrollView.movement == UICustomScrollView.Movement.Vertical)
       _boxCollider.center = new Vector3(_center.x, _center.y + _panel.clipOffset.y, _center.z);
     else
@@ -35,11 +38,12 @@ public class UICustomDragFrame : MonoBehaviour
 
   private void Awake()
   {
-    // _scrollView must be assigned before Awake. The collider's original center is stored once
-    // here.
-    _panel = _scrollView.gameObject.GetComponent<UIPanel>();
+    // The panel is taken here if _scrollView is already assigned, otherwise on the first
+    // MoveCollider. The collider's original center is stored once here.
     _boxCollider = gameObject.GetComponent<BoxCollider>();
     _center = _boxCollider.center;
+    if (_scrollView != null)
+      _panel = _scrollView.gameObject.GetComponent<UIPanel>();
   }
 
   private void OnEnable()
