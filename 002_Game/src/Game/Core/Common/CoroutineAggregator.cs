@@ -30,7 +30,7 @@ namespace Game.Core.Common
         }
 
         /// <summary>
-        /// 优先级越高越先执行，默认优先级为0
+        /// Lower numbers run first, so group 0 (the default) runs before group 1.
         /// </summary>
         /// <param name="coroutine"></param>
         public void AddCoroutine(IEnumerator coroutine, int priority = 0)
@@ -49,7 +49,7 @@ namespace Game.Core.Common
         }
 
         /// <summary>
-        /// Groups run from highest priority down. Every coroutine in a group is stepped once per
+        /// Groups run from the lowest number up. Every coroutine in a group is stepped once per
         /// frame, and the next group only starts when the whole group has finished.
         /// </summary>
         public IEnumerator ExecuteAll()
@@ -106,22 +106,13 @@ namespace Game.Core.Common
         private SortedDictionary<int, List<IEnumerator>> _priorityCoroutines;
 
         /// <summary>
-        /// 优先级由高到低排序
+        /// Ascending order, so the sorted dictionary lists -2, 0, 5.
         /// </summary>
         private class CoroutinePriorityComparer : IComparer<int>
         {
-            /// <summary>
-            /// Reversed order so the sorted dictionary lists higher priorities first, for example
-            /// 5, 0, -2.
-            /// </summary>
             public int Compare(int x, int y)
             {
-                if (x < y)
-                    return 1;
-                else if (x > y)
-                    return -1;
-                else
-                    return 0;
+                return x.CompareTo(y);
             }
         }
 
