@@ -139,5 +139,17 @@ namespace Tests
             Assert.Null(model.GetNextResult());
             Assert.True(model.HasUnrewarded());
         }
+
+        [Fact]
+        public void AChildGainedBeforeItsParentIsLinkedUnderIt()
+        {
+            Achievements.Add(Row(5, GroupTypes.Story, "Child", 6, false, ItemPotion, 1));
+            Achievements.Add(Row(6, GroupTypes.Story, "Parent", 0, false, ItemPotion, 1));
+            var _ = Global;
+            var model = new AchievementModel();
+            Assert.True(model.ProcessJsonInitData("{\"flag\":2,\"achieved\":[5,6]}"));
+            Achievement parent = model.GetTopLevelListByTypeAndCharacter(GroupTypes.Story, 0).Single(a => a.ID == 6);
+            Assert.Equal(5, parent.Children.Single().ID);
+        }
     }
 }

@@ -260,5 +260,22 @@ namespace Tests
             Assert.True(stash.Extend(3));
             Assert.Equal(3, stash.capacity);
         }
+
+        [Fact]
+        public void TrashingACarriedItemFreesItsSlotForTheNextCarry()
+        {
+            Items(Item(501, ItemType.Weapon), Item(502, ItemType.Weapon));
+            var stash = new VrStash(2);
+            VrItem y = new VrItem(502, 1, 1, 1, 0, 0, false);
+            stash.Insert(new VrItem(501, 1, 1, 1, 0, 0, false), 1);
+            stash.Insert(y, 2);
+            stash.ChangeCarries(5, true, 1, true);
+
+            stash.ThrowTrash(1);
+            Assert.Equal(0, stash.carries[5]);
+            stash.ChangeCarries(5, true, 2, true);
+            Assert.Equal(2, stash.carries[5]);
+            Assert.True(y.isCarry);
+        }
     }
 }

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Game.Conf;
 using Game.Conf.Setup;
 using Game.Core.Asset;
 using Game.Core.Common;
 using Game.Core.Conf;
+using Game.Core.Gui.Panel;
 using Game.Scene;
 using Host;
 using UnityEngine;
@@ -79,6 +82,36 @@ namespace Tests
             Assert.Equal(1, setup.Version);
             // Written once every bundle of the catalogue has come down: each with the version it came down at.
             Assert.Equal("{\"conf/conf.unity3d\":1}", ClientPrefs.DownLoadData);
+        }
+
+        [Fact]
+        public void ALoginPanelThatCantBeBuiltEndsItsRequestWithTheError()
+        {
+            // No bundle holds the login panel's prefab (see the README).
+            LoadPanelRequest req = Done(PanelManager.Instance.LoadPanel("panel_login", new GameObject("anchor").transform));
+            Assert.NotNull(req.PanelException);
+            Assert.False(req.TimeOut);
+            Assert.False(PanelManager.Instance.PanelIsLoading("panel_login"));
+        }
+
+        [Fact]
+        public void ADownloadThatStallsTimesOut()
+        {
+            // It takes the connection and never answers.
+            var stalled = new TcpListener(IPAddress.Loopback, 0);
+            stalled.Start();
+            try
+            {
+                AssetException error = null;
+                string url = "http://127.0.0.1:" + ((IPEndPoint)stalled.LocalEndpoint).Port + "/banner.png";
+                AssetsManager.Instance.GetDownloadFile(new AssetUri(url, "banner", TypeControl.Texture), (data, e, args) => error = e);
+                Until(() => error != null, "the download's deadline");
+                Assert.Equal(AssetExceptionNo.DOWNLOAD_FILE_TIMEOUT, error.No);
+            }
+            finally
+            {
+                stalled.Stop();
+            }
         }
 
         // SceneLogin.SelectGameServer first hides the login panel's buttons, a prefab that can't be had: the test starts at

@@ -110,6 +110,23 @@ namespace Tests
             Assert.Equal(950, ServerPlayer.Balances[(uint)CurrencyType.Gold]);
         }
 
+        [Fact]
+        public void ClosingTwiceBeforeTheReplyBuysTheStagedSlotOnce()
+        {
+            ServerPlayer.Balances[(uint)CurrencyType.Gold] = 1000;
+            PlayerCharacterCards cards = Player.Instance.PlayerCharacterCards;
+            Done(cards.RequestInitData());
+
+            cards.ExpandSlot();
+            cards.ClosePanelAndSendReq();
+            cards.ClosePanelAndSendReq();
+
+            EngineHost.RunUntil(() => false, 1f);
+            Assert.Equal(1, ServerPlayer.ExtraCardSlots);
+            Assert.Equal(950, ServerPlayer.Balances[(uint)CurrencyType.Gold]);
+            Assert.Equal(6, cards.CardSlots);
+        }
+
         [Theory]
         [InlineData(0, 0, CharCardsExcptionNo.GOLD_NOT_ENOUGH)]
         [InlineData(1000, 45, CharCardsExcptionNo.MAX_SLOTS)]

@@ -100,6 +100,17 @@ namespace Tests
         }
 
         [Fact]
+        public void AChannelChangeThatTimedOutIsNotHandedOutAgain()
+        {
+            PlayerChannel channel = Player.Instance.PlayerChannel;
+            Server.Stop();
+            ChannelReq first = channel.SendChangeReq(2);
+            Until(() => first.IsDone, "the deadline");
+            Assert.True(first.TimeOut);
+            Assert.NotSame(first, channel.SendChangeReq(2));
+        }
+
+        [Fact]
         public void ChatRefusalsShowTheirMessageAndAddNoChat()
         {
             var _ = Global;

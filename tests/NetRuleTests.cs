@@ -102,6 +102,27 @@ namespace Tests
         }
 
         [Fact]
+        public void AReconnectReadsTheNewStreamFromItsStart()
+        {
+            var reply = new titan.Client { cmd = 12, login_reply = new titan.LoginReply { success = true } };
+            var first = Frame(StackCore.MessageTypeLogin, reply);
+            new RC4(ZeroKey).crypt(first, 0, first.Length);
+            var recorder = new Recorder();
+            var net = new NetCore(recorder);
+            // The first connection drops in the middle of a frame.
+            net.on_read(first, 5);
+
+            net.on_connected();
+            var second = Frame(StackCore.MessageTypeLogin, reply);
+            new RC4(ZeroKey).crypt(second, 0, second.Length);
+            net.on_read(second, second.Length);
+            net.on_closed();
+            net.poll();
+            Assert.Empty(recorder.Errors);
+            Assert.Single(recorder.Messages);
+        }
+
+        [Fact]
         public void RpcSlotsCountPerTypeAndAnArrayHoldsAtMost32()
         {
             var r = new rpc.Rpc { index = 18 };

@@ -1,4 +1,7 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using Game.Core.Common;
 using Game.Education;
 using Game.Play;
 using Game.Play.Attrs;
@@ -105,6 +108,40 @@ namespace Tests
         }
 
         [Fact]
+        public void AStoryEventPollThatTimedOutIsAskedAgain()
+        {
+            var go = new GameObject("avg");
+            go.SetActive(false);
+            SubSceneAvg avg = go.AddComponent<SubSceneAvg>();
+            Server.Stop();
+
+            SubSceneAvgRequest first = Done(avg.PollNextTriggeringEvent());
+            Assert.True(first.TimeOut);
+            Assert.NotSame(first, avg.PollNextTriggeringEvent());
+        }
+
+        [Fact]
+        public void LessonLoadingGroupsRunFromTheLowestNumberUp()
+        {
+            // SubSceneEdu puts its play-info request in a lower group than the loaders that read the reply.
+            var order = new List<int>();
+            IEnumerator Step(int group)
+            {
+                order.Add(group);
+                yield break;
+            }
+            var aggregator = new CoroutineAggregator();
+            aggregator.AddCoroutine(Step(4), 4);
+            aggregator.AddCoroutine(Step(2), 2);
+            aggregator.AddCoroutine(Step(0), 0);
+            IEnumerator run = aggregator.ExecuteAll();
+            while (run.MoveNext())
+            {
+            }
+            Assert.Equal(new[] { 0, 2, 4 }, order);
+        }
+
+        [Fact]
         public void LessonErrnoRepliesReachTheRequestAndTheEvent()
         {
             PlayerEdu edu = Player.Instance.PlayerEdu;
@@ -118,8 +155,10 @@ namespace Tests
             // Ending the show of another day than today is refused on the event.
             Plan(1);
             Assert.Null(Done(edu.SendGetResultsRpcRequest()).Error);
-            edu.SendClientShowOver(3);
+            EduShowOverRpcRequest over = edu.SendClientShowOver(3);
             Until(() => events.Count == 3, "the show-over reply");
+            Assert.Equal(EduExcptionNo.CLIENT_DAY_NOT_MATCH, Done(over).Error.No);
+            Assert.False(over.TimeOut);
             Assert.Equal(new[] { EduEventType.LESSON_RESULTS, EduEventType.LESSON_RESULTS, EduEventType.TODAY_OVER }, events.Select(e => e.Key));
             Assert.Equal(new int?[] { EduExcptionNo.GET_WRONG_SCHEDULE_ID, null, EduExcptionNo.CLIENT_DAY_NOT_MATCH },
                 events.Select(e => e.Value.Exception?.No));

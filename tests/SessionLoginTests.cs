@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using Game.Play;
 using Game.Play.Session;
 using SolbeNix;
@@ -49,6 +51,25 @@ namespace Tests
             Assert.True(login.IsLoggedIn);
             Done(Player.Instance.PlayerNaming.SendRetrieveRpcRequest());
             Assert.Equal("Alice", Player.Instance.PlayerNaming.GetName());
+        }
+
+        [Fact]
+        public void ALoginThatTimedOutNoLongerCountsAsEstablishing()
+        {
+            ReturnToPrelogin();
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                PlayerSession session = Player.Instance.PlayerSession;
+                EstablishRequest unanswered = Done(session.Establish("127.0.0.1", ((IPEndPoint)silent.LocalEndpoint).Port, "token", "", 1f));
+                Assert.True(unanswered.TimeOut);
+                Assert.False(session.IsSessionEstablishing);
+            }
+            finally
+            {
+                silent.Stop();
+            }
         }
 
         /// <summary>What ScenePrelogin does to the session: the player and the network stack are destroyed and made anew.</summary>
