@@ -31,7 +31,7 @@ namespace Game.Scene.SubScene
 
         private EduPlayInfo _curEduPlayInfo = null;
 
-        private bool _eduSceneDataLoading = false;
+        private bool _eduSceneDataLoaded = false;
         private bool _enableToRequest = false;
         private bool _initDone = false;
         private bool _loadDone = false;
@@ -464,9 +464,9 @@ namespace Game.Scene.SubScene
                     PanelEnabled(true);
                 }
                 LoadEduSceneData(_curEduPlayInfo.scheduleID);
-                // The name is misleading: _eduSceneDataLoading becomes true when the load has
-                // finished, whether it succeeded or failed.
-                while (!_eduSceneDataLoading)
+                // _eduSceneDataLoaded becomes true when the load has finished, whether it
+                // succeeded or failed.
+                while (!_eduSceneDataLoaded)
                     yield return null;
             }
 
@@ -540,14 +540,14 @@ namespace Game.Scene.SubScene
 
         private void LoadEduSceneData(int scheduleID)
         {
-            _eduSceneDataLoading = false;
+            _eduSceneDataLoaded = false;
 
             var eduSceneName = GetEduSceneName(scheduleID);
 
             if (eduSceneName != null)
             {
                 // Already loaded earlier, so the loop waiting on this flag can end at once.
-                _eduSceneDataLoading = true;
+                _eduSceneDataLoaded = true;
                 return;
             }
             
@@ -561,7 +561,7 @@ namespace Game.Scene.SubScene
                 TitanUtil.Log.Error("schedule {0} not define EduSceneDesignTable data.", scheduleData.eduScene);
                 // Set on failure too, so the waiting loop does not hang. The scene name then stays
                 // null and the preload wait is skipped.
-                _eduSceneDataLoading = true;
+                _eduSceneDataLoaded = true;
                 return;
             }
 
@@ -574,14 +574,14 @@ namespace Game.Scene.SubScene
                 if (assetException != null)
                 {
                     TitanUtil.Log.Error(assetException.ToString());
-                    _eduSceneDataLoading = true;
+                    _eduSceneDataLoaded = true;
                     return;
                 }
 
                 var script = assetData.Asset as EduSceneData;
                 _panelEdu.AddScript(script);
                 _eduSceneNameLookup.Add(scheduleID, script.SceneName);
-                _eduSceneDataLoading = true;
+                _eduSceneDataLoaded = true;
             });
         }
 
@@ -660,7 +660,7 @@ namespace Game.Scene.SubScene
                 _bgmCtrl = null;
                 _curEduPlayInfo = null;
 
-                _eduSceneDataLoading = false;
+                _eduSceneDataLoaded = false;
                 _enableToRequest = false;
                 _loadDone = false;
                 _eduAttrIconPreloadCount = 0;
