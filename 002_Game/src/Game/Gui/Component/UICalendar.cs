@@ -128,16 +128,15 @@ namespace Game.Gui.Component
                 classSprite.spriteName = "null";
             }
 
-            // Despite the names, round is the units digit and surplus is the tens digit. For
-            // example, day 23 gives 3 and 2, and each indexes SilverNumberIcon.
-            int day_round = data.day % 10;
-            int day_surplus = data.day / 10;
+            // For example, day 23 gives units 3 and tens 2, and each indexes SilverNumberIcon.
+            int day_units = data.day % 10;
+            int day_tens = data.day / 10;
 
-            id = (int)(Enum.GetValues(typeof(SilverNumberIcon)).GetValue(day_round));
+            id = (int)(Enum.GetValues(typeof(SilverNumberIcon)).GetValue(day_units));
             icon = _iconTable.GetDesignData(id);
             dayUnitsSprite.spriteName = icon.iconName;
 
-            id = (int)(Enum.GetValues(typeof(SilverNumberIcon)).GetValue(day_surplus));
+            id = (int)(Enum.GetValues(typeof(SilverNumberIcon)).GetValue(day_tens));
             icon = _iconTable.GetDesignData(id);
             dayTensSprite.spriteName = icon.iconName;
 
