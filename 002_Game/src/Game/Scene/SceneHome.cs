@@ -202,9 +202,8 @@ namespace Game.Scene
             // The indexer takes tomorrow's slot. A value of 0 means nothing is booked for that
             // day.
             int nextEvent = Player.Instance.PlayerSchedule[nowDay + 1];
-            // The date row is looked up by today's index and then read as the next day's layout.
-            // It must exist, because week is read from it without a null check.
-            DateDesignData nextDayLayout = _dateTable.GetDesignData(nowDay);
+            // Today's date row. It must exist, because week is read from it without a null check.
+            DateDesignData todayLayout = _dateTable.GetDesignData(nowDay);
 
             _charShowData = new CharShowData();
             _charShowData.LoadCharShowTable(Player.Instance.PlayerCommonInfo.CharId);
@@ -212,7 +211,7 @@ namespace Game.Scene
             // Stay on the home screen only on a day whose date row has week 7 and no event is
             // booked for tomorrow. Otherwise go to the routine scene and pass this scene's name so
             // it can come back. Example: nowDay 6 with week 5 goes to routine.
-            if (nextDayLayout.week != 7 || ((nowDay + 1 == scheduledDay) && nextEvent != 0))
+            if (todayLayout.week != 7 || ((nowDay + 1 == scheduledDay) && nextEvent != 0))
             {
                 SceneManager.Instance.SwitchScene("routine", true, new object[] { SceneName });
                 return;
