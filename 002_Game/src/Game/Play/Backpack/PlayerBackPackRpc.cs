@@ -700,11 +700,10 @@ namespace Game.Play.Backpack
 
         private void HandleRefineRollbackRply(UInt64 id, List<UInt32> intargs, List<String> strargs)
         {
-            // The returned value is used as a sid lookup in GetBySid even though it is named slot.
-            int slot = (int)intargs[0];
+            int sid = (int)intargs[0];
 
             VrStash bp = this[BackpackType.Equipment];
-            VrItem oldItem = bp.GetBySid(slot) as VrItem;
+            VrItem oldItem = bp.GetBySid(sid) as VrItem;
 
             BackpackRefineRpc req = SingletonBase<AsyncOpManager>.Instance.GetManagedAsyncOp<BackpackRefineRpc>(id);
             req.oldItem = oldItem;
