@@ -180,26 +180,26 @@ namespace Game.Core.Audio
         {
             // The pattern gives the type's audio root as the address, and the clip name is the file
             // name: root "audio/bgm" and clip "bgm029" load "audio/bgm/bgm029.ogg".
-            const string DefaultAudioNamePattern = "{0}";
+            const string DefaultAudioAddressPattern = "{0}";
 
             switch (audioType)
             {
                 case AudioType.Bgm:
                     {
-                        string assetName = string.Format(DefaultAudioNamePattern, AudioPathDefine.BgmRoot, clipName);
-                        return new AssetUri(assetName, clipName, TypeControl.Audio);
+                        string address = string.Format(DefaultAudioAddressPattern, AudioPathDefine.BgmRoot, clipName);
+                        return new AssetUri(address, clipName, TypeControl.Audio);
                     }
 
                 case AudioType.Sfx:
                     {
-                        string assetName = string.Format(DefaultAudioNamePattern, AudioPathDefine.SfxRoot, clipName);
-                        return new AssetUri(assetName, clipName, TypeControl.Audio);
+                        string address = string.Format(DefaultAudioAddressPattern, AudioPathDefine.SfxRoot, clipName);
+                        return new AssetUri(address, clipName, TypeControl.Audio);
                     }
 
                 case AudioType.Voice:
                     {
-                        string assetName = string.Format(DefaultAudioNamePattern, AudioPathDefine.VoiceRoot, clipName);
-                        return new AssetUri(assetName, clipName, TypeControl.Audio);
+                        string address = string.Format(DefaultAudioAddressPattern, AudioPathDefine.VoiceRoot, clipName);
+                        return new AssetUri(address, clipName, TypeControl.Audio);
                     }
             }
 
