@@ -71,24 +71,21 @@ namespace Game.Scene
       IEnumerator routine = this.DestroySingletons();
       while (routine.MoveNext())
       {
-        yield return (object) null;
+        yield return null;
       }
       // Gives destroyed objects an extra moment to finish tearing down before SceneGlobal and the
       // managers are used again.
-      yield return (object) new WaitForSeconds(0.1f);
+      yield return new WaitForSeconds(0.1f);
       SingletonBase<SceneGlobal>.Instance.OnPreloginToDoSomething();
       SingletonBase<DesignTableManager>.Instance.RegisterDesignNeedUpdateHandler(new DesignTableManager.DesignNeedUpdateHandler(this.DesingTableHandler));
       SingletonBase<ConfigManager>.Instance.LoadAllConfigs();
       while (SingletonBase<ConfigManager>.Instance.IsLoading)
-        yield return (object) null;
+        yield return null;
       if (SingletonBase<ConfigManager>.Instance.Error != null)
       {
-        TitanUtil.Log.Error("{0}", new object[1]{ (object) SingletonBase<ConfigManager>.Instance.Error.ToString() });
+        TitanUtil.Log.Error("{0}", SingletonBase<ConfigManager>.Instance.Error.ToString());
         // Stops here with a fatal error; the login scene is never opened.
-        SingletonBase<SceneGlobal>.Instance.ShowErrorMsg(SysMsgID.FatalErrorDetail, (Action) null, new object[1]
-        {
-          (object) SingletonBase<ConfigManager>.Instance.Error.No
-        });
+        SingletonBase<SceneGlobal>.Instance.ShowErrorMsg(SysMsgID.FatalErrorDetail, null, SingletonBase<ConfigManager>.Instance.Error.No);
       }
       else
       {
@@ -104,7 +101,7 @@ namespace Game.Scene
           // Waits for the transition panel to finish flying in before leaving the scene.
           while (transitionsPanel.WaitFlyedIn())
           {
-            yield return (object) null;
+            yield return null;
           }
         }
         SingletonBase<SceneManager>.Instance.SwitchScene("login", false);
@@ -114,9 +111,9 @@ namespace Game.Scene
     private void SafeFindAndDestroyGameObject<T>() where T : MonoBehaviour
     {
       T monoBehaviour = UnityEngine.Object.FindObjectOfType<T>();
-      if ((UnityEngine.Object) monoBehaviour != (UnityEngine.Object) null)
+      if (monoBehaviour != null)
       {
-        UnityEngine.Object.Destroy((UnityEngine.Object) monoBehaviour.gameObject);
+        UnityEngine.Object.Destroy(monoBehaviour.gameObject);
       }
     }
 
@@ -138,8 +135,8 @@ namespace Game.Scene
             break;
           // Destroy takes effect at end of frame, so the object is still found until a frame
           // passes; the yield prevents finding and destroying the same object forever.
-          UnityEngine.Object.Destroy((UnityEngine.Object) behavior.gameObject);
-          yield return (object) null;
+          UnityEngine.Object.Destroy(behavior.gameObject);
+          yield return null;
         }
       }
     }
@@ -162,7 +159,7 @@ namespace Game.Scene
       // ready; earlier requests are just ignored.
       if (SingletonBase<DesignTableManager>.Instance.PreloadedAll && SingletonBase<DesignTableManager>.Instance.Ready)
       {
-        TitanUtil.Log.Warn("DesignTableManager: The table ({0}) need update.", (object) fileName);
+        TitanUtil.Log.Warn("DesignTableManager: The table ({0}) need update.", fileName);
         SingletonBase<SceneGlobal>.Instance.ShowErrorMsgAndReturnInit();
       }
       // Always reports false to DesignTableManager.
