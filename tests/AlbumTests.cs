@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 31, the CG album: SubSceneAlbum (and SceneFinale) ask PlayerOwnership.GetOrPollCgsReq each time they open:
+    // Job: the CG album: SubSceneAlbum (and SceneFinale) ask PlayerOwnership.GetOrPollCgsReq each time they open:
     // the first time for every CG unlocked (Ownership GetCgs), then for those unlocked since (PollCgs).
     public class AlbumTests : LoggedInGame
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 14: a battle, started by a story event's action. PlayerBattle verifies the battle's status, then plays a
+    // Job: a battle, started by a story event's action. PlayerBattle verifies the battle's status, then plays a
     // strategy each round until the result and its rewards come.
     public class BattleTests : WeekGame
     {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 23 (buy gems): the billing sub-scene's chain, from the class its panel calls on: PlayerBilling's web
+    // Job: buy gems; the billing sub-scene's chain, from the class its panel calls on: PlayerBilling's web
     // requests to the stand-in web server (product list, order, verify, trade update) and BillingPlatform over
     // the Google billing stand-in, which answers unpaid. No purchase is credited unless the server verifies it.
     public class BillingTests : FreshEngine

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 16: the martial competition. PlayerCompetition enters it the day before, gets the competitors, and after the
+    // Job: the martial competition. PlayerCompetition enters it the day before, gets the competitors, and after the
     // battles against them (PlayerBattle) checks the phase and ends it.
     public class CompetitionTests : WeekGame
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 17: the ending and saving the character card, at the end of a played week. Schedule end on the final day
+    // Job: the ending and saving the character card, at the end of a played week. Schedule end on the final day
     // enters the finale; SceneFinale asks PlayerFinale for the ending's data, polls the CGs for the card's face, saves
     // the play as a card through PlayerCharacterCards (buying a slot when none is free) and settles the ending with Over.
     public class FinaleTests : WeekGame

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 8, first-time story and character choice, as SceneLogin.FirstHandshake runs them: a first-time player is
+    // Job: first-time story and character choice, as SceneLogin.FirstHandshake runs them: a first-time player is
     // given the story's character (CommonInfo SetNewCharacter 2); a player with no character picks one in the prologue
     // sub-scene, which reads the characters owned (Ownership GetOwnership, PollOwnership), buys a locked one
     // (BuyCharacter) and sets it (SetNewCharacter). The tutorial's panel_tutorial is a prefab the engine can't have.

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 25 (friends): PlayerFriend's requests, as the friend panel sends them, to the stand-in's Friend module:
+    // Job: friends; PlayerFriend's requests, as the friend panel sends them, to the stand-in's Friend module:
     // search and invite another player, take an invite from one, accept, reject, remove, and the lists; a player's
     // profile opens in ShareInfoCtrl (PlayerShareInfo, idx 53/54).
     public class FriendTests : LoggedInGame

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 9, load the player's data and enter the game: the requests of SceneLogin.FirstHandshake, then the phase
+    // Job: load the player's data and enter the game: the requests of SceneLogin.FirstHandshake, then the phase
     // scene it switches to (PlayerProgress.GetPhaseSceneName).
     public class HandshakeTests : LoggedInGame
     {

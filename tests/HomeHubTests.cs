@@ -15,7 +15,7 @@ using MissionEntry = Server.MissionEntry;
 
 namespace Tests
 {
-    // Job 10, the home hub: the start menu's requests (SceneHome.SendRPC, SubSceneStartMenu): the login bonus, the
+    // Job: the home hub: the start menu's requests (SceneHome.SendRPC, SubSceneStartMenu): the login bonus, the
     // assist and daily missions and a daily reward, the weekly report and the revert to last week.
     public class HomeHubTests : WeekGame
     {

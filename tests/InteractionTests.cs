@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 15: the touch mini-game, offered by a story event's action. PlayerInteraction gets the game's data, uses an
+    // Job: the touch mini-game, offered by a story event's action. PlayerInteraction gets the game's data, uses an
     // item, starts, and sends the score, which brings the result: the next story and the bonuses.
     public class InteractionTests : WeekGame
     {

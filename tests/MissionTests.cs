@@ -7,9 +7,9 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 26 and 27 through PlayerMission (Mission 41/42): the assist mission an assist poll gives, its reward once its
-    // day has passed and the poke round it opens (SubScenePoke), and the part-time jobs of SubSceneJob (JobOperate:
-    // 0 poll, 1 take or collect, 2 refresh, 3 abort), each complete once its day has passed.
+    // Jobs: missions and part-time jobs through PlayerMission (Mission 41/42): the assist mission an assist poll gives,
+    // its reward once its day has passed and the poke round it opens (SubScenePoke), and the part-time jobs of SubSceneJob
+    // (JobOperate: 0 poll, 1 take or collect, 2 refresh, 3 abort), each complete once its day has passed.
     public class MissionTests : LoggedInGame
     {
         const int HomeJob = 3;

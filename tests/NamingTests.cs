@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 5, name the player: SceneLogin.RetrieveName/SubmitName through PlayerNaming (Naming 43/44).
+    // Job: name the player: SceneLogin.RetrieveName/SubmitName through PlayerNaming (Naming 43/44).
     public class NamingTests : LoggedInGame
     {
         [Fact]

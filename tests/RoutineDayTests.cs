@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 12: the scheduled days of the routine. A lesson day runs through PlayerEdu, an outdoor day through PlayerMap,
+    // Job: the scheduled days of the routine. A lesson day runs through PlayerEdu, an outdoor day through PlayerMap,
     // and between them SubSceneAvg polls, triggers and finishes the story events of PlayerEvent.
     public class RoutineDayTests : WeekGame
     {

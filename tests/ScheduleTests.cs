@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 11, plan the week: SubSceneSchedule buys a schedule ticket and hands the plan on, SubSceneAssist picks the
+    // Job: plan the week: SubSceneSchedule buys a schedule ticket and hands the plan on, SubSceneAssist picks the
     // friend to assist and sends the plan (Schedule 51/52, Friend 29/30); the plan set starts the routine.
     public class ScheduleTests : WeekGame
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 22 (mall: open a shop, buy, gacha) and the routine's store day, which opens the same shop model:
+    // Jobs: the mall (open a shop, buy, gacha) and the routine's store day, which opens the same shop model:
     // PlayerShop's requests to the stand-in's Shop module, the list, buy and gacha replies, and the balance
     // pushes that follow. The mall's panel starts at PlayerShop, which it calls.
     public class ShopTests : LoggedInGame

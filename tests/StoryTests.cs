@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 13: the story (AVG) dialogue. PlayerAvg asks the server which story waits to be played, and records each one
+    // Job: the story (AVG) dialogue. PlayerAvg asks the server which story waits to be played, and records each one
     // played, which clears it.
     public class StoryTests : LoggedInGame
     {

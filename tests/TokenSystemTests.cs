@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 22, the mall's token exchange and its rewards: PlayerTokenSystem's requests to the stand-in's
+    // Job: the mall's token exchange and its rewards: PlayerTokenSystem's requests to the stand-in's
     // TokenSystem module, the exchange data, a reward for reaching a token count, and the module's pushes.
     public class TokenSystemTests : LoggedInGame
     {

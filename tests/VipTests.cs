@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Job 24 (VIP status and buy): PlayerVip's requests, as VipCtrl sends them, to the stand-in's Vip module; a
+    // Job: VIP status and buy; PlayerVip's requests, as VipCtrl sends them, to the stand-in's Vip module; a
     // level bought for gems runs for its lifetime, and the gem push follows the reply.
     public class VipTests : LoggedInGame
     {
