@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The rule the buys of jobs 22 to 24 rest on: the client's balance follows the server's Currency pushes, each a
+    // The rule the mall, gem and VIP buys rest on: the client's balance follows the server's Currency pushes, each a
     // delta on the local balance, which stops at zero.
     public class CurrencyTests : LoggedInGame
     {
