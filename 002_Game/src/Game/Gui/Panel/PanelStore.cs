@@ -1338,17 +1338,6 @@ namespace Game.Gui.Panel
             }
 
             Dictionary<int, ProductInfo> list = _player.PlayerShop.ShopList.ContainsKey(panelShopID) ? _player.PlayerShop.ShopList[panelShopID] : new Dictionary<int, ProductInfo>();
-            if (list.Count < 1)
-            {
-                UICustomScrollViewItem[] emptyItems = grid.GetComponentsInChildren<UICustomScrollViewItem>(true);
-                for (int i = 0; i < emptyItems.Length; i++)
-                {
-                    emptyItems[i].gameObject.SetActive(false);
-                }
-                this.IsSetShopComplete = true;
-                return;
-            }
-
             int[] ids = _player.PlayerShop.GetIds(panelShopID);
             UICustomScrollViewItem[] items = grid.GetComponentsInChildren<UICustomScrollViewItem>(true);
             if (list.Count == 0 || ids.Length == 0)
@@ -1358,6 +1347,7 @@ namespace Game.Gui.Panel
                     GameObject go = items[i].gameObject;
                     go.SetActive(false);
                 }
+                this.IsSetShopComplete = true;
                 return;
             }
 
