@@ -4,6 +4,10 @@ using System.Linq;
 using System.Reflection;
 using Game.Common;
 using Game.Core.Gui.Panel;
+using Game.Core.Scene;
+using Game.Form;
+using Game.Form.Row;
+using Game.Form.Table;
 using Game.Gui.Panel;
 using Game.Play;
 using Game.Play.Backpack;
@@ -94,6 +98,45 @@ namespace Tests
             Global.ShowInfoMsg(SysMsgID.NoMail);
             Assert.Equal("NoMail", ShownMessage);
             Assert.Empty(errors);
+        }
+
+        /// <summary>A tap on the notice panel, as the engine's input sends it to the panel's listener.</summary>
+        private static void TapNotice(PanelChangeNotice notice)
+        {
+            typeof(UJUIEventListener).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(UJUIEventListener.Get(notice.gameObject), null);
+        }
+
+        private static bool TitleShown(PanelChangeNotice notice, string title)
+        {
+            object view = typeof(PanelChangeNotice).GetField("_itemAttrLvGo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(notice);
+            return ((GameObject)view.GetType().GetField(title, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).activeSelf;
+        }
+
+        [Fact]
+        public void AnAttachmentsItemAndAttributeNoticesShowInTurnUnderTheirOwnTitleAndCloseOnATapOrByThemselvesInAPause()
+        {
+            DesignTables.Install(DesignFileName.DESIGN_VALUE, typeof(ValueDesignTable), new ValueDesignData[0]);
+            string actions = "[{\"items\":[{\"id\":" + ItemPotion + ",\"amount\":2}],\"attrs\":[{\"id\":1,\"amount\":5}]}]";
+            bool finished = false;
+            Global.Item.ExecuteConsumeNoticeData(Global.Item.ConvertConsumeActions(actions), () => finished = true);
+            var notice = (PanelChangeNotice)typeof(SceneGlobal).GetField("_panelChangeNotice", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Global);
+            Assert.True(TitleShown(notice, "_itemWordTittle"));
+
+            TapNotice(notice);
+            EngineHost.RunUntil(() => false, 0.5f);
+            Assert.True(notice.IsActive);
+            Assert.True(TitleShown(notice, "_attrWordTittle"));
+            Assert.False(TitleShown(notice, "_itemWordTittle"));
+            TapNotice(notice);
+            Until(() => finished, "the attribute notice closed by the tap", 0.5f);
+
+            // Paused, as under the leave-game dialog: each notice still closes after its time, and the next follows.
+            finished = false;
+            Global.Item.ExecuteConsumeNoticeData(Global.Item.ConvertConsumeActions(actions), () => finished = true);
+            Time.timeScale = 0f;
+            Until(() => finished, "both notices closed in the pause", 5f);
+            Assert.False(notice.IsActive);
         }
 
         [Fact]

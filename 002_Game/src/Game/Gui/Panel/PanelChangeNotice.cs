@@ -58,6 +58,7 @@ namespace Game.Gui.Panel
                 SetActive(true);
             }
             _closing = false;
+            UJUIEventListener.Get(gameObject).isLock = _closing;
             // Real time is used so the 1.7 second limit still runs when the game time scale is
             // paused or slowed.
             _openTime = UnityEngine.Time.realtimeSinceStartup;
@@ -103,8 +104,9 @@ namespace Game.Gui.Panel
             EventDelegate.Add(_playTween.onFinished, () =>
             {
                 // The next notice is started a short moment after the reverse tween ends, so it is
-                // not started from inside the tween's own finish callback.
-                Invoke("CheckDataAndDoNext", 0.1f);
+                // not started from inside the tween's own finish callback. The moment is real time,
+                // as the 1.7 second limit is, so it also passes while the game time scale is paused.
+                StartCoroutine(DoNextAfter(0.1f));
             }, true);
 
             _playTween.Play(false);
@@ -116,8 +118,8 @@ namespace Game.Gui.Panel
             _openTime = UnityEngine.Time.realtimeSinceStartup;
 
             UJUIEventListener.Get(gameObject).onClick = ClickClose;
-            // The tap listener starts locked. OnPanelEnable and ClickClose later set its lock from
-            // _closing.
+            // The tap listener starts locked. OnPanelEnable, ShowPanel and ClickClose later set its
+            // lock from _closing.
             UJUIEventListener.Get(gameObject).nowState = UJUIEventListener.state.Lock;
             _playTween = gameObject.GetAddComponent<UIPlayTween>();
             // With the OnActivate trigger, the open tween also plays when the panel object is
@@ -147,8 +149,8 @@ namespace Game.Gui.Panel
             }
         }
         /// <summary>
-        /// After a close the tap listener stays locked until ShowPanel clears _closing. Every icon
-        /// and title is hidden here so that DoShow starts from a blank layout.
+        /// After a close the tap listener stays locked until ShowPanel clears _closing and unlocks
+        /// it. Every icon and title is hidden here so that DoShow starts from a blank layout.
         /// </summary>
         protected override void OnPanelEnable()
         {
@@ -177,6 +179,16 @@ namespace Game.Gui.Panel
             ClosePanel();
             // This locks further taps while the close animation plays.
             UJUIEventListener.Get(gameObject).isLock = _closing;
+        }
+
+        private IEnumerator DoNextAfter(float seconds)
+        {
+            float start = UnityEngine.Time.realtimeSinceStartup;
+            while (UnityEngine.Time.realtimeSinceStartup - start < seconds)
+            {
+                yield return null;
+            }
+            CheckDataAndDoNext();
         }
 
         private void CheckDataAndDoNext()
@@ -327,6 +339,9 @@ namespace Game.Gui.Panel
         public void DoShow(ChangeNoticeData data)
         {
             SetActive(true);
+            // A queued notice is shown while the panel stays active, so the layout of the one
+            // before it is cleared here as OnPanelEnable clears it.
+            EnableToDo();
             var changeValueList = data.GetChangeValueList();
             bool isHeight = false;
 
