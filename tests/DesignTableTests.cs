@@ -25,6 +25,8 @@ namespace Tests
             Assert.Equal(typeof(CommercialDesignTable), found[DesignFileName.DESIGN_COMMERCIAL]);
             Assert.Equal(typeof(PushNotificationDesignTable), found[DesignFileName.DESIGN_PUSH_NOTIFICATION]);
             Assert.All(found, f => Assert.True(typeof(ScriptableObject).IsAssignableFrom(f.Value), f.Key));
+            // Each table names, in its warnings and in the rows it packs, the file it is loaded from.
+            Assert.All(found, f => Assert.Equal(f.Key, ((IPackDesignTable)ScriptableObject.CreateInstance(f.Value)).GetFileName()));
         }
 
         [Fact]

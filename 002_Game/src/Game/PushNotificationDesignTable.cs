@@ -13,8 +13,8 @@ namespace Game
             {
                 public PushNotificationDesignTable()
                 {
-                    // The rows come from the "dialogue" data file.
-                    fileName = "dialogue";
+                    // The rows come from the "push_notification" data file.
+                    fileName = "push_notification";
                 }
             }
         }

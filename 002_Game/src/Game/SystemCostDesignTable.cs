@@ -13,8 +13,8 @@ namespace Game
             {
                 public SystemCostDesignTable()
                 {
-                    // The rows come from the "enemy" data file.
-                    fileName = "enemy";
+                    // The rows come from the "system_cost" data file.
+                    fileName = "system_cost";
                 }
             }
         }
