@@ -194,7 +194,14 @@ namespace Game.Core.Res
 					this.OnDestroyPrototype(resInfo2.Prototype);
 				}
 				// The URIs the new build still uses skip the release here and are re-created
-				// below.
+				// below, where they are counted again, so the old build's count on them goes now.
+				foreach (string current in resInfo.AssetUris)
+				{
+					if (resInfo2.AssetUris.Contains(current))
+					{
+						this._assetCache[current].RefCount--;
+					}
+				}
 				resInfo2.AssetUris.ExceptWith(resInfo.AssetUris);
 				foreach (string current in resInfo2.AssetUris)
 				{
