@@ -1,8 +1,13 @@
 using System.Collections.Generic;
+using System.Reflection;
+using Game.Backpack;
 using Game.Form.Row;
+using Game.Gui.Component;
 using Game.Play;
 using Game.Play.Currency;
 using Game.Play.Mission;
+using Host;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -50,6 +55,23 @@ namespace Tests
             Assert.Equal(new[] { 4, 0 }, mission.PokeInfo.slot);
             Done(mission.SendAssistPollReq(), "the next assist");
             Assert.Equal(302, mission.NewAssist);
+        }
+
+        [Fact]
+        public void APokedSlotShowsTheCountOfAConsumableAndNotOfEquipment()
+        {
+            var root = new GameObject("slot");
+            root.SetActive(false);
+            PokeItem slot = root.AddComponent<PokeItem>();
+            typeof(Levels).GetMethod("Fill", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { slot, root });
+            root.SetActive(true);
+            var amount = (UILabel)typeof(PokeItem).GetField("_itemAmountLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
+
+            slot.SetItemInfo(new ItemDesignData { id = Ticket, type = (int)ItemType.Potion }, 3);
+            Assert.True(amount.gameObject.activeSelf);
+            Assert.Equal("3", amount.text);
+            slot.SetItemInfo(new ItemDesignData { id = 501, type = (int)ItemType.Weapon }, 1);
+            Assert.False(amount.gameObject.activeSelf);
         }
 
         [Fact]

@@ -183,9 +183,7 @@ namespace Game.Gui.Component
                     break;
             }
 
-            // Run after the switch, this always hides the count label, whatever the switch
-            // decided.
-            _itemAmountLabel.gameObject.SetActive(false);
+            // The text is set for every type; the switch above decides whether it shows.
             _itemAmountLabel.text = string.Format("{0}", _itemAmount);
         }
 
