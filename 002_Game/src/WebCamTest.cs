@@ -230,13 +230,13 @@ public class WebCamTest : MonoBehaviour
     // The file name has second resolution, so two shots in the same second overwrite each other.
     string fileName = string.Format("image_{0}.png", System.DateTime.Now.ToString("yyyy_MM_dd HH-mm-ss"));
 
-    if(!System.IO.Directory.Exists(filePath))
-    {
-      System.IO.Directory.CreateDirectory(filePath);
-    }
-
     try
     {
+      if(!System.IO.Directory.Exists(filePath))
+      {
+        System.IO.Directory.CreateDirectory(filePath);
+      }
+
       System.IO.File.WriteAllBytes(filePath + fileName, myTexture.EncodeToPNG());
     }
     catch(System.Exception e)
@@ -244,7 +244,8 @@ public class WebCamTest : MonoBehaviour
       Log.Error("Save picture error: {0}", e.Message);
     }
 
-    // The scan, the preview and the share path all run even when the write above failed.
+    // The scan, the preview and the share path all run even when the folder or the write above
+    // failed.
     Refresh(filePath + fileName);
 
     _filePath = filePath + fileName;
