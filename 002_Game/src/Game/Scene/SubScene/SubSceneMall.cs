@@ -628,6 +628,12 @@ namespace Game.Scene.SubScene{
 		private void OnGachaLoaded(AssetData assetData, AssetException assetException, params object[] args){
 			if(null != assetException){
 				TitanUtil.Log.Error(assetException.ToString());
+				// Without the gacha scene the mall comes back: what OpenGacha turned off is
+				// turned on again.
+				_panelMall.SetActive(true);
+				_homeBackground.SetActive(true);
+				_background.SetActive(true);
+				SingletonBase<SceneGlobal>.Instance.Event.AddListener((byte)SceneGlobalEventType.ON_KEY_ESC_DOWN, OnSceneGlobalKeyEscDown);
 			}else{
 				// The scene is parented to this sub-scene, so it is destroyed with it. Its
 				// reference is kept so later opens skip loading.
