@@ -59,7 +59,8 @@ namespace Tests
             Press(global, "middle");
         }
 
-        private static object Get(object target, string field)
+        /// <summary>A private field of the object, as the engine's serialized references are read.</summary>
+        internal static object Get(object target, string field)
         {
             return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using Game.Common;
 using Game.Core.Gui.Panel;
-using Game.Core.Scene;
 using Game.Form;
 using Game.Form.Row;
 using Game.Form.Table;
@@ -109,8 +108,7 @@ namespace Tests
 
         private static bool TitleShown(PanelChangeNotice notice, string title)
         {
-            object view = typeof(PanelChangeNotice).GetField("_itemAttrLvGo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(notice);
-            return ((GameObject)view.GetType().GetField(title, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).activeSelf;
+            return ((GameObject)GlobalScene.Get(GlobalScene.Get(notice, "_itemAttrLvGo"), title)).activeSelf;
         }
 
         [Fact]
@@ -120,7 +118,7 @@ namespace Tests
             string actions = "[{\"items\":[{\"id\":" + ItemPotion + ",\"amount\":2}],\"attrs\":[{\"id\":1,\"amount\":5}]}]";
             bool finished = false;
             Global.Item.ExecuteConsumeNoticeData(Global.Item.ConvertConsumeActions(actions), () => finished = true);
-            var notice = (PanelChangeNotice)typeof(SceneGlobal).GetField("_panelChangeNotice", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Global);
+            var notice = (PanelChangeNotice)GlobalScene.Get(Global, "_panelChangeNotice");
             Assert.True(TitleShown(notice, "_itemWordTittle"));
 
             TapNotice(notice);

@@ -65,7 +65,7 @@ namespace Tests
             PokeItem slot = root.AddComponent<PokeItem>();
             typeof(Levels).GetMethod("Fill", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { slot, root });
             root.SetActive(true);
-            var amount = (UILabel)typeof(PokeItem).GetField("_itemAmountLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
+            var amount = (UILabel)GlobalScene.Get(slot, "_itemAmountLabel");
 
             slot.SetItemInfo(new ItemDesignData { id = Ticket, type = (int)ItemType.Potion }, 3);
             Assert.True(amount.gameObject.activeSelf);
